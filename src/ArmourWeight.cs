@@ -1,0 +1,8 @@
+public enum ArmourWeight {
+	LIGHT,
+	HEAVY,
+	/// <summary>
+	/// COUNT is 2.
+	/// </summary>
+	COUNT
+};

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Attached to an NPC, marks which quick-nav section of the courtyard this NPC belongs to.
+public class CourtyardNPCTrigger : MonoBehaviour
+{
+	public QuickNavSection m_SectionType = QuickNavSection.ARMOURY;
+}

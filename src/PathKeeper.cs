@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PathKeeper : MonoBehaviour
+{
+    public Transform[] m_Waypoints;
+}

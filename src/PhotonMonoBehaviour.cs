@@ -1,0 +1,9 @@
+using UnityEngine;
+using ExitGames.Client.Photon;
+
+public class PhotonMonoBehaviour : MonoBehaviour
+{
+    public PhotonMonoBehaviour()
+    {
+    }
+}

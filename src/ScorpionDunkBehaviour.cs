@@ -1,0 +1,9 @@
+using UnityEngine;
+using SampleClassLibrary;
+
+/// <summary>
+/// Behaviour for Scorpion skill.
+/// </summary>
+public class ScorpionDunkBehaviour : ElephantDunkBehaviour
+{ 
+}
