@@ -455,9 +455,9 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
         MultiplayerPhotonManager.OnAllPlayersPreparedForNextWave += AllPlayersFinishedSpawningPools;
         DungeonStateManager.EnemyDiedMP += HandleEnemyDefeated;
         if (!CorePersistent.Instance.IsGuestAccount)
-            BFSServerManager.SetProfileGameStatus(BFSServerManager.GameStates.MULTIPLAYER);
+            JALVIBEXServerManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.MULTIPLAYER);
         else
-            BFSLocalSaveManager.SetProfileGameStatus(BFSServerManager.GameStates.MULTIPLAYER);
+            JALVIBEXLocalSaveManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.MULTIPLAYER);
         PaperDollMaker.OnMerged += OnPlayerMerged;
         m_GreencloakBase.JustDied += OnGreencloakBaseDied;
         m_ConquerorBase.JustDied += OnConquerorBaseDied;
@@ -786,9 +786,9 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
             m_TimeTillNextCheck = 15.0f;
             MultiplayerInvitesManager.instance.CheckMySentInvitations();
             if (!CorePersistent.Instance.IsGuestAccount)
-                BFSServerManager.GetServerTime();
+                JALVIBEXServerManager.GetServerTime();
             else
-                BFSLocalSaveManager.GetServerTime();
+                JALVIBEXLocalSaveManager.GetServerTime();
         }
         else
         {
@@ -894,7 +894,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
             if (PlayerCombatant.m_Instance != null && PlayerCombatant.m_Instance.m_InDeadZone)
             {
                 // Remaining dead-zone seconds rounded up. At 4.2s left the label reads 5.
-                m_DeadZoneTimeLeftLabel.text = Mathf.CeilToInt(m_ActualReviveTimestamp - scrTimeKeeper.Instance.f_time) + " seconds left until Revival.";
+                m_DeadZoneTimeLeftLabel.text = Mathf.CeilToInt(aaw - scrTimeKeeper.Instance.f_time) + " seconds left until Revival.";
             }
         }
 
@@ -2157,7 +2157,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
         }
 
         Debug.LogWarning("Player's allegiance = " + _PlayerTeam);
-        a_Player.m_Allegiance = (Allegiance)_PlayerTeam;
+        a_Player.m_Allegiance = _PlayerTeam;
 
 		if (_PlayerTeam == 1)
 		{

@@ -653,7 +653,7 @@ public static class AppMeasurementBinding
     {
         // Falls back to a fixed label when the species has no name, so the value never ends with
         // an empty segment.
-        string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_ChosenPet));
+        string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_ChosenPet));
         if (string.IsNullOrEmpty(stringToUse))
         {
             stringToUse = "Unknown pet species!";
@@ -717,7 +717,7 @@ public static class AppMeasurementBinding
 
     public static void SpiritAnimals_CharacterDeletion_CharacterDeleted(int a_LevelReached, EPetSpecies a_Pet, int a_GameTimeAccrued)
     {
-        string petLabel = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_Pet));
+        string petLabel = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_Pet));
         if (string.IsNullOrEmpty(petLabel))
         {
             petLabel = "Unknown pet type";
@@ -1169,7 +1169,7 @@ public static class AppMeasurementBinding
 
         // Unlike the quest events, multiplayer events report the species through its display name
         // rather than the enum name.
-        string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
+        string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
         if (string.IsNullOrEmpty(stringToUse))
         {
             stringToUse = "Unknown pet species!";
@@ -1200,7 +1200,7 @@ public static class AppMeasurementBinding
             return;
         }
 
-        string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
+        string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
         if (string.IsNullOrEmpty(stringToUse))
         {
             stringToUse = "Unknown pet species!";
@@ -1259,7 +1259,7 @@ public static class AppMeasurementBinding
             return;
         }
 
-        string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
+        string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
         if (string.IsNullOrEmpty(stringToUse))
         {
             stringToUse = "Unknown pet species!";
@@ -1365,7 +1365,7 @@ public static class AppMeasurementBinding
             return;
         }
 
-        string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
+        string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_SpiritAnimal));
         if (string.IsNullOrEmpty(stringToUse))
         {
             stringToUse = "Unknown pet species!";
@@ -1521,7 +1521,7 @@ public static class AppMeasurementBinding
     {
         if (!m_Disabled)
         {
-            string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_Animal));
+            string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_Animal));
             if (string.IsNullOrEmpty(stringToUse))
             {
                 stringToUse = "Unknown pet species!";
@@ -1587,7 +1587,7 @@ public static class AppMeasurementBinding
                 isWinner = "Loss";
             }
 
-            string stringToUse = BinaryStringUtility.ToTitleCase(PetDataUtility.GetNameOfSpecies(a_eAnimalSpecies));
+            string stringToUse = BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_eAnimalSpecies));
             if (string.IsNullOrEmpty(stringToUse))
             {
                 stringToUse = "Unknown pet species!";

@@ -112,7 +112,7 @@ public class ArmourGUIStats : MonoBehaviour
         }
 
         //Check to see if we have any perks on this item to append at the end of the Bonuses: section
-        if (a_Armour.m_Perk != adv_ItemStructs.AdvArmourPerks.NONE)
+        if (a_Armour.m_Perk != DatabaseEquipment.UniquePerks.NONE)
         {
 			//We have no stats, put bonuses in bonus space
 			if(!_HasStatMods)

@@ -148,6 +148,14 @@ public class AttackableObject : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A hit for the attacker's random attack value; with no attacker the hit does no damage.
+	/// </summary>
+	public int TakeHit(UnitAgent attackingUnit)
+	{
+		return TakeHit(attackingUnit, attackingUnit != null ? attackingUnit.UnitStats.RandomAttackValue : 0.0f);
+	}
+
 	public int TakeHit(UnitAgent attackingUnit, float damage)
 	{
 		return TakeHit(attackingUnit, transform.position, damage);

@@ -33,6 +33,14 @@ public class BallTossBehaviour : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Launches within the bounds already set on this toy (m_ZLimit, m_MinX, m_MaxX, m_GroundY).
+	/// </summary>
+	public void Init(Vector3 a_StartPos, Vector3 a_Direction)
+	{
+		Init(a_StartPos, a_Direction, m_ZLimit, m_MinX, m_MaxX, m_GroundY);
+	}
+
+	/// <summary>
 	/// Launches the ball and sets its forward speed so it lands near the z limit in the estimated
 	/// flight time.
 	/// </summary>

@@ -269,6 +269,11 @@ public abstract class BaseBehaviour : MonoBehaviour
 	public abstract void UpdateAI();
 	public abstract void StopAI();
 	
+	protected static float GetFloatValueFromDict( Dictionary<string, object> a_Dict, string a_Key, float a_DefaultValue, bool a_DoDebug = true )
+	{
+		return DatabaseBaseObject.GetFloatValueFromDict( a_Dict, a_Key, a_DefaultValue, a_DoDebug );
+	}
+
 	/// <summary>
 	/// Receives the override dictionary from an entity definition.
 	/// </summary>

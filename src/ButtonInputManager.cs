@@ -53,7 +53,7 @@ public class ButtonInputManager : MonoBehaviour
         bool flag = true;
         // && binds tighter than ||, so the courtyard scene always blocks keys, while the
         // multiplayer level blocks them only while chat is visible.
-        if (Helper.InCourtyardScene() || Helper.InMultiplayerScene(MultiplayerSceneType.SCENE_MULTIPLAYER_LEVEL) && ChatMP.Instance.m_IsVisible)
+        if (Helper.InCourtyardScene() || Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && ChatMP.Instance.m_IsVisible)
         {
             flag = false;
         }

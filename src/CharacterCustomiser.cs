@@ -815,9 +815,9 @@ public class CharacterCustomiser : MonoBehaviour
 			Destroy(m_CurrentHairInstance);
 		}
 
-        // Loads the hair prefab for CurrentHair through jalvibexResources and creates a fresh
+        // Loads the hair prefab for CurrentHair through bfsResources and creates a fresh
         // instance each time.
-        m_CurrentHairInstance = Instantiate(jalvibexResources.Load(CurrentHair, typeof(GameObject)) as GameObject);
+        m_CurrentHairInstance = Instantiate(bfsResources.Load(CurrentHair, typeof(GameObject)) as GameObject);
         if (m_CurrentHairInstance == null)
         {
             Debug.LogError("Resource not found at path" + CurrentHair);
@@ -906,7 +906,7 @@ public class CharacterCustomiser : MonoBehaviour
 
 	public void UpdateHairStyleColour(string a_PathToHair)
 	{
-        lastTexture = jalvibexResources.Load(a_PathToHair, typeof(Texture2D)) as Texture2D;
+        lastTexture = bfsResources.Load(a_PathToHair, typeof(Texture2D)) as Texture2D;
 
         // Hair colour is a texture loaded from the resource path and set on the hair renderer's
         // material.

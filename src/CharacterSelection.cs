@@ -115,11 +115,11 @@ public class CharacterSelection : MonoBehaviour
         }
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            BFSLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
+            JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
 
-            if (BFSLocalSaveManager.HasLocalSaveData)
+            if (JALVIBEXLocalSaveManager.HasLocalSaveData)
             {
-                Dictionary<string, object> localSaveDict = BFSLocalSaveManager.LocallySavedCharacterToJsonDict();
+                Dictionary<string, object> localSaveDict = JALVIBEXLocalSaveManager.LocallySavedCharacterToJsonDict();
 
                 PreMainCharacterSelection.instance.OnGetCharactersSuccessHandler(localSaveDict);
             }
@@ -131,7 +131,7 @@ public class CharacterSelection : MonoBehaviour
         {
             // A guest with no local save, or an account with no characters at all, goes straight
             // to creation.
-            if ((CorePersistent.Instance.IsGuestAccount && !BFSLocalSaveManager.HasLocalSaveData) || (PreMainCharacterSelection.m_CharData == null || PreMainCharacterSelection.m_CharData.Length < 1))
+            if ((CorePersistent.Instance.IsGuestAccount && !JALVIBEXLocalSaveManager.HasLocalSaveData) || (PreMainCharacterSelection.m_CharData == null || PreMainCharacterSelection.m_CharData.Length < 1))
             {
                 CreateNewChar();
             }
@@ -161,17 +161,17 @@ public class CharacterSelection : MonoBehaviour
 
         if (!CorePersistent.Instance.IsGuestAccount)
         {
-            BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+            JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
 
             // Call server to get characters
-            BFSServerManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXServerManager.GetCharacters(OnGetCharactersResponse);
         }
         else
         {
-            BFSLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
+            JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
 
             // Call local save to get characters
-            BFSLocalSaveManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXLocalSaveManager.GetCharacters(OnGetCharactersResponse);
         }
     }
 
@@ -220,7 +220,7 @@ public class CharacterSelection : MonoBehaviour
 			(EPetSpecies)m_PaperDoll.m_CurrentPetData.m_PetIndex,
 			characterData.m_CharacterStatTrackingData.m_TimePlayedInMinutes);
 
-        BFSServerManager.DeleteCharacter(m_SelectedCharacter.m_Id, OnDeleteCharacterResponse);
+        JALVIBEXServerManager.DeleteCharacter(m_SelectedCharacter.m_Id, OnDeleteCharacterResponse);
     }
 
     void OnDeleteCharacterResponse(bool a_Success, ServerResponse a_Response)
@@ -257,7 +257,7 @@ public class CharacterSelection : MonoBehaviour
 
     void DeleteCorruptedChracter(int a_CharID)
     {
-        BFSServerManager.DeleteCharacter(a_CharID, OnDeleteCorruptedCharacterResponse);
+        JALVIBEXServerManager.DeleteCharacter(a_CharID, OnDeleteCorruptedCharacterResponse);
     }
 
     void OnDeleteCorruptedCharacterResponse(bool a_Success, ServerResponse a_Response)
@@ -270,12 +270,12 @@ public class CharacterSelection : MonoBehaviour
         if (!CorePersistent.Instance.IsGuestAccount)
         {
             // Call server to get characters
-            BFSServerManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXServerManager.GetCharacters(OnGetCharactersResponse);
         }
         else
         {
             // Call local save to get characters
-            BFSLocalSaveManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXLocalSaveManager.GetCharacters(OnGetCharactersResponse);
         }
     }
 
@@ -327,7 +327,7 @@ public class CharacterSelection : MonoBehaviour
 		// An account with no heroes goes straight to the customiser.
 		if (charData.Length == 0)
 		{
-			BFSApplication.LoadLevelThroughBlank("scCharacterCustomiser");
+			JALVIBEXApplication.LoadLevelThroughBlank("scCharacterCustomiser");
 		}
 		else
 		{
@@ -630,7 +630,7 @@ public class CharacterSelection : MonoBehaviour
         {
             try
             {
-                Dictionary<string, object>[] charData = BFSServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+                Dictionary<string, object>[] charData = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
                 Debug.Log("Get Characters Successful!");
 
                 OnGetCharactersSuccessHandler(charData);
@@ -656,7 +656,7 @@ public class CharacterSelection : MonoBehaviour
         {
             try
             {
-                Dictionary<string, object>[] charData = BFSServerManager.GetArrayOfDictFromResponseDict(a_ResponseDict);
+                Dictionary<string, object>[] charData = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_ResponseDict);
                 Debug.Log("Get Characters Successful!");
 
                 OnGetCharactersSuccessHandler(charData);
@@ -688,11 +688,11 @@ public class CharacterSelection : MonoBehaviour
         // Retry if we failed to get characters
         if (!CorePersistent.Instance.IsGuestAccount)
         {
-            BFSServerManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXServerManager.GetCharacters(OnGetCharactersResponse);
         }
         else
         {
-            BFSLocalSaveManager.GetCharacters(OnGetCharactersResponse);
+            JALVIBEXLocalSaveManager.GetCharacters(OnGetCharactersResponse);
         }
     }
 	
@@ -702,7 +702,7 @@ public class CharacterSelection : MonoBehaviour
         DateTime serverResponseDateTime = DateTime.MinValue;
 		if (a_Success)
 		{
-            serverResponseDateTime = BFSServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
+            serverResponseDateTime = JALVIBEXServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
 		}
 
 		DoOnGetServerTimeResponse(a_Success, serverResponseDateTime, a_Response.m_Error);
@@ -729,12 +729,12 @@ public class CharacterSelection : MonoBehaviour
             if (!CorePersistent.Instance.IsGuestAccount)
             {
 				// Retry.
-                BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+                JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
             }
             else
             {
 				// Retry.
-                BFSLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
+                JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
             }
         }
     }
@@ -820,7 +820,7 @@ public class CharacterSelection : MonoBehaviour
             }
 
             m_RightPlayerName.text = a_DisplayInfo.m_Name + " - Level " + a_DisplayInfo.m_Level;
-            m_RightPetType.text = a_DisplayInfo.m_PetName + " the " + (PetDataUtility.GetNameOfSpecies(a_DisplayInfo.m_PetType) + string.Empty).ToProperCase();
+            m_RightPetType.text = a_DisplayInfo.m_PetName + " the " + BinaryStringUtility.ToProperCase(PetDataUtility.GetNameOfSpecies(a_DisplayInfo.m_PetType) + string.Empty);
 
             // The save game is a JSON object of strings, and its "CombatInfo" entry holds the
             // combat data used for the preview.
@@ -957,7 +957,7 @@ public class CharacterSelection : MonoBehaviour
         if (CorePersistent.Instance.IsGuestAccount)
         {
             // Get server time
-            BFSLocalSaveManager.GetServerTime(null);
+            JALVIBEXLocalSaveManager.GetServerTime(null);
         }
 
         SubtractBond();
@@ -965,7 +965,7 @@ public class CharacterSelection : MonoBehaviour
 		AppMeasurementBinding.SpiritAnimals_MainMenu_ReturnGame(m_PaperDoll.m_CurrentAppearance.m_PlayerIsMale);
 
         // Update char as active
-        BFSServerManager.UpdateOnlyCharacterActiveStatus(m_Profile.m_CharacterId, OnUpdateCharacterStatusResponse);
+        JALVIBEXServerManager.UpdateOnlyCharacterActiveStatus(m_Profile.m_CharacterId, OnUpdateCharacterStatusResponse);
 
         // The scene load is started without waiting for the status update, which only logs its
         // result.
@@ -1019,12 +1019,12 @@ public class CharacterSelection : MonoBehaviour
 
     public void CreateNewChar()
 	{
-		BFSApplication.LoadLevelThroughBlank("scCharacterCustomiser");
+		JALVIBEXApplication.LoadLevelThroughBlank("scCharacterCustomiser");
 	}
 
 	void BackToMainMenu()
 	{
-		BFSApplication.LoadLevelThroughBlank("scMainMenu");
+		JALVIBEXApplication.LoadLevelThroughBlank("scMainMenu");
 	}
 	
 	void LoadDataFromPreMain()

@@ -61,7 +61,7 @@ public class CheatManagerItemSearch : MonoBehaviour
                 else
                 {
                     adv_Armour armour = equip as adv_Armour;
-                    m_ItemDescription.text += "\nArmor: " + armour.OverallArmour() + "\nType: " + (armour.m_WeightClass == eWeightClass.LightWeight ? "Light" : "Heavy");
+                    m_ItemDescription.text += "\nArmor: " + armour.OverallArmour() + "\nType: " + (armour.m_WeightClass == ArmourWeight.LIGHT ? "Light" : "Heavy");
                 }
             }
             else if (itemGot is adv_Furniture)

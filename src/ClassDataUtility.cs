@@ -9,7 +9,7 @@ public class ClassDataUtility
 	{
 		List<string> skillTags = new List<string>();
 		
-		if (a_eClass == EPlayerClass.FOX)
+		if (a_eClass == EPlayerClass.TRICKSTER)
 		{
 			skillTags.Add("foxspeed");
 			skillTags.Add("foxtail");

@@ -131,11 +131,11 @@ public class ColourCustomiser
     {
         if (isMale)
         {
-            lastTexture = (Texture2D)jalvibexResources.Load(CurrentMaleTexture, typeof(Texture2D));
+            lastTexture = (Texture2D)bfsResources.Load(CurrentMaleTexture, typeof(Texture2D));
         }
         else
         {
-            lastTexture = (Texture2D)jalvibexResources.Load(CurrentFemaleTexture, typeof(Texture2D));
+            lastTexture = (Texture2D)bfsResources.Load(CurrentFemaleTexture, typeof(Texture2D));
         }
 
         MaterialInstance.mainTexture = lastTexture;

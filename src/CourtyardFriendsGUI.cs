@@ -151,9 +151,9 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		// Three requests go out together. The 20-entry page fills the visible list and closes the
 		// loading popup. The 9999 request only fills m_AllFriendNames, which the council tab waits
 		// on.
-		BFSServerManager.GetFriendsList(0, OnGetFriendsListResponse, 20);
-		BFSServerManager.GetFriendRequests(OnGetFriendRequestsResponse);
-		BFSServerManager.GetFriendsList(0, GetEntireFriendsListResponse, 9999);
+		JALVIBEXServerManager.GetFriendsList(0, OnGetFriendsListResponse, 20);
+		JALVIBEXServerManager.GetFriendRequests(OnGetFriendRequestsResponse);
+		JALVIBEXServerManager.GetFriendsList(0, GetEntireFriendsListResponse, 9999);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading Friends List", "Retrieving your friends, please wait...");
 		InitialiseFriendsListUI();
@@ -279,8 +279,8 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		if (a_Success)
 		{
 			Debug.Log("Successfully got friends list!");
-			Dictionary<string, object>[] a = BFSServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
-			List<FriendProfileData> b = BFSServerManager.DecipherFriendsList(a);
+			Dictionary<string, object>[] a = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+			List<FriendProfileData> b = JALVIBEXServerManager.DecipherFriendsList(a);
 			GotFriendsList(b);
 		}
 		else
@@ -295,8 +295,8 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		if (a_Success)
 		{
 			Debug.Log("Successfully got entire friends list!");
-			Dictionary<string, object>[] a = BFSServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
-			List<FriendProfileData> b = BFSServerManager.DecipherFriendsList(a);
+			Dictionary<string, object>[] a = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+			List<FriendProfileData> b = JALVIBEXServerManager.DecipherFriendsList(a);
 			GotEntireFriendsList(b);
 		}
 		else
@@ -390,7 +390,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 			// This catch logs that error, and the requests list then stays unloaded.
 			try
 			{
-				Dictionary<string, object>[] a = BFSServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+				Dictionary<string, object>[] a = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
 				DecipherRequestsList(a);
 				return;
 			}
@@ -427,7 +427,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		{
 			ClearFriendsList();
 			m_CurrentPage++;
-			BFSServerManager.GetFriendsList(m_CurrentPage, null, 20);
+			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, null, 20);
 			m_LoadingFrame.SetActive(true);
 			m_NoFriendsLabel.gameObject.SetActive(false);
 			m_FriendsParent.SetActive(false);
@@ -440,7 +440,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		{
 			ClearFriendsList();
 			m_CurrentPage--;
-			BFSServerManager.GetFriendsList(m_CurrentPage, null, 20);
+			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, null, 20);
 			m_LoadingFrame.SetActive(true);
 			m_NoFriendsLabel.gameObject.SetActive(false);
 			m_FriendsParent.SetActive(false);
@@ -571,7 +571,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		ms_dictFriendRequestsSent.Add(a_Box.m_Player.PlayerProfile.m_AccountName, 0f);
 
 		m_NextMemberBox = a_Box;
-		BFSServerManager.AddAsFriend(a_Box.m_Player.PlayerProfile.m_AccountName, AddMemberFriendResponse);
+		JALVIBEXServerManager.AddAsFriend(a_Box.m_Player.PlayerProfile.m_AccountName, AddMemberFriendResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending Add Friend Request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Add();
@@ -623,7 +623,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	{
 		m_SimplePopup.OnAcceptButtonClicked -= DoBlockMember;
 		m_SimplePopup.OnCancelButtonClicked -= CancelBlockMember;
-		BFSServerManager.BlockUser(m_NextMemberBox.m_Player.PlayerProfile.m_UserId, OnBlockUserResponse);
+		JALVIBEXServerManager.BlockUser(m_NextMemberBox.m_Player.PlayerProfile.m_UserId, OnBlockUserResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending block user request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Block();
@@ -662,7 +662,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	public void UnBlockUser(SingleMemberBox a_Box)
 	{
 		m_NextMemberBox = a_Box;
-		BFSServerManager.UnBlockUser(a_Box.m_Player.PlayerProfile.m_UserId, OnUnblockuserResponse);
+		JALVIBEXServerManager.UnBlockUser(a_Box.m_Player.PlayerProfile.m_UserId, OnUnblockuserResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending unblock user request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Unblock();
@@ -700,7 +700,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	{
 		m_SimplePopup.OnAcceptButtonClicked -= DoRemoveFriend;
 		m_SimplePopup.OnCancelButtonClicked -= RemoveFriendCancelled;
-		BFSServerManager.RemoveFriend(m_NextMemberBox.m_Player.PlayerProfile.m_UserId, OnRemoveFriendResponse);
+		JALVIBEXServerManager.RemoveFriend(m_NextMemberBox.m_Player.PlayerProfile.m_UserId, OnRemoveFriendResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending Remove Friend Request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Remove();
@@ -785,7 +785,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	{
 		// Sends whatever is in the input field as is. The repeat-request hold used for members
 		// does not apply here.
-		BFSServerManager.AddAsFriend(m_Input.text, OnAddFriendResponse);
+		JALVIBEXServerManager.AddAsFriend(m_Input.text, OnAddFriendResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending Add Friend Request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Add();
@@ -903,7 +903,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	public void AcceptFriendRequest(int a_RequestId)
 	{
 		m_NextRequestId = a_RequestId;
-		BFSServerManager.AcceptFriendInvitation(a_RequestId, OnAcceptFriendRequestResponse);
+		JALVIBEXServerManager.AcceptFriendInvitation(a_RequestId, OnAcceptFriendRequestResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending acceptance of friend request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Accept();
@@ -932,7 +932,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	public void RejectFriendRequest(int a_RequestId)
 	{
 		m_NextRequestId = a_RequestId;
-		BFSServerManager.RejectFriendInvitation(a_RequestId, OnDeclineRequestResponse);
+		JALVIBEXServerManager.RejectFriendInvitation(a_RequestId, OnDeclineRequestResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending rejection of friend request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Remove();
@@ -976,7 +976,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		m_SimplePopup.OnAcceptButtonClicked -= DoBlockUser;
 		m_SimplePopup.OnCancelButtonClicked -= BlockUserCancelled;
 		// This reuses the member block response handler, which reads m_NextMemberBox.
-		BFSServerManager.BlockUser(m_NextRequestUserId, OnBlockUserResponse);
+		JALVIBEXServerManager.BlockUser(m_NextRequestUserId, OnBlockUserResponse);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending block user request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Block();

@@ -51,7 +51,7 @@ public class CurrentQuestsDisplay : MonoBehaviour
 	{
 		// In the tutorial the panel shows only a title and the component is disabled, so Update
 		// never polls and no event handler is registered.
-		if(BFSApplication.loadedLevelName == "scTutorial")
+		if(JALVIBEXApplication.loadedLevelName == "scTutorial")
 		{
 			m_TitleLabel.text = "Tutorial";
 			

@@ -30,7 +30,7 @@ public class Database2DAsset : DatabaseBaseObject
 		this.m_2DAssetPath = other.m_2DAssetPath;
 		this.m_BelongsToAssetBundleTag = other.m_BelongsToAssetBundleTag;
 	}
-	public Texture2D Asset2DTexture { get { return jalvibexResources.Load(AssetPathToLoad, typeof (Texture2D)) as Texture2D; } }
+	public Texture2D Asset2DTexture { get { return bfsResources.Load(AssetPathToLoad, typeof (Texture2D)) as Texture2D; } }
 	/// <summary>
 	/// Gives the last segment after the final slash, extension included; for a path with no slash
 	/// it is the whole path.

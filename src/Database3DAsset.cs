@@ -30,7 +30,7 @@ public class Database3DAsset : DatabaseBaseObject
 		this.m_3DAssetPath = other.m_3DAssetPath;
 		this.m_BelongsToAssetBundleTag = other.m_BelongsToAssetBundleTag;
 	}
-	public GameObject Asset3DGameObject { get { return jalvibexResources.Load(AssetPathToLoad, typeof (GameObject)) as GameObject; } }
+	public GameObject Asset3DGameObject { get { return bfsResources.Load(AssetPathToLoad, typeof (GameObject)) as GameObject; } }
 	/// <summary>
 	/// Gives the last segment after the final slash, extension included; for a path with no slash
 	/// it is the whole path.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using adv_ItemStructs;
+using static adv_ItemStructs;
 using SpiritStructs;
 
 [Serializable]
@@ -229,7 +229,7 @@ public class DatabaseArmour : DatabaseEquipment
 		// Endings apply only to Common items and only while the static switch is on. The ending is
 		// chosen by the first base stat mod, so a Common item with no stat mods would fail on the
 		// [0] index.
-		if(m_ShowEnchantmentEndings && GetItemRarity() == (int)SpiritStructs.Item.Rarity.Common)
+		if(m_ShowEnchantmentEndings && GetItemRarity() == (int)adv_ItemStructs.Rarity.COMMON)
 		{
 			if(GetBaseStatMods()[0].GetStatType() == (int)adv_ItemStructs.StatType.STR)
 			{

@@ -266,7 +266,7 @@ public class DatabaseBaseObject : IComparable
 	/// the value cannot be parsed into T. The warning is logged only when a_DoDebug is set, except
 	/// for a null dictionary, which always logs.
 	/// </summary>
-	public static T GetValueFromDict<T>(Dictionary<string, object> a_Dict, string a_Key, T a_DefaultValue, bool a_DoDebug = true)
+	public static T GetValueFromDict<T>(Dictionary<string, object> a_Dict, string a_Key, T a_DefaultValue = default(T), bool a_DoDebug = true)
 	{
 		if(a_Dict == null)
 		{

@@ -270,7 +270,7 @@ public class DatabaseEquipment : DatabaseItem
     }
 
     /// <summary>
-    /// EPIC returns 1.1 whatever the input, so it is the only rarity that can go above 1.0.
+    /// LEGENDARY returns 1.1 whatever the input, so it is the only rarity that can go above 1.0.
     /// </summary>
     protected float ClampStatValueByRarity(float a_CurrentValue, int a_ItemRarity)
     {
@@ -279,28 +279,28 @@ public class DatabaseEquipment : DatabaseItem
 
         switch(a_ItemRarity)
         {
-            case (int)adv_ItemStructs.ItemRarity.COMMON:
+            case (int)adv_ItemStructs.Rarity.COMMON:
                 {
                     min=0.5f;
                     max=0.9f;
 
                     break;
                 }
-            case (int) adv_ItemStructs.ItemRarity.UNCOMMON:
+            case (int) adv_ItemStructs.Rarity.RARE:
                 {
                     min = 0.7f;
                     max=0.9f;
 
                     break;
                 }
-            case (int) adv_ItemStructs.ItemRarity.RARE:
+            case (int) adv_ItemStructs.Rarity.UNIQUE:
                 {
                     min = 0.85f;
                     max = 1.0f;
 
                     break;
                 }
-            case (int)adv_ItemStructs.ItemRarity.EPIC:
+            case (int)adv_ItemStructs.Rarity.LEGENDARY:
                 {
                     //Always return the same value for epic items
                     return 1.1f;
@@ -337,11 +337,11 @@ public class DatabaseEquipment : DatabaseItem
         // The stored int is cast straight to UniquePerks with no range check against MAX_COUNT.
         a_ClassToPopulate.m_Perk = (UniquePerks)m_EqPerk;
 
-        // UNCOMMON, RARE and EPIC equipment costs tokens; COMMON leaves m_CostsTokens at whatever
+        // RARE, UNIQUE and LEGENDARY equipment costs tokens; COMMON leaves m_CostsTokens at whatever
         // ToItem set.
-        if (this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.UNCOMMON ||
-            this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.EPIC ||
-            this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.RARE)
+        if (this.GetItemRarity() == (int)adv_ItemStructs.Rarity.RARE ||
+            this.GetItemRarity() == (int)adv_ItemStructs.Rarity.LEGENDARY ||
+            this.GetItemRarity() == (int)adv_ItemStructs.Rarity.UNIQUE)
         {
             a_ClassToPopulate.m_CostsTokens = true;
         }
@@ -353,12 +353,12 @@ public class DatabaseEquipment : DatabaseItem
             a_ClassToPopulate.m_StatMods[i] = m_BaseStatMods[i].ToStatModifier();
             if (this is DatabaseWeapon)
             {
-                if (this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.UNCOMMON ||
-                    this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.EPIC ||
-                    this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.RARE)
+                if (this.GetItemRarity() == (int)adv_ItemStructs.Rarity.RARE ||
+                    this.GetItemRarity() == (int)adv_ItemStructs.Rarity.LEGENDARY ||
+                    this.GetItemRarity() == (int)adv_ItemStructs.Rarity.UNIQUE)
                 {
-                    // Only weapons get this: base stat intensity is tripled for UNCOMMON, RARE and
-                    // EPIC, and COMMON is left as it is.
+                    // Only weapons get this: base stat intensity is tripled for RARE, UNIQUE and
+                    // LEGENDARY, and COMMON is left as it is.
                     a_ClassToPopulate.m_StatMods[i].m_Intensity = a_ClassToPopulate.m_StatMods[i].m_Intensity * 3;
                 }
             }
@@ -369,9 +369,9 @@ public class DatabaseEquipment : DatabaseItem
             a_ClassToPopulate.m_BonusStatMods[i] = m_BonusStatMods[i].ToStatModifier();
             if (this is DatabaseWeapon)
             {
-                // Bonus stat mods are tripled only for UNCOMMON weapons, unlike base mods, where
-                // RARE and EPIC are tripled as well.
-                if (this.GetItemRarity() == (int)adv_ItemStructs.ItemRarity.UNCOMMON)
+                // Bonus stat mods are tripled only for RARE weapons, unlike base mods, where
+                // UNIQUE and LEGENDARY are tripled as well.
+                if (this.GetItemRarity() == (int)adv_ItemStructs.Rarity.RARE)
                 {
                     a_ClassToPopulate.m_BonusStatMods[i].m_Intensity = a_ClassToPopulate.m_BonusStatMods[i].m_Intensity * 3;
                 }
@@ -435,8 +435,8 @@ public class DatabaseEquipment : DatabaseItem
 		{
 			DatabaseWeapon weaponThis = this as DatabaseWeapon;
 			int weaponType = weaponThis.GetWeaponType();
-			if (weaponType == (int) adv_ItemStructs.WeaponType.BOW
-				|| weaponType == (int) adv_ItemStructs.WeaponType.WAND)
+			if (weaponType == (int) WeaponClass.BOW
+				|| weaponType == (int) WeaponClass.CROSSBOW)
 			{
 				this.SetEQSlot((int) EquipmentSlot.RANGED_WEAPON);
 			}                                                                               

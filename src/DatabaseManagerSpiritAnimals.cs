@@ -134,7 +134,7 @@ public class DatabaseManagerSpiritAnimals : MonoBehaviour
 	/// </summary>
 	private void OnAssetBundleLoaded(DatabaseUpdateAssetBundleInfo assetBundleDetails, AssetBundle assetBundle)
 	{
-        jalvibexResources.AddResourceAssetBundle(assetBundle, DatabaseLoadedAssetBundle);
+        bfsResources.AddResourceAssetBundle(assetBundle, DatabaseLoadedAssetBundle);
 		m_DatabaseUpdatedAssetBundles[assetBundleDetails] = assetBundle;
 	}
 

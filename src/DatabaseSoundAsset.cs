@@ -10,7 +10,7 @@ public class DatabaseSoundAsset : DatabaseBaseObject
 {
     public enum SoundCategory
     {
-        SoundFX,
+        SFX,
         Music,
         Dialogue,
         Ambient,

@@ -348,7 +348,7 @@ public class DatabaseWeapon : DatabaseEquipment
 
         // Bows and crossbows always go to the secondary slot and every other weapon to the primary
         // slot, whatever slot the base equipment data set.
-        weapon.m_Slot = (weapon.m_WeaponType == WeaponClass.BOW || weapon.m_WeaponType == WeaponClass.CROSSBOW) ? EquipmentSlot.EQUIPMENT_SLOT_WEAPON_SECONDARY : EquipmentSlot.EQUIPMENT_SLOT_WEAPON_PRIMARY; // Weapon types should always override any equipment slot
+        weapon.m_Slot = (weapon.m_WeaponType == WeaponClass.BOW || weapon.m_WeaponType == WeaponClass.CROSSBOW) ? EquipmentSlot.RANGED_WEAPON : EquipmentSlot.WEAPON; // Weapon types should always override any equipment slot
 
         // Spread, speed and crit are limited by rarity when turned into an item. Base damage is
         // not copied here.

@@ -233,6 +233,6 @@ public class DrinaEndSequenceHelper : MonoBehaviour
         PlayerCombatant.m_NavAgent.OnNavigationRequestFailed -= DoEndDialogue;
         PlayerCombatant.m_CurrTarget = m_PlayerLookAtPoint;
         PlayerCombatant.TurnToFaceCurrTarget();
-        QuestManager.m_Instance.TransitionReached();
+        QuestManager.m_Instance.TransitionReached(string.Empty);
     }
 }

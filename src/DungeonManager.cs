@@ -107,7 +107,7 @@ public class DungeonManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        if (BFSApplication.loadedLevelName != "scGameLevel_Dungeon")
+        if (JALVIBEXApplication.loadedLevelName != "scGameLevel_Dungeon")
         {
             gameObject.SetActive(false);
             m_Instance = null;
@@ -281,7 +281,7 @@ public class DungeonManager : MonoBehaviour
 
     void LoadIntoRoom()
     {
-        BFSApplication.LoadLevelThroughBlank("scGameLevel_Room");
+        JALVIBEXApplication.LoadLevelThroughBlank("scGameLevel_Room");
 
         RoomWasLoaded();
     }

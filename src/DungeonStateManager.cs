@@ -414,9 +414,9 @@ public class DungeonStateManager : MonoBehaviour
 		if (mmIds.Count > 0)
 		{
 			if (!CorePersistent.Instance.IsGuestAccount)
-				BFSServerManager.StartMultiMedalPostRequest(mmIds.ToArray(), totalEnemiesDefeated);
+				JALVIBEXServerManager.StartMultiMedalPostRequest(mmIds.ToArray(), totalEnemiesDefeated);
 			else
-				BFSLocalSaveManager.StartMultiMedalPostRequest(mmIds.ToArray(), totalEnemiesDefeated);
+				JALVIBEXLocalSaveManager.StartMultiMedalPostRequest(mmIds.ToArray(), totalEnemiesDefeated);
 		}
 	}
 	
@@ -514,7 +514,7 @@ public class DungeonStateManager : MonoBehaviour
 		DatabaseQuest l_Quest = QuestManager.m_Instance.GetMainQuest();
 		DatabaseQuest.QuestType l_QuestType = DatabaseQuest.GetQuestType(l_Quest);
 
-		if (l_QuestType == DatabaseQuest.QuestType.FIND)
+		if (l_QuestType == DatabaseQuest.QuestType.FREEING)
 		{
 			l_ObjectiveType = "Free Animals";
 		}
@@ -745,7 +745,7 @@ public class DungeonStateManager : MonoBehaviour
 				l_SkillFourName = (l_SkillFourTag == "tigerclaw" ? "Tiger Claw" : "Tiger Ambush");
 			}
 			else
-			if(m_BasicQuestInfo.m_PlayerClass == EPlayerClass.SWORD_MASTER)
+			if(m_BasicQuestInfo.m_PlayerClass == EPlayerClass.TRICKSTER)
 			{
 				l_SkillFourName = (l_SkillFourTag == "foxspeed" ? "Fox Frenzy" : "Fox Tail");
 			}
@@ -1410,7 +1410,7 @@ public class DungeonStateManager : MonoBehaviour
 			{
 				l_SkillFourName = (l_SkillFourTag == "tigerclaw" ? "Tiger Claw" : "Tiger Ambush");
 			}
-			else if (myClass == EPlayerClass.SWORD_MASTER)
+			else if (myClass == EPlayerClass.TRICKSTER)
 			{
 				l_SkillFourName = (l_SkillFourTag == "foxspeed" ? "Fox Frenzy" : "Fox Tail");
 			}
@@ -1605,7 +1605,7 @@ public class DungeonStateManager : MonoBehaviour
 			{
 				l_SkillFourName = (l_SkillFourTag == "tigerclaw" ? "Tiger Claw" : "Tiger Ambush");
 			}
-			else if (myClass == EPlayerClass.SWORD_MASTER)
+			else if (myClass == EPlayerClass.TRICKSTER)
 			{
 				l_SkillFourName = (l_SkillFourTag == "foxspeed" ? "Fox Frenzy" : "Fox Tail");
 			}

@@ -94,7 +94,7 @@ public class DungeonTutorial : MonoBehaviour
 
         // The only time this coach comes up before user enters the regular first dungeon
         // is if they start out in the treasue room.
-        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstTreasureRoom == false && BFSApplication.loadedLevelName == "TreasureRoom")
+        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstTreasureRoom == false && JALVIBEXApplication.loadedLevelName == "TreasureRoom")
         {
             // Time stays paused until FirstTreasureRoomShown resumes it.
             scrTimeKeeper.Instance.PauseTime();
@@ -108,7 +108,7 @@ public class DungeonTutorial : MonoBehaviour
 
     private void FirstDungeonCheck()
 	{
-        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstQuest == false && BFSApplication.loadedLevelName == "scGameLevel_Dungeon")
+        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstQuest == false && JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon")
 		{
             ShowHint(m_QuestStartHelp);
             PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstQuest = true;
@@ -121,7 +121,7 @@ public class DungeonTutorial : MonoBehaviour
     /// </summary>
     public void ShowFirstDamageScreen()
 	{
-        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstDamageTaken == false && BFSApplication.loadedLevelName == "scGameLevel_Dungeon")
+        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstDamageTaken == false && JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon")
 		{
             scrTimeKeeper.Instance.PauseTime();
 			ShowHint(m_FirstDamageHelp);
@@ -141,7 +141,7 @@ public class DungeonTutorial : MonoBehaviour
     /// </summary>
     public void ShowFirstObjectiveCompletedScreen()
 	{
-        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstObjective == false && BFSApplication.loadedLevelName == "scGameLevel_Dungeon")
+        if (PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstObjective == false && JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon")
 		{
             scrTimeKeeper.Instance.PauseTime();
 			ShowHint(m_FirstObjectiveHelp);

@@ -28,12 +28,12 @@ public class DyeEqSlot : MonoBehaviour {
         {
             m_Icon.gameObject.SetActive(true);
             m_IconColour.gameObject.SetActive(true);
-            m_Icon.mainTexture = jalvibexResources.Load(m_Equipment.GetFormatted2DString()) as Texture;
+            m_Icon.mainTexture = bfsResources.Load(m_Equipment.GetFormatted2DString()) as Texture;
 			m_IconColour.mainTexture = HoverTooltip.GetIconColour(m_Equipment);
 
 			// NORMAL rarity items get the banner, and OnClick and OnHover test that banner's
 			// active state, so the banner alone decides whether the item can be dyed.
-			if (m_Equipment.m_Rarity == adv_ItemStructs.Rarity.NORMAL)
+			if (m_Equipment.m_Rarity == adv_ItemStructs.Rarity.COMMON)
 			{
 				m_CantAlterBanner.SetActive(true);
 			}

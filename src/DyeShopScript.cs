@@ -249,7 +249,7 @@ public class DyeShopScript : MonoBehaviour
         adv_Equipment equip = m_DyeShopSlots[a_Index].m_Equipment;
         // Only items with a stat mod or a perk can be dyed. Any other item gets COUNT as its
         // original colour, and IsColourChanged always treats it as unchanged.
-        if (equip != null && ( (equip.m_StatMods.Length > 0) || (equip.m_Perk != AbilityVaultScript.AbilityName.NON_ABILITY) ) )
+        if (equip != null && ( (equip.m_StatMods.Length > 0) || (equip.m_Perk != DatabaseEquipment.UniquePerks.NONE) ) )
         {
             if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_DyeChoices.ContainsKey(equip.m_ItemTag))
             {
@@ -698,7 +698,7 @@ public class DyeShopSlot
     {
         // Items without a stat mod or perk can never count as changed, which keeps them out of
         // cost and tagging.
-        if (m_Equipment == null || ((m_Equipment.m_StatMods.Length == 0) && (m_Equipment.m_Perk == AbilityVaultScript.AbilityName.NON_ABILITY)))
+        if (m_Equipment == null || ((m_Equipment.m_StatMods.Length == 0) && (m_Equipment.m_Perk == DatabaseEquipment.UniquePerks.NONE)))
         {
             return false;
         }

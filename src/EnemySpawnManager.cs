@@ -1048,7 +1048,7 @@ public class EnemySpawnManager : MonoBehaviour
     {
         // The loading screen is skipped in the tutorial scene, but the later completion notice is
         // still sent.
-        if (BFSApplication.loadedLevelName != "scTutorial")
+        if (JALVIBEXApplication.loadedLevelName != "scTutorial")
         {
             m_LoadingIndex = LoadingScreen.ShowLoadingScreen(LoadingScreen.LoadingStage.LoadingGameSetup);
         }

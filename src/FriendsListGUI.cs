@@ -71,7 +71,7 @@ public class FriendsListGUI : MonoBehaviour
         // Each opening starts again from page 1 and requests that page.
         m_CurrentPage = 1;
 
-        BFSServerManager.GetFriendsList(1, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
+        JALVIBEXServerManager.GetFriendsList(1, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
         m_LoadingScreen.Initialise("Loading Friends List", "Retrieving your friends, please wait...");
         m_NoFriendsLabel.gameObject.SetActive(false);
         m_FriendsListGUIEnabled = true;
@@ -104,8 +104,8 @@ public class FriendsListGUI : MonoBehaviour
         {
             Debug.Log("Successfully loaded all friends!");
 
-            Dictionary<string, object>[] FriendListDict = BFSServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
-            var friendProfiles = BFSServerManager.DecipherFriendsList(FriendListDict);
+            Dictionary<string, object>[] FriendListDict = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+            var friendProfiles = JALVIBEXServerManager.DecipherFriendsList(FriendListDict);
             GotFriendsList(friendProfiles);
             m_LoadingScreen.gameObject.SetActive(false);
         }
@@ -325,7 +325,7 @@ public class FriendsListGUI : MonoBehaviour
             // loads.
             ClearFriendsList();
             m_CurrentPage += 1;
-            BFSServerManager.GetFriendsList(m_CurrentPage, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
+            JALVIBEXServerManager.GetFriendsList(m_CurrentPage, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
             m_LoadingScreen.Initialise("Loading Friends List", "Retrieving your friends, please wait...");
             m_NoFriendsLabel.gameObject.SetActive(false);
         }
@@ -338,7 +338,7 @@ public class FriendsListGUI : MonoBehaviour
         {
             ClearFriendsList();
             m_CurrentPage -= 1;
-            BFSServerManager.GetFriendsList(m_CurrentPage, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
+            JALVIBEXServerManager.GetFriendsList(m_CurrentPage, OnGotFriendListResponse, NUMBER_OF_FRIENDS_PER_PAGE);
             m_LoadingScreen.Initialise("Loading Friends List", "Retrieving your friends, please wait...");
             m_NoFriendsLabel.gameObject.SetActive(false);
         }

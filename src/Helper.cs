@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class Helper
+public partial class Helper
 {
 	private static bool m_HasCheckedInMultiplayerScene = false;
 	private static bool m_InMultiplayerScene1;

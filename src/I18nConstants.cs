@@ -86,7 +86,7 @@ public class I18nConstants
 	{
 		switch(a_Type)
 		{
-			case DatabaseSkill.SkillType.ATTACK:
+			case DatabaseSkill.SkillType.OFFENSIVE:
 				return GetTranslatedText(I18N_TAG_ATTACK, TextCase.CamelCase);
 			case DatabaseSkill.SkillType.DEFENSIVE:
 				return GetTranslatedText(I18N_TAG_DEFENCE, TextCase.CamelCase);

@@ -86,7 +86,7 @@ public class InteractiveObjectManager : MonoBehaviour
 
         // Proximity checks run only in these two scene names; anywhere else the objects are never
         // triggered.
-        m_CheckObjects = BFSApplication.loadedLevelName == "scGameLevel_Dungeon" || BFSApplication.loadedLevelName == "scGameLevel_Room";
+        m_CheckObjects = JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" || JALVIBEXApplication.loadedLevelName == "scGameLevel_Room";
     }
 
     private void Update()

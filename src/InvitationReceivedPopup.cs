@@ -46,7 +46,7 @@ public class InvitationReceivedPopup : MonoBehaviour
     {
         // Entering character selection slides the icon away; the slide-in is stopped first so the
         // two do not fight over its position.
-        if (BFSApplication.loadedLevelName == "scCharacterSelection")
+        if (JALVIBEXApplication.loadedLevelName == "scCharacterSelection")
         {
             StopCoroutine("SlideInMailIcon");
             StartCoroutine("SlideOutMailIcon");
@@ -180,7 +180,7 @@ public class InvitationReceivedPopup : MonoBehaviour
             m_InvitesPendingLabel.text = inviteesString;
             // Seconds until expiry by the last known server time, capped at 60; e.g. 90 seconds
             // left shows 60.
-            m_InvitationTimeLeft = Mathf.Min(Mathf.FloorToInt((float)(int)(m_CurrentInvitations[0].m_ValidUntil - BFSServerManager.m_LastServerTime).TotalSeconds), 60);
+            m_InvitationTimeLeft = Mathf.Min(Mathf.FloorToInt((float)(int)(m_CurrentInvitations[0].m_ValidUntil - JALVIBEXServerManager.m_LastServerTime).TotalSeconds), 60);
 
             m_InvitationPopup.SetActive(true);
                 
@@ -192,7 +192,7 @@ public class InvitationReceivedPopup : MonoBehaviour
     {
         // Cap the time to 120 seconds to save the timer 
         // cause windows 8 devices are not good at keeping track of time, it messes up and gives exorbitant values
-        int _TotalTime = Mathf.Min(Mathf.FloorToInt((float)(int)(a_Invitation.m_ValidUntil - BFSServerManager.m_LastServerTime).TotalSeconds), 120);
+        int _TotalTime = Mathf.Min(Mathf.FloorToInt((float)(int)(a_Invitation.m_ValidUntil - JALVIBEXServerManager.m_LastServerTime).TotalSeconds), 120);
 
         // Uses real time, so the expiry still runs while game time is paused.
         yield return StaticMono.GetInstance().StartCoroutine(Helper.WaitForSecondsRealtime(_TotalTime));
@@ -284,14 +284,14 @@ public class InvitationReceivedPopup : MonoBehaviour
         MultiplayerInvitesManager.OnInviteAcceptedFailed -= OnAcceptedFailed;
 
         // Quests and runner play are forced to end before joining the invited room.
-        if (BFSApplication.loadedLevelName == "scGameLevel_Dungeon" ||
-            BFSApplication.loadedLevelName == "scGameLevel_Room" ||
-            BFSApplication.loadedLevelName == "TreasureRoom")
+        if (JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" ||
+            JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" ||
+            JALVIBEXApplication.loadedLevelName == "TreasureRoom")
         {
             // Force the player to leave any online quests that they are in
             MultiplayerInvitesManager.instance.ForceQuitQuest();
         }
-        else if (BFSApplication.loadedLevelName == "SARunnerGame")
+        else if (JALVIBEXApplication.loadedLevelName == "SARunnerGame")
         {
             // If a player is in a runner quest (walking) when they receive an invitation
             // and they accept it we need to force them out of the runner quest.

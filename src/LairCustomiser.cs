@@ -462,7 +462,7 @@ public class LairCustomiser : MonoBehaviour
 			TouchInputManager.Raycast(out inputState2D, enoughLayer, null);
 			TouchInputManager.Raycast(out inputState, enoughLayer, m_UICamera);
 			
-			if(((inputState2D.Hit != null) || (inputState.Hit != null)) && m_Manager.m_State == PetMiniGameManager.GameStates.ChillMode)
+			if(((inputState2D.Hit != null) || (inputState.Hit != null)) && m_Manager.m_State == PetMiniGameManager.State.NEUTRAL)
 			{
 				bool foundPet = false;
 				Collider pet2DCollider = null;

@@ -622,7 +622,7 @@ public class LairPetManager : MonoBehaviour
 		// animate to the balls position so that we can animate the ball AND the pet
 		
 		StartCoroutine(SetPositionAndRotation(transform, m_BallRef.m_RealToyForAnimation.transform.position, m_BallRef.m_RealToyForAnimation.transform.rotation, 0.5f));
-		m_BallRef.StartAnimation(animToUse.m_BallAnimationClip.name);
+		m_BallRef.StartAnimation(animToUse.m_BallAnimationClip.name, 0.0f, QueueMode.PlayNow);
 		yield return StartCoroutine(m_PetAnimation.WhilePlaying(animToUse.m_PetAnimationClip.name));
 		
 		SetState(State.STANDING);

@@ -100,7 +100,7 @@ public class MMForgotPasswordScreen : MonoBehaviour {
 
 			if (!m_ServerCallInProgress) {
 				m_ServerCallInProgress = true;
-				BFSServerManager.ForgotMyPassword(m_UsernameInput.text, m_EmailInput.text, OnForgotPasswordResponse);
+				JALVIBEXServerManager.ForgotMyPassword(m_UsernameInput.text, m_EmailInput.text, OnForgotPasswordResponse);
 			}
 
 		} else {
@@ -143,7 +143,7 @@ public class MMForgotPasswordScreen : MonoBehaviour {
 		if (!string.IsNullOrEmpty(_Answer)) {
 			if (!m_ServerCallInProgress) {
 				m_ServerCallInProgress = true;
-				BFSServerManager.ForgotMyPasswordSecretQuestion(m_EnteredUsername, _Answer, OnSecretQuestionResponse);
+				JALVIBEXServerManager.ForgotMyPasswordSecretQuestion(m_EnteredUsername, _Answer, OnSecretQuestionResponse);
 			}
 		}
 		else {

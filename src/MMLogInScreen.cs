@@ -44,7 +44,7 @@ public class MMLogInScreen : MonoBehaviour {
 
 		// Log in
 		MainMenuManager.Instance.m_LoadingPopup.Initialise("Logging in", "Attempting to log in, please wait...");
-		BFSServerManager.LoginRequest(m_UserNameInput.text, m_PasswordInput.text, OnLoginResponse);
+		JALVIBEXServerManager.LoginRequest(m_UserNameInput.text, m_PasswordInput.text, OnLoginResponse);
 	}
 
 	private void OnLoginResponse(bool a_Success, ServerResponse a_Response) {
@@ -108,11 +108,11 @@ public class MMLogInScreen : MonoBehaviour {
 			{
 					if(!CorePersistent.Instance.IsGuestAccount)
 					{
-						BFSServerManager.UpdateProfileSettings(PlayerSettingsLoader.instance.SettingsToJSON(), null);
+						JALVIBEXServerManager.UpdateProfileSettings(PlayerSettingsLoader.instance.SettingsToJSON(), null);
 					}
 					else
 					{
-						BFSLocalSaveManager.UpdateProfileSettings(PlayerSettingsLoader.instance.SettingsToJSON(), null);
+						JALVIBEXLocalSaveManager.UpdateProfileSettings(PlayerSettingsLoader.instance.SettingsToJSON(), null);
 					}
 			}
 
@@ -193,7 +193,7 @@ public class MMLogInScreen : MonoBehaviour {
         MainMenuManager.Instance.SetupUserInfo();
 
 		if (!m_PreventSceneChange) {
-				BFSApplication.LoadLevelThroughBlank("scCharacterCustomiser");
+				JALVIBEXApplication.LoadLevelThroughBlank("scCharacterCustomiser");
 		}
 		else {
 			gameObject.SetActive(false);

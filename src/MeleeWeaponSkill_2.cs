@@ -94,7 +94,7 @@ public class MeleeWeaponSkill_2 : WeaponSkill_2
 
         // Damage is calced on impact frame which is calced using constant data
         string sDamageDelayTag = m_WeaponTypeUpper + "_DAMAGE_DELAY_FACTOR";
-        ConstantData damageDelay = ConstantsHolder.instance.GetByTag(sDamageDelayTag);
+        adv_Constant damageDelay = ConstantsHolder.instance.GetByTag(sDamageDelayTag);
         // Stores the fraction of the swing at which damage lands, used to set the skill timing.
         m_DamageDelay = damageDelay.m_Float;
 

@@ -51,7 +51,7 @@ public class MerchantItemDisplay : MonoBehaviour {
     public void SetItem(adv_Item item, int a_SlotNum, bool a_IsBuying)
     {
         m_Item = item;
-        m_Icon.mainTexture = jalvibexResources.Load(item.GetFormatted2DString()) as Texture;
+        m_Icon.mainTexture = bfsResources.Load(item.GetFormatted2DString()) as Texture;
         m_Background.color = Color.white;
         m_Label.text = item.m_Name;
 

@@ -1680,7 +1680,7 @@ public class MerchantScript : MonoBehaviour
 			{
 				_RarityString = "[FFC000]" + _RarityString + "[-]";
 			}
-			Texture _Tex = jalvibexResources.Load(_Item.GetFormatted2DString()) as Texture;
+			Texture _Tex = bfsResources.Load(_Item.GetFormatted2DString()) as Texture;
 
 
 			if (_Item is adv_Weapon)
@@ -1702,14 +1702,14 @@ public class MerchantScript : MonoBehaviour
 				}
 				else {
 					var _UnmodularWeapon3DString = _Item.GetFormatted3DString();
-					m_Reward3DAsset = GameObject.Instantiate((GameObject)(jalvibexResources.Load(_UnmodularWeapon3DString, typeof(GameObject)))) as GameObject;
+					m_Reward3DAsset = GameObject.Instantiate((GameObject)(bfsResources.Load(_UnmodularWeapon3DString, typeof(GameObject)))) as GameObject;
 				}
 			}
 			else
 			{
 				adv_Armour _Armour_Item = _Item as adv_Armour;
 				var _Armour2DString = _Item.GetFormatted3DString();
-				m_Reward3DAsset = GameObject.Instantiate((GameObject)(jalvibexResources.Load(_Armour2DString, typeof(GameObject)))) as GameObject;
+				m_Reward3DAsset = GameObject.Instantiate((GameObject)(bfsResources.Load(_Armour2DString, typeof(GameObject)))) as GameObject;
 				PaperDollMaker.UpdateArmourEffects(m_Reward3DAsset, _Armour_Item, PersistentPlayerData.m_PlayerData.m_PlayerCombat);
 			}
 			StaticMono.GetInstance().StartCoroutine(ShowPopupDelayed("You've opened the Mystery Box!", "Inside you've found " + _Item.m_Name + " (" + _RarityString + ")", _Tex, "Okay"));
@@ -1724,8 +1724,8 @@ public class MerchantScript : MonoBehaviour
 		{
 			if (_Item is adv_Weapon)
 			{
-				adv_Weapon _Weapon = _Item as adv_Weapon;
-				WeaponClass _WeaponType = _Weapon.m_WeaponType;
+				adv_Weapon _RewardWeapon = _Item as adv_Weapon;
+				WeaponClass _WeaponType = _RewardWeapon.m_WeaponType;
 				if (_WeaponType == WeaponClass.BOW)
 				{
 					m_Reward3DAsset.transform.localEulerAngles = new Vector3(343, 106, 285);

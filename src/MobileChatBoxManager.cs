@@ -80,7 +80,7 @@ public class ChatBoxManager : MonoBehaviour
         // case the whole chat object is switched off.
         if (Helper.IsUsingServer && !CorePersistent.Instance.IsGuestAccount)
         {
-            BFSServerManager.GetBlockedList(OnGetBlockedListResponse);
+            JALVIBEXServerManager.GetBlockedList(OnGetBlockedListResponse);
         }
         else
         {
@@ -112,7 +112,7 @@ public class ChatBoxManager : MonoBehaviour
             try
             {
                 // read the response into an array of block dictionaries
-                Dictionary<string, object>[] blocks = BFSServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+                Dictionary<string, object>[] blocks = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
                 Debug.Log("Get Blocked List Call Successful!");
 
                 DecipherBlocksList(blocks);
@@ -453,7 +453,7 @@ public class ChatBoxManager : MonoBehaviour
 
         if (m_NextPlayerToFriend != null || m_NextPlayerToFriend != string.Empty)
         {
-            BFSServerManager.AddAsFriend(m_NextPlayerToFriend, OnAddFriendResponse);
+            JALVIBEXServerManager.AddAsFriend(m_NextPlayerToFriend, OnAddFriendResponse);
         }
 
         m_NextPlayerToFriend = string.Empty;
@@ -712,7 +712,7 @@ public class ChatBoxManager : MonoBehaviour
 
     public void AddBlockedPlayer(int a_UserId)
     {
-        BFSServerManager.BlockUser(a_UserId, OnBlockUserResponse);
+        JALVIBEXServerManager.BlockUser(a_UserId, OnBlockUserResponse);
 
         if (blockedProfiles == null)
         {
@@ -737,7 +737,7 @@ public class ChatBoxManager : MonoBehaviour
 
     public void RemoveBlockedPlayer(int a_UserId)
     {
-        BFSServerManager.UnBlockUser(a_UserId, OnUnblockUserResponse);
+        JALVIBEXServerManager.UnBlockUser(a_UserId, OnUnblockUserResponse);
 
         for (int i = 0; i < blockedProfiles.Count; i++)
         {

@@ -32,7 +32,7 @@ public class FriendProfileData
 	public int m_UserId;
 	public string m_UserName;
 	public bool m_Favourite;
-	public BFSServerManager.GameStates m_GameStatus = BFSServerManager.GameStates.NOT_SET;
+	public JALVIBEXServerManager.GameStates m_GameStatus = JALVIBEXServerManager.GameStates.NOT_SET;
 	public DateTime m_LastActionAt = DateTime.MinValue;
 	public bool m_Online;
 	public bool m_PlayingGameWebsite;
@@ -57,7 +57,7 @@ public class FriendCharacterData
 
 /// <summary>
 /// Singleton that polls the server for friends and received invites, and sends, accepts and
-/// declines invitations through BFSServerManager.
+/// declines invitations through JALVIBEXServerManager.
 /// </summary>
 public class MultiplayerInvitesManager : MonoBehaviour 
 {
@@ -136,14 +136,14 @@ public class MultiplayerInvitesManager : MonoBehaviour
     /// </summary>
     public void AcceptInvitation(int a_InvitationId)
     {
-        BFSServerManager.AcceptMultiplayerInvitation(a_InvitationId, OnAcceptInviteResponse);
+        JALVIBEXServerManager.AcceptMultiplayerInvitation(a_InvitationId, OnAcceptInviteResponse);
 
         // auto reject any other invites when I accept one 
         foreach (InvitationData inv in m_ActiveReceivedInvites)
         {
             if (inv.m_InvitationId != a_InvitationId)
             {
-                BFSServerManager.DeclineMultiplayerInvitation(inv.m_InvitationId, null);
+                JALVIBEXServerManager.DeclineMultiplayerInvitation(inv.m_InvitationId, null);
             }
         }
     }
@@ -173,7 +173,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
 	/// </summary>
 	public void DeclineInvitation( int a_InvitationId )
 	{
-		BFSServerManager.DeclineMultiplayerInvitation(a_InvitationId, OnDeclineInviteResponse);
+		JALVIBEXServerManager.DeclineMultiplayerInvitation(a_InvitationId, OnDeclineInviteResponse);
 	}
     
     private void OnDeclineInviteResponse(bool a_Success, ServerResponse a_Response)
@@ -195,7 +195,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
     {
         // Invite polling is allowed only outside multiplayer, character selection, the tutorial
         // and loading screens; recomputed on each level load.
-        m_SomeCheck = !Helper.InMultiplayerScene() && BFSApplication.loadedLevelName != "scCharacterSelection" && BFSApplication.loadedLevelName != "scTutorial" && !LoadingScreen.IsLoadingScreenActive;
+        m_SomeCheck = !Helper.InMultiplayerScene() && JALVIBEXApplication.loadedLevelName != "scCharacterSelection" && JALVIBEXApplication.loadedLevelName != "scTutorial" && !LoadingScreen.IsLoadingScreenActive;
     }
 
    
@@ -211,7 +211,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
             if(!m_InitialFriendsChecked && !m_FriendCheckPending)
             {
                 m_FriendCheckPending = true;
-                BFSServerManager.GetNumFriends(OnGotNumFriendsResponse);
+                JALVIBEXServerManager.GetNumFriends(OnGotNumFriendsResponse);
             }
             //If we have friends, then check if we have active invites to get
             else if( m_InitialFriendsChecked && m_HasFriends )
@@ -224,9 +224,9 @@ public class MultiplayerInvitesManager : MonoBehaviour
                 {
                     //First we need the current server time. This gets back to us right away.
                         if (!CorePersistent.Instance.IsGuestAccount)
-                            BFSServerManager.GetServerTime(null);
+                            JALVIBEXServerManager.GetServerTime(null);
                         else
-                            BFSLocalSaveManager.GetServerTime(null);
+                            JALVIBEXLocalSaveManager.GetServerTime(null);
 
                     CheckReceivedInvitations();
                     // With the check interval of 30, one poll occurs at most every 30 seconds, and
@@ -242,7 +242,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
                 
                 if ( m_TimeTillNextCheck <= 0.0f )
                 {
-                    BFSServerManager.GetNumFriends(OnGotNumFriendsResponse);
+                    JALVIBEXServerManager.GetNumFriends(OnGotNumFriendsResponse);
                     m_TimeTillNextCheck = m_TimeBetweenFriendsCheck;
                 }
             }
@@ -259,7 +259,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
     {
         if(a_Success)
         {
-            BFSServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+            JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
 
             // A missing total_count is treated as zero friends.
             int lTotalFriends = DatabaseBaseObject.GetValueFromDict<int>(a_Response.m_ResponseDict,"total_count",0);
@@ -290,7 +290,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
             if(m_NumFailedAttempts <= 10)
             {
                 Debug.LogError("Couldn't retrieve friends list. trying again... Error: " + a_Response.m_Error);
-                BFSServerManager.GetNumFriends(OnGotNumFriendsResponse);
+                JALVIBEXServerManager.GetNumFriends(OnGotNumFriendsResponse);
             }
             else
             {
@@ -308,7 +308,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
 
     public void CheckReceivedInvitations()
     {
-        BFSServerManager.GetMyReceivedMultiplayerInvitations(OnGetMyReceivedInvitationsResponse);
+        JALVIBEXServerManager.GetMyReceivedMultiplayerInvitations(OnGetMyReceivedInvitationsResponse);
     }
 
     private void OnGetMyReceivedInvitationsResponse(bool a_Success, ServerResponse a_Response)
@@ -319,7 +319,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
 
             try
             {
-                Dictionary<string, object>[] lInvitations = BFSServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+                Dictionary<string, object>[] lInvitations = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
                 var invitationList = DecipherInvitationsList(lInvitations);
                 ReceivedInvites(invitationList);
 
@@ -351,7 +351,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
             //Check which ones are still pending
             for(int i = 0; i < m_ActiveReceivedInvites.Count;i++)
             {
-				if(m_ActiveReceivedInvites[i].m_Status == InvitationData.STATUS_PENDING && BFSServerManager.m_LastServerTime < m_ActiveReceivedInvites[i].m_ValidUntil)
+				if(m_ActiveReceivedInvites[i].m_Status == InvitationData.STATUS_PENDING && JALVIBEXServerManager.m_LastServerTime < m_ActiveReceivedInvites[i].m_ValidUntil)
                 {
                     lFoundInvite = true;
                     lIndex = i;
@@ -371,7 +371,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
 
     public void CheckMySentInvitations()
     {
-        BFSServerManager.GetMySentMultiplayerInvitations(OnGetMySentInvitationsResponse);
+        JALVIBEXServerManager.GetMySentMultiplayerInvitations(OnGetMySentInvitationsResponse);
     }
 
     private void OnGetMySentInvitationsResponse(bool a_Success, ServerResponse a_Response)
@@ -382,7 +382,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
 
             try
             {
-                Dictionary<string, object>[] lInvitations = BFSServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+                Dictionary<string, object>[] lInvitations = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
                 var invitationList = DecipherInvitationsList(lInvitations);
                 GotMyInvitations(invitationList);
 
@@ -424,7 +424,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
                         OnInvitationWasDeclined(lInv);
                 }
 				//If expired - or we're now past the automated expiry date - I timed out!
-				else if(lInv.m_Status == InvitationData.STATUS_EXPIRED || ((BFSServerManager.m_LastServerTime > lInv.m_ValidUntil) && (lInv.m_Status != InvitationData.STATUS_ACCEPTED)))
+				else if(lInv.m_Status == InvitationData.STATUS_EXPIRED || ((JALVIBEXServerManager.m_LastServerTime > lInv.m_ValidUntil) && (lInv.m_Status != InvitationData.STATUS_ACCEPTED)))
 				{
 					if(OnInvitationTimedOut != null)
                         OnInvitationTimedOut(lInv);
@@ -471,7 +471,7 @@ public class MultiplayerInvitesManager : MonoBehaviour
     {
       
       
-        BFSServerManager.SendMultiplayerInvitation(a_FriendId, 
+        JALVIBEXServerManager.SendMultiplayerInvitation(a_FriendId, 
                                                              a_WaveNumber.ToString(),
                                                              PhotonNetwork.room.name,
                                                              120, // 120 sec / 2 minutes in seconds

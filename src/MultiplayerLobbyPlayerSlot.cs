@@ -477,7 +477,7 @@ public class MultiplayerLobbyPlayerSlot : MonoBehaviour
 		{
 			// Without an invitation object there is no server expiry, so two minutes after the
 			// last known server time is used.
-			data.m_InvitationValidUntil = BFSServerManager.m_LastServerTime + TimeSpan.FromMinutes(2);
+			data.m_InvitationValidUntil = JALVIBEXServerManager.m_LastServerTime + TimeSpan.FromMinutes(2);
 		}
 		else
 		{

@@ -1825,7 +1825,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 				
 				int _CurrentTargetID = -1;
 				bool _CurrentTargetIsPet = false;
-				if (_ThisCombateantEnemy != null && _Combatant.m_Allegiance == Combatant.AllegianceType.Enemy)
+				if (_ThisCombateantEnemy != null && _Combatant.m_Allegiance == Allegiance.ENEMY)
 				{
 					// Need to find associated player or pet with my enemy (bad way of doing this, but one caveat is, say a player goes dead before other clients, we need them to be able to handle this too)
 					for (int j = 0; j < m_PlayerCombatants.Count; j++)
@@ -1847,7 +1847,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 						}
 					}
 				}
-				else if (_ThisCombateantEnemy != null && _Combatant.m_Allegiance == Combatant.AllegianceType.Player)
+				else if (_ThisCombateantEnemy != null && _Combatant.m_Allegiance == Allegiance.Player)
 				{
 					_CurrentTargetID = _ThisCombateantEnemy.m_MultiplayerCombatantID;
 				}
@@ -1915,7 +1915,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 				{
 					int _CurrentTargetID = -1;
 					bool _CurrentTargetIsPet = false;
-					if (_ThisCombateantEnemy != null && _ActiveCombatant.m_Allegiance == Combatant.AllegianceType.Enemy)
+					if (_ThisCombateantEnemy != null && _ActiveCombatant.m_Allegiance == Allegiance.ENEMY)
 					{
 						// Need to find associated player or pet with my enemy (bad way of doing this, but one caveat is, say a player goes dead before other clients, we need them to be able to handle this too)
 						for (int j = 0; j < m_PlayerCombatants.Count; j++)
@@ -1937,7 +1937,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 							}
 						}
 					}
-					else if (_ThisCombateantEnemy != null && _ActiveCombatant.m_Allegiance == Combatant.AllegianceType.Player)
+					else if (_ThisCombateantEnemy != null && _ActiveCombatant.m_Allegiance == Allegiance.Player)
 					{
 						_CurrentTargetID = _ThisCombateantEnemy.m_MultiplayerCombatantID;
 					}
@@ -2089,7 +2089,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 						}
 						
 						// This is incase they were a player, but we need an enemy now! Do a networked combatant search!
-						if (_Combatant != null && _Combatant.m_Allegiance == Combatant.AllegianceType.Player)
+						if (_Combatant != null && _Combatant.m_Allegiance == Allegiance.Player)
 						{
 							_FoundCombatant = GetNetworkedCombatantByID(_ReceivedPhotonPlayerID);
 						}

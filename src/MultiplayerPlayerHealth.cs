@@ -44,7 +44,8 @@ public class MultiplayerPlayerHealth : MonoBehaviour
         GREENCLOAK_LEFT = 0,
         GREENCLOAK_RIGHT = 1,
         CONQUEROR_LEFT = 2,
-        CONQUEROR_RIGHT = 3
+        CONQUEROR_RIGHT = 3,
+        CENTER = 4
     }
 
     #region Unity Functions

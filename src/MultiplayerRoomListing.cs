@@ -111,11 +111,11 @@ public class MultiplayerRoomListing : MonoBehaviour
                 SettingsHelper.SavedCouncilName = m_PhotonRoomInfo.name;  // save the name from the server
                 if (!CorePersistent.Instance.IsGuestAccount)
                 {
-                    BFSServerManager.SetProfileGameStatus(m_PhotonRoomInfo.name, null);
+                    JALVIBEXServerManager.SetProfileGameStatus(m_PhotonRoomInfo.name, null);
                 }
                 else
                 {
-                    BFSLocalSaveManager.SetProfileGameStatus(m_PhotonRoomInfo.name, null);
+                    JALVIBEXLocalSaveManager.SetProfileGameStatus(m_PhotonRoomInfo.name, null);
                 }
             }
             else

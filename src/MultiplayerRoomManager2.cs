@@ -532,7 +532,7 @@ public class MultiplayerRoomManager2 : MultiplayerRoomManager_Base
             {
                 if (PlayerCombatant.m_Instance.m_InDeadZone)
                 {
-                    m_DeadZoneTimeLeftLabel.text = Mathf.CeilToInt(m_DeadZoneFinishTimeRef - scrTimeKeeper.Instance.f_time).ToString() + " seconds left until Revival.";
+                    m_DeadZoneTimeLeftLabel.text = Mathf.CeilToInt(aaw - scrTimeKeeper.Instance.f_time).ToString() + " seconds left until Revival.";
                 }
             }
         }

@@ -565,11 +565,11 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
 
         if (_Red < _Blue)
         {
-            _Team = (int)PlayerProfile.FactionType.GREENCLOAK;
+            _Team = Allegiance.Greencloak;
         }
         else if (_Blue < _Red)
         {
-            _Team = (int)PlayerProfile.FactionType.REAVER;
+            _Team = Allegiance.Conqueror;
         }
         else
         {

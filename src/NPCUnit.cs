@@ -172,7 +172,7 @@ public class NPCUnit : UnitAgent
                     // Tell the navigation agent to go in the direction of the target
                     if (m_NavRequestCompleted)
                     {
-                        if (MoveToGameObject(m_CurrentTarget.gameObject, followMoving: true))
+                        if (MoveToGameObject(m_CurrentTarget.gameObject))
                         {
                             m_NavRequestCompleted = false;
                         }

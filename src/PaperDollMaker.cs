@@ -1139,7 +1139,7 @@ public class PaperDollMaker : MonoBehaviour
     private void LoadHairPrefab()
     {
         string _Resources = m_CurrentAppearance.m_PlayerHairstyle;
-        m_CurrentHair = Instantiate((GameObject)jalvibexResources.Load(_Resources, typeof(GameObject))) as GameObject;
+        m_CurrentHair = Instantiate((GameObject)bfsResources.Load(_Resources, typeof(GameObject))) as GameObject;
 
         if(m_CurrentHair == null)
         {
@@ -1167,7 +1167,7 @@ public class PaperDollMaker : MonoBehaviour
         }
 
         string _Resources = m_CurrentAppearance.m_PlayerHairColour;
-        Texture2D _HairTexture2 = (Texture2D)jalvibexResources.Load(_Resources, typeof(Texture2D));
+        Texture2D _HairTexture2 = (Texture2D)bfsResources.Load(_Resources, typeof(Texture2D));
 
         Renderer _Renderer = m_CurrentHair.GetComponentInChildren<Renderer>();
         if (_Renderer != null)
@@ -1180,7 +1180,7 @@ public class PaperDollMaker : MonoBehaviour
     {
         string _Resources = m_CurrentAppearance.m_PlayerEyeMesh;
 
-        m_CurrentEyes = Instantiate((GameObject)jalvibexResources.Load(_Resources, typeof(GameObject))) as GameObject;
+        m_CurrentEyes = Instantiate((GameObject)bfsResources.Load(_Resources, typeof(GameObject))) as GameObject;
         if(m_CurrentEyes == null)
         {
             Debug.LogError("Resource not found at path" + _Resources);
@@ -1196,7 +1196,7 @@ public class PaperDollMaker : MonoBehaviour
     private void LoadEyesTexture()
     {
         string _Resources = m_CurrentAppearance.m_PlayerEyeColour;
-        Texture2D _EyesTexture2 = (Texture2D)jalvibexResources.Load(_Resources, typeof(Texture2D));
+        Texture2D _EyesTexture2 = (Texture2D)bfsResources.Load(_Resources, typeof(Texture2D));
 
         m_CurrentEyes.GetComponentInChildren<Renderer>().material.mainTexture = _EyesTexture2;
     }
@@ -1204,7 +1204,7 @@ public class PaperDollMaker : MonoBehaviour
     private void LoadHeadPrefab()
     {
         string _Resources = m_CurrentAppearance.m_PlayerHeadMesh;
-        m_Skin = Instantiate((GameObject)jalvibexResources.Load(_Resources, typeof(GameObject))) as GameObject;
+        m_Skin = Instantiate((GameObject)bfsResources.Load(_Resources, typeof(GameObject))) as GameObject;
         
         if(m_Skin == null)
         {
@@ -1306,7 +1306,7 @@ public class PaperDollMaker : MonoBehaviour
                     _WeaponString = m_PlayerEquipment.m_EquippedItems[0].GetFormatted3DString();
                 }
 
-                _Weapon = Instantiate((GameObject)jalvibexResources.Load(_WeaponString, typeof(GameObject))) as GameObject;
+                _Weapon = Instantiate((GameObject)bfsResources.Load(_WeaponString, typeof(GameObject))) as GameObject;
 
                 DatabaseWeaponAsset.ApplyWeaponSilhouetteShader(_Weapon);
             }
@@ -1397,7 +1397,7 @@ public class PaperDollMaker : MonoBehaviour
                     _WeaponStringRanged = m_PlayerEquipment.m_EquippedItems[9].GetFormatted3DString();
                 }
 
-                _WeaponRanged = Instantiate((GameObject)jalvibexResources.Load(_WeaponStringRanged, typeof(GameObject))) as GameObject;
+                _WeaponRanged = Instantiate((GameObject)bfsResources.Load(_WeaponStringRanged, typeof(GameObject))) as GameObject;
             }
 
             if (!m_ForceStaggeredOff)
@@ -1468,7 +1468,7 @@ public class PaperDollMaker : MonoBehaviour
     {
         //Cast to 2d texture in case we're grabbing from the resources folder.
         string _Resources = m_CurrentAppearance.m_PlayerSkinColour;
-        Texture2D _SkinTexture2 = (Texture2D)jalvibexResources.Load(_Resources,typeof(Texture2D));
+        Texture2D _SkinTexture2 = (Texture2D)bfsResources.Load(_Resources,typeof(Texture2D));
  
         m_Skin.GetComponentInChildren<Renderer>().material.mainTexture = _SkinTexture2;
         m_RightArmPieces[0].GetComponentInChildren<Renderer>().material.mainTexture = _SkinTexture2;
@@ -1493,9 +1493,9 @@ public class PaperDollMaker : MonoBehaviour
         }
 
         m_ChestArmour = null;
-        if ((GameObject)jalvibexResources.Load(_ChestString, typeof(GameObject)) != null)
+        if ((GameObject)bfsResources.Load(_ChestString, typeof(GameObject)) != null)
         {
-            m_ChestArmour = Instantiate((GameObject)jalvibexResources.Load(_ChestString, typeof(GameObject))) as GameObject;
+            m_ChestArmour = Instantiate((GameObject)bfsResources.Load(_ChestString, typeof(GameObject))) as GameObject;
             UpdateArmourEffects(m_ChestArmour, m_PlayerEquipment.m_EquippedItems[4] as adv_Armour, m_PlayerCombat);
         }
 
@@ -1507,9 +1507,9 @@ public class PaperDollMaker : MonoBehaviour
         }
 
         GameObject _Handin = null;
-        if ((GameObject)jalvibexResources.Load(_HandsString, typeof(GameObject)) != null)
+        if ((GameObject)bfsResources.Load(_HandsString, typeof(GameObject)) != null)
         {
-            _Handin = Instantiate((GameObject)jalvibexResources.Load(_HandsString, typeof(GameObject))) as GameObject;
+            _Handin = Instantiate((GameObject)bfsResources.Load(_HandsString, typeof(GameObject))) as GameObject;
             UpdateArmourEffects(_Handin, m_PlayerEquipment.m_EquippedItems[2] as adv_Armour, m_PlayerCombat);
         }
 
@@ -1621,9 +1621,9 @@ public class PaperDollMaker : MonoBehaviour
         }
 
         m_LegsArmour = null;
-        if ((GameObject)jalvibexResources.Load(_LegString, typeof(GameObject)) != null)
+        if ((GameObject)bfsResources.Load(_LegString, typeof(GameObject)) != null)
         {
-            m_LegsArmour = Instantiate((GameObject)jalvibexResources.Load(_LegString, typeof(GameObject))) as GameObject;
+            m_LegsArmour = Instantiate((GameObject)bfsResources.Load(_LegString, typeof(GameObject))) as GameObject;
 			UpdateArmourEffects(m_LegsArmour, m_PlayerEquipment.m_EquippedItems[5] as adv_Armour, m_PlayerCombat);
         }
 
@@ -1678,9 +1678,9 @@ public class PaperDollMaker : MonoBehaviour
         }
 
         m_FeetArmor = null;
-        if ((GameObject)jalvibexResources.Load(_ShoesString, typeof(GameObject)) != null)
+        if ((GameObject)bfsResources.Load(_ShoesString, typeof(GameObject)) != null)
         {
-            m_FeetArmor = Instantiate((GameObject)jalvibexResources.Load(_ShoesString, typeof(GameObject))) as GameObject;
+            m_FeetArmor = Instantiate((GameObject)bfsResources.Load(_ShoesString, typeof(GameObject))) as GameObject;
 			UpdateArmourEffects(m_FeetArmor, m_PlayerEquipment.m_EquippedItems[3] as adv_Armour, m_PlayerCombat);
         }
 
@@ -1723,9 +1723,9 @@ public class PaperDollMaker : MonoBehaviour
         }
 
 		GameObject _Cloak = null;
-        if ((GameObject)jalvibexResources.Load(_CloakString, typeof(GameObject)) != null)
+        if ((GameObject)bfsResources.Load(_CloakString, typeof(GameObject)) != null)
         {
-			_Cloak = Instantiate((GameObject)jalvibexResources.Load(_CloakString, typeof(GameObject))) as GameObject;
+			_Cloak = Instantiate((GameObject)bfsResources.Load(_CloakString, typeof(GameObject))) as GameObject;
 			_Cloak.transform.parent = m_Parent;
 			_Cloak.transform.localPosition = Vector3.zero;
 			_Cloak.transform.localScale = Vector3.one;
@@ -1949,9 +1949,9 @@ public class PaperDollMaker : MonoBehaviour
             _PetString = "3D-Assets/Pets/" + _PetString;
 
             GameObject _Pet = null;
-            if ((GameObject)jalvibexResources.Load(_PetString, typeof(GameObject)) != null)
+            if ((GameObject)bfsResources.Load(_PetString, typeof(GameObject)) != null)
             {
-                _Pet = Instantiate((GameObject)jalvibexResources.Load(_PetString, typeof(GameObject))) as GameObject;
+                _Pet = Instantiate((GameObject)bfsResources.Load(_PetString, typeof(GameObject))) as GameObject;
             }
 
             _Pet.transform.parent = m_PetParent;
@@ -2144,9 +2144,9 @@ public class PaperDollMaker : MonoBehaviour
             _PetString = "3D-Assets/Pets/Non_Combat/" + _PetString;
 
             GameObject _Pet = null;
-			if((GameObject)jalvibexResources.Load(_PetString, typeof(GameObject)) != null)
+			if((GameObject)bfsResources.Load(_PetString, typeof(GameObject)) != null)
 			{
-				_Pet = Instantiate((GameObject)jalvibexResources.Load(_PetString, typeof(GameObject))) as GameObject;
+				_Pet = Instantiate((GameObject)bfsResources.Load(_PetString, typeof(GameObject))) as GameObject;
 			}
 
             _Pet.transform.parent = m_PetParent;
@@ -2245,9 +2245,9 @@ public class PaperDollMaker : MonoBehaviour
 
                 _HarnessString = _HarnessString.Replace("Fox", _ToInsert);
 
-                if ((GameObject)jalvibexResources.Load(_HarnessString, typeof(GameObject)) != null)
+                if ((GameObject)bfsResources.Load(_HarnessString, typeof(GameObject)) != null)
                 {
-                    _PetArmourObject = Instantiate((GameObject)jalvibexResources.Load(_HarnessString, typeof(GameObject))) as GameObject;
+                    _PetArmourObject = Instantiate((GameObject)bfsResources.Load(_HarnessString, typeof(GameObject))) as GameObject;
                     _PetArmourObject.transform.parent = t;
                     _PetArmourObject.transform.localPosition = Vector3.zero;
                     _PetArmourObject.transform.localScale = Vector3.one;
@@ -2471,7 +2471,7 @@ public class PaperDollMaker : MonoBehaviour
             Transform _HandleEnd = _Handle.GetChild(0);
             // load particle system
             string _PF = "3D-Assets/Weapons/particle-enchantmentTest";
-            GameObject _PE = Instantiate((GameObject)jalvibexResources.Load(_PF, typeof(GameObject))) as GameObject;
+            GameObject _PE = Instantiate((GameObject)bfsResources.Load(_PF, typeof(GameObject))) as GameObject;
             Transform _PEPos = _PE.transform;
             _PEPos.parent = _Handle;
             _PEPos.rotation = _HandleEnd.rotation;
@@ -2577,7 +2577,7 @@ public class PaperDollMaker : MonoBehaviour
                 _PF = "3D-Assets/Weapons/particle-enchantmentTestCrossbows";
             }
             
-            GameObject _PE = Instantiate((GameObject)jalvibexResources.Load(_PF, typeof(GameObject))) as GameObject;
+            GameObject _PE = Instantiate((GameObject)bfsResources.Load(_PF, typeof(GameObject))) as GameObject;
             Transform _PEPos = _PE.transform;
             _PEPos.parent = _Handle;
             _PEPos.rotation = _HandleEnd.rotation;

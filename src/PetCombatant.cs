@@ -156,7 +156,7 @@ public class PetCombatant : Combatant
             m_PetVocalSounds = ConstantsHolder.instance.GetByTag("POLECAT_VOCAL").m_String.Split(',');
             m_PetSummonedSounds = ConstantsHolder.instance.GetByTag("POLECAT_SUMMONED").m_String.Split(',');
         }
-        else if (Genus == EPetGenus.BEAR)
+        else if (Genus == EPetGenus.URSINE)
         {
             m_PetAttackSounds = ConstantsHolder.instance.GetByTag("BEAR_ATTACK").m_String.Split(',');
             m_PetVocalSounds = ConstantsHolder.instance.GetByTag("BEAR_VOCAL").m_String.Split(',');

@@ -16,5 +16,6 @@ public enum Armour_Length
 	NONE        = -1,
 	SHORT       = 0,
 	MEDIUM      = 1,
+	MID         = MEDIUM,
 	LONG        = 2
 }

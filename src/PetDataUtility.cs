@@ -267,7 +267,7 @@ public class PetDataUtility : MonoBehaviour
 
         // The prefab is loaded on every call. The icon array is indexed directly by the species
         // id, so its order must follow EPetSpecies.
-        GameObject objWrapper = jalvibexResources.Load("2D-Assets/SpiritAnimals/PetDataUtility_prefab", typeof(GameObject)) as GameObject;
+        GameObject objWrapper = bfsResources.Load("2D-Assets/SpiritAnimals/PetDataUtility_prefab", typeof(GameObject)) as GameObject;
         if (objWrapper == null) { return false; }
         PetDataUtility refPetDataUtility = objWrapper.GetComponent<PetDataUtility>();
         if (refPetDataUtility == null) { return false; }

@@ -178,7 +178,7 @@ public class PetManager : AIManager
         // screen.
         LoadingScreen.OnLoadingScreenHidden -= OnLoadingFinished;
         // The tutorial does not auto-summon the pet.
-        if (BFSApplication.loadedLevelName != "scTutorial")
+        if (JALVIBEXApplication.loadedLevelName != "scTutorial")
         {
             if ((Helper.InMultiplayerScene(ARENA_TYPE.VSPLITSCREEN)) && m_IsGreencloak == true)
             {

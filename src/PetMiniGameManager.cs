@@ -172,11 +172,11 @@ public class PetMiniGameManager : MonoBehaviour
 		HideThoughtBubble (true);
 		if (!CorePersistent.Instance.IsGuestAccount)
 		{
-			BFSServerManager.SetProfileGameStatus(BFSServerManager.GameStates.MY_ROOM, null);
+			JALVIBEXServerManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.MY_ROOM, null);
 		}
 		else
 		{
-			BFSLocalSaveManager.SetProfileGameStatus(BFSServerManager.GameStates.MY_ROOM, null);
+			JALVIBEXLocalSaveManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.MY_ROOM, null);
 		}
 	}
 
@@ -188,11 +188,11 @@ public class PetMiniGameManager : MonoBehaviour
 		{
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
 			}
 			m_SentMaxBondServerCheck = true;
 		}
@@ -200,11 +200,11 @@ public class PetMiniGameManager : MonoBehaviour
 		{
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 		}
         m_GoldLabel.text = PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold().ToString();
@@ -790,11 +790,11 @@ public class PetMiniGameManager : MonoBehaviour
 			m_SentMaxBondServerCheck = true;
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeResponse);
 			}
 		}
 	}
@@ -809,7 +809,7 @@ public class PetMiniGameManager : MonoBehaviour
 		}
 		if (a_Success)
 		{
-			DateTime responseDT = BFSServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
+			DateTime responseDT = JALVIBEXServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
 			OnGetServerTime(responseDT);
 		}
 		else
@@ -817,11 +817,11 @@ public class PetMiniGameManager : MonoBehaviour
 			Debug.LogError("Couldn't get the server time (for Daily Reward checks) for some reason... Trying again! Error: " + a_Response.m_Error);
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 		}
 	}
@@ -842,11 +842,11 @@ public class PetMiniGameManager : MonoBehaviour
 			Debug.LogError("Couldn't get the server time (for Daily Reward checks) for some reason... Trying again! Error: Unknown");
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 		}
 	}
@@ -894,11 +894,11 @@ public class PetMiniGameManager : MonoBehaviour
             PersistentPlayerData.m_PlayerData.SaveToFile(false);
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.UpdateProfileLastReward(m_LastServerTime);
+				JALVIBEXServerManager.UpdateProfileLastReward(m_LastServerTime);
 			}
 			else
 			{
-				BFSLocalSaveManager.UpdateProfileLastReward(m_LastServerTime, m_CurrentBond, m_MaxBond);
+				JALVIBEXLocalSaveManager.UpdateProfileLastReward(m_LastServerTime, m_CurrentBond, m_MaxBond);
 			}
 
 			AppMeasurementBinding.SpiritAnimals_Lair_DailyBonusEarned(200, 3);
@@ -972,7 +972,7 @@ public class PetMiniGameManager : MonoBehaviour
 		}
 		if (a_Success)
 		{
-			DateTime responseDT = BFSServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
+			DateTime responseDT = JALVIBEXServerManager.ParseServerTimeFromResponseDict(a_Response.m_ResponseDict);
 			OnGetServerTimeNoReward(responseDT);
 		}
 		else
@@ -980,11 +980,11 @@ public class PetMiniGameManager : MonoBehaviour
 			Debug.LogWarning("Couldn't get the server time (for Daily Reward notification checks) for some reason... Trying again! Error: " + a_Response.m_Error);
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 		}
 	}
@@ -1005,11 +1005,11 @@ public class PetMiniGameManager : MonoBehaviour
 			Debug.LogWarning("Couldn't get the server time (for Daily Reward notification checks) for some reason... Trying again! Error: Unknown");
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-				BFSServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXServerManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 			else
 			{
-				BFSLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
+				JALVIBEXLocalSaveManager.GetServerTime(OnGetServerTimeNoRewardResponse);
 			}
 		}
 	}
@@ -1130,12 +1130,12 @@ public class PetMiniGameManager : MonoBehaviour
 			byte[] screenshot = m_ScreenshotTaker.SaveScreenshot(Application.persistentDataPath + "/ScreenshotLair.png");
 			if (!CorePersistent.Instance.IsGuestAccount)
 			{
-                ServerRequest __Request = BFSServerManager.UploadLairImage(screenshot, PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_CharacterId, OnUploadImageResponse);
+                ServerRequest __Request = JALVIBEXServerManager.UploadLairImage(screenshot, PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_CharacterId, OnUploadImageResponse);
                 __Request.RetryCount = 3;
 			}
             else
             {
-                BFSLocalSaveManager.UploadLairImage(screenshot, OnUploadImageResponse);
+                JALVIBEXLocalSaveManager.UploadLairImage(screenshot, OnUploadImageResponse);
             }
 		}
 	}
@@ -1199,11 +1199,11 @@ public class PetMiniGameManager : MonoBehaviour
 
 		if (!CorePersistent.Instance.IsGuestAccount)
 		{
-			BFSServerManager.UpdateProfileLastReward(PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_LastDailyReward);
+			JALVIBEXServerManager.UpdateProfileLastReward(PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_LastDailyReward);
 		}
 		else
 		{
-			BFSLocalSaveManager.UpdateProfileLastReward(PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_LastDailyReward, m_CurrentBond, m_MaxBond);
+			JALVIBEXLocalSaveManager.UpdateProfileLastReward(PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_LastDailyReward, m_CurrentBond, m_MaxBond);
 		}
 	}
 

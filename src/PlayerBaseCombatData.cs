@@ -22,6 +22,12 @@ public class PlayerBaseCombatData
     public int m_TokensGainedThisLevel;
     public int m_TokensSpentThisLevel;
 	/// <summary>
+	/// Classes of saves made before the class was stored (PlayerData.ConfirmVersionConsistency);
+	/// Unknown is the unset -1 of m_PlayerClass.
+	/// </summary>
+	public enum PlayerClass { Unknown = -1, Rogue, Tank, Mage, Support }
+
+	/// <summary>
 	/// The class is saved inside the AttainedSkills map under the key "PlayerClass" and not in the
 	/// base data; -1 means no class has been loaded.
 	/// </summary>
@@ -176,9 +182,9 @@ public class PlayerBaseCombatData
 		if(m_TotalTokensGained >= 10) { MedalFramework.instance.GetMedal("SA_GAME_46", m_TotalTokensGained); } medalsToSend.Add("SA_GAME_46");
 		if(medalsToSend.Count > 0){
 			if(!CorePersistent.Instance.IsGuestAccount)
-				BFSServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalTokensGained, null);
+				JALVIBEXServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalTokensGained, null);
 			else
-				BFSLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalTokensGained, null);
+				JALVIBEXLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalTokensGained, null);
 		}
 	}
 	#endregion Greenheart Tokens
@@ -194,7 +200,7 @@ public class PlayerBaseCombatData
 		if(m_hasSetTotals){
 			Debug.LogWarning("Incremented Quest Int");
 			m_TotalCompletedQuests += 1;
-			BFSServerManager.SendQuestCompleted(m_TotalCompletedQuests, null);
+			JALVIBEXServerManager.SendQuestCompleted(m_TotalCompletedQuests, null);
 			List<string> medalsToSend = new List<string>();
 			if(m_TotalCompletedQuests >= 1000) { MedalFramework.instance.GetMedal("SA_GAME_12", m_TotalCompletedQuests); } medalsToSend.Add("SA_GAME_12");
 			if(m_TotalCompletedQuests >= 500) { MedalFramework.instance.GetMedal("SA_GAME_11", m_TotalCompletedQuests); } medalsToSend.Add("SA_GAME_11");
@@ -202,9 +208,9 @@ public class PlayerBaseCombatData
 			if(m_TotalCompletedQuests >= 10) { MedalFramework.instance.GetMedal("SA_GAME_9", m_TotalCompletedQuests); } medalsToSend.Add("SA_GAME_9");
 			if(medalsToSend.Count > 0){
 				if(!CorePersistent.Instance.IsGuestAccount)
-					BFSServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalCompletedQuests, null);
+					JALVIBEXServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalCompletedQuests, null);
 				else
-					BFSLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalCompletedQuests, null);
+					JALVIBEXLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalCompletedQuests, null);
 			}
 		}else{
 			Debug.LogWarning("Cannot Send Quest Increment as Data has not been populated!");
@@ -402,7 +408,7 @@ public class PlayerBaseCombatData
 		{
 			// The profile request is asynchronous; its response is handled by CurrentUser, not by
 			// this instance.
-			BFSServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
+			JALVIBEXServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
 		}
 
 		//Register the Handler
@@ -564,9 +570,9 @@ public class PlayerBaseCombatData
 		}
         if(medalsToSend.Count > 0){
 			if(!CorePersistent.Instance.IsGuestAccount)
-				BFSServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), level, null);
+				JALVIBEXServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), level, null);
 			else
-				BFSLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), level, null);
+				JALVIBEXLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), level, null);
 		}
 	}
 
@@ -824,9 +830,9 @@ public class PlayerBaseCombatData
     	if(m_TotalGoldGained >= 1000) { MedalFramework.instance.GetMedal("SA_GAME_41", m_TotalGoldGained); } medalsToSend.Add("SA_GAME_41");
         if(medalsToSend.Count > 0){
 			if(!CorePersistent.Instance.IsGuestAccount)
-				BFSServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalGoldGained, null);
+				JALVIBEXServerManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalGoldGained, null);
 			else
-				BFSLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalGoldGained, null);
+				JALVIBEXLocalSaveManager.StartMultiMedalPostRequest(medalsToSend.ToArray(), m_TotalGoldGained, null);
 		}
 	}
 
@@ -1121,7 +1127,7 @@ public class PlayerBaseCombatData
 		return newAttributeVal;
 	}
 
-	public static float CalculateBonusForLevel(int a_Level, float a_Value, float a_ModifierAtCap)
+	public static float CalculateBonusForLevel(int a_Level, float a_Value, float a_ModifierAtCap = 0.2f)
 	{
 		float newAttributeVal = a_Value;
 		

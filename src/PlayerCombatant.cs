@@ -306,9 +306,9 @@ public class PlayerCombatant : Combatant {
         get
         {
             if (m_MultiplayerController != null && m_MultiplayerController.m_CurrentAppearance != null &&
-                    m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != PlayerAppearanceData.CharacterModelOverride.None)
+                    m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != (int)PlayerAppearanceData.CharacterModelOverride.None)
             {
-                return m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride.ToString();
+                return ((PlayerAppearanceData.CharacterModelOverride)m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride).ToString();
             }
             else
             {
@@ -322,9 +322,9 @@ public class PlayerCombatant : Combatant {
         get
         {
             if (m_MultiplayerController != null && m_MultiplayerController.m_CurrentAppearance != null &&
-                    m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != PlayerAppearanceData.CharacterModelOverride.None)
+                    m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != (int)PlayerAppearanceData.CharacterModelOverride.None)
             {
-                return m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride.ToString();
+                return ((PlayerAppearanceData.CharacterModelOverride)m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride).ToString();
             }
             else
             {
@@ -482,9 +482,9 @@ public class PlayerCombatant : Combatant {
                 m_HealthBar.LevelValue = playerLevel;
             }
 
-            if (m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != PlayerAppearanceData.CharacterModelOverride.None)
+            if (m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride != (int)PlayerAppearanceData.CharacterModelOverride.None)
             {
-                m_HealthBar.headingLabel.text = m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride.ToString();
+                m_HealthBar.headingLabel.text = ((PlayerAppearanceData.CharacterModelOverride)m_MultiplayerController.m_CurrentAppearance.m_PlayerModelOverride).ToString();
                 m_HealthBar.LevelLabelActive = false;
 
                 m_HealthBar.m_PlayerStarIcon.gameObject.SetActive(true);
@@ -695,7 +695,7 @@ public class PlayerCombatant : Combatant {
 			m_RangedWeaponSkills = new List<WeaponSkill_2>();
 			
 			// Ranged slot must hold an adv_Weapon. Any non-bow type loads the crossbow skill.
-			if ( (this.PlayerEquipmentData.m_EquippedItems[((int) EquipmentSlot.Ranged)] as adv_Weapon).m_WeaponType == WeaponClass.BOW)
+			if ( (this.PlayerEquipmentData.m_EquippedItems[((int) EquipmentSlot.RANGED_WEAPON)] as adv_Weapon).m_WeaponType == WeaponClass.BOW)
 			{
 				DatabaseSkill dbSkill = DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseSkill(BowSkill1Tag);
 
@@ -2164,7 +2164,7 @@ public class PlayerCombatant : Combatant {
 
                             if (archeType is ChargeSkill_2 || archeType is BurstSkill_2)
                             {
-                                if (skillType == DatabaseSkill.SkillType.ACTIVE)
+                                if (skillType == DatabaseSkill.SkillType.OFFENSIVE)
                                 {
                                     skillIndex = skInd;
                                     break;
@@ -2439,7 +2439,7 @@ public class PlayerCombatant : Combatant {
 			{
 				if(atk.m_Owner == PlayerCombatant.m_Instance)
 				{
-					MultiplayerPhotonManager.Instance.MultiplayerCombatantGetAttacked(this, atk);
+					MultiplayerPhotonManager.Instance.MultiplayerCombatantGetAttacked(this, atk, a_dontPassAttack, false);
 				}
 			}
 

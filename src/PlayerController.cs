@@ -265,12 +265,12 @@ public class PlayerController : MonoBehaviour {
         // They will also have to enter game/quit through this game anyway so it'll get set each time.
         if (!CorePersistent.Instance.IsGuestAccount)
         {
-            BFSServerManager.SetProfileGameStatus(BFSServerManager.GameStates.RUNNER);
+            JALVIBEXServerManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.RUNNER);
         }
         else
         {
             // Account is a guest account and should be saved locally.
-            BFSLocalSaveManager.SetProfileGameStatus(BFSServerManager.GameStates.RUNNER);
+            JALVIBEXLocalSaveManager.SetProfileGameStatus(JALVIBEXServerManager.GameStates.RUNNER);
         }
     }
 
@@ -945,12 +945,12 @@ public class PlayerController : MonoBehaviour {
         // Save player score in the server so that we can calculate medals and such.
         if (!CorePersistent.Instance.IsGuestAccount)
         {
-            BFSServerManager.SetProfile((int)m_PlayerTransform.position.z);
+            JALVIBEXServerManager.SetProfile((int)m_PlayerTransform.position.z);
         }
         else
         {
             // Account is a guest account and should be saved locally.
-            BFSLocalSaveManager.SetProfile((int)m_PlayerTransform.position.z);
+            JALVIBEXLocalSaveManager.SetProfile((int)m_PlayerTransform.position.z);
         }
 
         // Unlock medals depending on distance score.
@@ -1058,7 +1058,7 @@ public class PlayerController : MonoBehaviour {
     {
         if(RunnerGameLoader.m_Instance != null)
         {
-            RunnerGameLoader.m_Instance.MiniGameReplay(coinsCollected, GetBondGained());
+            RunnerGameLoader.m_Instance.MiniGameReplay(coinsCollected, GetBondGained(), false);
         }
         else
         {
@@ -1083,7 +1083,7 @@ public class PlayerController : MonoBehaviour {
 
 		if(RunnerGameLoader.m_Instance != null)
         {
-            RunnerGameLoader.m_Instance.MiniGameComplete(coinsCollected, GetBondGained());
+            RunnerGameLoader.m_Instance.MiniGameComplete(coinsCollected, GetBondGained(), false);
         }
         else
         {

@@ -70,7 +70,7 @@ public class PlayerData
         get
         {
             //Handle backwards compat (if this is null, it means it was from an older save)
-            if (m_PlayerAppearance != null && m_PlayerAppearance.m_PlayerModelOverride != (int) PlayerAppearanceData.CharacterModelOverride.Nothing)
+            if (m_PlayerAppearance != null && m_PlayerAppearance.m_PlayerModelOverride != (int) PlayerAppearanceData.CharacterModelOverride.None)
             {
                 return ((PlayerAppearanceData.CharacterModelOverride) m_PlayerAppearance.m_PlayerModelOverride)
                     .ToString();
@@ -92,7 +92,7 @@ public class PlayerData
         get
         {
             //Handle backwards compat (if this is null, it means it was from an older save)
-            if (m_PlayerAppearance != null && m_PlayerAppearance.m_PlayerModelOverride != (int)PlayerAppearanceData.CharacterModelOverride.Nothing)
+            if (m_PlayerAppearance != null && m_PlayerAppearance.m_PlayerModelOverride != (int)PlayerAppearanceData.CharacterModelOverride.None)
             {
                 return ((PlayerAppearanceData.CharacterModelOverride)m_PlayerAppearance.m_PlayerModelOverride)
                     .ToString();
@@ -133,7 +133,7 @@ public class PlayerData
 	    //If we are logged in, always load the profile from the server
 	    if (CurrentUser.instance.isLoggedIn())
 	    {
-	        BFSServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
+	        JALVIBEXServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
 	    }
 	}
 
@@ -200,7 +200,7 @@ public class PlayerData
 		//If we are logged in, always load the profile from the server
 	    if (CurrentUser.instance.isLoggedIn())
 	    {
-	        BFSServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
+	        JALVIBEXServerManager.GetProfile(CurrentUser.instance.OnGetProfileResponse);
 	    }
 	}
 
@@ -520,7 +520,7 @@ public class PlayerData
             if (CorePersistent.Instance.IsGuestAccount == false)
             {
                 //Save data to server
-                ServerRequest sr = BFSServerManager.UpdateOnlyCharacterSave(m_PlayerProfile.m_CharacterId, //Character ID
+                ServerRequest sr = JALVIBEXServerManager.UpdateOnlyCharacterSave(m_PlayerProfile.m_CharacterId, //Character ID
                     level,
                     m_LairData.m_BondAmount,
                     m_LairData.m_MaxBondAmount,
@@ -549,7 +549,7 @@ public class PlayerData
             }
             else
             {
-                BFSLocalSaveManager.UpdateOnlyCharacterSave(m_PlayerProfile.m_CharacterId, //Character ID
+                JALVIBEXLocalSaveManager.UpdateOnlyCharacterSave(m_PlayerProfile.m_CharacterId, //Character ID
                     level,
                     m_LairData.m_BondAmount,
                     m_LairData.m_MaxBondAmount,
@@ -632,13 +632,13 @@ public class PlayerData
             if (CorePersistent.Instance.IsGuestAccount == false)
             {
                 //Save data to server
-                BFSServerManager.UpdateOnlyTutorialScreenSave(m_PlayerProfile.m_CharacterId, //Character ID
+                JALVIBEXServerManager.UpdateOnlyTutorialScreenSave(m_PlayerProfile.m_CharacterId, //Character ID
                     GetSaveStringForServer(),
                     OnTutorialScreenSaveResponse);
             }
             else
             {
-                BFSLocalSaveManager.UpdateOnlyTutorialScreenSave(GetSaveStringForServer(), OnTutorialScreenSaveResponse);
+                JALVIBEXLocalSaveManager.UpdateOnlyTutorialScreenSave(GetSaveStringForServer(), OnTutorialScreenSaveResponse);
             }
         }
     }

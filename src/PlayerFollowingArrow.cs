@@ -26,7 +26,7 @@ public class PlayerFollowingArrow : MonoBehaviour
 
 		// In team versus, arrows are kept only for players on the same side; arrows for opponents
 		// are destroyed rather than hidden.
-		if (Helper.InMultiplayerScene(MultiplayerRoomManager.MultiplayerGameMode.TeamVersus) && (m_PlayerCombatant.m_Allegiance != PlayerCombatant.m_Instance.m_Allegiance))
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) && (m_PlayerCombatant.m_Allegiance != PlayerCombatant.m_Instance.m_Allegiance))
 		{
 			Destroy(this.gameObject);
 			return;

@@ -9,6 +9,12 @@ using System;
 [System.Serializable]
 public class CurrentPetData
 {
+    /// <summary>
+    /// Pets of saves made before the class was stored, by m_PetIndex after pet 0
+    /// (PlayerData.ConfirmVersionConsistency).
+    /// </summary>
+    public enum Pet { Dove = 1, Chick, Penguin }
+
     // Variables
 
     public string m_PetID = null;//Keeps track if they currently have a pet in the pouch

@@ -95,7 +95,7 @@ public class PlayerUnit : UnitAgent
 		// Just doing this for now.
 		if( m_Joystick != null && m_SteeringAgent != null )
 		{
-			if( m_AnimationType == UnitAgent.AnimationType.Attacking )
+			if( m_AnimationType == AnimationType.Attacking )
 			{
 				// Movement input is scaled while an attack plays, e.g. a modifier of 0.5 halves
 				// stick speed mid-swing.

@@ -366,7 +366,7 @@ public class PopupDisplay : MonoBehaviour
 				m_ArmourPerkDescription.text = t_Armour.GetPerkDescription();
 
 				// Any weight class other than LIGHT is shown as Heavy.
-				m_Type.text = t_Armour.m_WeightClass == EquipmentWeightClass.LIGHT ? "Light" : "Heavy";
+				m_Type.text = t_Armour.m_WeightClass == ArmourWeight.LIGHT ? "Light" : "Heavy";
 				m_Type.text += " Armor";
 
 				m_Level.gameObject.SetActive( true );

@@ -90,7 +90,7 @@ public class PopupText : MonoBehaviour
 			// once the timer is at or below 0.
 			yield return null;
 		
-			if(m_Type == PopupTextType.UP)
+			if(m_Type == PopupTextType.FLOATUP)
 			{
 				MoveUp();
 			}

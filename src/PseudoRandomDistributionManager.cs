@@ -302,7 +302,7 @@ public class PseudoRandomDistributionManager : MonoBehaviour
 
         d.Add("pseudorandomdistrib", data);
 
-        return Bus_Scripts.JsonHelper.Serialize(d, false);
+        return JsonHelper.Serialize(d, false);
     }
 
     /// <summary>
@@ -311,12 +311,12 @@ public class PseudoRandomDistributionManager : MonoBehaviour
     /// </summary>
     public void LoadFromJSON(string a_JSON)
     {
-        Dictionary<string, Dictionary<string, string>> d = Bus_Scripts.JsonHelper.Deserialize<Dictionary<string, Dictionary<string, string>>>(a_JSON);
+        Dictionary<string, Dictionary<string, string>> d = JsonHelper.Deserialize<Dictionary<string, Dictionary<string, string>>>(a_JSON);
         Dictionary<string, string> json = d["pseudorandomdistrib"];
 
         foreach (KeyValuePair<string, string> _Pair in json)
         {
-            Dictionary<string,float> _Data = Bus_Scripts.JsonHelper.Deserialize<Dictionary<string, float>>(_Pair.Value);
+            Dictionary<string,float> _Data = JsonHelper.Deserialize<Dictionary<string, float>>(_Pair.Value);
             PRDMRegistrationData _Registrar = new PRDMRegistrationData();
 
             _Registrar.m_BaseChance = _Data["basechance"];

@@ -91,7 +91,7 @@ public class QuestArrowManager : MonoBehaviour
             PointToPosition(m_TileDest); //if the destination is avail, constantly pointing
 
             // Dungeon Scene Only
-            if (BFSApplication.loadedLevelName == "scGameLevel_Dungeon")
+            if (JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon")
             {
                 // No movement from last frame
                 if (m_LastPlayerPosition == PlayerCombatant.m_Instance.transform.position)
@@ -139,7 +139,7 @@ public class QuestArrowManager : MonoBehaviour
     private Transform GetNearestTransformTarget()
     {
         // Exception case for treasure room scene
-        if (BFSApplication.loadedLevelName != "TreasureRoom")
+        if (JALVIBEXApplication.loadedLevelName != "TreasureRoom")
         {
             List<DatabaseQuestObjective> l_AllActiveObjectives = QuestManager.m_Instance.GetAllActiveObjectives(true);
             if (l_AllActiveObjectives != null && l_AllActiveObjectives.Count > 0)

@@ -187,10 +187,10 @@ public class QuestItemList : MonoBehaviour {
                     }
                     bool l_isFull = adv_InventoryManager.m_InventManager.IsFull(string.Empty);
                     var rarity = l_databaseItem.GetItemRarity();
-                    bool l_isPrimal = rarity == ItemQualityRarity.Magical;
-                    bool l_isReward = ((l_databaseItem as DatabaseEquipment) != null) && ((l_databaseItem as DatabaseEquipment).GetEQSlot() == EquipmentSlot.Reward);
-                    // When the inventory is full, only Magical rarity items or equipment in the
-                    // Reward slot are still granted. Other rewards are silently dropped.
+                    bool l_isPrimal = rarity == (int)adv_ItemStructs.Rarity.UNIQUE;
+                    bool l_isReward = ((l_databaseItem as DatabaseEquipment) != null) && ((l_databaseItem as DatabaseEquipment).GetEQSlot() == (int)EquipmentSlot.TALISMAN);
+                    // When the inventory is full, only unique items or equipment in the
+                    // talisman slot (both take no bag space) are still granted. Other rewards are silently dropped.
                     if (!l_isFull || (l_isFull && (l_isPrimal || l_isReward))) {
                         itemsCount++;
                         InstantiateQuestRewardItem(m_RewardItemPrefab, m_RewardsGrid.transform, l_databaseItem.ToItem(), false);

@@ -83,7 +83,7 @@ public class QuestMultiplayerSelector : MonoBehaviour
         // Checks if current account is a guest account; guest accounts cannot play multiplayers.
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(okButtonAction: null, okBtnLabel: null, disableCloseButton: null);
+            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open();
             return;
         }
 
@@ -103,7 +103,7 @@ public class QuestMultiplayerSelector : MonoBehaviour
         // Checks if current account is a guest account; guest accounts cannot play multiplayers.
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(okButtonAction: null, okBtnLabel: null, disableCloseButton: null); 
+            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(); 
             return;
         }
 
@@ -121,7 +121,7 @@ public class QuestMultiplayerSelector : MonoBehaviour
         // Checks if current account is a guest account; guest accounts cannot play multiplayers.
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(okButtonAction: null, okBtnLabel: null, disableCloseButton: null);
+            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open();
             return;
         }
 
@@ -151,7 +151,7 @@ public class QuestMultiplayerSelector : MonoBehaviour
         // Checks if current account is a guest account; guest accounts cannot play multiplayers.
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(okButtonAction: null, okBtnLabel: null, disableCloseButton: null);
+            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open();
             return;
         }
 
@@ -177,7 +177,7 @@ public class QuestMultiplayerSelector : MonoBehaviour
         // Checks if current account is a guest account; guest accounts cannot play multiplayers.
         if (CorePersistent.Instance.IsGuestAccount)
         {
-            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open(okButtonAction: null, okBtnLabel: null, disableCloseButton: null);
+            MonoBehaviourSingleton<RegisterGuestAccountPopup>.Instance.Open();
             return;
         }
 

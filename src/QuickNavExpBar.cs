@@ -116,11 +116,11 @@ public class QuickNavExpBar : MonoBehaviour
         {
             if (!CorePersistent.Instance.IsGuestAccount)
             {
-				BFSServerManager.GetServerTime(ServerTimeReceivedResponse);
+				JALVIBEXServerManager.GetServerTime(ServerTimeReceivedResponse);
             }
             else
             {
-                BFSLocalSaveManager.GetServerTime(ServerTimeReceivedResponse);
+                JALVIBEXLocalSaveManager.GetServerTime(ServerTimeReceivedResponse);
             }
         }
     }

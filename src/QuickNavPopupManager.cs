@@ -175,7 +175,7 @@ public class QuickNavPopupManager : MonoBehaviour
         {
             // The Komodo name is written out by hand. Every other species uses its enum name
             // passed through ToCamelCase.
-            if (PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex == (int)EPetSpecies.KomodoDragon)
+            if (PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex == (int)EPetSpecies.KOMODO)
             {
                 petPlate.text = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_PetName + " the Komodo Dragon";
             }

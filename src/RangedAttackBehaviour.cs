@@ -161,7 +161,7 @@ public class RangedAttackBehaviour : BaseBehaviour
                         //Calculate exactly how far away from a target the AI will attempt to attack from.
                         float shootingDistance = m_DistanceToShootNormal;
 						
-						if (BFSApplication.loadedLevelName == "scTutorial")
+						if (JALVIBEXApplication.loadedLevelName == "scTutorial")
 						{
 							shootingDistance = m_DistanceToShootTutorial;
 						}
@@ -270,7 +270,7 @@ public class RangedAttackBehaviour : BaseBehaviour
     {
 		m_AIManager.m_NavigationAgent.CancelActiveRequest(cancelVelocity);
 		
-		if(BFSApplication.loadedLevelName == "scTutorial")
+		if(JALVIBEXApplication.loadedLevelName == "scTutorial")
 		{
 			m_AIManager.m_SteeringAgent.m_arrivalDistance = m_ArrivalDistanceTutorial;
 		}

@@ -575,7 +575,7 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 				followInstance.m_AttackInstance = m_AttackInstances[ 0 ].Clone();
 				followInstance.m_AttackInstance.m_PureDamage = CalcEnemyDamage();
 				followInstance.m_AttackInstance.m_SkillType = this;
-				if ( m_Owner.m_Allegiance == (int)eFaction.CONQUEROR )
+				if ( m_Owner.m_Allegiance == Allegiance.Conqueror )
 				{
 					for ( int i = 0; i < followInstance.m_BileParticles.Length; ++i )
 					{
@@ -628,7 +628,7 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 		bool bCritical = PseudoRandomDistributionManager.instance.GetEventOutcome(eventTag);
 
 		//If Tutorial
-		if (BFSApplication.loadedLevelName == "scTutorial")
+		if (JALVIBEXApplication.loadedLevelName == "scTutorial")
 		{
 			//overwrite random critical effects 
 			bCritical = false;
@@ -713,7 +713,7 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 	public void RotateToTargetPosition()
 	{
 		// Conqueror towers and greencloaks never turn toward the shot here.
-		if ( m_Owner is TowerCombatant && m_Owner.m_Allegiance == (int)eFaction.CONQUEROR )
+		if ( m_Owner is TowerCombatant && m_Owner.m_Allegiance == Allegiance.Conqueror )
 		{
 			return;
 		}

@@ -83,7 +83,7 @@ public class RunnerSoundManager : MonoBehaviour {
 		return source;
 	}
 	
-	public void	Play(string name, SoundType type, Transform sourceParent = null) {
+	public void	Play(string name, SoundType type = SoundType.SFX, Transform sourceParent = null) {
 		AudioSource source;
 		AudioClip[] sounds;
 		switch(type) {

@@ -85,7 +85,7 @@ public class SceneTextureLoader : MonoBehaviour
                         }
                     }
 
-                    _tempTexture = jalvibexResources.Load( _finalPath ) as Texture;
+                    _tempTexture = bfsResources.Load( _finalPath ) as Texture;
                     if( _tempTexture != null )
                     {
                         _tempInfo.m_Material.SetTexture( _tempData.m_PropertyName, _tempTexture );

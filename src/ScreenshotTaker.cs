@@ -44,7 +44,7 @@ public class ScreenshotTaker : MonoBehaviour
         return null;
     }
 
-    public Texture2D TakeScreenshot( Texture2D input )
+    public Texture2D TakeScreenshot( Texture2D input = null )
     {
         SkinnedMeshRenderer _smr = null;
 

@@ -444,7 +444,7 @@ public class SettingsPanel : MonoBehaviour
         if (scrQualitySelector.CurrentQualityLevel != a_NewQualityLevel)
         {
             scrQualitySelector.CurrentQualityLevel = a_NewQualityLevel;
-            scrQualitySelector.ApplySettings(dont_set_player_prefs: false);
+            scrQualitySelector.ApplySettings(false);
         }
         
         HideQualitySettingsDropdown();

@@ -54,24 +54,24 @@ public class SingleFriendBox : MonoBehaviour
 
         switch(a_Profile.m_GameStatus)
         {
-            case BFSServerManager.GameStates.NOT_SET:
+            case JALVIBEXServerManager.GameStates.NOT_SET:
             m_LastActivity.text = "Last activity unknown";
             break;
-            case BFSServerManager.GameStates.GREENHAVEN:
+            case JALVIBEXServerManager.GameStates.GREENHAVEN:
             // m_CurrentRoom must not be null here, or Length throws; an empty room name falls back
             // to "Greenhaven".
             m_LastActivity.text = "Last seen in "+ (a_Profile.m_CurrentRoom.Length > 0 ? a_Profile.m_CurrentRoom: "Greenhaven");
             break;
-            case BFSServerManager.GameStates.MULTIPLAYER:
+            case JALVIBEXServerManager.GameStates.MULTIPLAYER:
             m_LastActivity.text = "Last seen in Multiplayer";
             break;
-            case BFSServerManager.GameStates.MY_ROOM:
+            case JALVIBEXServerManager.GameStates.MY_ROOM:
              m_LastActivity.text = "Last seen in their Room";
             break;
-            case BFSServerManager.GameStates.QUESTING:
+            case JALVIBEXServerManager.GameStates.QUESTING:
             m_LastActivity.text = "Last seen Questing";
             break;
-            case BFSServerManager.GameStates.RUNNER:
+            case JALVIBEXServerManager.GameStates.RUNNER:
             m_LastActivity.text = "Last seen in Training";
             break;
         }
@@ -99,10 +99,10 @@ public class SingleFriendBox : MonoBehaviour
 
 		//Work out how LONG AGO the game status last changed
 		// * you have to have been SEEN ELSEWHERE to show when they left the game to see you
-		if((a_Profile.m_GameStatus != BFSServerManager.GameStates.NOT_SET) && (a_Profile.m_LastActionAt != DateTime.MinValue))
+		if((a_Profile.m_GameStatus != JALVIBEXServerManager.GameStates.NOT_SET) && (a_Profile.m_LastActionAt != DateTime.MinValue))
 		{
 			// Measured against the last known server time rather than the device clock.
-			TimeSpan lDifference = BFSServerManager.m_LastServerTime - a_Profile.m_LastActionAt;
+			TimeSpan lDifference = JALVIBEXServerManager.m_LastServerTime - a_Profile.m_LastActionAt;
 
 			// Floors each unit, so 1 day 23 hours reads "1 day ago" and 59 minutes reads "59
 			// minutes ago".

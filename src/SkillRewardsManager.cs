@@ -100,7 +100,7 @@ public class SkillRewardsManager : MonoBehaviour
             int coinFlip = UnityEngine.Random.Range(0, 2);
             // Range(0, 2) yields 0 or 1, so each class gets one of its two animal skills with even
             // odds.
-            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.vanguard)
+            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.TRICKSTER)
             {
                 if (coinFlip == 0)
                 {
@@ -113,7 +113,7 @@ public class SkillRewardsManager : MonoBehaviour
                     skillToAdd = new KeyValuePair<string, int>("foxtail", 0);
                 }
             }
-            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.juggernaut)
+            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.BRAWLER)
             {
                 if (coinFlip == 0)
                 {
@@ -125,7 +125,7 @@ public class SkillRewardsManager : MonoBehaviour
                     skillToAdd = new KeyValuePair<string, int>("getoverhere", 0);
                 }
             }
-            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.guardian)
+            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.ICE_MYSTIC)
             {
                 if (coinFlip == 0)
                 {
@@ -138,7 +138,7 @@ public class SkillRewardsManager : MonoBehaviour
                     skillToAdd = new KeyValuePair<string, int>("iceberg", 0);
                 }
             }
-            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.shaman)
+            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.REAVER)
             {
                 if (coinFlip == 0)
                 {
@@ -151,7 +151,7 @@ public class SkillRewardsManager : MonoBehaviour
                     skillToAdd = new KeyValuePair<string, int>("emberseed", 0);
                 }
             }
-            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.marksman)
+            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.HUNTER)
             {
                 if (coinFlip == 0)
                 {
@@ -164,7 +164,7 @@ public class SkillRewardsManager : MonoBehaviour
                     skillToAdd = new KeyValuePair<string, int>("bananatoss", 0);
                 }
             }
-            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.mystic)
+            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.RAIN_DANCER)
             {
                 if (coinFlip == 0)
                 {
@@ -218,7 +218,7 @@ public class SkillRewardsManager : MonoBehaviour
                     {
                         if (skill.GetSkillType() == DatabaseSkill.SkillType.ANIMAL)
                         {
-                            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.juggernaut)
+                            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.BRAWLER)
                             {
                                 // Animal skills are filtered to the two belonging to the player's
                                 // class; other skill types pass through unfiltered.
@@ -227,35 +227,35 @@ public class SkillRewardsManager : MonoBehaviour
                                     continue;
                                 }
                             }
-                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.guardian)
+                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.ICE_MYSTIC)
                             {
                                 if (skill.GetSkillTag() != "cascade" && skill.GetSkillTag() != "iceberg")
                                 {
                                     continue;
                                 }
                             }
-                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.vanguard)
+                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.TRICKSTER)
                             {
                                 if (skill.GetSkillTag() != "foxspeed" && skill.GetSkillTag() != "foxtail")
                                 {
                                     continue;
                                 }
                             }
-                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.shaman)
+                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.REAVER)
                             {
                                 if (skill.GetSkillTag() != "emberseed" && skill.GetSkillTag() != "poisonchain")
                                 {
                                     continue;
                                 }
                             }
-                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.marksman)
+                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.HUNTER)
                             {
                                 if (skill.GetSkillTag() != "aimedshot" && skill.GetSkillTag() != "bananatoss")
                                 {
                                     continue;
                                 }
                             }
-                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.mystic)
+                            else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.RAIN_DANCER)
                             {
                                 if (skill.GetSkillTag() != "thunderstorm" && skill.GetSkillTag() != "lifeleech")
                                 {
@@ -392,42 +392,42 @@ public class SkillRewardsManager : MonoBehaviour
             {
                 if (skill.GetSkillType() == DatabaseSkill.SkillType.ANIMAL)
                 {
-                    if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.juggernaut)
+                    if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.BRAWLER)
                     {
                         if (skill.GetSkillTag() != "getoverhere" && skill.GetSkillTag() != "tigerclaw")
                         {
                             continue;
                         }
                     }
-                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.guardian)
+                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.ICE_MYSTIC)
                     {
                         if (skill.GetSkillTag() != "cascade" && skill.GetSkillTag() != "iceberg")
                         {
                             continue;
                         }
                     }
-                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.vanguard)
+                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.TRICKSTER)
                     {
                         if (skill.GetSkillTag() != "foxspeed" && skill.GetSkillTag() != "foxtail")
                         {
                             continue;
                         }
                     }
-                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.shaman)
+                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.REAVER)
                     {
                         if (skill.GetSkillTag() != "emberseed" && skill.GetSkillTag() != "poisonchain")
                         {
                             continue;
                         }
                     }
-                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.marksman)
+                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.HUNTER)
                     {
                         if (skill.GetSkillTag() != "aimedshot" && skill.GetSkillTag() != "bananatoss")
                         {
                             continue;
                         }
                     }
-                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)ePlayerClass.mystic)
+                    else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_PlayerClass == (int)EPlayerClass.RAIN_DANCER)
                     {
                         if (skill.GetSkillTag() != "thunderstorm" && skill.GetSkillTag() != "lifeleech")
                         {

@@ -265,6 +265,16 @@ public class Skill_2 : MonoBehaviour
 		}
 	}
 
+	protected static float GetFloatValueFromDict( Dictionary<string, object> a_Dict, string a_Key, float a_DefaultValue, bool a_DoDebug = true )
+	{
+		return DatabaseBaseObject.GetFloatValueFromDict( a_Dict, a_Key, a_DefaultValue, a_DoDebug );
+	}
+
+	protected static T GetValueFromDict<T>( Dictionary<string, object> a_Dict, string a_Key, T a_DefaultValue, bool a_DoDebug = true )
+	{
+		return DatabaseBaseObject.GetValueFromDict<T>( a_Dict, a_Key, a_DefaultValue, a_DoDebug );
+	}
+
 	public virtual void ReceiveOverrideDictionary( Dictionary<string, object> a_Overrides )
 	{
 		#region // Value Overrides

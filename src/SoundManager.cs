@@ -291,7 +291,7 @@ public class SoundManager : MonoBehaviour
 			foreach(GameObject go in audioSources)
 			{
 				ManagedAudioSource source = go.GetComponent<ManagedAudioSource>();
-				if(source.m_Category == AudioManager.AudioSourceCategory.SOUND_EFFECT)
+				if(source.m_Category == DatabaseSoundAsset.SoundCategory.SFX)
 				{
 					soundGO = go;
 					break;
@@ -346,7 +346,7 @@ public class SoundManager : MonoBehaviour
 			foreach(GameObject go in audioSources)
 			{
 				ManagedAudioSource source = go.GetComponent<ManagedAudioSource>();
-				if(source.m_Category == AudioManager.AudioSourceCategory.SOUND_EFFECT)
+				if(source.m_Category == DatabaseSoundAsset.SoundCategory.SFX)
 				{
 					soundGO = go;
 					break;

@@ -10,5 +10,6 @@ public enum SpawnArchetype {
 	/// <summary>
 	/// COUNT is 8, and ANY at 0 is included in that number.
 	/// </summary>
-	COUNT
+	COUNT,
+	SA_MAX = COUNT
 }

@@ -237,9 +237,9 @@ public class SpiritAnimalsDatabaseData {
 			if (item is DatabaseEquipment)
 			{
 				DatabaseEquipment tmpEq = item as DatabaseEquipment;
-				// Items in the general EQUIPMENT slot are excluded, even when their rarity and
+				// Items in the TALISMAN slot are excluded, even when their rarity and
 				// level match.
-				if ((int)item.GetItemRarity() == (int)a_ItemRarity && tmpEq.GetEQLevel() == a_Level && tmpEq.GetEQSlot() != (int)adv_ItemStructs.EquipmentSlot.EQUIPMENT)
+				if ((int)item.GetItemRarity() == (int)a_ItemRarity && tmpEq.GetEQLevel() == a_Level && tmpEq.GetEQSlot() != (int)EquipmentSlot.TALISMAN)
 					result.Add(item);
 			}
 		}
@@ -1056,7 +1056,7 @@ public class SpiritAnimalsDatabaseData {
 	}
 	
 	// returns a list of all DatabaseItems that can be found in World Loot
-	public DroppableLoot[] GetPossibleDrops(int a_Level, int a_MinRange, int a_MaxRange, int a_MaxValue)
+	public DroppableLoot[] GetPossibleDrops(int a_Level, int a_MinRange, int a_MaxRange, int a_MaxValue = -1)
 	{
 		List<DroppableLoot> result = new List<DroppableLoot>();
 		foreach (DatabaseItem item in m_ItemsDatabase)
@@ -1070,7 +1070,7 @@ public class SpiritAnimalsDatabaseData {
 					// of -2..3 accepts levels 8 to 13.
 					if (((DatabaseEquipment)item).GetEQLevel() >= a_Level + a_MinRange && ((DatabaseEquipment)item).GetEQLevel() <= a_Level + a_MaxRange)
 					{
-						if (!(item is DatabaseArmour) || ((DatabaseArmour)item).GetEQSlot() != (int)adv_ItemStructs.EquipmentSlot.EQUIPMENT)
+						if (!(item is DatabaseArmour) || ((DatabaseArmour)item).GetEQSlot() != (int)EquipmentSlot.TALISMAN)
 						{
 							((DatabaseEquipment)item).FixRangedWeaponSlot();
 							result.Add(item.GetLootInfo());
@@ -1098,7 +1098,7 @@ public class SpiritAnimalsDatabaseData {
 					if ( itemEquipment.GetEQLevel() >= a_Level + a_MinRange && itemEquipment.GetEQLevel() <= a_Level + a_MaxRange)
 					{
 						DatabaseArmour itemArmour = item as DatabaseArmour;
-						if ( itemArmour == null || itemArmour.GetEQSlot() != (int)adv_ItemStructs.EquipmentSlot.EQUIPMENT)
+						if ( itemArmour == null || itemArmour.GetEQSlot() != (int)EquipmentSlot.TALISMAN)
 						{
 							itemEquipment.FixRangedWeaponSlot();
 							result.Add(item.GetLootInfo());

@@ -272,7 +272,7 @@ public class TigerClawSkill_g : Skill_2
 			}
 		}
 
-		m_Owner.m_AnimManager.PlaySkillAnimation("Heal");
+		m_Owner.m_AnimManager.PlaySkillAnimation("Heal", 0);
 		yield break;
 	} 
 	#endregion

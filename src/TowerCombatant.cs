@@ -121,7 +121,7 @@ public class TowerCombatant : Combatant
                 PlayerCombatant attacker = null;
 
                 int attackerAllegiance = atk.m_Owner.m_Allegiance;
-                iconTexture = attackerAllegiance == (int)Constants.CombatantAllegiance.GreenCloak ? 
+                iconTexture = attackerAllegiance == Allegiance.Greencloak ? 
                     PvpMessageSystem.Instance.m_GreencloakIcon : 
                     PvpMessageSystem.Instance.m_ConquerorsIcon;
 

@@ -276,7 +276,7 @@ public class TrackGenerator : MonoBehaviour {
                     GameObject obstacle;
                     Obstacle prefabObstacle = obstaclePrefabs[Random.Range(0, obstaclePrefabs.Length)];
 
-                    if (prefabObstacle.Type == ObstacleItems.SideObstacle)
+                    if (prefabObstacle.Type == ObstacleType.Standalone)
                     {
                         int line = ts.GetPositionForObstacle();
                         // A side obstacle is only placed when no obstacle still ahead of the
@@ -318,7 +318,7 @@ public class TrackGenerator : MonoBehaviour {
                             prefabObstacle = obstaclePrefabs[Random.Range(0, obstaclePrefabs.Length)];
 
                             int secondLine = ts.GetPositionForObstacle();
-                            if (!prefabObstacle.isCentered && firstLine != secondLine && prefabObstacle.Type != ObstacleItems.SideObstacle)
+                            if (!prefabObstacle.isCentered && firstLine != secondLine && prefabObstacle.Type != ObstacleType.Standalone)
                             {
                                     obstacle = (GameObject)Instantiate(prefabObstacle.gameObject, new Vector3(prefabObstacle.isCentered ? 0 : secondLine * distBetweenRoads, 0, spawnZPosition), Quaternion.identity); 
                                 
@@ -390,7 +390,7 @@ public class TrackGenerator : MonoBehaviour {
                         {
                             Obstacle obs = hit.collider.transform.parent.GetComponent<Obstacle>();
 
-                            if (obs != null && obs.Type != ObstacleItems.SideObstacle)
+                            if (obs != null && obs.Type != ObstacleType.Standalone)
                             {
                                 GameObject coin = (GameObject)Instantiate(coinPrefab, new Vector3(line * distBetweenRoads, 1.5f, rayZ), Quaternion.identity);
                                 rayZ += 4;
@@ -403,7 +403,7 @@ public class TrackGenerator : MonoBehaviour {
                         {
                             Obstacle forwardObs = hit.collider.transform.parent.GetComponent<Obstacle>();
 
-                            if (forwardObs != null && forwardObs.Type != ObstacleItems.SideObstacle)
+                            if (forwardObs != null && forwardObs.Type != ObstacleType.Standalone)
                             {
                                 GameObject coin = (GameObject)Instantiate(coinPrefab, new Vector3(line * distBetweenRoads, 1.5f, rayZ), Quaternion.identity);
                                 rayZ += 4;

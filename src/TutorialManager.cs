@@ -573,7 +573,7 @@ public class TutorialManager : MonoBehaviour
 		if (aiController != null)
 		{
 			aiController.SetUnitTag(a_SubSpec.m_SubSpeciesName);
-			aiController.GetCombatant().m_Allegiance = FactionList.BILE;
+			aiController.GetCombatant().m_Allegiance = Allegiance.ENEMY;
 		}
 
 		EnemyDatabaseManager enemyDBMgr = a_BileEnemy.GetComponent<EnemyDatabaseManager>();
@@ -1605,7 +1605,7 @@ public class TutorialManager : MonoBehaviour
 			petPowerSounds = ConstantsHolder.instance.GetByTag("POLECAT_SUMMONED").m_String.Split(',');
 		}
 
-		else if (petGenus == EPetGenus.BEAR)
+		else if (petGenus == EPetGenus.URSINE)
 		{
 			petPowerSounds = ConstantsHolder.instance.GetByTag("BEAR_SUMMONED").m_String.Split(',');
 		}

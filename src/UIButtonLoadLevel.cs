@@ -15,15 +15,15 @@ public class UIButtonLoadLevel : MonoBehaviour
         if (m_ShopButton)
         {
             m_ShopButtonPressed = true;
-            BFSApplication.LoadLevelThroughBlank(m_LevelToLoad);
+            JALVIBEXApplication.LoadLevelThroughBlank(m_LevelToLoad);
         }
         else if (m_LoadThroughBlankScene)
         {
-            BFSApplication.LoadLevelThroughBlank(m_LevelToLoad);
+            JALVIBEXApplication.LoadLevelThroughBlank(m_LevelToLoad);
         }
         else
         {
-            BFSApplication.LoadLevel(m_LevelToLoad);
+            JALVIBEXApplication.LoadLevel(m_LevelToLoad);
         }
     }
 }

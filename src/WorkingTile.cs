@@ -175,13 +175,13 @@ public class WorkingTile {
 		FindNeighbours();
 		
 		if( m_Start ) {
-			if( m_Neighbours == (int)DungeonDirBits.DIR_NORTH ) {
+			if( m_Neighbours == (int)DirBits.UP ) {
 				m_Rotation = DungeonRotation.INV;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_EAST ) {
+			} else if( m_Neighbours == (int)DirBits.DOWN ) {
 				m_Rotation = DungeonRotation.NONE;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_WEST ) {
+			} else if( m_Neighbours == (int)DirBits.LEFT ) {
 				m_Rotation = DungeonRotation.CW;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_SOUTH ) {
+			} else if( m_Neighbours == (int)DirBits.RIGHT ) {
 				m_Rotation = DungeonRotation.CCW;
 			}
 			
@@ -190,13 +190,13 @@ public class WorkingTile {
 		}
 		
 		if( m_Finish ) {
-			if( m_Neighbours == (int)DungeonDirBits.DIR_NORTH ) {
+			if( m_Neighbours == (int)DirBits.UP ) {
 				m_Rotation = DungeonRotation.INV;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_EAST ) {
+			} else if( m_Neighbours == (int)DirBits.DOWN ) {
 				m_Rotation = DungeonRotation.NONE;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_WEST ) {
+			} else if( m_Neighbours == (int)DirBits.LEFT ) {
 				m_Rotation = DungeonRotation.CW;
-			} else if( m_Neighbours == (int)DungeonDirBits.DIR_SOUTH ) {
+			} else if( m_Neighbours == (int)DirBits.RIGHT ) {
 				m_Rotation = DungeonRotation.CCW;
 			}
 			
@@ -204,55 +204,55 @@ public class WorkingTile {
 			return ( true );
 		}
 		
-		if( m_Neighbours == (int)DungeonDirBits.DIR_NORTH ) {
+		if( m_Neighbours == (int)DirBits.UP ) {
 			m_Rotation = DungeonRotation.INV;
 			m_TileType = DungeonStructure.DEAD_END;
 			return ( true );
 		}
 		
-		if( m_Neighbours == (int)DungeonDirBits.DIR_EAST ) {
+		if( m_Neighbours == (int)DirBits.DOWN ) {
 			m_Rotation = DungeonRotation.NONE;
 			m_TileType = DungeonStructure.DEAD_END;
 			return ( true );
 		}
 		
-		if( m_Neighbours == (int)DungeonDirBits.DIR_WEST ) {
+		if( m_Neighbours == (int)DirBits.LEFT ) {
 			m_Rotation = DungeonRotation.CW;
 			m_TileType = DungeonStructure.DEAD_END;
 			return ( true );
 		}
 		
-		if( m_Neighbours == (int)DungeonDirBits.DIR_SOUTH ) {
+		if( m_Neighbours == (int)DirBits.RIGHT ) {
 			m_Rotation = DungeonRotation.CCW;
 			m_TileType = DungeonStructure.DEAD_END;
 			return ( true );
 		}
 		
-		if( m_Neighbours == ( (int)DungeonDirBits.DIR_NORTH | (int)DungeonDirBits.DIR_EAST | (int)DungeonDirBits.DIR_WEST | (int)DungeonDirBits.DIR_SOUTH ) ) {
+		if( m_Neighbours == ( (int)DirBits.UP | (int)DirBits.DOWN | (int)DirBits.LEFT | (int)DirBits.RIGHT ) ) {
 			m_TileType = DungeonStructure.FOUR_WAY;
 			m_Rotation = (DungeonRotation)( PRNG.Range( 0, 4 ) );
 			return ( true );
 		}
 		
-		if( m_Neighbours == ( (int)DungeonDirBits.DIR_EAST | (int)DungeonDirBits.DIR_WEST | (int)DungeonDirBits.DIR_SOUTH ) ) {
+		if( m_Neighbours == ( (int)DirBits.DOWN | (int)DirBits.LEFT | (int)DirBits.RIGHT ) ) {
 			m_Rotation = DungeonRotation.NONE;
 			m_TileType = DungeonStructure.THREE_WAY;
 			return ( true );
 		}
 		
-		if( m_Neighbours == ( (int)DungeonDirBits.DIR_NORTH | (int)DungeonDirBits.DIR_WEST | (int)DungeonDirBits.DIR_SOUTH ) ) {
+		if( m_Neighbours == ( (int)DirBits.UP | (int)DirBits.LEFT | (int)DirBits.RIGHT ) ) {
 			m_Rotation = DungeonRotation.INV;
 			m_TileType = DungeonStructure.THREE_WAY;
 			return ( true );
 		}
 		
-		if( m_Neighbours == ( (int)DungeonDirBits.DIR_NORTH | (int)DungeonDirBits.DIR_EAST | (int)DungeonDirBits.DIR_SOUTH ) ) {
+		if( m_Neighbours == ( (int)DirBits.UP | (int)DirBits.DOWN | (int)DirBits.RIGHT ) ) {
 			m_Rotation = DungeonRotation.CCW;
 			m_TileType = DungeonStructure.THREE_WAY;
 			return ( true );
 		}
 		
-		if( m_Neighbours == ( (int)DungeonDirBits.DIR_NORTH | (int)DungeonDirBits.DIR_EAST | (int)DungeonDirBits.DIR_WEST ) ) {
+		if( m_Neighbours == ( (int)DirBits.UP | (int)DirBits.DOWN | (int)DirBits.LEFT ) ) {
 			m_Rotation = DungeonRotation.CW;
 			m_TileType = DungeonStructure.THREE_WAY;
 			return ( true );
@@ -260,13 +260,13 @@ public class WorkingTile {
 		
 		// Any two exits not caught above end up here. These bit pairs count as straights; every
 		// other pair falls through to the corner cases below.
-		if( ( m_Neighbours & (int)DungeonDirBits.DIR_NORTH ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_EAST ) != 0 ) {
+		if( ( m_Neighbours & (int)DirBits.UP ) != 0 && ( m_Neighbours & (int)DirBits.DOWN ) != 0 ) {
 			m_Rotation = (DungeonRotation)( ( PRNG.Range( 0, 2 ) == 0 ) ? 0 : 2 );
 			m_TileType = DungeonStructure.STRAIGHT;
 			return ( true );
 		}
 		
-		if( ( m_Neighbours & (int)DungeonDirBits.DIR_WEST ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_SOUTH ) != 0 ) {
+		if( ( m_Neighbours & (int)DirBits.LEFT ) != 0 && ( m_Neighbours & (int)DirBits.RIGHT ) != 0 ) {
 			m_Rotation = (DungeonRotation)( ( PRNG.Range( 0, 2 ) == 0 ) ? 3 : 1 );
 			m_TileType = DungeonStructure.STRAIGHT;
 			return ( true );
@@ -274,22 +274,22 @@ public class WorkingTile {
 		
 		//We don't have a straight so we HAVE to construct a corner!
 		
-		if( ( m_Neighbours & (int)DungeonDirBits.DIR_NORTH ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_WEST ) != 0 ) {
+		if( ( m_Neighbours & (int)DirBits.UP ) != 0 && ( m_Neighbours & (int)DirBits.LEFT ) != 0 ) {
 			m_TileType = DungeonStructure.CORNER;
 			m_Rotation = DungeonRotation.CW;
 		}
 		
-		else if( ( m_Neighbours & (int)DungeonDirBits.DIR_NORTH ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_SOUTH ) != 0 ) {
+		else if( ( m_Neighbours & (int)DirBits.UP ) != 0 && ( m_Neighbours & (int)DirBits.RIGHT ) != 0 ) {
 			m_TileType = DungeonStructure.CORNER;
 			m_Rotation = DungeonRotation.INV;
 		}
 		
-		else if( ( m_Neighbours & (int)DungeonDirBits.DIR_EAST ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_WEST ) != 0 ) {
+		else if( ( m_Neighbours & (int)DirBits.DOWN ) != 0 && ( m_Neighbours & (int)DirBits.LEFT ) != 0 ) {
 			m_TileType = DungeonStructure.CORNER;
 			m_Rotation = DungeonRotation.NONE;
 		}
 		
-		else if( ( m_Neighbours & (int)DungeonDirBits.DIR_EAST ) != 0 && ( m_Neighbours & (int)DungeonDirBits.DIR_SOUTH ) != 0 ) {
+		else if( ( m_Neighbours & (int)DirBits.DOWN ) != 0 && ( m_Neighbours & (int)DirBits.RIGHT ) != 0 ) {
 			m_TileType = DungeonStructure.CORNER;
 			m_Rotation = DungeonRotation.CCW;
 		}

@@ -51,7 +51,7 @@ public class adv_DialogueAudioDatabase : MonoBehaviour
 				
 				if(temp == null)
 				{
-					temp = (bfsResources.Load(m_AudioDirectory + BFSApplication.loadedLevelName + "/" + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof (AudioClip)) as AudioClip);
+					temp = (bfsResources.Load(m_AudioDirectory + JALVIBEXApplication.loadedLevelName + "/" + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof (AudioClip)) as AudioClip);
 				}
 				
 				return temp;

@@ -593,13 +593,13 @@ public class adv_DialogueManager : adv_DialogueInterfaceType
 
         string targetPath = "VoiceOvers/" + a_Character.m_CharacterID + "/" + a_AudioToPlay;
 
-        AudioClip clip = (jalvibexResources.Load(targetPath, typeof(AudioClip)) as AudioClip);
+        AudioClip clip = (bfsResources.Load(targetPath, typeof(AudioClip)) as AudioClip);
         // The character folder is tried first. If no clip is found, it falls back to a folder
         // under the loaded level's name.
         if (clip == null) // Rebase the audio path to include the level name
         {
             targetPath = "VoiceOvers/" + JALVIBEXApplication.loadedLevelName + "/" + a_Character.m_CharacterID + "/" + a_AudioToPlay;
-            clip = (jalvibexResources.Load(targetPath, typeof(AudioClip)) as AudioClip);
+            clip = (bfsResources.Load(targetPath, typeof(AudioClip)) as AudioClip);
         }
         if (clip != null)
         {

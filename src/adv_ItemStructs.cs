@@ -32,6 +32,22 @@ public class adv_ItemStructs
 		SPECIAL = 5, // Non-equipment misc. items
 		CAPTAIN_EQUIPMENT = 6, 
 		REAL_COUNT = 7,
+		DEVELOPMENT = 8, // Development-only items, after the counts
+	}
+
+	/// <summary>
+	/// The stat an enchantment raises; DatabaseArmour names common armour after it.
+	/// </summary>
+	public enum StatType
+	{
+		STR,
+		DEX,
+		INT,
+		AGI,
+		WIS,
+		VIT,
+		SPD,
+		LUCK
 	}
 	
 	/// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Static logger: a message reaches the Unity console only if its level is at most 10 and its group
-/// is listed in bfsBuildInfo.DEBUG_GROUPS.
+/// is listed in jalvibexBuildInfo.DEBUG_GROUPS.
 /// </summary>
 public static class bfsDebug {
 	
@@ -29,8 +29,8 @@ public static class bfsDebug {
     /// the list.
     /// </summary>
     private static bool HasDebugGroup( string debugGroup ) {
-        for ( int i = 0; i < bfsBuildInfo.DEBUG_GROUPS.Length; i++ ) {
-            if ( debugGroup == bfsBuildInfo.DEBUG_GROUPS[ i ] ) {
+        for ( int i = 0; i < jalvibexBuildInfo.DEBUG_GROUPS.Length; i++ ) {
+            if ( debugGroup == jalvibexBuildInfo.DEBUG_GROUPS[ i ] ) {
                 return true;
             }
         }

@@ -8,12 +8,12 @@ public class bfsResources {
 
 	public class AssetBundleWrapper {
 		public AssetBundle m_AssetBundle;
-		public bfsAssetBundle m_BFSAssetBundleDetails;
+		public jalvibexAssetBundle m_BFSAssetBundleDetails;
 	}
 
 	private static List<AssetBundleWrapper> m_ResourceAssetBundles = new List<AssetBundleWrapper>();
 	
-	public static void AddResourceAssetBundle( AssetBundle assetBundle, bfsAssetBundle assetBundleDetails ) {
+	public static void AddResourceAssetBundle( AssetBundle assetBundle, jalvibexAssetBundle assetBundleDetails ) {
 		
 		AssetBundleWrapper wrapper = new AssetBundleWrapper();
 		wrapper.m_AssetBundle = assetBundle;

@@ -47,7 +47,7 @@ public class jalvibexAssetBundle
 	/// </summary>
 	public jalvibexAssetBundle(int a_BundleID, string a_BundleName, string a_BundlePath, 
 		bool a_BundleIsInAndroidMain, bool a_BundleIsInAndroidPatch, 
-		bool a_BundleIsResources, bool a_BundleIsIncludedInPackage, string[] requiredForScenes)
+		bool a_BundleIsResources, bool a_BundleIsIncludedInPackage, string[] requiredForScenes = null)
 	{
 		m_BundleID = a_BundleID;
 		m_BundleName = a_BundleName;
@@ -55,7 +55,7 @@ public class jalvibexAssetBundle
 		m_BundleIsInAndroidMain = a_BundleIsInAndroidMain;
 		m_BundleIsInAndroidPatch = a_BundleIsInAndroidPatch;
 		m_BundleIsResources = a_BundleIsResources;
-		this.m_RequiredForScenes = requiredForScenes;
+		this.m_RequiredForScenes = requiredForScenes ?? this.m_RequiredForScenes;
 	}
 
 	public bool IsDownloaded 

@@ -247,7 +247,7 @@ public class jalvibexAssetBundleManager : MonoBehaviour
                 // Resource bundles are registered even when the bundle came back null.
                 if (_Bundle.m_BundleIsResources)
                 {
-                    jalvibexResources.AddResourceAssetBundle(_AssetBundle, _Bundle);
+                    bfsResources.AddResourceAssetBundle(_AssetBundle, _Bundle);
                 }
 
                 if (_AssetBundle != null)
@@ -918,7 +918,7 @@ public class jalvibexAssetBundleManager : MonoBehaviour
 
         if (assetBundleDetails.m_BundleIsResources)
         {
-            jalvibexResources.AddResourceAssetBundle(assetBundle, assetBundleDetails);
+            bfsResources.AddResourceAssetBundle(assetBundle, assetBundleDetails);
         }
 
         CheckForAssetBundleCallbackCompletion();

@@ -33,12 +33,6 @@ public enum ArmourType {
 	COUNT
 };
 
-public enum Armour_Length {
-    SHORT,
-    MID,
-    LONG
-};
-
 public enum ButtonState
 {
 	NORMAL,
@@ -181,6 +175,7 @@ public enum DungeonRotation {
 	CW,
 	INV,
 	CCW,
+	ERROR = -1, // not set yet, outside 0 to 3
 }
 
 public enum DungeonState {
@@ -208,7 +203,8 @@ public enum DungeonStructure {
 	FOUR_WAY,
 	START,
 	FINISH,
-	COUNT
+	COUNT,
+	ERROR = -1 // not set yet, outside 0 to COUNT
 }
 
 public enum DyeColours {
@@ -226,7 +222,9 @@ public enum DyeColours {
 	/// <summary>
 	/// COUNT is 11, including LUMINANCE.
 	/// </summary>
-	COUNT
+	COUNT,
+	_COUNT = COUNT,
+	REPRODUCTION = COUNT + 1 // no dye of its own: outside 0..COUNT
 };
 
 public enum EmoteType {
@@ -261,7 +259,10 @@ public enum EquipmentSlot
 	NULL,
     RANGED_WEAPON,
     TALISMAN,
-	COUNT
+	COUNT,
+	MELEE_WEAPON = WEAPON,
+	Hand_Right = WEAPON,
+	Chest = CHEST
 }
 
 public enum FormattedSlotString
@@ -386,6 +387,7 @@ public enum NPCTargetingPriority
     DistanceFurthest,
     HealthLowest,
     HealthHighest,
+    Default, // no new target after each swing
 }
 
 public enum ObjectiveDrivenEventType {
@@ -449,6 +451,7 @@ public enum PetTargetingPriority
     AttackingOwner,
     LowestHealth,
     HighestHealth,
+    Default, // no new target after each swing
 }
 
 public enum PhotonLogLevel

@@ -1,0 +1,75 @@
+// The player's commands, one a line: click NAME, type NAME TEXT, key KEYCODE, wait N, scene NAME, dump, quit.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+	/// <summary>Does one command; false ends the run.</summary>
+	public static bool Do(string line, TextWriter output)
+	{
+		string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string arg = parts.Length > 1 ? parts[1] : null;
+		switch (parts[0])
+		{
+			case "click":
+				UICamera.SimulateClick(Named(arg));
+				break;
+			case "type":
+				UICamera.SimulateSubmit(Named(arg), parts.Length > 2 ? parts[2] : "");
+				break;
+			case "key":
+				Input.SimulateKeyPress((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+				break;
+			case "wait":
+				Program.Frames(int.Parse(arg));
+				return true;
+			case "scene":
+				Application.LoadLevel(arg);
+				break;
+			case "dump":
+				output.Write(Dump());
+				return true;
+			case "quit":
+				return false;
+			default:
+				output.WriteLine("unknown command: " + line);
+				return true;
+		}
+		Program.Frames(1);
+		return true;
+	}
+
+	/// <summary>The active object of that name (or path), as the player sees it on screen.</summary>
+	public static GameObject Named(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+			throw new ArgumentException("no active object named " + name);
+		return go;
+	}
+
+	/// <summary>The screen: each active object, indented under its parent, with its label's text.</summary>
+	public static string Dump()
+	{
+		var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+		foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+			Write(go.transform, 0, text);
+		return text.ToString();
+	}
+
+	static void Write(Transform t, int depth, StringBuilder text)
+	{
+		if (!t.gameObject.activeInHierarchy)
+			return;
+		text.Append(' ', depth * 2).Append(t.name);
+		UILabel label = t.GetComponent<UILabel>();
+		if (label != null && label.enabled)
+			text.Append(" \"").Append(label.text).Append('"');
+		text.Append('\n');
+		for (int i = 0; i < t.childCount; i++)
+			Write(t.GetChild(i), depth + 1, text);
+	}
+}
