@@ -288,7 +288,6 @@ public static partial class SceneTable
 			O("Runner/Animal", "Rigidbody", "CapsuleCollider", "AnimalController").T("Player").L("Player"),
 			O("TrackGenerator", "TrackGenerator"),
 			O("RunnerSoundManager", "AudioSource", "RunnerSoundManager"),
-			O("UI Root/saUIManager", "saUIManager"),
 			O("UI Root/GoalClock", "GoalClock")) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies.
