@@ -28,6 +28,7 @@ public static class Program
 	public static void Start(string scene)
 	{
 		EngineLoop.SceneBuilder = SceneTable.Build;
+		EngineLoop.PrefabBuilder = SceneTable.BuildPrefab;
 		SceneManagerStart(scene);
 	}
 

@@ -81,6 +81,34 @@ public static partial class SceneTable
 		};
 	}
 
+	// The quest master's board (shown when the quest master is chosen): a sign per offered quest
+	// (title, description, cost), and the popup whose button begins the chosen quest.
+	static SceneObject[] QuestBoard(string root)
+	{
+		string board = root + "/QuestMasterGUI", popup = root + "/QuestPopup";
+		var objects = new List<SceneObject>
+		{
+			O(root).Off(),
+			O(board, "UIGrid", "QuestMasterGUI").S("QuestMasterGUI.m_PopupDisplay=@" + popup, "QuestMasterGUI.m_QuestBoxesEnabled="
+				+ string.Join(",", Enumerable.Range(0, 4).Select(i => "@" + board + "/QuestSign" + i))),
+			O(popup, "PopupDisplay").Off().S("PopupDisplay.m_Title=@" + popup + "/Title", "PopupDisplay.m_Description=@" + popup + "/Description",
+				"PopupDisplay.m_ButtonText=@" + popup + "/BeginQuestButton/Text", "PopupDisplay.m_Type=@" + popup + "/Difficulty",
+				"PopupDisplay.m_Cost=@" + popup + "/Cost", "PopupDisplay.m_CoinIcon=@" + popup + "/CoinIcon"),
+			O(popup + "/Title", "UILabel"), O(popup + "/Description", "UILabel"), O(popup + "/Difficulty", "UILabel"),
+			O(popup + "/Cost", "UILabel"), O(popup + "/CoinIcon", "UISprite"),
+			Button(popup + "/BeginQuestButton", popup, "OnAcceptButtonClick"), O(popup + "/BeginQuestButton/Text", "UILabel"),
+			Button(popup + "/CancelQuestButton", popup, "OnCancelButtonClick"),
+		};
+		for (int i = 0; i < 4; i++)
+		{
+			string sign = board + "/QuestSign" + i;
+			objects.Add(O(sign, "BoxCollider", "UIDragPanelContents", "QuestGUI").S("QuestGUI.m_QuestTitle=@" + sign + "/Title",
+				"QuestGUI.m_QuestDescription=@" + sign + "/Description", "QuestGUI.m_QuestReward=@" + sign + "/Cost"));
+			objects.AddRange(new[] { O(sign + "/Title", "UILabel"), O(sign + "/Description", "UILabel"), O(sign + "/Cost", "UILabel") });
+		}
+		return objects.ToArray();
+	}
+
 	static SceneObject[] Scene(params object[] parts)
 	{
 		return parts.SelectMany(p => p as SceneObject[] ?? new[] { (SceneObject)p }).ToArray();
@@ -95,7 +123,8 @@ public static partial class SceneTable
 			O("PersistentAll", "CorePersistent").S("CorePersistent.m_WebBuildApiUrl=$CurrentApiUrl"),
 			UI("PersistentAll/UI Root"),
 			LoadingScreen("PersistentAll/UI Root/LoadingScreen"),
-			O("PersistentAll/MultiplayerPhotonManager", "MultiplayerPhotonManager"),
+			// Its RPCs (spawning players, waves) go through a scene PhotonView on its own object.
+			O("PersistentAll/MultiplayerPhotonManager", "PhotonView", "MultiplayerPhotonManager").S("PhotonView.viewID=1"),
 			O("PersistentAll/PhotonChatManager", "PhotonChatManager"),
 			O("PersistentAll/MultiplayerInvitesManager", "MultiplayerInvitesManager"),
 			O("PersistentAll/ConstantsHolder", "ConstantsHolder"),
@@ -103,6 +132,7 @@ public static partial class SceneTable
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
 			O("PersistentAll/GameObjectPoolManager", "GameObjectPoolManager").S("GameObjectPoolManager.m_Prefab=@prefab.GameObjectPool"),
+			O("PersistentAll/InventoryManager", "adv_InventoryManager"),
 			O("prefab.GameObjectPool", "GameObjectPool"),
 			O("CurrentUser", "CurrentUser"),
 			O("DatabaseUpdater", "DatabaseUpdater"),
@@ -115,6 +145,7 @@ public static partial class SceneTable
 
 		// Every LoadLevelThroughBlank passes here: BlankSceneScript loads the target.
 		{ "scBlank", Scene(
+			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("Camera", "Camera"),
 			O("BlankSceneScript", "BlankSceneScript")) },
 
@@ -129,6 +160,7 @@ public static partial class SceneTable
 
 		// Log-in, registration, guest play, then "play" goes to character selection.
 		{ "scMainMenu", Scene(
+			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			UI("UI Root"),
 			O("UI Root/MainMenu", "MainMenuManager").S("MainMenuManager.m_InitialScreen=@UI Root/MainMenu/InitialScreen",
 				"MainMenuManager.m_LogOutButton=@UI Root/MainMenu/InitialScreen/LogOutButton",
@@ -145,7 +177,38 @@ public static partial class SceneTable
 			Button("UI Root/MainMenu/LogInScreen/RegisterButton", "UI Root/MainMenu/LogInScreen", "RegisterPressed"),
 			Button("UI Root/MainMenu/LogInScreen/ForgotButton", "UI Root/MainMenu/LogInScreen", "ForgotPressed"),
 			Button("UI Root/MainMenu/LogInScreen/CloseButton", "UI Root/MainMenu/LogInScreen", "ClosePressed"),
-			O("UI Root/MainMenu/RegistrationScreen", "MMRegistrationScreen").Off(),
+			O("UI Root/MainMenu/RegistrationScreen", "MMRegistrationScreen").Off()
+				.S("MMRegistrationScreen.m_FirstScreen=@UI Root/MainMenu/RegistrationScreen/FirstScreen",
+					"MMRegistrationScreen.m_SecondScreen=@UI Root/MainMenu/RegistrationScreen/SecondScreen",
+					"MMRegistrationScreen.m_NewScollerParent=@UI Root/MainMenu/RegistrationScreen/NameWheels",
+					"MMRegistrationScreen.m_CategoryDraggable=@UI Root/MainMenu/RegistrationScreen/NameWheels/CategoryPanel",
+					"MMRegistrationScreen.m_CategoryGrid=@UI Root/MainMenu/RegistrationScreen/NameWheels/CategoryPanel/Grid",
+					"MMRegistrationScreen.m_CategoryCentre=@UI Root/MainMenu/RegistrationScreen/NameWheels/CategoryPanel/Grid",
+					"MMRegistrationScreen.m_WordDraggable=@UI Root/MainMenu/RegistrationScreen/NameWheels/WordPanel",
+					"MMRegistrationScreen.m_WordGrid=@UI Root/MainMenu/RegistrationScreen/NameWheels/WordPanel/Grid",
+					"MMRegistrationScreen.m_WordCentre=@UI Root/MainMenu/RegistrationScreen/NameWheels/WordPanel/Grid",
+					"MMRegistrationScreen.m_PasswordInput=@UI Root/MainMenu/RegistrationScreen/SecondScreen/RegPasswordInput",
+					"MMRegistrationScreen.m_PasswordConfirmationInput=@UI Root/MainMenu/RegistrationScreen/SecondScreen/RegPasswordConfirmInput",
+					"MMRegistrationScreen.m_EmailInput=@UI Root/MainMenu/RegistrationScreen/SecondScreen/RegEmailInput"),
+			// The username: two words chosen on wheels (a category wheel and its words), a number from the server.
+			O("UI Root/MainMenu/RegistrationScreen/FirstScreen"),
+			Button("UI Root/MainMenu/RegistrationScreen/FirstScreen/ChooseFirstWordButton", "UI Root/MainMenu/RegistrationScreen", "ChooseFirstWordPressed"),
+			Button("UI Root/MainMenu/RegistrationScreen/FirstScreen/ChooseSecondWordButton", "UI Root/MainMenu/RegistrationScreen", "ChooseSecondWordPressed"),
+			Button("UI Root/MainMenu/RegistrationScreen/FirstScreen/FirstNextButton", "UI Root/MainMenu/RegistrationScreen", "FirstNextPressed"),
+			Button("UI Root/MainMenu/RegistrationScreen/FirstScreen/RegCloseButton", "UI Root/MainMenu/RegistrationScreen", "Close"),
+			O("UI Root/MainMenu/RegistrationScreen/NameWheels").Off(),
+			O("UI Root/MainMenu/RegistrationScreen/NameWheels/CategoryPanel", "UIPanel", "UIDraggablePanel"),
+			O("UI Root/MainMenu/RegistrationScreen/NameWheels/CategoryPanel/Grid", "UIGrid", "UICenterOnChild")
+				.S("UIGrid.arrangement=Vertical", "UIGrid.cellHeight=40"),
+			O("UI Root/MainMenu/RegistrationScreen/NameWheels/WordPanel", "UIPanel", "UIDraggablePanel"),
+			O("UI Root/MainMenu/RegistrationScreen/NameWheels/WordPanel/Grid", "UIGrid", "UICenterOnChild")
+				.S("UIGrid.arrangement=Vertical", "UIGrid.cellHeight=40"),
+			Button("UI Root/MainMenu/RegistrationScreen/NameWheels/AcceptWordButton", "UI Root/MainMenu/RegistrationScreen", "AcceptSelectionPressed"),
+			O("UI Root/MainMenu/RegistrationScreen/SecondScreen").Off(),
+			O("UI Root/MainMenu/RegistrationScreen/SecondScreen/RegPasswordInput", "UIInput"),
+			O("UI Root/MainMenu/RegistrationScreen/SecondScreen/RegPasswordConfirmInput", "UIInput"),
+			O("UI Root/MainMenu/RegistrationScreen/SecondScreen/RegEmailInput", "UIInput"),
+			Button("UI Root/MainMenu/RegistrationScreen/SecondScreen/SecondNextButton", "UI Root/MainMenu/RegistrationScreen", "SecondNextPressed"),
 			O("UI Root/MainMenu/ForgotPasswordScreen", "MMForgotPasswordScreen").Off(),
 			O("UI Root/MainMenu/CodeEntryPanel", "MMCodeEntryPanel").Off(),
 			O("UI Root/MainMenu/AgeChecker", "MMAgeChecker").Off(),
@@ -155,6 +218,7 @@ public static partial class SceneTable
 		// The account's heroes as slots; play the selected one or create a new one.
 		{ "scCharacterSelection", Scene(
 			UI("UI Root"), MainCamera(),
+			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot"),
 			O("prefab.CharacterSlot", "UIImageButton", "BoxCollider", "CharacterSlot"),
@@ -169,6 +233,7 @@ public static partial class SceneTable
 		// A new hero: looks, pet and names; saving starts the tutorial.
 		{ "scCharacterCustomiser", Scene(
 			UI("UI Root"), MainCamera(),
+			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("Character", "Animation", "CharacterCustomiser"),
 			O("UI Root/NameMenu", "CharacterNameSelector"),
 			O("UI Root/PetNameMenu", "PetNameSelector"),
@@ -197,11 +262,60 @@ public static partial class SceneTable
 			O("CourtyardMapManager", "CourtyardMapManager"),
 			O("SceneSoundManager", "SceneSoundManager"),
 			O("HealthBarHelper", "HealthBarHelper"),
-			O("UI Root/CourtyardNavManager", "CourtyardNavManager"),
+			O("UI Root/CourtyardNavManager", "CourtyardNavManager").S("CourtyardNavManager.m_QuestMasterCam=@UI Root/QuestMaster",
+				"CourtyardNavManager.m_MultiplayerSwitcher=@UI Root/QuestMaster/SoloOrMultiplayer", "CourtyardNavManager.m_LobbyManager=@UI Root/QuestMaster/MultiplayerLobby"),
 			O("UI Root/CourtyardLobbyManager", "CourtyardLobbyManager"),
 			O("UI Root/QuickNavDialogueManager", "QuickNavDialogueManager"),
 			O("UI Root/QuickNavTutorial", "QuickNavTutorial"),
-			O("UI Root/QuestMasterGUI", "QuestMasterGUI"),
+			QuestBoard("UI Root/QuestMaster"),
+			// On the quest board: solo quests, or a multiplayer game, the raid (co-op) or the battle
+			// (versus), in the public queue or with friends. The lobby (MultiplayerLobbyManager, its
+			// RPCs through its scene PhotonView) opens in the board's place.
+			O("UI Root/QuestMaster/SoloOrMultiplayer", "QuestMultiplayerSelector").S("QuestMultiplayerSelector.m_QuestsParent=@UI Root/QuestMaster/SoloOrMultiplayer/Quests",
+				"QuestMultiplayerSelector.m_MultiplayerLobbyManager=@UI Root/QuestMaster/MultiplayerLobby", "QuestMultiplayerSelector.m_QuestsSprite=@UI Root/QuestMaster/SoloOrMultiplayer/QuestsTab",
+				"QuestMultiplayerSelector.m_MultiplayerSprite=@UI Root/QuestMaster/SoloOrMultiplayer/MultiplayerTab", "QuestMultiplayerSelector.m_SingleMultiGroup=@UI Root/QuestMaster/SoloOrMultiplayer/Choices"),
+			O("UI Root/QuestMaster/SoloOrMultiplayer/Quests"),
+			O("UI Root/QuestMaster/SoloOrMultiplayer/QuestsTab", "UISprite", "UIImageButton", "UIButtonMessage").L("NGUI").S("UIImageButton.target=@UI Root/QuestMaster/SoloOrMultiplayer/QuestsTab",
+				"UIImageButton.normalSprite=TabQuests", "UIImageButton.hoverSprite=TabQuestsHover", "UIImageButton.pressedSprite=TabQuestsHit",
+				"UIButtonMessage.target=@UI Root/QuestMaster/SoloOrMultiplayer", "UIButtonMessage.functionName=QuestsPressed"),
+			O("UI Root/QuestMaster/SoloOrMultiplayer/MultiplayerTab", "UISprite", "UIImageButton").L("NGUI").S("UIImageButton.target=@UI Root/QuestMaster/SoloOrMultiplayer/MultiplayerTab",
+				"UIImageButton.normalSprite=TabMultiplayer", "UIImageButton.hoverSprite=TabMultiplayerHover", "UIImageButton.pressedSprite=TabMultiplayerHit"),
+			O("UI Root/QuestMaster/SoloOrMultiplayer/Choices"),
+			Button("UI Root/QuestMaster/SoloOrMultiplayer/Choices/CoopQuickPlayButton", "UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerPressedPublic"),
+			Button("UI Root/QuestMaster/SoloOrMultiplayer/Choices/CoopWithFriendsButton", "UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerPressedFriends"),
+			Button("UI Root/QuestMaster/SoloOrMultiplayer/Choices/VersusQuickPlayButton", "UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerPvPPressedPublic"),
+			Button("UI Root/QuestMaster/SoloOrMultiplayer/Choices/VersusJoinInProgressButton", "UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerPvPPressedJoinInProgress"),
+			Button("UI Root/QuestMaster/SoloOrMultiplayer/Choices/VersusWithFriendsButton", "UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerPvPPressedFriends"),
+			O("UI Root/QuestMaster/MultiplayerLobby", "PhotonView", "MultiplayerLobbyManager").Off().S("PhotonView.viewID=2",
+				"MultiplayerLobbyManager.m_PhotonView=@UI Root/QuestMaster/MultiplayerLobby", "MultiplayerLobbyManager.m_MultiplayerGUIParent=@UI Root/QuestMaster/MultiplayerLobby",
+				"MultiplayerLobbyManager.m_QuestMultiplayerSelector=@UI Root/QuestMaster/SoloOrMultiplayer", "MultiplayerLobbyManager.m_FriendsListGUI=@UI Root/QuestMaster/MultiplayerLobby/FriendsList",
+				"MultiplayerLobbyManager.m_MultiplayerPublicLobbyParent=@UI Root/QuestMaster/MultiplayerLobby/CoopQueue",
+				"MultiplayerLobbyManager.m_Multiplayer2PublicLobbyParent=@UI Root/QuestMaster/MultiplayerLobby/VersusQueue",
+				"MultiplayerLobbyManager.m_MultiplayerFriendsLobbyParent=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby",
+				"MultiplayerLobbyManager.m_FriendLobbyHostParent=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host",
+				"MultiplayerLobbyManager.m_FriendLobbyNonHostParent=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Guest",
+				"MultiplayerLobbyManager.m_FriendsLobbyPlayerSlots=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot1,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot2,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot3,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot4", "MultiplayerLobbyManager.m_MP2FriendsLobbyPlayerSlots=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot1,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot2,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot3,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot4"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsList", "FriendsListGUI").Off(),
+			O("UI Root/QuestMaster/MultiplayerLobby/CoopQueue"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/CoopQueue/LeaveCoopQueueButton", "UI Root/QuestMaster/MultiplayerLobby", "CancelPublicQueue"),
+			O("UI Root/QuestMaster/MultiplayerLobby/VersusQueue"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/VersusQueue/LeaveVersusQueueButton", "UI Root/QuestMaster/MultiplayerLobby", "CancelPublicQueue"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/VersusQueue/SwitchTeamsButton", "UI Root/QuestMaster/MultiplayerLobby", "SwitchTeams"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host/StartNowButton", "UI Root/QuestMaster/MultiplayerLobby", "FriendLobbyStartNow"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host/EnterQueueButton", "UI Root/QuestMaster/MultiplayerLobby", "FriendLobbyJoinQueue"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host/InviteFriendButton", "UI Root/QuestMaster/MultiplayerLobby", "InviteAFriend"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Guest"),
+			Button("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/LeaveFriendsLobbyButton", "UI Root/QuestMaster/MultiplayerLobby", "FriendLobbyCancel"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot1", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot2", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot3", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot4", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot1", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot2", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot3", "MultiplayerLobbyPlayerSlot"),
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot4", "MultiplayerLobbyPlayerSlot"),
 			O("UI Root/CourtyardFriendsGUI", "CourtyardFriendsGUI"),
 			O("UI Root/ChatBoxManager", "ChatBoxManager"),
 			O("UI Root/ChatInput", "UIInput", "ChatMP"),
@@ -270,25 +384,100 @@ public static partial class SceneTable
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("SceneSoundManager", "SceneSoundManager"),
 			O("IngameCursor", "IngameCursor"),
-			O("LairCustomiser", "LairCustomiser"),
-			O("LairPetManager", "LairPetManager"),
+			// LairCustomiser finds its PetMiniGameManager on its own object; the pet is made from the
+			// prefab of the hero's species (m_PetPrefabs is indexed by EPetSpecies) and fetches the ball.
+			O("PetMiniGameManager", "PetMiniGameManager", "LairCustomiser").S("PetMiniGameManager.m_LairCustomiser=@PetMiniGameManager",
+				"PetMiniGameManager.m_PetPrefabs=@prefab.Pet_Tiger,@prefab.Pet_Penguin,@prefab.Pet_Fox",
+				"PetMiniGameManager.m_BallRef=@Ball", "LairCustomiser.m_Manager=@PetMiniGameManager"),
+			O("prefab.Pet_Tiger", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=TIGER", "LairPetManager.m_BallRef=@Ball",
+				"LairPetManager.m_PetCollider=@prefab.Pet_Tiger:CapsuleCollider"),
+			O("prefab.Pet_Penguin", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=PENGUIN", "LairPetManager.m_BallRef=@Ball",
+				"LairPetManager.m_PetCollider=@prefab.Pet_Penguin:CapsuleCollider"),
+			O("prefab.Pet_Fox", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=FOX", "LairPetManager.m_BallRef=@Ball",
+				"LairPetManager.m_PetCollider=@prefab.Pet_Fox:CapsuleCollider"),
+			O("Ball", "BallTossBehaviour"),
 			O("LairTutorial", "LairTutorial"),
-			O("PetMiniGameManager", "PetMiniGameManager"),
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-			Button("UI Root/FurnitureButton", "LairCustomiser", "FurnitureMode"),
+			Button("UI Root/FurnitureButton", "PetMiniGameManager", "FurnitureMode"),
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
 			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
 
 		// The pet's runner mini-game: the track, the runner and its sounds.
+		// The hero (its body built by the paper doll, which starts the run) rides with the pet along
+		// the track; TrackGenerator copies the track pieces, scenery, obstacles, coins and power-ups.
+		// A piece's ground and an obstacle's body are children (the code reads the collider's parent).
 		{ "SARunnerGame", Scene(
-			UI("UI Root"), MainCamera(),
+			UI("UI Root"),
+			O("Main Camera", "Camera", "AudioListener", "CameraFollow").T("MainCamera")
+				.S("CameraFollow.target=@Runner", "CameraFollow.gameObjectTarget=@Runner/Hero"),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
-			O("Runner", "PlayerController").S("PlayerController.player=@Runner/Animal"),
-			O("Runner/Animal", "Rigidbody", "CapsuleCollider", "AnimalController").T("Player").L("Player"),
-			O("TrackGenerator", "TrackGenerator"),
+			O("Runner", "PlayerController").S("PlayerController.player=@Runner/Hero", "PlayerController.animal=@Runner/Animal",
+				"PlayerController.uImanager=@UI Root/RunnerHUD", "PlayerController.magnetPowerupCollider=@Runner/Hero/Magnet",
+				"PlayerController.sprintSpeed=0.4", "PlayerController.sprintTime=5",
+				"PlayerController.m_three=@UI Root/Countdown/Three", "PlayerController.m_two=@UI Root/Countdown/Two",
+				"PlayerController.m_one=@UI Root/Countdown/One", "PlayerController.tutorialOverlay=@UI Root/TutorialOverlay",
+				"PlayerController.m_MultiplierLabel=@UI Root/MultiplierLabel", "PlayerController.m_PowerupLabel=@UI Root/PowerupLabel"),
+			O("Runner/Hero", "Rigidbody", "CapsuleCollider", "PlayerCollider").T("Player").L("Player")
+				.S("CapsuleCollider.center=0,0.15,0", "CapsuleCollider.height=1.3", "CapsuleCollider.radius=0.3"),
+			O("Runner/Hero/PaperDoll", "PaperDollMaker"),
+			O("Runner/Hero/Magnet", "SphereCollider", "MagnetPowerupCollider").S("SphereCollider.isTrigger=true", "SphereCollider.radius=4").Off(),
+			O("Runner/Animal", "Rigidbody", "AnimalController"),
+			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal"),
+			O("TrackGenerator", "TrackGenerator").S(
+				"TrackGenerator.trackSegmentPrefabs=@prefab.Road,@prefab.PitStart,@prefab.PitMiddle,@prefab.PitEnd,@prefab.BridgeStart,@prefab.BridgeMiddle,@prefab.BridgeEnd",
+				"TrackGenerator.environmentPrefabs=@prefab.TreesLeft,@prefab.TreesRight",
+				"TrackGenerator.backgroundPrefabs=@prefab.HillsLeft,@prefab.HillsRight",
+				"TrackGenerator.obstaclePrefabs=@prefab.Barrel,@prefab.Log", "TrackGenerator.coinPrefab=@prefab.Coin",
+				"TrackGenerator.powerupPrefabs=@prefab.BigCoin,@prefab.Magnet,@prefab.Shield"),
+			O("prefab.Road", "TrackSegment").S("TrackSegment.Type=Road"),
+			O("prefab.Road/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=4.5,1,16"),
+			O("prefab.PitStart", "TrackSegment").S("TrackSegment.Type=Pit", "TrackSegment.Layout=Center", "TrackSegment.Plot=Start"),
+			O("prefab.PitStart/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=4.5,1,16"),
+			O("prefab.PitMiddle", "TrackSegment").S("TrackSegment.Type=Pit", "TrackSegment.Layout=Center", "TrackSegment.Plot=Middle"),
+			O("prefab.PitMiddle/LeftGround", "BoxCollider").L("TrackSegment").S("BoxCollider.center=-1.3,-1,0", "BoxCollider.size=1.2,1,16"),
+			O("prefab.PitMiddle/RightGround", "BoxCollider").L("TrackSegment").S("BoxCollider.center=1.3,-1,0", "BoxCollider.size=1.2,1,16"),
+			O("prefab.PitEnd", "TrackSegment").S("TrackSegment.Type=Pit", "TrackSegment.Layout=Center", "TrackSegment.Plot=End"),
+			O("prefab.PitEnd/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=4.5,1,16"),
+			O("prefab.BridgeStart", "TrackSegment").S("TrackSegment.Type=Bridge", "TrackSegment.Layout=Center", "TrackSegment.Plot=Start"),
+			O("prefab.BridgeStart/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=4.5,1,16"),
+			O("prefab.BridgeMiddle", "TrackSegment").S("TrackSegment.Type=Bridge", "TrackSegment.Layout=Center", "TrackSegment.Plot=Middle"),
+			O("prefab.BridgeMiddle/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=1.2,1,16"),
+			O("prefab.BridgeEnd", "TrackSegment").S("TrackSegment.Type=Bridge", "TrackSegment.Layout=Center", "TrackSegment.Plot=End"),
+			O("prefab.BridgeEnd/Ground", "BoxCollider").L("TrackSegment").S("BoxCollider.center=0,-1,0", "BoxCollider.size=4.5,1,16"),
+			O("prefab.TreesLeft", "Foreground").S("Foreground.type=LeftSide"),
+			O("prefab.TreesRight", "Foreground").S("Foreground.type=RightSide"),
+			O("prefab.HillsLeft", "Foreground").S("Foreground.type=LeftSide"),
+			O("prefab.HillsRight", "Foreground").S("Foreground.type=RightSide"),
+			O("prefab.Barrel", "Obstacle").S("Obstacle.Type=Destructible"),
+			O("prefab.Barrel/Body", "BoxCollider").L("Obstacle").S("BoxCollider.isTrigger=true", "BoxCollider.center=0,0.5,0"),
+			O("prefab.Log", "Obstacle").S("Obstacle.Type=Standalone"),
+			O("prefab.Log/Body", "BoxCollider").L("Obstacle").S("BoxCollider.isTrigger=true", "BoxCollider.center=0,-0.5,0"),
+			O("prefab.Coin", "MeshRenderer", "SphereCollider", "Coin").L("Coin").S("SphereCollider.isTrigger=true", "SphereCollider.radius=0.4"),
+			O("prefab.BigCoin", "MeshRenderer", "SphereCollider", "CoinPowerup").L("PowerUp").S("SphereCollider.isTrigger=true", "CoinPowerup.type=BigCoin"),
+			O("prefab.Magnet", "MeshRenderer", "SphereCollider", "MagnetPowerup").L("PowerUp").S("SphereCollider.isTrigger=true", "MagnetPowerup.type=Magnet"),
+			O("prefab.Shield", "MeshRenderer", "SphereCollider", "Powerup").L("PowerUp").S("SphereCollider.isTrigger=true", "Powerup.type=Shield"),
 			O("RunnerSoundManager", "AudioSource", "RunnerSoundManager"),
-			O("UI Root/GoalClock", "GoalClock")) },
+			// The run's screen: the countdown, the readouts and pause button, the results box
+			// (replay or exit) and the pause dialogue.
+			O("UI Root/TutorialOverlay").Off(),
+			O("UI Root/Countdown/Three", "UILabel", "Animation").Off(),
+			O("UI Root/Countdown/Two", "UILabel", "Animation").Off(),
+			O("UI Root/Countdown/One", "UILabel", "Animation").Off(),
+			O("UI Root/MultiplierLabel", "UILabel", "Animation").Off(),
+			O("UI Root/PowerupLabel", "UILabel", "Animation").Off(),
+			O("UI Root/RunnerHUD", "UIManager").S("UIManager.PauseButton=@UI Root/RunnerHUD/PauseButton"),
+			O("UI Root/RunnerHUD/PauseButton", "BoxCollider", "PauseButtonClick").L("NGUI"),
+			O("UI Root/GameOver", "GenericDlgBox").S("GenericDlgBox.m_Distance=@UI Root/GameOver/Distance", "GenericDlgBox.m_Time=@UI Root/GameOver/Time",
+				"GenericDlgBox.m_Gold=@UI Root/GameOver/Coins", "GenericDlgBox.Caption=@UI Root/GameOver/Caption",
+				"GenericDlgBox.m_GoldEarned=@UI Root/GameOver/GoldEarned", "GenericDlgBox.m_ExpEarned=@UI Root/GameOver/ExpEarned",
+				"GenericDlgBox.DoublePositiveButton=@UI Root/GameOver/ReplayButton", "GenericDlgBox.DoubleNegativeButton=@UI Root/GameOver/ExitButton",
+				"GenericDlgBox.DoublePositiveButtonText=@UI Root/GameOver/ReplayButton/Text", "GenericDlgBox.DoubleNegativeText=@UI Root/GameOver/ExitButton/Text"),
+			O("UI Root/GameOver/Caption", "UILabel"), O("UI Root/GameOver/Distance", "UILabel"), O("UI Root/GameOver/Time", "UILabel"),
+			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
+			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
+			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
+			O("UI Root/PauseDialogue", "PauseDialogue")) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies.
 		{ "Multiplayer01", Scene(

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public static string DataFolder;
 		public static string ResourcesFolder;
 		public static Func<string, bool> SceneBuilder;
+		public static Action<string, GameObject> PrefabBuilder; // host's prefab table: fills the placeholder prefab at a Resources path
 		public static bool QuitRequested;
 		public static event Action BeginFrame;
 		public static event Action AfterFixedUpdate;

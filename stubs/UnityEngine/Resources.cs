@@ -150,12 +150,14 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || type == typeof(Object))
 			{
 				o = new GameObject(AssetName(path), true);
+				if (EngineLoop.PrefabBuilder != null) EngineLoop.PrefabBuilder(path, (GameObject)o);
 			}
 			else if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract) return null;
 				GameObject go = new GameObject(AssetName(path), true);
-				o = type == typeof(Transform) ? go.m_Transform : EngineLoop.CreateComponent(go, type);
+				if (EngineLoop.PrefabBuilder != null) EngineLoop.PrefabBuilder(path, go);
+				o = type == typeof(Transform) ? go.m_Transform : go.GetComponent(type) ?? EngineLoop.CreateComponent(go, type);
 			}
 			else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
 			{

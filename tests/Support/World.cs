@@ -18,6 +18,7 @@ public static class World
 		EngineLoop.DataFolder = data;
 		EngineLoop.ResourcesFolder = Path.Combine(HostOptions.ProjectFolder, "Resources");
 		EngineLoop.SceneBuilder = SceneTable.Build;
+		EngineLoop.PrefabBuilder = SceneTable.BuildPrefab;
 		EngineLoop.QuitRequested = false;
 	}
 

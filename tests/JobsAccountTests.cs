@@ -1,0 +1,83 @@
+// Jobs: log-in (guest, registered, wrong password), character select, customising, saving and
+// localisation, driven from the program's start through the screens.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsAccountTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsAccountTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	static string Label(string name)
+	{
+		return GameObject.Find(name).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void GuestPlayGoesToCharacterCreationOnAGuestAccount()
+	{
+		Journey.PlayAsGuest();
+
+		Assert.True(CorePersistent.Instance.IsGuestAccount);
+		Assert.Equal("Guest Account", CorePersistent.Instance.m_WebUsername);
+		Assert.False(CurrentUser.instance.isLoggedIn());
+	}
+
+	[Fact]
+	public void RegisteredAccountLogsInThroughTheServerToCharacterSelection()
+	{
+		Journey.ToMainMenu(m_Server.Url);
+		Journey.OpenLogIn();
+		string username = Journey.Register("secret12");
+		Assert.False(string.IsNullOrEmpty(username));
+
+		// A new start, and the account logs in with its name and password.
+		Journey.ToMainMenu(m_Server.Url);
+		Journey.OpenLogIn();
+		Journey.LogIn(username, "secret12");
+
+		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection"
+			|| Application.loadedLevelName == "scCharacterCustomiser"), Application.loadedLevelName);
+		Assert.False(CorePersistent.Instance.IsGuestAccount);
+		Assert.Equal(username.ToLowerInvariant(), CurrentUser.instance.Username);
+	}
+
+	[Fact]
+	public void WrongPasswordIsRefusedOnTheLogInScreen()
+	{
+		Journey.ToMainMenu(m_Server.Url);
+		Journey.OpenLogIn();
+		string username = Journey.Register("secret12");
+
+		Journey.ToMainMenu(m_Server.Url);
+		Journey.OpenLogIn();
+		Journey.LogIn(username, "not-my-password");
+
+		Assert.Equal("Username or password is incorrect.", Label("m_ErrorLabel"));
+		Assert.Equal("scMainMenu", Application.loadedLevelName);
+		Assert.False(CurrentUser.instance.isLoggedIn());
+		Assert.True(Journey.OnScreen("LogInButton"));
+	}
+
+	[Fact]
+	public void GameSetsItsTouchLanguageAndAStartKeepsTheSavedOne()
+	{
+		Journey.ToMainMenu();
+		// The texts were loaded at the start for the inspector's language (en_US), before the game
+		// set its own; they translate through the tags.
+		Assert.Equal("Main Menu", I18nManager.GetTranslatedString("MainMenu"));
+		Assert.Equal("en_US-Touch", I18nManager.StaticLanguage.m_Locale);
+
+		// The next start (same data folder) reads the saved language instead of its inspector default.
+		foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.transform.parent == null).ToList())
+			UnityEngine.Object.DestroyImmediate(go);
+		Program.Start(Program.FirstScene);
+		Assert.Equal("en_US-Touch", I18nMonoBehaviour.m_Instance.m_Language.m_Locale);
+	}
+}

@@ -1,0 +1,106 @@
+// Test helper: the steps a player takes that several job tests share, each through the start's
+// commands (click, type) and frames, as the start drives the game. Append your own steps below;
+// don't change the others'.
+using System.IO;
+using UnityEngine;
+
+public static class Journey
+{
+	/// <summary>A player's command, as the start reads it (click NAME, type NAME TEXT, key K, wait N).</summary>
+	public static void Do(string command)
+	{
+		Commands.Do(command, TextWriter.Null);
+	}
+
+	public static bool OnScreen(string name)
+	{
+		return GameObject.Find(name) != null;
+	}
+
+	/// <summary>A fresh world (data folder), the game started and run past the splash to the main
+	/// menu's first screen. Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
+	public static void ToMainMenu(string apiUrl = null)
+	{
+		// The game's singletons live in statics, which a new program start has fresh: the user of an
+		// earlier start in this process is cleared as the game's own reset does, so the new
+		// CurrentUser object takes over.
+		if ((object)CurrentUser.instance != null)
+			CurrentUser.instance.ResetInstance();
+		World.Reset();
+		// As the start's settings do: no server by default (a closed loopback port), else its API
+		// and its download folder.
+		var options = new HostOptions { DataFolder = EngineLoop.DataFolder, ApiUrl = apiUrl ?? "http://127.0.0.1:9/" };
+		options.DownloadUrl = options.ApiUrl + "downloads";
+		options.Apply();
+		Program.Start(Program.FirstScene);
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>From the main menu's first screen: "play" opens the log-in screen.</summary>
+	public static void OpenLogIn()
+	{
+		Do("click PlayButton");
+		if (!World.StepUntil(() => OnScreen("GuestButton"), 30))
+			throw new System.InvalidOperationException("the log-in screen never opened");
+	}
+
+	/// <summary>Runs frames, a little real time apart (a server's answer comes over the loopback),
+	/// until the condition holds; false after the limit.</summary>
+	public static bool WaitFor(System.Func<bool> condition, int maxSeconds = 15)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > maxSeconds)
+				return false;
+			EngineLoop.Step();
+			System.Threading.Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	/// <summary>From the log-in screen: the registration screens (the two username words as the wheels
+	/// centre them, the server's number, then password and e-mail). The game then logs the new
+	/// account in and goes on to character selection. Returns the username the server gave.</summary>
+	public static string Register(string password, string email = "parent@example.com")
+	{
+		Do("click RegisterButton");
+		if (!WaitFor(() => OnScreen("ChooseFirstWordButton")))
+			throw new System.InvalidOperationException("the registration screen never opened");
+		foreach (string wheel in new[] { "ChooseFirstWordButton", "ChooseSecondWordButton" })
+		{
+			Do("click " + wheel);
+			World.Frames(60);
+			Do("click AcceptWordButton");
+		}
+		if (!WaitFor(() => { Do("click FirstNextButton"); return OnScreen("RegPasswordInput"); }))
+			throw new System.InvalidOperationException("the username was never confirmed");
+		Do("type RegPasswordInput " + password);
+		Do("type RegPasswordConfirmInput " + password);
+		Do("type RegEmailInput " + email);
+		Do("click SecondNextButton");
+		if (!WaitFor(() => CurrentUser.instance.isLoggedIn()))
+			throw new System.InvalidOperationException("the new account was never logged in");
+		return CorePersistent.Instance.m_WebUsername;
+	}
+
+	/// <summary>From the log-in screen: name and password typed, "log in" pressed, and the server's answer waited for.</summary>
+	public static void LogIn(string username, string password)
+	{
+		Do("type m_UserNameInput " + username);
+		Do("type m_PasswordInput " + password);
+		Do("click LogInButton");
+		WaitFor(() => !OnScreen("m_LoadingPopup"));
+	}
+
+	/// <summary>Start, main menu, log-in screen, "continue as guest": the character customiser.</summary>
+	public static void PlayAsGuest()
+	{
+		ToMainMenu();
+		OpenLogIn();
+		Do("click GuestButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
+			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
+	}
+}
