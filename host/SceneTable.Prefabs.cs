@@ -10,7 +10,16 @@ public static partial class SceneTable
 	/// <summary>Resources path -> the prefab's objects.</summary>
 	public static readonly Dictionary<string, SceneObject[]> Prefabs = new Dictionary<string, SceneObject[]>
 	{
+		// The customiser's hair styles: a mesh playing the avatar's clips (CharacterCustomiser
+		// colours its renderer and keeps its animation in step with the body).
+		{ "AvatarCreator/HairStyle/M_hair1_prefab", Hair() }, { "AvatarCreator/HairStyle/M_hair2_prefab", Hair() },
+		{ "AvatarCreator/HairStyle/F_hair1_prefab", Hair() }, { "AvatarCreator/HairStyle/F_hair2_prefab", Hair() },
 	};
+
+	static SceneObject[] Hair()
+	{
+		return new[] { O("", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle") };
+	}
 
 	/// <summary>Fills the placeholder prefab at a Resources path, as the asset would hold it.</summary>
 	public static void BuildPrefab(string path, GameObject prefab)

@@ -59,7 +59,7 @@ public static partial class SceneTable
 		};
 	}
 
-	// What a level where the hero fights holds: the clock, the enemy and loot managers, the quest HUD.
+	// What a level where the hero fights holds: the clock, the enemy managers, the quest HUD.
 	static SceneObject[] GameLevel()
 	{
 		return new[]
@@ -67,7 +67,6 @@ public static partial class SceneTable
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("EnemyManager", "EnemyManager"),
 			O("EnemySpawnManager", "EnemySpawnManager"),
-			O("LootManager", "LootManager", "PseudoRandomDistributionManager"),
 			O("DifficultyControlManager", "DifficultyControlManager"),
 			O("InteractiveSpawnManager", "InteractiveSpawnManager"),
 			O("ScriptReferenceConnector", "ScriptReferenceConnector"),
@@ -109,6 +108,57 @@ public static partial class SceneTable
 		return objects.ToArray();
 	}
 
+	// A name wheel: a clipped draggable panel (the view shows the centred name and its neighbours)
+	// whose grid of name labels is centred on one.
+	static SceneObject[] NameWheel(string path, string cellHeight)
+	{
+		return new[] { O(path, "UIPanel", "UIDraggablePanel").S("UIPanel.mClipping=SoftClip", "UIPanel.mClipRange=0,0,300,120"),
+			O(path + "/Grid", "UIGrid", "UICenterOnChild").S("UIGrid.arrangement=Vertical", "UIGrid." + cellHeight) };
+	}
+
+	// The hero's avatar as the customiser shows it: male and female body parts (each a mesh with
+	// the shared clips), the hair socket, and the choices of hair (prefabs, in the prefab table)
+	// and colours (textures) by their Resources paths.
+	static SceneObject[] Avatar(string root)
+	{
+		string[] parts = { "MaleHead", "MaleEyes", "MaleBoots", "MaleChest", "MalePants", "FemaleHead", "FemaleEyes", "FemaleBoots",
+			"FemaleChest", "FemalePants", "FemaleLeftArm", "FemaleRightArm", "FemaleLegs" };
+		var settings = new List<string>
+		{
+			"CharacterCustomiser.m_BaseAnimation=@" + root, "CharacterCustomiser.m_Parent=@" + root + "/HairParent",
+			"CharacterCustomiser.m_Animations=idle", "CharacterCustomiser.m_NewPetAnimations=Idle",
+			"CharacterCustomiser.m_GenderText=@UI Root/CustomiseMenu/GenderText", "CharacterCustomiser.m_NameLabel=@UI Root/CustomiseMenu/NameLabel",
+			"CharacterCustomiser.m_NameMenu=@UI Root/NameMenu", "CharacterCustomiser.m_PetNameButton=@UI Root/CustomiseMenu/PetNameButton",
+			"CharacterCustomiser.m_MaleHairOptions=AvatarCreator/HairStyle/M_hair1_prefab,AvatarCreator/HairStyle/M_hair2_prefab",
+			"CharacterCustomiser.m_FemaleHairOptions=AvatarCreator/HairStyle/F_hair1_prefab,AvatarCreator/HairStyle/F_hair2_prefab",
+			"CharacterCustomiser.m_MaleHeadMesh=AvatarCreator/HeadMesh/BoyHead_prefab", "CharacterCustomiser.m_MaleEyeMesh=AvatarCreator/EyeMesh/M_eyes_prefab",
+			"CharacterCustomiser.m_FemaleHeadMesh=AvatarCreator/HeadMesh/GirlHead_prefab", "CharacterCustomiser.m_FemaleEyeMesh=AvatarCreator/EyeMesh/F_eyes_prefab",
+			"CharacterCustomiser.m_HairColour.m_Renderers[0].m_Renderer=@" + root + "/MaleHead:SkinnedMeshRenderer",
+			"CharacterCustomiser.m_SkinColour.m_Renderers[0].m_Renderer=@" + root + "/MaleHead:SkinnedMeshRenderer",
+			"CharacterCustomiser.m_EyeColour.m_Renderers[0].m_Renderer=@" + root + "/MaleEyes:SkinnedMeshRenderer",
+			"CharacterCustomiser.m_HairColour.m_GenderTextures.m_MaleTextures=" + Textures("HairColour/hairStraight_0", 3),
+			"CharacterCustomiser.m_HairColour.m_GenderTextures.m_FemaleTextures=" + Textures("HairColour/hairStraight_0", 3),
+			"CharacterCustomiser.m_SkinColour.m_GenderTextures.m_MaleTextures=" + Textures("SkinColour/BoyHead-0", 4),
+			"CharacterCustomiser.m_SkinColour.m_GenderTextures.m_FemaleTextures=" + Textures("SkinColour/GirlHead-0", 4),
+			"CharacterCustomiser.m_EyeColour.m_GenderTextures.m_MaleTextures=" + Textures("EyeColour/eyeColor-0", 4),
+			"CharacterCustomiser.m_EyeColour.m_GenderTextures.m_FemaleTextures=" + Textures("EyeColour/eyeColor-0", 4),
+		};
+		settings.AddRange(parts.Select(p => "CharacterCustomiser.m_" + p + "=@" + root + "/" + p));
+		return new[] { O(root, "Animation", "CharacterCustomiser").S(settings.Concat(new[] { "Animation.clips=idle" }).ToArray()), O(root + "/HairParent") }
+			.Concat(parts.Select(p => O(root + "/" + p, "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle")))
+			.ToArray();
+	}
+
+	static string Textures(string prefix, int count)
+	{
+		return string.Join(",", Enumerable.Range(0, count).Select(i => "AvatarCreator/" + prefix + i));
+	}
+
+	static SceneObject[] DungeonTile(string scene)
+	{
+		return new[] { O(scene), O(scene + "/Raster", "a_PreRasterSystem") };
+	}
+
 	static SceneObject[] Scene(params object[] parts)
 	{
 		return parts.SelectMany(p => p as SceneObject[] ?? new[] { (SceneObject)p }).ToArray();
@@ -131,6 +181,9 @@ public static partial class SceneTable
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
+			// The loot manager follows the save and the quest's start (from the town), so it lives here.
+			O("PersistentAll/LootManager", "LootManager", "PseudoRandomDistributionManager"),
+			O("PersistentAll/BaseStatsManager", "BaseStatsManager"),
 			O("PersistentAll/GameObjectPoolManager", "GameObjectPoolManager").S("GameObjectPoolManager.m_Prefab=@prefab.GameObjectPool"),
 			O("PersistentAll/InventoryManager", "adv_InventoryManager"),
 			O("prefab.GameObjectPool", "GameObjectPool"),
@@ -234,15 +287,49 @@ public static partial class SceneTable
 		{ "scCharacterCustomiser", Scene(
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
-			O("Character", "Animation", "CharacterCustomiser"),
-			O("UI Root/NameMenu", "CharacterNameSelector"),
-			O("UI Root/PetNameMenu", "PetNameSelector"),
-			Button("UI Root/SaveButton", "Character", "SavePlayerData"),
-			Button("UI Root/RandomiseButton", "Character", "RandomiseAppearance"),
-			Button("UI Root/NameMenu/AcceptButton", "UI Root/NameMenu", "AcceptName"),
-			Button("UI Root/NameMenu/RandomButton", "UI Root/NameMenu", "RandomName"),
-			Button("UI Root/PetNameMenu/AcceptButton", "UI Root/PetNameMenu", "AcceptName"),
-			Button("UI Root/PetNameMenu/RandomButton", "UI Root/PetNameMenu", "RandomName"),
+			Avatar("Character"),
+			// The customising menu (hidden while a name wheel is open): gender, hair, colours, name.
+			O("UI Root/CustomiseMenu"),
+			O("UI Root/CustomiseMenu/GenderText", "UILabel"),
+			O("UI Root/CustomiseMenu/NameLabel", "UILabel"),
+			Button("UI Root/CustomiseMenu/SaveButton", "Character", "SavePlayerData"),
+			Button("UI Root/CustomiseMenu/RandomiseButton", "Character", "RandomiseAppearance"),
+			Button("UI Root/CustomiseMenu/GenderButton", "Character", "ToggleGender"),
+			Button("UI Root/CustomiseMenu/NextHairButton", "Character", "NextMeshHair"),
+			Button("UI Root/CustomiseMenu/PrevHairButton", "Character", "PrevMeshHair"),
+			Button("UI Root/CustomiseMenu/NextHairColourButton", "Character", "NextColourHair"),
+			Button("UI Root/CustomiseMenu/PrevHairColourButton", "Character", "PrevColourHair"),
+			Button("UI Root/CustomiseMenu/NextSkinButton", "Character", "NextColourSkin"),
+			Button("UI Root/CustomiseMenu/PrevSkinButton", "Character", "PrevColourSkin"),
+			Button("UI Root/CustomiseMenu/NextEyesButton", "Character", "NextColourEyes"),
+			Button("UI Root/CustomiseMenu/PrevEyesButton", "Character", "PrevColourEyes"),
+			Button("UI Root/CustomiseMenu/NameButton", "Character", "ShowNameMenu"),
+			Button("UI Root/CustomiseMenu/PetNameButton", "Character", "ShowPetNameMenu"),
+			// The name: first, middle and last name wheels (CharacterNameSelector fills them from
+			// InitialDatabase/CharacterNames).
+			O("UI Root/NameMenu", "CharacterNameSelector").Off().S("CharacterNameSelector.m_NameDisplay=@UI Root/CustomiseMenu/NameLabel",
+				"CharacterNameSelector.m_MenuHidden=@UI Root/CustomiseMenu",
+				"CharacterNameSelector.m_CenteredFirstName=@UI Root/NameMenu/FirstNames/Grid", "CharacterNameSelector.m_FirstNamePanel=@UI Root/NameMenu/FirstNames",
+				"CharacterNameSelector.m_CenteredMiddleName=@UI Root/NameMenu/MiddleNames/Grid", "CharacterNameSelector.m_MiddleNamePanel=@UI Root/NameMenu/MiddleNames",
+				"CharacterNameSelector.m_CenteredLastName=@UI Root/NameMenu/LastNames/Grid", "CharacterNameSelector.m_LastNamePanel=@UI Root/NameMenu/LastNames"),
+			NameWheel("UI Root/NameMenu/FirstNames", "cellHeight=40"), NameWheel("UI Root/NameMenu/MiddleNames", "cellHeight=40"),
+			NameWheel("UI Root/NameMenu/LastNames", "cellHeight=40"),
+			Button("UI Root/NameMenu/FirstNameUpButton", "UI Root/NameMenu", "FirstNameUp"),
+			Button("UI Root/NameMenu/FirstNameDownButton", "UI Root/NameMenu", "FirstNameDown"),
+			Button("UI Root/NameMenu/MiddleNameUpButton", "UI Root/NameMenu", "MidNameUp"),
+			Button("UI Root/NameMenu/MiddleNameDownButton", "UI Root/NameMenu", "MidNameDown"),
+			Button("UI Root/NameMenu/LastNameUpButton", "UI Root/NameMenu", "LastNameUp"),
+			Button("UI Root/NameMenu/LastNameDownButton", "UI Root/NameMenu", "LastNameDown"),
+			Button("UI Root/NameMenu/NameAcceptButton", "UI Root/NameMenu", "AcceptName"),
+			Button("UI Root/NameMenu/NameRandomButton", "UI Root/NameMenu", "RandomName"),
+			// The pet's name wheel (its button is hidden while the tutorial is still to come).
+			O("UI Root/PetNameMenu", "PetNameSelector").Off().S("PetNameSelector.m_NameDisplay=@UI Root/PetNameMenu/PetNameLabel",
+				"PetNameSelector.m_MenuHidden=@UI Root/CustomiseMenu",
+				"PetNameSelector.m_CenteredFirstName=@UI Root/PetNameMenu/PetNames/Grid", "PetNameSelector.m_FirstNamePanel=@UI Root/PetNameMenu/PetNames"),
+			O("UI Root/PetNameMenu/PetNameLabel", "UILabel"),
+			NameWheel("UI Root/PetNameMenu/PetNames", "cellHeight=60"),
+			Button("UI Root/PetNameMenu/PetNameAcceptButton", "UI Root/PetNameMenu", "AcceptName"),
+			Button("UI Root/PetNameMenu/PetNameRandomButton", "UI Root/PetNameMenu", "RandomName"),
 			O("SceneSoundManager", "SceneSoundManager")) },
 
 		// The tutorial quest: the hero, its pet and the first fights.
@@ -264,7 +351,14 @@ public static partial class SceneTable
 			O("HealthBarHelper", "HealthBarHelper"),
 			O("UI Root/CourtyardNavManager", "CourtyardNavManager").S("CourtyardNavManager.m_QuestMasterCam=@UI Root/QuestMaster",
 				"CourtyardNavManager.m_MultiplayerSwitcher=@UI Root/QuestMaster/SoloOrMultiplayer", "CourtyardNavManager.m_LobbyManager=@UI Root/QuestMaster/MultiplayerLobby"),
-			O("UI Root/CourtyardLobbyManager", "CourtyardLobbyManager"),
+			// The councils (courtyard rooms) to join, shown until the hero is in one: a new public
+			// council or a private (offline) one.
+			O("UI Root/CourtyardLobbyManager", "CourtyardLobbyManager").S("CourtyardLobbyManager.m_RoomListParent=@UI Root/CourtyardLobbyManager/Councils",
+				"CourtyardLobbyManager.m_CreatePublicRoomButton=@UI Root/CourtyardLobbyManager/Councils/CreatePublicCouncilButton",
+				"CourtyardLobbyManager.m_PrivateRoomButton=@UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton"),
+			O("UI Root/CourtyardLobbyManager/Councils").Off(),
+			Button("UI Root/CourtyardLobbyManager/Councils/CreatePublicCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePublicCouncilClicked"),
+			Button("UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePrivateCouncilOnClick"),
 			O("UI Root/QuickNavDialogueManager", "QuickNavDialogueManager"),
 			O("UI Root/QuickNavTutorial", "QuickNavTutorial"),
 			QuestBoard("UI Root/QuestMaster"),
@@ -363,6 +457,15 @@ public static partial class SceneTable
 			O("DungeonLevelGenerator", "DungeonLevelGenerator_2"),
 			O("InteractiveObjectManager", "InteractiveObjectManager"),
 			O("Large_Room_Loader", "Large_Room_Loader")) },
+
+		// The maze's tiles (loaded additively by TileManager_2): a root named after the scene, with the
+		// tile's baked collision footprint (no blocked cells).
+		{ "EuraPine_Start_01", DungeonTile("EuraPine_Start_01") },
+		{ "EuraPine_End_01", DungeonTile("EuraPine_End_01") },
+		{ "EuraPine_Straight_01", DungeonTile("EuraPine_Straight_01") },
+		{ "EuraPine_Corner_01", DungeonTile("EuraPine_Corner_01") },
+		{ "EuraPine_3Way_01", DungeonTile("EuraPine_3Way_01") },
+		{ "EuraPine_Deadend_01", DungeonTile("EuraPine_Deadend_01") },
 
 		// A quest's end room (Large_Room_Loader runs here only; the room loads additively).
 		{ "scGameLevel_Room", Scene(

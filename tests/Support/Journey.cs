@@ -103,4 +103,43 @@ public static class Journey
 		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
 			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
 	}
+
+	/// <summary>A new registered account (through the game-server stand-in at apiUrl) in the courtyard,
+	/// at the list of councils (the courtyard's rooms). The courtyard is loaded with the start's
+	/// "scene" command: the hero's creation is another job's path.</summary>
+	public static void RegisteredInCourtyard(string apiUrl)
+	{
+		ToMainMenu(apiUrl);
+		OpenLogIn();
+		Register("secret12");
+		Do("scene scGreenCloak_Courtyard");
+		if (!WaitFor(() => OnScreen("CreatePublicCouncilButton")))
+			throw new System.InvalidOperationException("the council list never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>From the council list: a new public council made and joined (the chat connects with it).</summary>
+	public static void CreatePublicCouncil()
+	{
+		Do("click CreatePublicCouncilButton");
+		if (!WaitFor(() => PhotonNetwork.room != null && PhotonNetwork.room.customProperties.ContainsKey("cy")))
+			throw new System.InvalidOperationException("no council was joined");
+	}
+
+	/// <summary>A guest's new hero: the customiser's name wheels turned (first name one down) and
+	/// accepted, then "save", which stores the looks and name in the player data and goes on to the
+	/// tutorial (scTutorial), where the pet is chosen and named and the character is saved at its
+	/// end. Returns the hero's name.</summary>
+	public static string CreateCharacter()
+	{
+		PlayAsGuest();
+		Do("click NameButton");
+		Do("click FirstNameDownButton");
+		World.Frames(30);
+		Do("click NameAcceptButton");
+		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
+		Do("click SaveButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial"))
+			throw new System.InvalidOperationException("the tutorial never came: " + Application.loadedLevelName);
+		return name;
+	}
 }

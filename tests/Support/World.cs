@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -13,6 +14,7 @@ public static class World
 	{
 		foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.transform.parent == null).ToList())
 			UnityEngine.Object.DestroyImmediate(go);
+		FreshStatics();
 		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		EngineLoop.DataFolder = data;
@@ -20,6 +22,18 @@ public static class World
 		EngineLoop.SceneBuilder = SceneTable.Build;
 		EngineLoop.PrefabBuilder = SceneTable.BuildPrefab;
 		EngineLoop.QuitRequested = false;
+	}
+
+	/// <summary>The game's per-run statics that a new program start has fresh and that the game
+	/// itself never clears: back to their initial values.</summary>
+	static void FreshStatics()
+	{
+		foreach (string name in new[] { "PersistentPlayerData.m_Initialised" })
+		{
+			string[] parts = name.Split('.');
+			FieldInfo f = typeof(CorePersistent).Assembly.GetType(parts[0]).GetField(parts[1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+			f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		}
 	}
 
 	/// <summary>Runs frames until the condition holds (false after maxFrames, or after the
