@@ -453,7 +453,10 @@ public static partial class SceneTable
 		{ "scGameLevel_Dungeon", Scene(
 			UI("UI Root"), MainCamera(), Hero(), GameLevel(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
-			O("TileManager", "TileManager_2").S("TileManager_2.m_Player=@Player", "TileManager_2.m_Pet=@PetParent"),
+			O("TileManager", "TileManager_2").S("TileManager_2.m_Player=@Player", "TileManager_2.m_Pet=@PetParent",
+				"TileManager_2.m_PlayerGrid=@TileManager/PlayerGrid"),
+			// The walk grid round the hero's tile, and the tiles' footprints rasterised onto it.
+			O("TileManager/PlayerGrid", "PathGridComponent", "a_PrebuiltGridComponent"),
 			O("DungeonLevelGenerator", "DungeonLevelGenerator_2"),
 			O("InteractiveObjectManager", "InteractiveObjectManager"),
 			O("Large_Room_Loader", "Large_Room_Loader")) },

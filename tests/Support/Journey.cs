@@ -109,6 +109,12 @@ public static class Journey
 	/// "scene" command: the hero's creation is another job's path.</summary>
 	public static void RegisteredInCourtyard(string apiUrl)
 	{
+		// A new start has no Photon connection: the stand-in's one client is left from an earlier test.
+		if (PhotonNetwork.connectionState != ConnectionState.Disconnected)
+		{
+			PhotonNetwork.Disconnect();
+			World.Frames(3);
+		}
 		ToMainMenu(apiUrl);
 		OpenLogIn();
 		Register("secret12");
@@ -132,6 +138,8 @@ public static class Journey
 	public static string CreateCharacter()
 	{
 		PlayAsGuest();
+		// The customiser sets the hero's gender and names a frame after it opens, behind its loading screen.
+		World.Frames(30);
 		Do("click NameButton");
 		Do("click FirstNameDownButton");
 		World.Frames(30);
@@ -141,5 +149,32 @@ public static class Journey
 		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial"))
 			throw new System.InvalidOperationException("the tutorial never came: " + Application.loadedLevelName);
 		return name;
+	}
+
+	/// <summary>The town's quest master: the main menu, the town (loaded as the tutorial's end loads
+	/// it: the tutorial is not walked here), then the quest master's button shows the board.</summary>
+	public static void ToQuestBoard()
+	{
+		ToMainMenu();
+		Do("scene scGreenCloak_Courtyard");
+		if (!World.StepUntil(() => OnScreen("QuestMasterButton"), 120))
+			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
+		Do("click QuestMasterButton");
+		if (!World.StepUntil(() => OnScreen("QuestSign0"), 30))
+			throw new System.InvalidOperationException("the quest board never showed a quest");
+	}
+
+	/// <summary>The board's first quest begun: the hero's starting inventory (as the customiser's save
+	/// readies it), the quest's sign, "Begin Quest", then the maze loads and the hero stands on its
+	/// start tile.</summary>
+	public static void EnterDungeon()
+	{
+		ToQuestBoard();
+		PersistentPlayerData.m_PlayerData.ReadyDefaultInventory();
+		Do("click QuestSign0");
+		Do("click BeginQuestButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon"
+				&& Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900))
+			throw new System.InvalidOperationException("the dungeon never came: " + Application.loadedLevelName);
 	}
 }
