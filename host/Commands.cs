@@ -15,7 +15,8 @@ public static class Commands
 		switch (parts[0])
 		{
 			case "click":
-				UICamera.SimulateClick(Named(arg));
+				// An object's name may hold spaces (an enemy "Tainted Badger_0").
+				Click(Named(parts.Length > 2 ? arg + " " + parts[2] : arg));
 				break;
 			case "type":
 				UICamera.SimulateSubmit(Named(arg), parts.Length > 2 ? parts[2] : "");
@@ -40,6 +41,20 @@ public static class Commands
 		}
 		Program.Frames(1);
 		return true;
+	}
+
+	/// <summary>A click on the object: on a UI object as the UI camera sends it; on a thing of the game
+	/// world (outside the UI, on a layer of its own: an enemy's EnemyClickable ring, the Ground...) the
+	/// mouse button is pressed where the main camera shows it, so the game's own raycast finds it.</summary>
+	static void Click(GameObject go)
+	{
+		if (go.layer != 0 && go.layer != LayerMask.NameToLayer("NGUI") && NGUITools.FindInParents<UIRoot>(go) == null && Camera.main != null)
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
+			Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
+		}
+		else
+			UICamera.SimulateClick(go);
 	}
 
 	/// <summary>The active object of that name (or path), as the player sees it on screen.</summary>

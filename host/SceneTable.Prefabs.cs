@@ -14,7 +14,49 @@ public static partial class SceneTable
 		// colours its renderer and keeps its animation in step with the body).
 		{ "AvatarCreator/HairStyle/M_hair1_prefab", Hair() }, { "AvatarCreator/HairStyle/M_hair2_prefab", Hair() },
 		{ "AvatarCreator/HairStyle/F_hair1_prefab", Hair() }, { "AvatarCreator/HairStyle/F_hair2_prefab", Hair() },
+		// The dungeons' enemies (DatabaseEnemySubSpecies' 3D asset), pooled by EnemyManager and given
+		// their behaviours and stats by EnemyDatabaseManager.
+		{ "3D-Assets/Enemies/Enemy_Badger", Enemy() }, { "3D-Assets/Enemies/Enemy_Adder", Enemy() },
+		// The health bar a fighter shows over its head (its own, or the enemies' one that the scene's
+		// ScriptReferenceConnector holds): name, value, the bar, and the skulls of its archetype.
+		{ "SceneTable/Combatant/m_HealthBarPrefab", HealthBar() },
+		{ "SceneTable/ScriptReferenceConnector/m_EnemyHealthBarPrefab", HealthBar() },
+		// The skills (DatabaseSkill's 3D asset): an object carrying the skill's script, which a
+		// fighter takes as a child.
+		{ "3D-Assets/Skills/Skill_enemy_melee", Skill("MeleeWeaponSkill_2") },
 	};
+
+	static SceneObject[] Skill(string script)
+	{
+		return new[] { O("", script) };
+	}
+
+	static SceneObject[] HealthBar()
+	{
+		return new[]
+		{
+			O("", "scrGui_BarGraph").S("scrGui_BarGraph.guiBar=@Bar", "scrGui_BarGraph.headingLabel=@Heading", "scrGui_BarGraph.valueLabel=@Value"),
+			O("Heading", "UILabel"), O("Value", "UILabel"),
+			O("Bar", "UISlider").S("UISlider.foreground=@Bar/Foreground"), O("Bar/Foreground", "UIFilledSprite"),
+			O("1-skull"), O("2-skull"), O("3-skull"), O("4-boss"),
+		};
+	}
+
+	// An enemy: its body (collider, walker, fighter, AI), and the selection ring round its feet
+	// whose cylinder is what a click on the enemy hits (layer EnemyClickable).
+	static SceneObject[] Enemy()
+	{
+		const string ring = "util_selectionRing_prefab";
+		return new[]
+		{
+			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIManager", "AIController", "EnemyDatabaseManager",
+				"CombatantSoundManager").S("AIManager.m_SelectionRing=@" + ring),
+			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
+			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@"),
+			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),
+			O(ring + "/util_selectionRing/glow2", "MeshRenderer"),
+		};
+	}
 
 	static SceneObject[] Hair()
 	{

@@ -19,6 +19,14 @@ public static partial class SceneTable
 		return O("Main Camera", "Camera", "AudioListener").T("MainCamera");
 	}
 
+	// The camera of a level where the hero fights: above and behind the hero, looking down on him,
+	// and following him.
+	static SceneObject HeroCamera()
+	{
+		return O("Main Camera", "Camera", "AudioListener", "scrFollower_TransformOffset").T("MainCamera").S("Transform.eulerAngles=55,0,0",
+			"scrFollower_TransformOffset.target=@Player", "scrFollower_TransformOffset.offset=0,12,-8.5");
+	}
+
 	// A button that sends its click to a function of a script on the target object (UIButtonMessage).
 	static SceneObject Button(string path, string target, string function)
 	{
@@ -67,14 +75,18 @@ public static partial class SceneTable
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("EnemyManager", "EnemyManager"),
 			O("EnemySpawnManager", "EnemySpawnManager"),
-			O("DifficultyControlManager", "DifficultyControlManager"),
+			O("SpawnManager", "SpawnManager"),
 			O("InteractiveSpawnManager", "InteractiveSpawnManager"),
-			O("ScriptReferenceConnector", "ScriptReferenceConnector"),
+			// With the materials of the enemies' selection rings (a colour for each archetype).
+			O("ScriptReferenceConnector", "ScriptReferenceConnector").S(new[] { "Grey", "Green", "Yellow", "Orange", "Red", "Lilac", "Purple" }
+				.Select(c => "ScriptReferenceConnector.m_SelectionRingMaterial_" + c + "=SelectionRing_" + c).ToArray()),
 			O("SceneSoundManager", "SceneSoundManager"),
 			O("NotificationSystem", "NotificationSystem"),
 			O("QuestArrowManager", "QuestArrowManager"),
 			O("HealthBarHelper", "HealthBarHelper"),
-			O("UI Root/HUD", "CurrentQuestsDisplay", "DungeonExpBars"),
+			O("UI Root/HUD", "CurrentQuestsDisplay", "DungeonExpBars").S("CurrentQuestsDisplay.m_DropdownBox=@UI Root/HUD/QuestBox"),
+			// The quest box's background, which grows with the lines of objectives.
+			O("UI Root/HUD/QuestBox"), O("UI Root/HUD/QuestBox/Background", "UISprite"),
 			O("UI Root/HoverTooltip", "HoverTooltip"),
 			O("UI Root/WinMenu", "WinMenu", "SkillRewardsManager").Off(),
 		};
@@ -159,6 +171,15 @@ public static partial class SceneTable
 		return new[] { O(scene), O(scene + "/Raster", "a_PreRasterSystem") };
 	}
 
+	// A tile where enemies wait: its spawn point data lists an enemy spawn point a few steps from the
+	// tile's centre (TileManager_2 copies the data onto each tile that uses the scene).
+	static SceneObject[] DungeonTileWithEnemies(string scene)
+	{
+		string points = scene + "/SpawnPoints";
+		return DungeonTile(scene).Concat(new[] { O(points, "TileSpawnPointData").S("TileSpawnPointData.m_SpawnPoints=@" + points + "/Enemy"),
+			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4") }).ToArray();
+	}
+
 	static SceneObject[] Scene(params object[] parts)
 	{
 		return parts.SelectMany(p => p as SceneObject[] ?? new[] { (SceneObject)p }).ToArray();
@@ -183,9 +204,22 @@ public static partial class SceneTable
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
 			// The loot manager follows the save and the quest's start (from the town), so it lives here.
 			O("PersistentAll/LootManager", "LootManager", "PseudoRandomDistributionManager"),
+			// So does the difficulty manager: the quest's start readies its curve and spawn waves in the
+			// town, and the dungeon's spawner uses them.
+			O("PersistentAll/DifficultyControlManager", "DifficultyControlManager"),
 			O("PersistentAll/BaseStatsManager", "BaseStatsManager"),
 			O("PersistentAll/GameObjectPoolManager", "GameObjectPoolManager").S("GameObjectPoolManager.m_Prefab=@prefab.GameObjectPool"),
 			O("PersistentAll/InventoryManager", "adv_InventoryManager"),
+			// The mouse cursor (its look follows the scene: set again as each level loads).
+			O("PersistentAll/IngameCursor", "IngameCursor"),
+			O("PersistentAll/UI Root/Cursor", "UICursor").L("NGUI"),
+			// Shown when a save fails, in any scene (over the loading screen).
+			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen/Screen",
+				"GameSaveBrokenPopup.m_PopupParent=@PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
+			// Its buttons: save again, or play on without the save.
+			O("PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
+			Button("PersistentAll/UI Root/GameSaveBrokenPopup/Popup/RetrySaveButton", "PersistentAll/UI Root/GameSaveBrokenPopup", "RetrySaving"),
+			Button("PersistentAll/UI Root/GameSaveBrokenPopup/Popup/ContinueAnywayButton", "PersistentAll/UI Root/GameSaveBrokenPopup", "ContinueAnyway"),
 			O("prefab.GameObjectPool", "GameObjectPool"),
 			O("CurrentUser", "CurrentUser"),
 			O("DatabaseUpdater", "DatabaseUpdater"),
@@ -280,7 +314,6 @@ public static partial class SceneTable
 			Button("UI Root/CharacterSelection/CreateButton", "UI Root/CharacterSelection", "CreateNewChar"),
 			Button("UI Root/CharacterSelection/DeleteButton", "UI Root/CharacterSelection", "DeletePressed"),
 			Button("UI Root/CharacterSelection/MainMenuButton", "UI Root/CharacterSelection", "BackToMainMenu"),
-			O("UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup"),
 			O("CharacterPetGroup/Stage/PaperDoll", "PaperDollMaker")) },
 
 		// A new hero: looks, pet and names; saving starts the tutorial.
@@ -451,7 +484,7 @@ public static partial class SceneTable
 
 		// A quest's maze of tiles (DungeonManager runs here only; its tiles load additively).
 		{ "scGameLevel_Dungeon", Scene(
-			UI("UI Root"), MainCamera(), Hero(), GameLevel(),
+			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
 			O("TileManager", "TileManager_2").S("TileManager_2.m_Player=@Player", "TileManager_2.m_Pet=@PetParent",
 				"TileManager_2.m_PlayerGrid=@TileManager/PlayerGrid"),
@@ -464,11 +497,11 @@ public static partial class SceneTable
 		// The maze's tiles (loaded additively by TileManager_2): a root named after the scene, with the
 		// tile's baked collision footprint (no blocked cells).
 		{ "EuraPine_Start_01", DungeonTile("EuraPine_Start_01") },
-		{ "EuraPine_End_01", DungeonTile("EuraPine_End_01") },
-		{ "EuraPine_Straight_01", DungeonTile("EuraPine_Straight_01") },
-		{ "EuraPine_Corner_01", DungeonTile("EuraPine_Corner_01") },
-		{ "EuraPine_3Way_01", DungeonTile("EuraPine_3Way_01") },
-		{ "EuraPine_Deadend_01", DungeonTile("EuraPine_Deadend_01") },
+		{ "EuraPine_End_01", DungeonTileWithEnemies("EuraPine_End_01") },
+		{ "EuraPine_Straight_01", DungeonTileWithEnemies("EuraPine_Straight_01") },
+		{ "EuraPine_Corner_01", DungeonTileWithEnemies("EuraPine_Corner_01") },
+		{ "EuraPine_3Way_01", DungeonTileWithEnemies("EuraPine_3Way_01") },
+		{ "EuraPine_Deadend_01", DungeonTileWithEnemies("EuraPine_Deadend_01") },
 
 		// A quest's end room (Large_Room_Loader runs here only; the room loads additively).
 		{ "scGameLevel_Room", Scene(
@@ -489,12 +522,15 @@ public static partial class SceneTable
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("SceneSoundManager", "SceneSoundManager"),
-			O("IngameCursor", "IngameCursor"),
 			// LairCustomiser finds its PetMiniGameManager on its own object; the pet is made from the
 			// prefab of the hero's species (m_PetPrefabs is indexed by EPetSpecies) and fetches the ball.
 			O("PetMiniGameManager", "PetMiniGameManager", "LairCustomiser").S("PetMiniGameManager.m_LairCustomiser=@PetMiniGameManager",
 				"PetMiniGameManager.m_PetPrefabs=@prefab.Pet_Tiger,@prefab.Pet_Penguin,@prefab.Pet_Fox",
-				"PetMiniGameManager.m_BallRef=@Ball", "LairCustomiser.m_Manager=@PetMiniGameManager"),
+				"PetMiniGameManager.m_BallRef=@Ball", "LairCustomiser.m_Manager=@PetMiniGameManager",
+				"LairCustomiser.m_GoldAmountText=@UI Root/FurnitureGold/Amount", "PetMiniGameManager.m_BondBar=@UI Root/BondBar"),
+			// The bond meter (its chat bubble, a health bar's part, stays hidden).
+			O("UI Root/BondBar", "scrGui_BarGraph").S("scrGui_BarGraph.m_PlayerChatBubble=@UI Root/BondBar/ChatBubble"),
+			O("UI Root/BondBar/ChatBubble", "PlayerGesturePopup").Off(),
 			O("prefab.Pet_Tiger", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=TIGER", "LairPetManager.m_BallRef=@Ball",
 				"LairPetManager.m_PetCollider=@prefab.Pet_Tiger:CapsuleCollider"),
 			O("prefab.Pet_Penguin", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=PENGUIN", "LairPetManager.m_BallRef=@Ball",
@@ -505,6 +541,8 @@ public static partial class SceneTable
 			O("LairTutorial", "LairTutorial"),
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
+			// The gold of the furniture, shown in furniture mode.
+			O("UI Root/FurnitureGold"), O("UI Root/FurnitureGold/Amount", "UILabel"),
 			Button("UI Root/FurnitureButton", "PetMiniGameManager", "FurnitureMode"),
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
 			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
@@ -526,7 +564,14 @@ public static partial class SceneTable
 				"PlayerController.m_MultiplierLabel=@UI Root/MultiplierLabel", "PlayerController.m_PowerupLabel=@UI Root/PowerupLabel"),
 			O("Runner/Hero", "Rigidbody", "CapsuleCollider", "PlayerCollider").T("Player").L("Player")
 				.S("CapsuleCollider.center=0,0.15,0", "CapsuleCollider.height=1.3", "CapsuleCollider.radius=0.3"),
-			O("Runner/Hero/PaperDoll", "PaperDollMaker"),
+			O("Runner/Hero/PaperDoll", "PaperDollMaker").S("PaperDollMaker.m_LeftArmPieces=@Runner/Hero/PaperDoll/LeftArm,@Runner/Hero/PaperDoll/LeftForearm",
+				"PaperDollMaker.m_RightArmPieces=@Runner/Hero/PaperDoll/RightArm,@Runner/Hero/PaperDoll/RightForearm",
+				"PaperDollMaker.m_LegPieces=@Runner/Hero/PaperDoll/LeftLeg,@Runner/Hero/PaperDoll/RightLeg",
+				"PaperDollMaker.m_DyeShopScript=@Runner/Hero/PaperDoll/NoDyeShop"),
+			// The dye shop is the town's: here the doll's reference to it is an unused, hidden one.
+			O("Runner/Hero/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
+			O("Runner/Hero/PaperDoll/LeftArm"), O("Runner/Hero/PaperDoll/LeftForearm"), O("Runner/Hero/PaperDoll/RightArm"),
+			O("Runner/Hero/PaperDoll/RightForearm"), O("Runner/Hero/PaperDoll/LeftLeg"), O("Runner/Hero/PaperDoll/RightLeg"),
 			O("Runner/Hero/Magnet", "SphereCollider", "MagnetPowerupCollider").S("SphereCollider.isTrigger=true", "SphereCollider.radius=4").Off(),
 			O("Runner/Animal", "Rigidbody", "AnimalController"),
 			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal"),

@@ -22,62 +22,74 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 	[Fact]
 	public void GuestPlayGoesToCharacterCreationOnAGuestAccount()
 	{
-		Journey.PlayAsGuest();
+		Fresh.Start(() =>
+		{
+			Journey.PlayAsGuest();
 
-		Assert.True(CorePersistent.Instance.IsGuestAccount);
-		Assert.Equal("Guest Account", CorePersistent.Instance.m_WebUsername);
-		Assert.False(CurrentUser.instance.isLoggedIn());
+			Assert.True(CorePersistent.Instance.IsGuestAccount);
+			Assert.Equal("Guest Account", CorePersistent.Instance.m_WebUsername);
+			Assert.False(CurrentUser.instance.isLoggedIn());
+		});
 	}
 
 	[Fact]
 	public void RegisteredAccountLogsInThroughTheServerToCharacterSelection()
 	{
-		Journey.ToMainMenu(m_Server.Url);
-		Journey.OpenLogIn();
-		string username = Journey.Register("secret12");
-		Assert.False(string.IsNullOrEmpty(username));
+		Fresh.Start(() =>
+		{
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			string username = Journey.Register("secret12");
+			Assert.False(string.IsNullOrEmpty(username));
 
-		// A new start, and the account logs in with its name and password.
-		Journey.ToMainMenu(m_Server.Url);
-		Journey.OpenLogIn();
-		Journey.LogIn(username, "secret12");
+			// A new start, and the account logs in with its name and password.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			Journey.LogIn(username, "secret12");
 
-		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection"
-			|| Application.loadedLevelName == "scCharacterCustomiser"), Application.loadedLevelName);
-		Assert.False(CorePersistent.Instance.IsGuestAccount);
-		Assert.Equal(username.ToLowerInvariant(), CurrentUser.instance.Username);
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection"
+				|| Application.loadedLevelName == "scCharacterCustomiser"), Application.loadedLevelName);
+			Assert.False(CorePersistent.Instance.IsGuestAccount);
+			Assert.Equal(username.ToLowerInvariant(), CurrentUser.instance.Username);
+		});
 	}
 
 	[Fact]
 	public void WrongPasswordIsRefusedOnTheLogInScreen()
 	{
-		Journey.ToMainMenu(m_Server.Url);
-		Journey.OpenLogIn();
-		string username = Journey.Register("secret12");
+		Fresh.Start(() =>
+		{
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			string username = Journey.Register("secret12");
 
-		Journey.ToMainMenu(m_Server.Url);
-		Journey.OpenLogIn();
-		Journey.LogIn(username, "not-my-password");
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			Journey.LogIn(username, "not-my-password");
 
-		Assert.Equal("Username or password is incorrect.", Label("m_ErrorLabel"));
-		Assert.Equal("scMainMenu", Application.loadedLevelName);
-		Assert.False(CurrentUser.instance.isLoggedIn());
-		Assert.True(Journey.OnScreen("LogInButton"));
+			Assert.Equal("Username or password is incorrect.", Label("m_ErrorLabel"));
+			Assert.Equal("scMainMenu", Application.loadedLevelName);
+			Assert.False(CurrentUser.instance.isLoggedIn());
+			Assert.True(Journey.OnScreen("LogInButton"));
+		});
 	}
 
 	[Fact]
 	public void GameSetsItsTouchLanguageAndAStartKeepsTheSavedOne()
 	{
-		Journey.ToMainMenu();
-		// The texts were loaded at the start for the inspector's language (en_US), before the game
-		// set its own; they translate through the tags.
-		Assert.Equal("Main Menu", I18nManager.GetTranslatedString("MainMenu"));
-		Assert.Equal("en_US-Touch", I18nManager.StaticLanguage.m_Locale);
+		Fresh.Start(() =>
+		{
+			Journey.ToMainMenu();
+			// The texts were loaded at the start for the inspector's language (en_US), before the game
+			// set its own; they translate through the tags.
+			Assert.Equal("Main Menu", I18nManager.GetTranslatedString("MainMenu"));
+			Assert.Equal("en_US-Touch", I18nManager.StaticLanguage.m_Locale);
 
-		// The next start (same data folder) reads the saved language instead of its inspector default.
-		foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.transform.parent == null).ToList())
-			UnityEngine.Object.DestroyImmediate(go);
-		Program.Start(Program.FirstScene);
-		Assert.Equal("en_US-Touch", I18nMonoBehaviour.m_Instance.m_Language.m_Locale);
+			// The next start (same data folder) reads the saved language instead of its inspector default.
+			foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.transform.parent == null).ToList())
+				UnityEngine.Object.DestroyImmediate(go);
+			Program.Start(Program.FirstScene);
+			Assert.Equal("en_US-Touch", I18nMonoBehaviour.m_Instance.m_Language.m_Locale);
+		});
 	}
 }
