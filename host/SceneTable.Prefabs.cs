@@ -49,8 +49,11 @@ public static partial class SceneTable
 		const string ring = "util_selectionRing_prefab";
 		return new[]
 		{
-			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIManager", "AIController", "EnemyDatabaseManager",
-				"CombatantSoundManager").S("AIManager.m_SelectionRing=@" + ring),
+			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
+				"EnemyDatabaseManager", "CombatantSoundManager").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
+				"AIDetection.m_TriggerSphere=@Detection"),
+			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
+			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
 			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@"),
 			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),

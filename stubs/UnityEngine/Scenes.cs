@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's scene loading: a load asked for in a frame happens at the start of the next frame:
 // what isn't DontDestroyOnLoad is destroyed (not for an additive load), the host's scene table (EngineLoop.SceneBuilder)
-// builds the named scene, and OnLevelWasLoaded(index) goes to every script. No scene files exist.
+// builds the named scene, and OnLevelWasLoaded(index) goes to every script (not for the first scene). No scene files exist.
 using System;
 using System.Collections.Generic;
 
@@ -80,6 +80,8 @@ namespace UnityEngine
 		{
 			if (!EngineLoop.SceneNames.Contains(name)) EngineLoop.SceneNames.Add(name);
 			int index = IndexOf(name);
+			// The scene the player starts with gets no OnLevelWasLoaded, as in the engine.
+			bool first = s_LoadedName.Length == 0;
 			if (!additive)
 			{
 				foreach (GameObject go in EngineLoop.AllGameObjects())
@@ -105,7 +107,7 @@ namespace UnityEngine
 			}
 			if (!built)
 				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-			if (!additive)
+			if (!additive && !first)
 			{
 				foreach (MonoBehaviour mb in EngineLoop.s_Behaviours.ToArray())
 				{
