@@ -3,6 +3,7 @@
 // the prefab's root, "Child" or "Child/Grandchild" a part under it), in the scene table's format.
 // Any other path stays a blank placeholder.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -24,7 +25,58 @@ public static partial class SceneTable
 		// The skills (DatabaseSkill's 3D asset): an object carrying the skill's script, which a
 		// fighter takes as a child.
 		{ "3D-Assets/Skills/Skill_enemy_melee", Skill("MeleeWeaponSkill_2") },
+		// The hero's body as PaperDollMaker builds it: the eyes (a mesh that plays the body's clips)
+		// and the head, whose Animation holds the hero's clips and whose skeleton carries the hands
+		// the weapon holders follow (the combiner merges every part onto its renderer's bones).
+		{ "AvatarCreator/EyeMesh/M_eyes_prefab", Eyes() }, { "AvatarCreator/EyeMesh/F_eyes_prefab", Eyes() },
+		{ "AvatarCreator/HeadMesh/BoyHead_prefab", Head("BoyHead") }, { "AvatarCreator/HeadMesh/GirlHead_prefab", Head("GirlHead") },
+		// The starting clothes (a skinned mesh with its Animation, which the doll merges and gives
+		// the body's clips) and weapons (a mesh whose first child is the handle's end, and the
+		// locators the doll places it and its enchantment glow by).
+		{ "3D-Assets/Armour/Chest_RoughCloth", Armour() }, { "3D-Assets/Armour/Chest_RoughCloth_Female", Armour() },
+		{ "3D-Assets/Armour/Pants_RoughCloth", Armour() }, { "3D-Assets/Armour/Pants_RoughCloth_Female", Armour() },
+		{ "3D-Assets/Armour/Boots_RoughCloth", Armour() }, { "3D-Assets/Armour/Boots_RoughCloth_Female", Armour() },
+		{ "3D-Assets/Armour/Cloak_01", Armour() },
+		{ "3D-Assets/Weapons/Weapon", Weapon() }, { "3D-Assets/Weapons/Weapon_600", Weapon() },
 	};
+
+	static SceneObject[] Armour()
+	{
+		return new[] { O("", "Animation", "SkinnedMeshRenderer") };
+	}
+
+	static SceneObject[] Weapon()
+	{
+		return new[] { O("", "MeshRenderer"), O("handle_locator"), O("head_locator") };
+	}
+
+	// The clips the hero's body plays: idle, and the runner's run, sprint, jump and slide.
+	const string HeroClips = "Idle,Runner-Run,Runner-FasterRun,Runner-Jump,Runner-Slide";
+
+	static SceneObject[] Eyes()
+	{
+		return new[] { O("", "SkinnedMeshRenderer", "Animation").S("Animation.clips=" + HeroClips) };
+	}
+
+	static SceneObject[] Head(string model)
+	{
+		string spine = model + "/Root/Hips/Spine1/Spine2";
+		var bones = new List<string> { model + "/Root", model + "/Root/Hips", model + "/Root/Hips/Spine1", spine };
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			string bone = spine + "/" + side + "Shoulder";
+			bones.Add(bone);
+			foreach (string next in new[] { "Arm", "ForeArm", "Hand", "HandEnd" })
+				bones.Add(bone += "/" + side + next);
+		}
+		var objects = new List<SceneObject>
+		{
+			O("", "Animation", "SkinnedMeshRenderer").S("Animation.clips=" + HeroClips,
+				"SkinnedMeshRenderer.bones=" + string.Join(",", bones.Select(b => "@" + b))),
+		};
+		objects.AddRange(bones.Select(b => O(b)));
+		return objects.ToArray();
+	}
 
 	static SceneObject[] Skill(string script)
 	{

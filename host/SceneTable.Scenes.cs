@@ -63,8 +63,113 @@ public static partial class SceneTable
 		{
 			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player"),
 			O("PetParent"),
-			O("PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "PetManager"),
+			// The pet sees its foes through a trigger sphere round it (its AIDetection, on its own
+			// object, sizes the sphere to its range).
+			O("PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
+				.S("PetManager.m_Detection=@PetParent/Pet", "AIDetection.m_TriggerSphere=@PetParent/Pet/Detection"),
+			O("PetParent/Pet/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 		};
+	}
+
+	// The hero as the network spawns it in the town (MultiplayerSceneHelper.m_NetworkPlayerToClone):
+	// the controller with its view, the fighter, and the paper doll that builds his body.
+	static SceneObject[] NetworkPlayer()
+	{
+		const string p = "prefab.NetworkPlayer", doll = p + "/Player/PaperDoll";
+		return new[]
+		{
+			O(p, "PhotonView", "MultiplayerPlayerCharacter").S("MultiplayerPlayerCharacter.m_PhotonView=@" + p,
+				"MultiplayerPlayerCharacter.m_PlayerCombatant=@" + p + "/Player", "MultiplayerPlayerCharacter.m_PaperDollMaker=@" + doll,
+				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
+			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player")
+				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations"),
+			// The clips the body plays (an attack stands in for a gesture the art lacks).
+			O(p + "/Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
+			O(doll, "PaperDollMaker").S("PaperDollMaker.m_Parent=@" + p + "/Player", "PaperDollMaker.m_Combatant=@" + p + "/Player",
+				"PaperDollMaker.m_AnimationManager=@" + p + "/Player/Animations",
+				"PaperDollMaker.m_LeftArmPieces=@" + doll + "/LeftArm,@" + doll + "/LeftForearm",
+				"PaperDollMaker.m_RightArmPieces=@" + doll + "/RightArm,@" + doll + "/RightForearm",
+				"PaperDollMaker.m_LegPieces=@" + doll + "/LeftLeg,@" + doll + "/RightLeg", "PaperDollMaker.m_DyeShopScript=@" + doll + "/NoDyeShop"),
+			// The dye shop is the merchant's: the doll's reference to it is an unused, hidden one.
+			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
+			O(doll + "/LeftArm"), O(doll + "/LeftForearm"), O(doll + "/RightArm"), O(doll + "/RightForearm"), O(doll + "/LeftLeg"), O(doll + "/RightLeg"),
+		};
+	}
+
+	// The hero as the network spawns him in a multiplayer fight, with his pet beside him (the
+	// raid revives and frees both), each walking at the speed the fight gives its heroes.
+	static SceneObject[] NetworkPlayerWithPet()
+	{
+		const string p = "prefab.NetworkPlayer";
+		return NetworkPlayer().Concat(new[] { O(p + "/Player").S("PlayerCombatant.m_MoveSpeed=3.5"), O(p + "/PetParent"),
+			O(p + "/PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "PetManager").S("PetCombatant.m_MoveSpeed=3.5") }).ToArray();
+	}
+
+	// What a multiplayer level where the heroes fight holds: the clock, the enemy managers and the
+	// enemies' health bars, the gestures wheel (six gestures), the chat; no quests.
+	static SceneObject[] MultiplayerLevel()
+	{
+		string[] gestures = Enumerable.Range(1, 6).Select(i => "UI Root/MultiplayerGesturesManager/Wheel/Gesture" + i).ToArray();
+		return new[]
+		{
+			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
+			O("EnemyManager", "EnemyManager"),
+			O("ScriptReferenceConnector", "ScriptReferenceConnector").S(new[] { "Grey", "Green", "Yellow", "Orange", "Red", "Lilac", "Purple" }
+				.Select(c => "ScriptReferenceConnector.m_SelectionRingMaterial_" + c + "=SelectionRing_" + c).ToArray()),
+			O("SceneSoundManager", "SceneSoundManager"),
+			O("NotificationSystem", "NotificationSystem"),
+			O("HealthBarHelper", "HealthBarHelper"),
+			O("UI Root/HoverTooltip", "HoverTooltip"),
+			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager").S("MultiplayerGesturesManager.m_ChatWheelParent=@UI Root/MultiplayerGesturesManager/Wheel",
+				"MultiplayerGesturesManager.m_GestureGUIOptions=" + string.Join(",", gestures.Select(g => "@" + g)),
+				"MultiplayerGesturesManager.m_GestureButtons=" + string.Join(",", gestures.Select(g => "@" + g + "/Label"))),
+			O("UI Root/MultiplayerGesturesManager/Wheel"),
+			O("UI Root/ChatBoxManager", "ChatBoxManager"),
+			O("UI Root/ChatInput", "UIInput", "ChatMP"),
+		}.Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+	}
+
+	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
+	// and their filters, the gold, the list of items (a draggable panel whose grid takes a copy of
+	// the item tile for each), and the item popup with its "buy"/"cancel" buttons. The "not enough
+	// coins" panel sits beside the popup, so it stays when the popup closes.
+	static SceneObject[] Merchant(string cam)
+	{
+		string m = cam + "/Merchant", popup = cam + "/ItemPopup", poor = cam + "/NotEnoughCoins", tile = "prefab.MerchantItem";
+		return new[]
+		{
+			O(cam).Off(),
+			O(m, "MerchantScript").S("MerchantScript.m_ItemStorage=@" + m + "/Items/List", "MerchantScript.m_PopupDisplay=@" + popup,
+				"MerchantScript.m_BuyButton=@" + m + "/BuyButton", "MerchantScript.m_SellButton=@" + m + "/SellButton",
+				"MerchantScript.m_SellAllButton=@" + m + "/SellAllButton", "MerchantScript.m_LairButton=@" + m + "/LairButton",
+				"MerchantScript.m_OthersButton=@" + m + "/OthersButton", "MerchantScript.m_GoldLabel=@" + m + "/GoldLabel",
+				"MerchantScript.m_TokensLabel=@" + m + "/TokensLabel"),
+			O(m + "/GoldLabel", "UILabel"), O(m + "/TokensLabel", "UILabel"),
+			Tab(m + "/BuyButton", m, "ChangeToBuy", "Tab"), Tab(m + "/SellButton", m, "ChangeToSell", "Tab"),
+			Button(m + "/SellAllButton", m, "SellAllItems"),
+			Tab(m + "/LairButton", m, "ShowLairItems", "TabLair"), Tab(m + "/OthersButton", m, "ShowOtherItems", "TabOthers"),
+			Button(m + "/RestockButton", m, "ForceRestock"),
+			O(m + "/Items", "UIPanel", "UIDraggablePanel").S("UIDraggablePanel.verticalScrollBar=@" + m + "/ScrollBar"),
+			O(m + "/ScrollBar", "UIScrollBar"),
+			O(m + "/Items/List", "UIGrid", "MerchantItemList").S("MerchantItemList.m_Grid=@" + m + "/Items/List",
+				"MerchantItemList.m_Draggable=@" + m + "/Items", "MerchantItemList.m_ItemPrefab=@" + tile),
+			O(tile, "BoxCollider", "MerchantItemDisplay").L("NGUI").S("MerchantItemDisplay.m_Background=@" + tile + "/Background:UISprite"),
+			O(tile + "/Background", "UISprite"),
+			O(popup, "PopupDisplay").Off().S("PopupDisplay.m_ButtonText=@" + popup + "/PopupAcceptButton/Text",
+				"PopupDisplay.m_NotEnoughQuestPanel=@" + poor, "PopupDisplay.m_NotEnoughGoldParent=@" + poor + "/Gold",
+				"PopupDisplay.m_NotEnoughTokensParent=@" + poor + "/Tokens"),
+			Button(popup + "/PopupAcceptButton", popup, "OnAcceptButtonClick"), O(popup + "/PopupAcceptButton/Text", "UILabel"),
+			Button(popup + "/PopupCancelButton", popup, "OnCancelButtonClick"),
+			O(poor, "UIPanel").Off(), O(poor + "/Gold"), O(poor + "/Tokens"),
+		};
+	}
+
+	// A tab button: its sprite changes as it is hovered, pressed or chosen.
+	static SceneObject Tab(string path, string target, string function, string sprite)
+	{
+		return O(path, "UISprite", "UIImageButton", "UIButtonMessage").L("NGUI").S("UIImageButton.target=@" + path,
+			"UIImageButton.normalSprite=" + sprite, "UIImageButton.hoverSprite=" + sprite + "Hover", "UIImageButton.pressedSprite=" + sprite + "Hit",
+			"UIButtonMessage.target=@" + target, "UIButtonMessage.functionName=" + function);
 	}
 
 	// What a level where the hero fights holds: the clock, the enemy managers, the quest HUD.
@@ -180,6 +285,112 @@ public static partial class SceneTable
 			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4") }).ToArray();
 	}
 
+	// One of the tutorial's dialogues: Olvan Lenori speaking it, its tree read from Resources/Tutorial.
+	static SceneObject TutorialDialogue(string name)
+	{
+		return O("Dialogues/" + name, "adv_NonPlayerCharacter", "adv_DialogueTree").S("adv_NonPlayerCharacter.m_CharacterID=OlvanLenori",
+			"adv_NonPlayerCharacter.m_DialogueTree=@Dialogues/" + name, "adv_DialogueTree.m_Dialogue=Tutorial/" + name, "adv_DialogueTree.m_Owner=@Dialogues/" + name);
+	}
+
+	// A bile animal of the tutorial, as the enemies' prefab is (the prefab table's Enemy): its body
+	// and the selection ring that a click on it hits.
+	static SceneObject[] TutorialEnemy(string name, string position)
+	{
+		return new[]
+		{
+			O(name, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
+				"EnemyDatabaseManager", "CombatantSoundManager").S("Transform.position=" + position, "AIManager.m_SelectionRing=@" + name + "/Ring",
+				"AIManager.m_Detection=@" + name, "AIDetection.m_TriggerSphere=@" + name + "/Detection",
+				// Its own parts (the scene holds several walkers and fighters, so none is found by its type alone).
+				"AIManager.m_Combatant=@" + name + ":Combatant", "AIManager.m_PathAgent=@" + name + ":PathAgentComponent",
+				"AIManager.m_NavigationAgent=@" + name, "AIManager.m_SteeringAgent=@" + name + ":SteeringAgentComponent",
+				"Combatant.m_NavAgent=@" + name, "Combatant.m_SteeringAgent=@" + name + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + name,
+				"Combatant.m_CSoundManager=@" + name, "EnemyDatabaseManager.m_Combatant=@" + name + ":Combatant", "EnemyDatabaseManager.m_CSoundManager=@" + name),
+			O(name + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
+			O(name + "/Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
+			O(name + "/Ring/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@" + name),
+			O(name + "/Ring/util_selectionRing/circle", "MeshRenderer"), O(name + "/Ring/util_selectionRing/glow1", "MeshRenderer"),
+			O(name + "/Ring/util_selectionRing/glow2", "MeshRenderer"),
+		};
+	}
+
+	// The raid manager's settings: the two sections' objects (RaidSection) and its screens.
+	static IEnumerable<string> RaidSections()
+	{
+		string[] sections = { "Section0", "Section1" };
+		yield return "MultiplayerRoomManager.m_SectionStartPoints=" + string.Join(",", sections.Select(x => "@" + x));
+		yield return "MultiplayerRoomManager.m_SectionForceFields=" + string.Join(",", sections.Select(x => "@" + x + "/ForceField"));
+		for (int i = 0; i < sections.Length; i++)
+		{
+			yield return "MultiplayerRoomManager.m_SpawnPoints[" + i + "].m_SpawnPoints=@" + sections[i] + "/EnemySpawn";
+			yield return "MultiplayerRoomManager.m_SectionPlayerStartPoints[" + i + "].m_PointsToGoTo=" + string.Join(",", Enumerable.Range(0, 4).Select(h => "@" + sections[i] + "/Hero" + h));
+		}
+		yield return "MultiplayerRoomManager.m_WaveStartParent=@UI Root/WaveBanner";
+		yield return "MultiplayerRoomManager.m_WaveStartLabel=@UI Root/WaveBanner/Label";
+		yield return "MultiplayerRoomManager.m_WaveNumberLabel=@UI Root/WaveNumber";
+		yield return "MultiplayerRoomManager.m_GameOverScreen=@UI Root/GameOver";
+		yield return "MultiplayerRoomManager.m_InterWaveMenu=@UI Root/InterWaveMenu";
+		yield return "MultiplayerRoomManager.m_HealthBarParents=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@UI Root/HealthBars/Place" + i));
+		yield return "MultiplayerRoomManager.m_PlayerHealthBars=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@UI Root/HealthBars/Place" + i + "/Bar"));
+	}
+
+	// The heroes' health bars at the top of the screen, a place for each of the room's four.
+	static IEnumerable<SceneObject> RaidHealthBars()
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			string place = "UI Root/HealthBars/Place" + i;
+			yield return O(place, "MultiplayerHealthBarParent");
+			yield return O(place + "/Bar", "MultiplayerPlayerHealth").S("MultiplayerPlayerHealth.m_ID=" + i);
+		}
+	}
+
+	// A raid section, 20 apart along z: the heroes' four places, its force field and where its
+	// waves come from, ahead of them.
+	static SceneObject[] RaidSection(int i)
+	{
+		string x = "Section" + i, z = (i * 20).ToString();
+		var objects = new List<SceneObject> { O(x).S("Transform.position=0,0," + z), O(x + "/ForceField"),
+			O(x + "/EnemySpawn", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,10") };
+		objects.AddRange(Enumerable.Range(0, 4).Select(h => O(x + "/Hero" + h).S("Transform.localPosition=" + (2 * h - 3) + ",0,2")));
+		return objects.ToArray();
+	}
+
+	// A pet of the lair (a prefab PetMiniGameManager copies): it stands, sits, sleeps, wanders the
+	// floor, eats, and fetches the thrown ball (its clips and the ball's play clip).
+	static SceneObject[] LairPet(string name, string species)
+	{
+		string pet = "prefab.Pet_" + name;
+		return new[]
+		{
+			O(pet, "Animation", "CapsuleCollider", "LairPetManager").S("Animation.clips=Stand,Sit,Sleep,SleepToStand,StandToSleep,Walk,Eat,Drink,"
+					+ "StandFidget,SleepFidget,ReadyForBall,BallPlay",
+				"LairPetManager.m_eSpecies=" + species, "LairPetManager.m_BallRef=@Ball", "LairPetManager.m_PetCollider=@" + pet + ":CapsuleCollider",
+				"LairPetManager.m_PetAnimation=@" + pet + ":Animation", "LairPetManager.m_MainCamera=@Main Camera",
+				"LairPetManager.m_StandingAnim=Stand", "LairPetManager.m_SittingAnim=Sit", "LairPetManager.m_SleepingAnim=Sleep",
+				"LairPetManager.m_SleepToStand=SleepToStand", "LairPetManager.m_StandToSleep=StandToSleep", "LairPetManager.m_WalkAnim=Walk",
+				"LairPetManager.m_EatAnim=Eat", "LairPetManager.m_DrinkAnim=Drink", "LairPetManager.m_StandingFidget=StandFidget",
+				"LairPetManager.m_SleepingFidget=SleepFidget", "LairPetManager.m_ReadyForBallStandAnim=ReadyForBall",
+				"LairPetManager.m_StandingBallPlayAnimations[0].m_PetAnimationClip=BallPlay",
+				"LairPetManager.m_StandingBallPlayAnimations[0].m_BallAnimationClip=BallPlay",
+				"LairPetManager.m_WalkSpeed=1", "LairPetManager.m_BehaviourRefreshRate=2",
+				"LairPetManager.m_MinWalkBounds=-2,0,-2", "LairPetManager.m_MaxWalkBounds=2,0,2"),
+		};
+	}
+
+	// A pet of the runner's pool: its animation manager names the model's clips the runner plays.
+	static SceneObject[] RunnerPet(string species)
+	{
+		string pet = "Runner/PetPool/" + species;
+		return new[]
+		{
+			O(pet, "AnimationManager").S("AnimationManager.m_Model=@" + pet + "/" + species, "AnimationManager.m_AttackIdleAnimation=IdleCombat",
+				"AnimationManager.m_RunAnimation=Run", "AnimationManager.m_JumpAnimation=Jump", "AnimationManager.m_DiveAnimation=Dive",
+				"AnimationManager.m_StrafeLeftAnimation=StrafeLeft", "AnimationManager.m_StrafeRightAnimation=StrafeRight"),
+			O(pet + "/" + species, "Animation", "SkinnedMeshRenderer").S("Animation.clips=IdleCombat,Run,Jump,Dive,StrafeLeft,StrafeRight"),
+		};
+	}
+
 	static SceneObject[] Scene(params object[] parts)
 	{
 		return parts.SelectMany(p => p as SceneObject[] ?? new[] { (SceneObject)p }).ToArray();
@@ -212,6 +423,8 @@ public static partial class SceneTable
 			O("PersistentAll/InventoryManager", "adv_InventoryManager"),
 			// The mouse cursor (its look follows the scene: set again as each level loads).
 			O("PersistentAll/IngameCursor", "IngameCursor"),
+			// The mouse's press, drag and release as the scripts read them (TouchInputManager's statics).
+			O("PersistentAll/TouchInputManager", "TouchInputManager"),
 			O("PersistentAll/UI Root/Cursor", "UICursor").L("NGUI"),
 			// Shown when a save fails, in any scene (over the loading screen).
 			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen/Screen",
@@ -366,9 +579,71 @@ public static partial class SceneTable
 			O("SceneSoundManager", "SceneSoundManager")) },
 
 		// The tutorial quest: the hero, its pet and the first fights.
+		// The tutorial: Olvan Lenori's dialogues (each an NPC with its tree, whose last nodes call
+		// the TutorialManager's steps), the marker the hero walks to, the spirit animal's creator
+		// and its name wheel, the weapons to pick up, the two bile animals, and the fade.
 		{ "scTutorial", Scene(
-			UI("UI Root"), MainCamera(), Hero(), GameLevel(),
-			O("TutorialManager", "TutorialManager"),
+			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
+			O("Player", "PaperDollMaker").S("PlayerCombatant.m_MoveSpeed=3.5", "PaperDollMaker.m_Parent=@Player", "PaperDollMaker.m_PetParent=@PetParent", "PaperDollMaker.m_Combatant=@Player",
+					"Combatant.m_NavAgent=@Player", "Combatant.m_SteeringAgent=@Player:SteeringAgentComponent", "Combatant.m_RigidBody=@Player",
+					"PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar"),
+			// The hero's health bar on the screen: its bar and the poisoned and armoured effects.
+			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
+			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
+			O("Ground", "BoxCollider").L("Ground").S("BoxCollider.center=0,-0.5,0", "BoxCollider.size=40,1,40"),
+			O("PathGrid", "PathGridComponent").S("Transform.position=-20,0,-20", "PathGridComponent.m_numberOfRows=40", "PathGridComponent.m_numberOfColumns=40"),
+			O("adv_DialogueManager", "adv_DialogueManager").S("adv_DialogueManager.m_SpeechGUI=@UI Root/DialogueBox"),
+			O("adv_CharacterManager", "adv_CharacterManager").S("adv_CharacterManager.m_Database=Tutorial/Characters"),
+			O("UI Root/DialogueBox", "adv_DlgSpeechGUI"),
+			Button("UI Root/DialogueBox/ContinueButton", "UI Root/DialogueBox", "DefaultClose"),
+			O("UI Root/SubtitleText", "UILabel"),
+			O("UI Root/DialogueChoosingBox").Off(),
+			Button("UI Root/DialogueChoosingBox/YesButton", "TutorialManager", "YesDialogueOptionChosen"),
+			O("UI Root/FadeScreen", "FadeScreen").S("FadeScreen.m_BlackSprite=@UI Root/FadeScreen/Black", "FadeScreen.m_TweenColour=@UI Root/FadeScreen/Black"),
+			O("UI Root/FadeScreen/Black", "UISprite", "TweenColor").Off(),
+			O("UI Root/AnimalCreator", "Tutorial_AnimalCreator").Off().S("Tutorial_AnimalCreator.m_refTutorialManager=@TutorialManager",
+				"Tutorial_AnimalCreator.m_goAnimalNameMenu=@UI Root/PetNameMenu"),
+			Button("UI Root/AnimalCreator/GenusUpButton", "UI Root/AnimalCreator", "AnimalGenus_IterateUp"),
+			Button("UI Root/AnimalCreator/GenusDownButton", "UI Root/AnimalCreator", "AnimalGenus_IterateDown"),
+			Button("UI Root/AnimalCreator/SpeciesUpButton", "UI Root/AnimalCreator", "AnimalSpecies_IterateUp"),
+			Button("UI Root/AnimalCreator/SpeciesDownButton", "UI Root/AnimalCreator", "AnimalSpecies_IterateDown"),
+			Button("UI Root/AnimalCreator/PetNameButton", "UI Root/AnimalCreator", "AnimalName_OpenMenu"),
+			Button("UI Root/AnimalCreator/ConfirmAnimalButton", "UI Root/AnimalCreator", "ConfirmSpiritAnimal"),
+			O("UI Root/PetNameMenu", "PetNameSelector").Off().S("PetNameSelector.m_TutorialManager=@TutorialManager",
+				"PetNameSelector.m_refAnimalCreator=@UI Root/AnimalCreator", "PetNameSelector.m_CenteredFirstName=@UI Root/PetNameMenu/Names/Grid",
+				"PetNameSelector.m_FirstNamePanel=@UI Root/PetNameMenu/Names"),
+			NameWheel("UI Root/PetNameMenu/Names", "cellHeight=40"),
+			Button("UI Root/PetNameMenu/AcceptPetNameButton", "UI Root/PetNameMenu", "AcceptName"),
+			O("UI Root/AfterChoosingPet").Off(),
+			Button("UI Root/AfterChoosingPet/ConfirmPetButton", "TutorialManager", "ClassSelectedByPlayer"),
+			O("OlvanLenori", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent").S("Transform.position=-2,0,4"),
+			O("MoveToTalkMarker", "SphereCollider", "CallFunctionOnPlayerCollision").L("Ground").S("Transform.position=0,0,8", "SphereCollider.isTrigger=true",
+				"CallFunctionOnPlayerCollision.m_TargetGameObject=@TutorialManager", "CallFunctionOnPlayerCollision.m_TargetFunction=TalkToOlvanLenori"),
+			O("Positions/Entrance").S("Transform.position=0,0,2"), O("Positions/KeithEntrance").S("Transform.position=-2,0,6"),
+			O("Positions/PlayerMoveTo").S("Transform.position=0,0,8"), O("Positions/PlayerLookAt").S("Transform.position=0,0,12"),
+			O("Positions/BileAnimal1Target").S("Transform.position=0,0,10"),
+			O("Positions/BileAnimal2Spawn1").S("Transform.position=10,0,8"), O("Positions/BileAnimal2Spawn2").S("Transform.position=-10,0,8"),
+			O("Weapons"),
+			O("Weapons/Sword", "SphereCollider", "DroppedItem").L("Ground").S("Transform.position=1,0,9", "SphereCollider.isTrigger=true"),
+			O("Weapons/Bow", "SphereCollider", "DroppedItem").L("Ground").S("Transform.position=-1,0,9", "SphereCollider.isTrigger=true"),
+			TutorialEnemy("BileAnimal1", "0,0,14"), TutorialEnemy("BileAnimal2", "0,0,16"),
+			TutorialDialogue("Intro"), TutorialDialogue("TalkToOlvanLenori"), TutorialDialogue("AfterChoosingPart1"),
+			TutorialDialogue("AfterChoosingPart3"), TutorialDialogue("AfterChoosingPart3d"), TutorialDialogue("AfterChoosingPart3e"),
+			TutorialDialogue("AnotherBileAnimal"), TutorialDialogue("ChargeSkill"), TutorialDialogue("Ending"),
+			O("TutorialManager", "TutorialManager").S("TutorialManager.m_IntroDialogue=@Dialogues/Intro",
+				"TutorialManager.m_TalkToOlvanLenoriDialogue=@Dialogues/TalkToOlvanLenori", "TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart1=@Dialogues/AfterChoosingPart1",
+				"TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart3=@Dialogues/AfterChoosingPart3", "TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart3d=@Dialogues/AfterChoosingPart3d",
+				"TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart3e=@Dialogues/AfterChoosingPart3e", "TutorialManager.m_AnotherBileAnimalDialogue=@Dialogues/AnotherBileAnimal",
+				"TutorialManager.m_ChargeSkillDialogue=@Dialogues/ChargeSkill", "TutorialManager.m_EndingDialogue=@Dialogues/Ending",
+				"TutorialManager.m_MoveToTalkMarker=@MoveToTalkMarker", "TutorialManager.m_EntranceMoveToPosition=@Positions/Entrance",
+				"TutorialManager.m_EntranceKeithMovePosition=@Positions/KeithEntrance", "TutorialManager.m_PlayerMoveToPosition=@Positions/PlayerMoveTo",
+				"TutorialManager.m_PlayerLookAtPosition=@Positions/PlayerLookAt", "TutorialManager.m_KeithNavigationAgent=@OlvanLenori",
+				"TutorialManager.m_WeaponsParent=@Weapons", "TutorialManager.m_BileAnimal1=@BileAnimal1", "TutorialManager.m_BileAnimal1TargetLocation=@Positions/BileAnimal1Target",
+				"TutorialManager.m_BileAnimal2=@BileAnimal2", "TutorialManager.m_BileAnimal2AllSpawnLocations=@Positions/BileAnimal2Spawn1,@Positions/BileAnimal2Spawn2",
+				"TutorialManager.m_PetParent=@PetParent", "TutorialManager.m_PlayerCombatant=@Player", "TutorialManager.m_PaperDoll=@Player",
+				"TutorialManager.m_DialogueChoosingBox=@UI Root/DialogueChoosingBox", "TutorialManager.m_DialogueBox=@UI Root/DialogueBox",
+				"TutorialManager.m_EnableAfterChoosingPet=@UI Root/AfterChoosingPet", "TutorialManager.m_FadeScreen=@UI Root/FadeScreen",
+				"TutorialManager.m_AnimalCreatorBox=@UI Root/AnimalCreator", "TutorialManager.m_PetNameSelector=@UI Root/PetNameMenu"),
 			O("DungeonTutorial", "DungeonTutorial")) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list
@@ -377,12 +652,13 @@ public static partial class SceneTable
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
-			O("prefab.NetworkPlayer", "MultiplayerPlayerCharacter"),
+			NetworkPlayer(),
 			O("CourtyardRoomManager", "CourtyardRoomManager"),
 			O("CourtyardMapManager", "CourtyardMapManager"),
 			O("SceneSoundManager", "SceneSoundManager"),
 			O("HealthBarHelper", "HealthBarHelper"),
 			O("UI Root/CourtyardNavManager", "CourtyardNavManager").S("CourtyardNavManager.m_QuestMasterCam=@UI Root/QuestMaster",
+				"CourtyardNavManager.m_ShadyMerchantCam=@UI Root/ShadyMerchant",
 				"CourtyardNavManager.m_MultiplayerSwitcher=@UI Root/QuestMaster/SoloOrMultiplayer", "CourtyardNavManager.m_LobbyManager=@UI Root/QuestMaster/MultiplayerLobby"),
 			// The councils (courtyard rooms) to join, shown until the hero is in one: a new public
 			// council or a private (offline) one.
@@ -458,6 +734,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "SwitchToInitial"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
+			Merchant("UI Root/ShadyMerchant"),
 			Popup("UI Root")) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
@@ -519,25 +796,29 @@ public static partial class SceneTable
 		// The hero's room: furniture and the pet; training starts the runner mini-game (RunnerGameLoader,
 		// a plain class made by PetMiniGameManager).
 		{ "scPetLair", Scene(
-			UI("UI Root"), MainCamera(),
+			UI("UI Root"), MainCamera().S("Transform.position=0,1.5,-5"),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("SceneSoundManager", "SceneSoundManager"),
 			// LairCustomiser finds its PetMiniGameManager on its own object; the pet is made from the
 			// prefab of the hero's species (m_PetPrefabs is indexed by EPetSpecies) and fetches the ball.
 			O("PetMiniGameManager", "PetMiniGameManager", "LairCustomiser").S("PetMiniGameManager.m_LairCustomiser=@PetMiniGameManager",
 				"PetMiniGameManager.m_PetPrefabs=@prefab.Pet_Tiger,@prefab.Pet_Penguin,@prefab.Pet_Fox",
-				"PetMiniGameManager.m_BallRef=@Ball", "LairCustomiser.m_Manager=@PetMiniGameManager",
+				"PetMiniGameManager.m_BallRef=@Ball", "PetMiniGameManager.m_WorldCam=@Main Camera", "PetMiniGameManager.m_InGameToy=@InGameToy",
+				"LairCustomiser.m_Manager=@PetMiniGameManager",
 				"LairCustomiser.m_GoldAmountText=@UI Root/FurnitureGold/Amount", "PetMiniGameManager.m_BondBar=@UI Root/BondBar"),
 			// The bond meter (its chat bubble, a health bar's part, stays hidden).
 			O("UI Root/BondBar", "scrGui_BarGraph").S("scrGui_BarGraph.m_PlayerChatBubble=@UI Root/BondBar/ChatBubble"),
 			O("UI Root/BondBar/ChatBubble", "PlayerGesturePopup").Off(),
-			O("prefab.Pet_Tiger", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=TIGER", "LairPetManager.m_BallRef=@Ball",
-				"LairPetManager.m_PetCollider=@prefab.Pet_Tiger:CapsuleCollider"),
-			O("prefab.Pet_Penguin", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=PENGUIN", "LairPetManager.m_BallRef=@Ball",
-				"LairPetManager.m_PetCollider=@prefab.Pet_Penguin:CapsuleCollider"),
-			O("prefab.Pet_Fox", "Animation", "CapsuleCollider", "LairPetManager").S("LairPetManager.m_eSpecies=FOX", "LairPetManager.m_BallRef=@Ball",
-				"LairPetManager.m_PetCollider=@prefab.Pet_Fox:CapsuleCollider"),
-			O("Ball", "BallTossBehaviour"),
+			LairPet("Tiger", "TIGER"), LairPet("Penguin", "PENGUIN"), LairPet("Fox", "FOX"),
+			// The toy: thrown from the player's side of the room (z -4.5), it lands on the floor at the
+			// far end between the walls, where the pet fetches it; the pet then plays with the
+			// animated copy (the toy lying in the room is hidden while playing).
+			O("Ball", "BallTossBehaviour").S("BallTossBehaviour.m_LaunchVelocity=5", "BallTossBehaviour.m_GroundY=0",
+				"BallTossBehaviour.m_MinX=-3", "BallTossBehaviour.m_MaxX=3", "BallTossBehaviour.m_ZLimit=2",
+				"BallTossBehaviour.m_RealToy=@Ball/RealToy", "BallTossBehaviour.m_RealToyForAnimation=@Ball/RealToyForAnimation",
+				"BallTossBehaviour.m_Anim=@Ball/RealToyForAnimation", "BallTossBehaviour.m_InGameToy=@InGameToy"),
+			O("Ball/RealToy", "MeshRenderer"), O("Ball/RealToyForAnimation", "MeshRenderer", "Animation").S("Animation.clips=BallPlay"),
+			O("InGameToy", "MeshRenderer"),
 			O("LairTutorial", "LairTutorial"),
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
@@ -545,6 +826,8 @@ public static partial class SceneTable
 			O("UI Root/FurnitureGold"), O("UI Root/FurnitureGold/Amount", "UILabel"),
 			Button("UI Root/FurnitureButton", "PetMiniGameManager", "FurnitureMode"),
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
+			// Play with the pet: the ball is thrown with a press, drag and release of the mouse.
+			Button("UI Root/PlayBallButton", "PetMiniGameManager", "StartPlaying"),
 			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
 
 		// The pet's runner mini-game: the track, the runner and its sounds.
@@ -567,14 +850,30 @@ public static partial class SceneTable
 			O("Runner/Hero/PaperDoll", "PaperDollMaker").S("PaperDollMaker.m_LeftArmPieces=@Runner/Hero/PaperDoll/LeftArm,@Runner/Hero/PaperDoll/LeftForearm",
 				"PaperDollMaker.m_RightArmPieces=@Runner/Hero/PaperDoll/RightArm,@Runner/Hero/PaperDoll/RightForearm",
 				"PaperDollMaker.m_LegPieces=@Runner/Hero/PaperDoll/LeftLeg,@Runner/Hero/PaperDoll/RightLeg",
-				"PaperDollMaker.m_DyeShopScript=@Runner/Hero/PaperDoll/NoDyeShop"),
+				"PaperDollMaker.m_DyeShopScript=@Runner/Hero/PaperDoll/NoDyeShop",
+				// The parts are built under the doll, whose clips the runner plays; the combiner
+				// merges them; the weapons follow the hands; armour gets the idle clip.
+				"PaperDollMaker.m_Parent=@Runner/Hero/PaperDoll", "PaperDollMaker.m_Combiner=@Runner/Hero/PaperDoll/Combiner",
+				"PaperDollMaker.m_HandPieceL=@Runner/Hero/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@Runner/Hero/PaperDoll/RightHand",
+				"PaperDollMaker.m_WeaponHolders=@Runner/Hero/PaperDoll/WeaponHolder",
+				"PaperDollMaker.m_WeaponHolderLEFT=@Runner/Hero/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
 			// The dye shop is the town's: here the doll's reference to it is an unused, hidden one.
 			O("Runner/Hero/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
-			O("Runner/Hero/PaperDoll/LeftArm"), O("Runner/Hero/PaperDoll/LeftForearm"), O("Runner/Hero/PaperDoll/RightArm"),
-			O("Runner/Hero/PaperDoll/RightForearm"), O("Runner/Hero/PaperDoll/LeftLeg"), O("Runner/Hero/PaperDoll/RightLeg"),
+			// The bare body's pieces (skinned meshes the skin texture colours).
+			O("Runner/Hero/PaperDoll/LeftArm", "SkinnedMeshRenderer"), O("Runner/Hero/PaperDoll/LeftForearm", "SkinnedMeshRenderer"),
+			O("Runner/Hero/PaperDoll/RightArm", "SkinnedMeshRenderer"), O("Runner/Hero/PaperDoll/RightForearm", "SkinnedMeshRenderer"),
+			O("Runner/Hero/PaperDoll/LeftLeg", "SkinnedMeshRenderer"), O("Runner/Hero/PaperDoll/RightLeg", "SkinnedMeshRenderer"),
+			O("Runner/Hero/PaperDoll/LeftHand", "SkinnedMeshRenderer"), O("Runner/Hero/PaperDoll/RightHand", "SkinnedMeshRenderer"),
+			O("Runner/Hero/PaperDoll/Combiner", "SkinnedSingleMeshCombiner"),
+			O("Runner/Hero/PaperDoll/WeaponHolder", "scrFollower_Transform"), O("Runner/Hero/PaperDoll/WeaponHolderLeft", "scrFollower_Transform"),
 			O("Runner/Hero/Magnet", "SphereCollider", "MagnetPowerupCollider").S("SphereCollider.isTrigger=true", "SphereCollider.radius=4").Off(),
 			O("Runner/Animal", "Rigidbody", "AnimalController"),
-			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal"),
+			// The pets the chooser picks from by species (m_arrPets is indexed by EPetSpecies),
+			// each an animation manager over its model; the chosen one runs under the animal.
+			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal",
+				"SimplePetChooser.m_PetHolder=@Runner/Animal", "SimplePetChooser.m_PetPoolHolder=@Runner/PetPool",
+				"SimplePetChooser.m_arrPets=@Runner/PetPool/Tiger,@Runner/PetPool/Penguin,@Runner/PetPool/Fox"),
+			RunnerPet("Tiger"), RunnerPet("Penguin"), RunnerPet("Fox"),
 			O("TrackGenerator", "TrackGenerator").S(
 				"TrackGenerator.trackSegmentPrefabs=@prefab.Road,@prefab.PitStart,@prefab.PitMiddle,@prefab.PitEnd,@prefab.BridgeStart,@prefab.BridgeMiddle,@prefab.BridgeEnd",
 				"TrackGenerator.environmentPrefabs=@prefab.TreesLeft,@prefab.TreesRight",
@@ -608,7 +907,10 @@ public static partial class SceneTable
 			O("prefab.BigCoin", "MeshRenderer", "SphereCollider", "CoinPowerup").L("PowerUp").S("SphereCollider.isTrigger=true", "CoinPowerup.type=BigCoin"),
 			O("prefab.Magnet", "MeshRenderer", "SphereCollider", "MagnetPowerup").L("PowerUp").S("SphereCollider.isTrigger=true", "MagnetPowerup.type=Magnet"),
 			O("prefab.Shield", "MeshRenderer", "SphereCollider", "Powerup").L("PowerUp").S("SphereCollider.isTrigger=true", "Powerup.type=Shield"),
-			O("RunnerSoundManager", "AudioSource", "RunnerSoundManager"),
+			O("RunnerSoundManager", "AudioSource", "RunnerSoundManager").S("RunnerSoundManager.ambientSounds=barrel",
+				"RunnerSoundManager.sfxSounds=Player_Coin,Player_DormantMode,Player_Fall_Pit,Player_Fall_Water,Player_Movement_Horizontal,"
+				+ "Player_Movement_Jump,Player_Movement_Land,Player_Movement_Slide,Player_Powerup_Expired,Player_Powerup_Magnet,Player_Powerup_Shield,"
+				+ "Player_SprintMode,Player_Footstep_1,Player_Footstep_2,UI_BuySell_Success,UI_Quest_Complete,Player_Open_Barrel_1,Player_Open_Barrel_2"),
 			// The run's screen: the countdown, the readouts and pause button, the results box
 			// (replay or exit) and the pause dialogue.
 			O("UI Root/TutorialOverlay").Off(),
@@ -620,41 +922,45 @@ public static partial class SceneTable
 			O("UI Root/RunnerHUD", "UIManager").S("UIManager.PauseButton=@UI Root/RunnerHUD/PauseButton"),
 			O("UI Root/RunnerHUD/PauseButton", "BoxCollider", "PauseButtonClick").L("NGUI"),
 			O("UI Root/GameOver", "GenericDlgBox").S("GenericDlgBox.m_Distance=@UI Root/GameOver/Distance", "GenericDlgBox.m_Time=@UI Root/GameOver/Time",
-				"GenericDlgBox.m_Gold=@UI Root/GameOver/Coins", "GenericDlgBox.Caption=@UI Root/GameOver/Caption",
+				"GenericDlgBox.m_Gold=@UI Root/GameOver/Coins", "GenericDlgBox.m_ExperienceBar=@UI Root/GameOver/ExperienceBar", "GenericDlgBox.Caption=@UI Root/GameOver/Caption",
 				"GenericDlgBox.m_GoldEarned=@UI Root/GameOver/GoldEarned", "GenericDlgBox.m_ExpEarned=@UI Root/GameOver/ExpEarned",
 				"GenericDlgBox.DoublePositiveButton=@UI Root/GameOver/ReplayButton", "GenericDlgBox.DoubleNegativeButton=@UI Root/GameOver/ExitButton",
 				"GenericDlgBox.DoublePositiveButtonText=@UI Root/GameOver/ReplayButton/Text", "GenericDlgBox.DoubleNegativeText=@UI Root/GameOver/ExitButton/Text"),
+			// The experience bar the box counts up (its chat bubble, a health bar's part, stays hidden).
+			O("UI Root/GameOver/ExperienceBar", "scrGui_BarGraph").S("scrGui_BarGraph.m_PlayerChatBubble=@UI Root/GameOver/ExperienceBar/ChatBubble"),
+			O("UI Root/GameOver/ExperienceBar/ChatBubble", "PlayerGesturePopup").Off(),
 			O("UI Root/GameOver/Caption", "UILabel"), O("UI Root/GameOver/Distance", "UILabel"), O("UI Root/GameOver/Time", "UILabel"),
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
 			O("UI Root/PauseDialogue", "PauseDialogue")) },
 
-		// The multiplayer raid: players spawned over the network, waves of enemies.
+		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
+		// sections along z, each with its heroes' places, its force field, its start point and the
+		// spawn point of its waves, all on a walkable grid.
 		{ "Multiplayer01", Scene(
-			UI("UI Root"), MainCamera(), GameLevel(),
-			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
-			O("prefab.NetworkPlayer", "MultiplayerPlayerCharacter"),
-			O("MultiplayerRoomManager", "MultiplayerRoomManager"),
+			UI("UI Root"), MultiplayerLevel(), NetworkPlayerWithPet(),
+			// The camera above and behind the local hero, following him once he is spawned.
+			O("Main Camera", "Camera", "AudioListener", "scrFollower_TransformOffset").T("MainCamera").S("Transform.eulerAngles=55,0,0",
+				"scrFollower_TransformOffset.offset=0,12,-8.5"),
+			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer",
+				"MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
+			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-10", "PathGridComponent.m_numberOfRows=60", "PathGridComponent.m_numberOfColumns=40"),
+			O("MultiplayerRoomManager", "MultiplayerRoomManager").S(RaidSections().ToArray()),
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager"),
-			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
-			O("UI Root/ChatBoxManager", "ChatBoxManager"),
-			O("UI Root/ChatInput", "UIInput", "ChatMP"),
+			O("UI Root/WaveBanner").Off(), O("UI Root/WaveBanner/Label", "UILabel"), O("UI Root/WaveNumber", "UILabel"),
 			O("UI Root/GameOver", "MultiplayerGameOverScreen").Off(),
-			O("UI Root/WinMenu", "MultiplayerWinMenu").Off()) },
+			O("UI Root/InterWaveMenu", "MultiplayerWinMenu").Off()).Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).ToArray() },
 
 		// The multiplayer battle (attack and defend): towers, teams and their messages.
 		{ "Multiplayer03", Scene(
-			UI("UI Root"), MainCamera(), GameLevel(),
+			UI("UI Root"), MainCamera(), MultiplayerLevel(),
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
-			O("prefab.NetworkPlayer", "MultiplayerPlayerCharacter"),
+			NetworkPlayerWithPet(),
 			O("MultiplayerRoomManager", "AnD_RoomManager", "AnDBattleStatManager"),
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager2"),
 			O("UI Root/GoalClock", "GoalClock"),
 			O("UI Root/PvpMessageSystem", "PvpMessageSystem"),
-			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
-			O("UI Root/ChatBoxManager", "ChatBoxManager"),
-			O("UI Root/ChatInput", "UIInput", "ChatMP"),
 			O("UI Root/WinScreen", "AnDWinScreenManager").Off(),
 			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off()) },
 

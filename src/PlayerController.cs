@@ -1038,7 +1038,7 @@ public class PlayerController : MonoBehaviour {
         // awards experience and logs the run as not completed.
         if(!a_Force)
         {
-            GenericDlgBox.m_GenericDialogueBox.Initialise(Mathf.CeilToInt(m_PlayerTransform.position.z).ToString("N0"), coinsCollected.ToString("N0"), Mathf.CeilToInt(timer).ToString("N0"), "Game Over", "Replay", "Exit", "TryAgain", this, "Exit", this);
+            GenericDlgBox.m_GenericDialogueBox.Initialise(Mathf.CeilToInt(m_PlayerTransform.position.z).ToString("N0"), Mathf.CeilToInt(timer).ToString("N0"), coinsCollected.ToString("N0"), "Game Over", "Replay", "Exit", "TryAgain", this, "Exit", this);
 
             // Log the completed course.
             AppMeasurementBinding.SpiritAnimals_ObstacleCourseComplete("Greenhaven", true, Mathf.CeilToInt(timer), Mathf.CeilToInt(m_PlayerTransform.position.z), victoryCashPrize, totalExperience);

@@ -125,9 +125,9 @@ public class PreDungeonGenerator : MonoBehaviour
 
         if (possibleTags.Count == 0)
         {
-            // A corner with no match is tried once more with its rotation turned half way; the
-            // flag stops endless recursion.
-            if (a_ThisTile.TileType == DungeonStructure.CORNER
+            // A corner or a straight (whose rotation is one of two at random) with no match is
+            // tried once more with its rotation turned half way; the flag stops endless recursion.
+            if ((a_ThisTile.TileType == DungeonStructure.CORNER || a_ThisTile.TileType == DungeonStructure.STRAIGHT)
                 && a_SecondTry == false)
             {
                 a_ThisTile.DungeonRotation = DungeonLevelGenerator_2.GetInverseRotation(a_ThisTile.DungeonRotation);

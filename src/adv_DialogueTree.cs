@@ -136,7 +136,7 @@ public class adv_DialogueTree : MonoBehaviour
 		adv_DialogueSpeech node = new adv_DialogueSpeech();
 		// Each node is read through a subreader over the current node, so reading ahead inside it
 		// cannot run past the node's end tag.
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);	
+		XmlReader reader = a_Reader.ReadSubtree();	
 		//Character
 		reader.ReadToDescendant("actor");
 
@@ -176,7 +176,7 @@ public class adv_DialogueTree : MonoBehaviour
 	private adv_DialogueChoice ReadChoiceNode(XmlReader a_Reader)
 	{
 		adv_DialogueChoice node = new adv_DialogueChoice();
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);
+		XmlReader reader = a_Reader.ReadSubtree();
 		reader.ReadToDescendant("speech");
 		int depth = reader.Depth;
 		//SPEECH
@@ -225,7 +225,7 @@ public class adv_DialogueTree : MonoBehaviour
 	private adv_DialogueAction ReadActionNode(XmlReader a_Reader)
 	{
 		adv_DialogueAction node = new adv_DialogueAction();
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);
+		XmlReader reader = a_Reader.ReadSubtree();
 		reader.ReadToDescendant("interface");
 		string iface = reader.ReadElementString();
 		reader.ReadToNextSibling("function");
@@ -256,7 +256,7 @@ public class adv_DialogueTree : MonoBehaviour
 	private adv_DialogueDataCheck ReadDataCheckNode(XmlReader a_Reader)
 	{
 		adv_DialogueDataCheck node = new adv_DialogueDataCheck();
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);
+		XmlReader reader = a_Reader.ReadSubtree();
 		reader.ReadToDescendant("interface");
 		string iface = reader.ReadElementString();
 		reader.ReadToNextSibling("isVariableCheck");
@@ -285,7 +285,7 @@ public class adv_DialogueTree : MonoBehaviour
 	private adv_DialogueLocalCall ReadLocalCallNode(XmlReader a_Reader)
 	{
 		adv_DialogueLocalCall node = new adv_DialogueLocalCall();
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);
+		XmlReader reader = a_Reader.ReadSubtree();
 		reader.ReadToDescendant("objectIn");
 		bool objIn = reader.ReadElementContentAsBoolean();
 		reader.ReadToNextSibling("gameobject");
@@ -305,7 +305,7 @@ public class adv_DialogueTree : MonoBehaviour
 	private adv_DialogueWait ReadWaitNode(XmlReader a_Reader)
 	{
 		adv_DialogueWait node = new adv_DialogueWait();
-		XmlReader reader = XmlReader.Create(a_Reader, a_Reader.Settings);
+		XmlReader reader = a_Reader.ReadSubtree();
 		reader.ReadToDescendant("timeToWait");
 		float time = reader.ReadElementContentAsFloat();
 		reader.ReadToNextSibling("realtime");

@@ -90,6 +90,10 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 				UnityEngine.Object.DestroyImmediate(go);
 			Program.Start(Program.FirstScene);
 			Assert.Equal("en_US-Touch", I18nMonoBehaviour.m_Instance.m_Language.m_Locale);
+			// Its texts, loaded again for that language (as a dialogue line is translated), come from
+			// that language's own files.
+			I18nManager.LoadKeysAndTagsForLanguage(I18nManager.StaticLanguage);
+			Assert.Equal("Main Menu", I18nManager.GetTranslatedString("MainMenu"));
 		});
 	}
 }

@@ -32,4 +32,39 @@ public class JobsShopLairTests
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "SARunnerGame" && PlayerController.instance != null, 300), "the runner never loaded");
 		});
 	}
+
+	[Fact]
+	public void MerchantSellsAnItemForGoldAndRefusesOneTheHeroCannotAfford()
+	{
+		Fresh.Start(() =>
+		{
+			NewHeroInTown();
+			// The guest's hero is spawned in the private council.
+			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+			// As the tutorial's end has it once the hero is saved (TutorialManager.OnCharacterCreated).
+			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+			Journey.Do("click MerchantButton");
+			MerchantItemDisplay[] tiles = null;
+			Assert.True(World.StepUntil(() => (tiles = Object.FindObjectsOfType<MerchantItemDisplay>()
+				.Where(t => t.m_Item is adv_Equipment && t.gameObject.activeInHierarchy).OrderBy(t => t.m_Item.m_ItemValueBuy).ToArray()).Length > 1, 120), "the merchant shows no equipment");
+			adv_Item cheap = tiles.First().m_Item, dear = tiles.Last().m_Item;
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			// The gold of a quest: enough for the cheapest item only.
+			combat.AddGold(cheap.m_ItemValueBuy - combat.GetGold());
+
+			UICamera.SimulateClick(tiles.First().gameObject);
+			Journey.Do("click PopupAcceptButton");
+			Assert.Equal(0, combat.GetGold());
+			Assert.Equal("0", Object.FindObjectOfType<MerchantScript>().m_GoldLabel.text);
+			Assert.True(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem(cheap.m_ItemTag));
+
+			// Too little gold: the "not enough coins" panel, and nothing changes hands.
+			World.Frames(3);
+			UICamera.SimulateClick(Object.FindObjectsOfType<MerchantItemDisplay>().First(t => t.m_Item.m_ItemTag == dear.m_ItemTag).gameObject);
+			Assert.True(Journey.OnScreen("NotEnoughCoins/Gold"), "no \"not enough coins\" panel");
+			World.Frames(3);
+			Assert.False(Journey.OnScreen("PopupAcceptButton"));
+			Assert.False(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem(dear.m_ItemTag));
+		});
+	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for the SimpleAI pathfinding library (SteeringAgentComponent, with the members the game added to it:
 // StickSteering, PlayArbitraryAnimation, m_permaDead...): walks the path its NavigationAgentComponent found, point by
 // point on the XZ plane, at m_maxSpeed (slower inside m_slowingDistance of the end), turned to face the way it goes
-// unless rotation is disabled. It arrives within m_arrivalDistance of the last point, then raises
-// OnSteeringRequestSucceeded and tells the navigation agent. The speed is given to the object's Rigidbody as its
+// unless rotation is disabled. It arrives within m_arrivalDistance of the last point, then tells the navigation agent
+// (whose success comes first, as the agent is the first to listen) and raises OnSteeringRequestSucceeded. The speed is given to the object's Rigidbody as its
 // velocity when the body is not kinematic (src/ reads that velocity for its walk/run animations, zeroes it to stop, and
 // locks the steering while a knock-back velocity plays out); otherwise the transform is moved each Update.
 using System;
@@ -221,13 +221,13 @@ public class SteeringAgentComponent : MonoBehaviour
 		m_Path = null;
 		m_PathOwner = null;
 		Move(Vector3.zero, 0f);
-		if (OnSteeringRequestSucceeded != null)
-		{
-			OnSteeringRequestSucceeded();
-		}
 		if (owner != null)
 		{
 			owner.PathEndReached();
+		}
+		if (OnSteeringRequestSucceeded != null)
+		{
+			OnSteeringRequestSucceeded();
 		}
 	}
 

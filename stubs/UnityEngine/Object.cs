@@ -139,7 +139,11 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return new List<Object>(EngineLoop.FindObjects(type, false)).ToArray();
+			// An array of the type asked for, as the engine gives it (so "as UILabel[]" holds).
+			List<Object> found = new List<Object>(EngineLoop.FindObjects(type, false));
+			Object[] array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -151,11 +151,12 @@ public static class Journey
 		return name;
 	}
 
-	/// <summary>The town's quest master: the main menu, the town (loaded as the tutorial's end loads
-	/// it: the tutorial is not walked here), then the quest master's button shows the board.</summary>
+	/// <summary>The town's quest master: a guest (whose saves the game keeps on the device), the town
+	/// (loaded as the tutorial's end loads it: the customiser and tutorial are not walked here), then
+	/// the quest master's button shows the board.</summary>
 	public static void ToQuestBoard()
 	{
-		ToMainMenu();
+		PlayAsGuest();
 		Do("scene scGreenCloak_Courtyard");
 		if (!World.StepUntil(() => OnScreen("QuestMasterButton"), 120))
 			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
@@ -173,8 +174,24 @@ public static class Journey
 		PersistentPlayerData.m_PlayerData.ReadyDefaultInventory();
 		Do("click QuestSign0");
 		Do("click BeginQuestButton");
-		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon"
-				&& Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900))
 			throw new System.InvalidOperationException("the dungeon never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>A guest's new hero with a tiger as its pet, in the town, then the lair's button: the
+	/// pet's room with the tiger in it. The tutorial's pet choice is not walked here: its species is
+	/// stored as the tutorial's animal creator stores it.</summary>
+	public static void ToLair()
+	{
+		CreateCharacter();
+		if (!World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300))
+			throw new System.InvalidOperationException("the tutorial never finished loading");
+		PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex = (int)EPetSpecies.TIGER;
+		Do("scene scGreenCloak_Courtyard");
+		if (!World.StepUntil(() => OnScreen("LairButton"), 300))
+			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
+		Do("click LairButton");
+		if (!World.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<LairPetManager>(), p => p.m_Manager != null && p.gameObject.activeInHierarchy), 300))
+			throw new System.InvalidOperationException("no pet in the lair: " + Application.loadedLevelName);
 	}
 }
