@@ -12,7 +12,7 @@ public class HostOptions
 	public string ApiUrl = "http://localhost:5080/";
 	public string DownloadUrl = "http://localhost:5080/downloads";
 	public string ResourcesFolder = Path.Combine(ProjectFolder, "Resources");
-	public int StartFrames = 60;
+	public int StartFrames = 400;
 
 	/// <summary>The API address set in the first scene's CorePersistent (an inspector setting).</summary>
 	public static string CurrentApiUrl;
