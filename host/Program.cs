@@ -53,9 +53,15 @@ public static class Program
 		}
 	}
 
+	/// <summary>Runs frames as fast as they go, but while a request is out on the network a frame
+	/// takes its 1/30 s of real time, so answers come in the game time they would take.</summary>
 	public static void Frames(int count)
 	{
 		for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+		{
 			EngineLoop.Step();
+			if (WWW.InFlight > 0)
+				System.Threading.Thread.Sleep(33);
+		}
 	}
 }

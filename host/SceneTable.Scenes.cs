@@ -584,9 +584,19 @@ public static partial class SceneTable
 		// and its name wheel, the weapons to pick up, the two bile animals, and the fade.
 		{ "scTutorial", Scene(
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
-			O("Player", "PaperDollMaker").S("PlayerCombatant.m_MoveSpeed=3.5", "PaperDollMaker.m_Parent=@Player", "PaperDollMaker.m_PetParent=@PetParent", "PaperDollMaker.m_Combatant=@Player",
+			O("Player").S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_AnimManager=@Player/Animations",
 					"Combatant.m_NavAgent=@Player", "Combatant.m_SteeringAgent=@Player:SteeringAgentComponent", "Combatant.m_RigidBody=@Player",
 					"PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar"),
+			// The paper doll that builds his body (and the pet's), under him as in the network player.
+			O("Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
+			O("Player/PaperDoll", "PaperDollMaker").S("PaperDollMaker.m_Parent=@Player", "PaperDollMaker.m_PetParent=@PetParent", "PaperDollMaker.m_Combatant=@Player",
+				"PaperDollMaker.m_AnimationManager=@Player/Animations",
+				"PaperDollMaker.m_LeftArmPieces=@Player/PaperDoll/LeftArm,@Player/PaperDoll/LeftForearm",
+				"PaperDollMaker.m_RightArmPieces=@Player/PaperDoll/RightArm,@Player/PaperDoll/RightForearm",
+				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop"),
+			O("Player/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
+			O("Player/PaperDoll/LeftArm"), O("Player/PaperDoll/LeftForearm"), O("Player/PaperDoll/RightArm"), O("Player/PaperDoll/RightForearm"),
+			O("Player/PaperDoll/LeftLeg"), O("Player/PaperDoll/RightLeg"),
 			// The hero's health bar on the screen: its bar and the poisoned and armoured effects.
 			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
 			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
@@ -640,10 +650,12 @@ public static partial class SceneTable
 				"TutorialManager.m_PlayerLookAtPosition=@Positions/PlayerLookAt", "TutorialManager.m_KeithNavigationAgent=@OlvanLenori",
 				"TutorialManager.m_WeaponsParent=@Weapons", "TutorialManager.m_BileAnimal1=@BileAnimal1", "TutorialManager.m_BileAnimal1TargetLocation=@Positions/BileAnimal1Target",
 				"TutorialManager.m_BileAnimal2=@BileAnimal2", "TutorialManager.m_BileAnimal2AllSpawnLocations=@Positions/BileAnimal2Spawn1,@Positions/BileAnimal2Spawn2",
-				"TutorialManager.m_PetParent=@PetParent", "TutorialManager.m_PlayerCombatant=@Player", "TutorialManager.m_PaperDoll=@Player",
+				"TutorialManager.m_PetParent=@PetParent", "TutorialManager.m_PlayerCombatant=@Player", "TutorialManager.m_PaperDoll=@Player/PaperDoll",
 				"TutorialManager.m_DialogueChoosingBox=@UI Root/DialogueChoosingBox", "TutorialManager.m_DialogueBox=@UI Root/DialogueBox",
 				"TutorialManager.m_EnableAfterChoosingPet=@UI Root/AfterChoosingPet", "TutorialManager.m_FadeScreen=@UI Root/FadeScreen",
 				"TutorialManager.m_AnimalCreatorBox=@UI Root/AnimalCreator", "TutorialManager.m_PetNameSelector=@UI Root/PetNameMenu"),
+			// The tutorial quest's objectives are interactions: their manager (the quest's end clears them through it).
+			O("InteractiveObjectManager", "InteractiveObjectManager"),
 			O("DungeonTutorial", "DungeonTutorial")) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list

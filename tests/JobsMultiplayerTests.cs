@@ -42,6 +42,36 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void RaidHostChoosesTheWaveFromTheDatabaseAndPoolsItsEnemies()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			OpenFriendsLobby("CoopWithFriendsButton");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+
+			Assert.True(World.StepUntil(() => MultiplayerSpawnManager.instance.m_FinishedSpawningPools, 300), "the wave's enemy pools were never made");
+
+			// The host drew this wave's and the next one's enemies (two different species) and
+			// composition and shared their tags through the room.
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+			var room = PhotonNetwork.room.customProperties;
+			Assert.Equal(raid.m_CurrentDBEnemySpecies.GetEnemyWaveTag(), room["currWave"]);
+			Assert.Equal(raid.m_NextDBEnemySpecies.GetEnemyWaveTag(), room["nextWave"]);
+			Assert.NotEqual(room["currWave"], room["nextWave"]);
+			Assert.Equal("MP_Comp_1", room["currComp"]);
+			// The composition "00w1": two greens to kill, then one white.
+			Assert.Equal(1, raid.m_MaxSubWavesIndex);
+			// Its enemies wait in the pool, made from the species' 3D asset, for the wave to spawn them.
+			string green = raid.m_CurrentDBEnemySpecies.GetGreenEnemySubSpecies()[0];
+			AIController pooled = MultiplayerSpawnManager.instance.GetEnemyManager().GetAvailableEnemyOfType(green);
+			Assert.NotNull(pooled);
+			Assert.False(pooled.gameObject.activeSelf);
+		});
+	}
+
+	[Fact]
 	public void VersusWithFriendsLobbyStartsTheBattleWithTheLoneHeroOnATeam()
 	{
 		Fresh.Start(() =>

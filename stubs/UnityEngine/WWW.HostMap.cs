@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.WWW): a stand-in-only table, filled by the start's
-// settings, that points the server addresses the code names at the servers of this machine.
+// Stand-in for the Unity engine (UnityEngine.WWW): stand-in-only members for the start: a table, filled
+// by its settings, that points the server addresses the code names at the servers of this machine, and
+// the count of requests in flight.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +10,12 @@ namespace UnityEngine
 	{
 		/// <summary>Address prefix the code names -> the address the start's settings give for it.</summary>
 		public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>();
+
+		static int s_InFlight;
+
+		/// <summary>Requests sent and not yet answered (stand-in only: the start lets real time pass
+		/// while there are some, as the network would take).</summary>
+		public static int InFlight { get { return s_InFlight; } }
 
 		static string MapHost(string url)
 		{

@@ -30,6 +30,7 @@ namespace UnityEngine
 		{
 			m_Url = url;
 			Dictionary<string, string> h = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
+			System.Threading.Interlocked.Increment(ref s_InFlight);
 			Task.Run(() => Fetch(MapHost(url), postData, h));
 		}
 
@@ -82,6 +83,7 @@ namespace UnityEngine
 			finally
 			{
 				m_IsDone = true;
+				System.Threading.Interlocked.Decrement(ref s_InFlight);
 			}
 		}
 

@@ -151,12 +151,15 @@ public static class Journey
 		return name;
 	}
 
-	/// <summary>The town's quest master: a guest (whose saves the game keeps on the device), the town
-	/// (loaded as the tutorial's end loads it: the customiser and tutorial are not walked here), then
-	/// the quest master's button shows the board.</summary>
+	/// <summary>The town's quest master: a guest's new hero (whose saves the game keeps on the device),
+	/// the tutorial's quest cleared and the town loaded as the tutorial's end does (the tutorial is
+	/// not walked here), then the quest master's button shows the board.</summary>
 	public static void ToQuestBoard()
 	{
-		PlayAsGuest();
+		CreateCharacter();
+		if (!World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300))
+			throw new System.InvalidOperationException("the tutorial never finished loading");
+		QuestManager.m_Instance.ResetQuestsAfterTutorial();
 		Do("scene scGreenCloak_Courtyard");
 		if (!World.StepUntil(() => OnScreen("QuestMasterButton"), 120))
 			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
@@ -165,13 +168,11 @@ public static class Journey
 			throw new System.InvalidOperationException("the quest board never showed a quest");
 	}
 
-	/// <summary>The board's first quest begun: the hero's starting inventory (as the customiser's save
-	/// readies it), the quest's sign, "Begin Quest", then the maze loads and the hero stands on its
-	/// start tile.</summary>
+	/// <summary>The board's first quest begun: the quest's sign, "Begin Quest", then the maze loads and
+	/// the hero stands on its start tile.</summary>
 	public static void EnterDungeon()
 	{
 		ToQuestBoard();
-		PersistentPlayerData.m_PlayerData.ReadyDefaultInventory();
 		Do("click QuestSign0");
 		Do("click BeginQuestButton");
 		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900))
