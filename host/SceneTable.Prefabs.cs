@@ -38,7 +38,29 @@ public static partial class SceneTable
 		{ "3D-Assets/Armour/Boots_RoughCloth", Armour() }, { "3D-Assets/Armour/Boots_RoughCloth_Female", Armour() },
 		{ "3D-Assets/Armour/Cloak_01", Armour() },
 		{ "3D-Assets/Weapons/Weapon", Weapon() }, { "3D-Assets/Weapons/Weapon_600", Weapon() },
-	};
+	}.Concat(new[]
+	{
+		// The hero's fighting pets, one for each species PaperDollMaker.LoadPet names.
+		"BearKermode", "BearGrizzly", "BearMoon", "BearBlue", "BirdHawk", "BirdOsprey", "BirdRaven", "Tiger", "FelinePanther", "FelineCheetah",
+		"Fox", "CanineHusky", "CanineRedWolf", "HorseFell", "HorseZebra", "HorseMutstang", "HorseSabino", "Civet", "Racoon", "RedPanda",
+		"Komodo", "BeardedDragon", "FireSalamander", "Gecko", "PenguinEmperor", "PenguinRoyal", "PenguinBlue",
+	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).ToDictionary(p => p.Key, p => p.Value);
+
+	// A fighting pet: its body (collider, walker, fighter, AI) with the trigger sphere it sees its
+	// foes through (AIDetection sizes it to its range), and its model with the clips it plays.
+	static SceneObject[] Pet()
+	{
+		return new[]
+		{
+			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
+				.S("PetManager.m_Detection=@", "AIDetection.m_TriggerSphere=@Detection", "PetCombatant.m_WeaponSkills=@MeleeSkill"),
+			// Its bite: a wind-up and the hit, whose sounds the fighter gives from its species.
+			O("MeleeSkill", "MeleeWeaponSkill_2").S("MeleeWeaponSkill_2.m_SkillTag=pet_melee", "MeleeWeaponSkill_2.m_SkillPhases[0].m_PhaseTag=WindUp",
+				"MeleeWeaponSkill_2.m_SkillPhases[1].m_PhaseTag=Hit"),
+			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
+			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=Idle,CombatIdle,Run,Attack,Summon"),
+		};
+	}
 
 	static SceneObject[] Armour()
 	{

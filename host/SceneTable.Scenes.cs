@@ -46,6 +46,19 @@ public static partial class SceneTable
 		};
 	}
 
+	// SimplePopupDisplay: a question with two buttons, each with its text on it.
+	static SceneObject[] QuestionPopup(string p, string acceptButton, string cancelButton)
+	{
+		return new[]
+		{
+			O(p, "SimplePopupDisplay").Off().S("SimplePopupDisplay.m_Title=@" + p + "/Title", "SimplePopupDisplay.m_Description=@" + p + "/Description",
+				"SimplePopupDisplay.m_ButtonText=@" + p + "/" + acceptButton + "/Text", "SimplePopupDisplay.m_CancelButtonText=@" + p + "/" + cancelButton + "/Text"),
+			O(p + "/Title", "UILabel"), O(p + "/Description", "UILabel"),
+			Button(p + "/" + acceptButton, p, "OnAcceptButtonClick"), O(p + "/" + acceptButton + "/Text", "UILabel"),
+			Button(p + "/" + cancelButton, p, "OnCancelButtonClick"), O(p + "/" + cancelButton + "/Text", "UILabel"),
+		};
+	}
+
 	// The loading screen with its hints (a PvP load shows hint 40, so there are 41).
 	static SceneObject[] LoadingScreen(string path)
 	{
@@ -61,12 +74,14 @@ public static partial class SceneTable
 	{
 		return new[]
 		{
-			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player"),
+			// Each walking at the heroes' speed.
+			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player")
+				.S("PlayerCombatant.m_MoveSpeed=3.5"),
 			O("PetParent"),
 			// The pet sees its foes through a trigger sphere round it (its AIDetection, on its own
 			// object, sizes the sphere to its range).
 			O("PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
-				.S("PetManager.m_Detection=@PetParent/Pet", "AIDetection.m_TriggerSphere=@PetParent/Pet/Detection"),
+				.S("PetCombatant.m_MoveSpeed=3.5", "PetManager.m_Detection=@PetParent/Pet", "AIDetection.m_TriggerSphere=@PetParent/Pet/Detection"),
 			O("PetParent/Pet/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 		};
 	}
@@ -126,7 +141,14 @@ public static partial class SceneTable
 			O("UI Root/MultiplayerGesturesManager/Wheel"),
 			O("UI Root/ChatBoxManager", "ChatBoxManager"),
 			O("UI Root/ChatInput", "UIInput", "ChatMP"),
-		}.Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+			// The settings button opens the settings panel, whose "exit multiplayer" asks before the
+			// player leaves the game for the courtyard.
+			O("UI Root/PauseMenu", "PauseMenu").S("PauseMenu.m_SettingsPanel=@UI Root/SettingsPanel"),
+			Button("UI Root/PauseMenu/SettingsButton", "UI Root/PauseMenu", "Settings"),
+			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
+				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
+			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
+		}.Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -182,18 +204,27 @@ public static partial class SceneTable
 			O("EnemySpawnManager", "EnemySpawnManager"),
 			O("SpawnManager", "SpawnManager"),
 			O("InteractiveSpawnManager", "InteractiveSpawnManager"),
-			// With the materials of the enemies' selection rings (a colour for each archetype).
+			// With the materials of the enemies' selection rings (a colour for each archetype) and the
+			// settings panel, hidden until opened (the hero takes no orders while it shows).
 			O("ScriptReferenceConnector", "ScriptReferenceConnector").S(new[] { "Grey", "Green", "Yellow", "Orange", "Red", "Lilac", "Purple" }
-				.Select(c => "ScriptReferenceConnector.m_SelectionRingMaterial_" + c + "=SelectionRing_" + c).ToArray()),
+				.Select(c => "ScriptReferenceConnector.m_SelectionRingMaterial_" + c + "=SelectionRing_" + c)
+				.Concat(new[] { "ScriptReferenceConnector.m_SettingsPanel=@UI Root/SettingsPanel" }).ToArray()),
+			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
 			O("SceneSoundManager", "SceneSoundManager"),
 			O("NotificationSystem", "NotificationSystem"),
-			O("QuestArrowManager", "QuestArrowManager"),
+			// The compass that points the hero to the objectives (its arrow sprite), and the arrow
+			// that shows the way round the hero's feet.
+			O("QuestArrowManager", "QuestArrowManager").S("QuestArrowManager.m_Owner=@Player", "QuestArrowManager.m_3DSpaceArrow=@QuestArrowManager/Arrow3D"),
+			O("QuestArrowManager/Compass", "UISprite"),
+			O("QuestArrowManager/Arrow3D", "UISprite", "scrFollower_TransformOffset").S("scrFollower_TransformOffset.target=@Player"),
 			O("HealthBarHelper", "HealthBarHelper"),
 			O("UI Root/HUD", "CurrentQuestsDisplay", "DungeonExpBars").S("CurrentQuestsDisplay.m_DropdownBox=@UI Root/HUD/QuestBox"),
 			// The quest box's background, which grows with the lines of objectives.
 			O("UI Root/HUD/QuestBox"), O("UI Root/HUD/QuestBox/Background", "UISprite"),
 			O("UI Root/HoverTooltip", "HoverTooltip"),
 			O("UI Root/WinMenu", "WinMenu", "SkillRewardsManager").Off(),
+			// The quests' dialogues (the hero takes no orders while one is spoken).
+			O("adv_DialogueManager", "adv_DialogueManager"),
 		};
 	}
 
@@ -271,9 +302,15 @@ public static partial class SceneTable
 		return string.Join(",", Enumerable.Range(0, count).Select(i => "AvatarCreator/" + prefix + i));
 	}
 
+	// A maze tile in its plainest form: the whole tile is floor. Its baked footprint lists every one
+	// of its 44 x 44 half-unit cells as walkable, and its colliders (which each tile that uses the
+	// scene gets a copy of) are the ground the hero is sent over by a click.
 	static SceneObject[] DungeonTile(string scene)
 	{
-		return new[] { O(scene), O(scene + "/Raster", "a_PreRasterSystem") };
+		string colliders = scene + "/" + scene + "_ColliderParent";
+		return new[] { O(scene),
+			O(scene + "/Raster", "a_PreRasterSystem").S("a_PreRasterSystem.m_RasterCells=" + string.Join(",", Enumerable.Range(0, 44 * 44))),
+			O(colliders), O(colliders + "/Ground", "BoxCollider").L("Ground").S("BoxCollider.center=0,-0.5,0", "BoxCollider.size=22,1,22") };
 	}
 
 	// A tile where enemies wait: its spawn point data lists an enemy spawn point a few steps from the
@@ -292,14 +329,31 @@ public static partial class SceneTable
 			"adv_NonPlayerCharacter.m_DialogueTree=@Dialogues/" + name, "adv_DialogueTree.m_Dialogue=Tutorial/" + name, "adv_DialogueTree.m_Owner=@Dialogues/" + name);
 	}
 
+	// The animal creator's previews of the pets (its m_arrPetPrefabs is indexed by EPetSpecies): the
+	// species a genus offers; the others (none here) are left empty.
+	static string[] PetPreviewSpecies()
+	{
+		var offered = Enumerable.Range(0, 8).SelectMany(g => PetDataUtility.GetSpeciesListForGenus((EPetGenus)g)).ToList();
+		return Enumerable.Range(0, (int)EPetSpecies.COUNT).Select(i => offered.Contains((EPetSpecies)i) ? ((EPetSpecies)i).ToString() : null).ToArray();
+	}
+
+	// Each preview waits, hidden, off screen until the creator shows it in its holder, standing.
+	static SceneObject[] PetPreviews()
+	{
+		return new[] { O("PetPreviews") }.Concat(PetPreviewSpecies().Where(s => s != null).Select(s => O("PetPreviews/" + s, "Animation", "LairPetManager").Off()
+			.S("Animation.clips=Stand,CombatIdle", "LairPetManager.m_eSpecies=" + s, "LairPetManager.m_PetAnimation=@PetPreviews/" + s + ":Animation",
+				"LairPetManager.m_StandingAnim=Stand"))).ToArray();
+	}
+
 	// A bile animal of the tutorial, as the enemies' prefab is (the prefab table's Enemy): its body
 	// and the selection ring that a click on it hits.
 	static SceneObject[] TutorialEnemy(string name, string position)
 	{
+		const string ring = "util_selectionRing_prefab";
 		return new[]
 		{
 			O(name, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
-				"EnemyDatabaseManager", "CombatantSoundManager").S("Transform.position=" + position, "AIManager.m_SelectionRing=@" + name + "/Ring",
+				"EnemyDatabaseManager", "CombatantSoundManager").S("Transform.position=" + position, "AIManager.m_SelectionRing=@" + name + "/" + ring,
 				"AIManager.m_Detection=@" + name, "AIDetection.m_TriggerSphere=@" + name + "/Detection",
 				// Its own parts (the scene holds several walkers and fighters, so none is found by its type alone).
 				"AIManager.m_Combatant=@" + name + ":Combatant", "AIManager.m_PathAgent=@" + name + ":PathAgentComponent",
@@ -308,9 +362,9 @@ public static partial class SceneTable
 				"Combatant.m_CSoundManager=@" + name, "EnemyDatabaseManager.m_Combatant=@" + name + ":Combatant", "EnemyDatabaseManager.m_CSoundManager=@" + name),
 			O(name + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O(name + "/Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
-			O(name + "/Ring/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@" + name),
-			O(name + "/Ring/util_selectionRing/circle", "MeshRenderer"), O(name + "/Ring/util_selectionRing/glow1", "MeshRenderer"),
-			O(name + "/Ring/util_selectionRing/glow2", "MeshRenderer"),
+			O(name + "/" + ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@" + name),
+			O(name + "/" + ring + "/util_selectionRing/circle", "MeshRenderer"), O(name + "/" + ring + "/util_selectionRing/glow1", "MeshRenderer"),
+			O(name + "/" + ring + "/util_selectionRing/glow2", "MeshRenderer"),
 		};
 	}
 
@@ -409,6 +463,21 @@ public static partial class SceneTable
 			O("PersistentAll/MultiplayerPhotonManager", "PhotonView", "MultiplayerPhotonManager").S("PhotonView.viewID=1"),
 			O("PersistentAll/PhotonChatManager", "PhotonChatManager"),
 			O("PersistentAll/MultiplayerInvitesManager", "MultiplayerInvitesManager"),
+			// A friend's invitation to a multiplayer game, in any scene: the mail icon slides in, a click
+			// on it shows who invites, and the invitation is accepted or declined.
+			O("PersistentAll/UI Root/InvitationReceived", "InvitationReceivedPopup").S("InvitationReceivedPopup.m_IncomingInvitationButton=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton",
+				"InvitationReceivedPopup.m_IncomingInvitationIcon=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Icon",
+				"InvitationReceivedPopup.m_InvitationNumberLabel=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Number",
+				"InvitationReceivedPopup.m_InvitationPopup=@PersistentAll/UI Root/InvitationReceived/InvitationPopup", "InvitationReceivedPopup.m_InvitationDetails=@PersistentAll/UI Root/InvitationReceived/InvitationPopup/Details",
+				"InvitationReceivedPopup.m_CountdownLabel=@PersistentAll/UI Root/InvitationReceived/InvitationPopup/Countdown", "InvitationReceivedPopup.m_InvitesPendingLabel=@PersistentAll/UI Root/InvitationReceived/InvitationPopup/InvitesPending",
+				"InvitationReceivedPopup.m_LoadingPopup=@PersistentAll/UI Root/InvitationReceived/LoadingPopup", "InvitationReceivedPopup.m_LoadingPopupLabel=@PersistentAll/UI Root/InvitationReceived/LoadingPopup/Label"),
+			Button("PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton", "PersistentAll/UI Root/InvitationReceived", "OpenInvitation").Off(),
+			O("PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Icon", "UISprite"), O("PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Number", "UILabel"),
+			O("PersistentAll/UI Root/InvitationReceived/InvitationPopup").Off(), O("PersistentAll/UI Root/InvitationReceived/InvitationPopup/Details", "UILabel"),
+			O("PersistentAll/UI Root/InvitationReceived/InvitationPopup/Countdown", "UILabel"), O("PersistentAll/UI Root/InvitationReceived/InvitationPopup/InvitesPending", "UILabel"),
+			Button("PersistentAll/UI Root/InvitationReceived/InvitationPopup/AcceptInvitationButton", "PersistentAll/UI Root/InvitationReceived", "AcceptInvitation"),
+			Button("PersistentAll/UI Root/InvitationReceived/InvitationPopup/DeclineInvitationButton", "PersistentAll/UI Root/InvitationReceived", "DeclineInvitation"),
+			O("PersistentAll/UI Root/InvitationReceived/LoadingPopup").Off(), O("PersistentAll/UI Root/InvitationReceived/LoadingPopup/Label", "UILabel"),
 			O("PersistentAll/ConstantsHolder", "ConstantsHolder"),
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
@@ -439,7 +508,9 @@ public static partial class SceneTable
 			O("DatabaseManagerSpiritAnimals", "DatabaseManagerSpiritAnimals"),
 			O("PersistentPlayerData", "PersistentPlayerData"),
 			O("QuestManager", "QuestManager"),
-			O("SoundManager", "SoundManager"),
+			// The sounds play on copies of its audio source (kept in its pool).
+			O("SoundManager", "SoundManager").S("SoundManager.m_AudioSourcePrefab=@prefab.AudioSource"),
+			O("prefab.AudioSource", "AudioSource", "ManagedAudioSource").S("ManagedAudioSource.m_Target=@prefab.AudioSource"),
 			O("jalvibexAssetBundleManager", "jalvibexAssetBundleManager"),
 			O("DownloadURLGrabber", "DownloadURLGrabber")) },
 
@@ -586,7 +657,10 @@ public static partial class SceneTable
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
 			O("Player").S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_AnimManager=@Player/Animations",
 					"Combatant.m_NavAgent=@Player", "Combatant.m_SteeringAgent=@Player:SteeringAgentComponent", "Combatant.m_RigidBody=@Player",
-					"PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar"),
+					"PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar", "PlayerCombatant.m_Joystick=@UI Root/Joystick"),
+			// The touch joystick, hidden: the mouse moves the hero (shown, it would size its press
+			// areas to the screen).
+			O("UI Root/Joystick", "Joystick").Off(),
 			// The paper doll that builds his body (and the pet's), under him as in the network player.
 			O("Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
 			O("Player/PaperDoll", "PaperDollMaker").S("PaperDollMaker.m_Parent=@Player", "PaperDollMaker.m_PetParent=@PetParent", "PaperDollMaker.m_Combatant=@Player",
@@ -604,7 +678,10 @@ public static partial class SceneTable
 			O("PathGrid", "PathGridComponent").S("Transform.position=-20,0,-20", "PathGridComponent.m_numberOfRows=40", "PathGridComponent.m_numberOfColumns=40"),
 			O("adv_DialogueManager", "adv_DialogueManager").S("adv_DialogueManager.m_SpeechGUI=@UI Root/DialogueBox"),
 			O("adv_CharacterManager", "adv_CharacterManager").S("adv_CharacterManager.m_Database=Tutorial/Characters"),
-			O("UI Root/DialogueBox", "adv_DlgSpeechGUI"),
+			// The speech box: the speaker's name and words (the narrator's words on a label of their own).
+			O("UI Root/DialogueBox", "adv_DlgSpeechGUI").S("adv_DlgSpeechGUI.m_Text=@UI Root/DialogueBox/Text", "adv_DlgSpeechGUI.m_NameText=@UI Root/DialogueBox/Name",
+				"adv_DlgSpeechGUI.m_NarratorText=@UI Root/DialogueBox/NarratorText"),
+			O("UI Root/DialogueBox/Text", "UILabel"), O("UI Root/DialogueBox/Name", "UILabel"), O("UI Root/DialogueBox/NarratorText", "UILabel"),
 			Button("UI Root/DialogueBox/ContinueButton", "UI Root/DialogueBox", "DefaultClose"),
 			O("UI Root/SubtitleText", "UILabel"),
 			O("UI Root/DialogueChoosingBox").Off(),
@@ -612,7 +689,13 @@ public static partial class SceneTable
 			O("UI Root/FadeScreen", "FadeScreen").S("FadeScreen.m_BlackSprite=@UI Root/FadeScreen/Black", "FadeScreen.m_TweenColour=@UI Root/FadeScreen/Black"),
 			O("UI Root/FadeScreen/Black", "UISprite", "TweenColor").Off(),
 			O("UI Root/AnimalCreator", "Tutorial_AnimalCreator").Off().S("Tutorial_AnimalCreator.m_refTutorialManager=@TutorialManager",
-				"Tutorial_AnimalCreator.m_goAnimalNameMenu=@UI Root/PetNameMenu"),
+				"Tutorial_AnimalCreator.m_goAnimalNameMenu=@UI Root/PetNameMenu", "Tutorial_AnimalCreator.m_AnimalScalarSlider=@UI Root/AnimalCreator/SizeSlider",
+				"Tutorial_AnimalCreator.m_goUIPetHolder=@UI Root/AnimalCreator/PetHolder", "Tutorial_AnimalCreator.m_goOffscreenPetHolder=@PetPreviews",
+				"Tutorial_AnimalCreator.m_arrPetPrefabs=" + string.Join(",", PetPreviewSpecies().Select(s => "@PetPreviews" + (s == null ? "" : "/" + s)))),
+			O("UI Root/AnimalCreator/SizeSlider", "UISlider").S("UISlider.thumb=@UI Root/AnimalCreator/SizeSlider/Thumb"),
+			O("UI Root/AnimalCreator/SizeSlider/Thumb", "UISprite"),
+			O("UI Root/AnimalCreator/PetHolder"),
+			PetPreviews(),
 			Button("UI Root/AnimalCreator/GenusUpButton", "UI Root/AnimalCreator", "AnimalGenus_IterateUp"),
 			Button("UI Root/AnimalCreator/GenusDownButton", "UI Root/AnimalCreator", "AnimalGenus_IterateDown"),
 			Button("UI Root/AnimalCreator/SpeciesUpButton", "UI Root/AnimalCreator", "AnimalSpecies_IterateUp"),
@@ -710,7 +793,10 @@ public static partial class SceneTable
 				"MultiplayerLobbyManager.m_FriendLobbyHostParent=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Host",
 				"MultiplayerLobbyManager.m_FriendLobbyNonHostParent=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/Guest",
 				"MultiplayerLobbyManager.m_FriendsLobbyPlayerSlots=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot1,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot2,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot3,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/CoopSlot4", "MultiplayerLobbyManager.m_MP2FriendsLobbyPlayerSlots=@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot1,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot2,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot3,@UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot4"),
-			O("UI Root/QuestMaster/MultiplayerLobby/FriendsList", "FriendsListGUI").Off(),
+			// The friends to invite into the lobby (a box each, made from its prefab), and the question
+			// that sends the invitation.
+			O("UI Root/QuestMaster/MultiplayerLobby/FriendsList", "FriendsListGUI").Off().S("FriendsListGUI.m_SimplePopup=@UI Root/QuestMaster/MultiplayerLobby/FriendsList/InviteQuestion"),
+			QuestionPopup("UI Root/QuestMaster/MultiplayerLobby/FriendsList/InviteQuestion", "SendInviteButton", "CancelInviteButton"),
 			O("UI Root/QuestMaster/MultiplayerLobby/CoopQueue"),
 			Button("UI Root/QuestMaster/MultiplayerLobby/CoopQueue/LeaveCoopQueueButton", "UI Root/QuestMaster/MultiplayerLobby", "CancelPublicQueue"),
 			O("UI Root/QuestMaster/MultiplayerLobby/VersusQueue"),
@@ -731,7 +817,13 @@ public static partial class SceneTable
 			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot2", "MultiplayerLobbyPlayerSlot"),
 			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot3", "MultiplayerLobbyPlayerSlot"),
 			O("UI Root/QuestMaster/MultiplayerLobby/FriendsLobby/VersusSlot4", "MultiplayerLobbyPlayerSlot"),
-			O("UI Root/CourtyardFriendsGUI", "CourtyardFriendsGUI"),
+			// The friends panel; its tabs are image buttons (a click on one goes to its collider).
+			O("UI Root/CourtyardFriendsGUI", "CourtyardFriendsGUI").S("CourtyardFriendsGUI.m_FriendsTab=@UI Root/CourtyardFriendsGUI/FriendsTab", "CourtyardFriendsGUI.m_CouncilTab=@UI Root/CourtyardFriendsGUI/CouncilTab",
+				"CourtyardFriendsGUI.m_AddFriendTab=@UI Root/CourtyardFriendsGUI/AddFriendTab", "CourtyardFriendsGUI.m_RequestsTab=@UI Root/CourtyardFriendsGUI/RequestsTab"),
+			O("UI Root/CourtyardFriendsGUI/FriendsTab", "UISprite", "UIImageButton", "BoxCollider").L("NGUI").S("UIImageButton.target=@UI Root/CourtyardFriendsGUI/FriendsTab"),
+			O("UI Root/CourtyardFriendsGUI/CouncilTab", "UISprite", "UIImageButton", "BoxCollider").L("NGUI").S("UIImageButton.target=@UI Root/CourtyardFriendsGUI/CouncilTab"),
+			O("UI Root/CourtyardFriendsGUI/AddFriendTab", "UISprite", "UIImageButton", "BoxCollider").L("NGUI").S("UIImageButton.target=@UI Root/CourtyardFriendsGUI/AddFriendTab"),
+			O("UI Root/CourtyardFriendsGUI/RequestsTab", "UISprite", "UIImageButton", "BoxCollider").L("NGUI").S("UIImageButton.target=@UI Root/CourtyardFriendsGUI/RequestsTab"),
 			O("UI Root/ChatBoxManager", "ChatBoxManager"),
 			O("UI Root/ChatInput", "UIInput", "ChatMP"),
 			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
@@ -778,13 +870,14 @@ public static partial class SceneTable
 			O("TileManager", "TileManager_2").S("TileManager_2.m_Player=@Player", "TileManager_2.m_Pet=@PetParent",
 				"TileManager_2.m_PlayerGrid=@TileManager/PlayerGrid"),
 			// The walk grid round the hero's tile, and the tiles' footprints rasterised onto it.
-			O("TileManager/PlayerGrid", "PathGridComponent", "a_PrebuiltGridComponent"),
+			O("TileManager/PlayerGrid", "PathGridComponent", "a_PrebuiltGridComponent").S("PathGridComponent.m_numberOfRows=132",
+				"PathGridComponent.m_numberOfColumns=132", "PathGridComponent.m_cellSize=0.5"),
 			O("DungeonLevelGenerator", "DungeonLevelGenerator_2"),
 			O("InteractiveObjectManager", "InteractiveObjectManager"),
 			O("Large_Room_Loader", "Large_Room_Loader")) },
 
 		// The maze's tiles (loaded additively by TileManager_2): a root named after the scene, with the
-		// tile's baked collision footprint (no blocked cells).
+		// tile's baked footprint (all floor) and its ground (DungeonTile).
 		{ "EuraPine_Start_01", DungeonTile("EuraPine_Start_01") },
 		{ "EuraPine_End_01", DungeonTileWithEnemies("EuraPine_End_01") },
 		{ "EuraPine_Straight_01", DungeonTileWithEnemies("EuraPine_Straight_01") },

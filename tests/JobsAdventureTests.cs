@@ -1,0 +1,77 @@
+// Job tests: quests (the quest master's board in the town and taking a quest) and dungeons (the
+// maze generated for the quest, its tiles loaded and the hero placed on the start tile, and the
+// quest's enemies spawned on the tiles round him).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsAdventureTests
+{
+	static string Label(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void QuestMasterBoardOffersTheQuestAndItsPopupBeginsIt()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+
+			DatabaseQuest quest = DatabaseManagerSpiritAnimals.m_DatabaseData.m_QuestsDatabase.First(q => q.GetQuestTag() == "Quest_Clear");
+			Assert.Equal(quest.GetQuestName(), Label("QuestSign0/Title"));
+			Assert.Equal("Free", Label("QuestSign0/Cost"));
+
+			Journey.Do("click QuestSign0");
+			Assert.Equal(quest.GetQuestName(), Label("QuestPopup/Title"));
+			Assert.Equal("Begin Quest", Label("QuestPopup/BeginQuestButton/Text"));
+		});
+	}
+
+	[Fact]
+	public void BeginningAQuestGeneratesTheMazeAndPlacesTheHeroOnItsStartTile()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.EnterDungeon();
+
+			Assert.Equal("Quest_Clear", QuestManager.m_Instance.GetMainQuest().GetQuestTag());
+			TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
+			Tile_2[] maze = tiles.GetTileArray();
+			Assert.True(tiles.DungeonLength >= 5);
+			Assert.Equal(maze[0], tiles.m_PlayerTile);
+			Assert.Equal(maze[0].Position, GameObject.FindWithTag("Player").transform.position);
+			Assert.Equal(tiles.DungeonLength - 1, tiles.EndTileIndex);
+			// Each tile scene the maze uses was loaded under the tile manager.
+			foreach (Tile_2 tile in maze)
+				Assert.NotNull(tiles.m_TileParent.Find(tile.TileSceneTag));
+		});
+	}
+
+	[Fact]
+	public void TheTilesNextToTheHeroAreGuardedByTheQuestsEnemiesAtFullHealth()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.EnterDungeon();
+			Assert.True(World.StepUntil(() => Object.FindObjectsOfType<AIController>().Length > 0, 60));
+
+			TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
+			var species = QuestManager.m_Instance.GetQuestSubSpecies().Concat(QuestManager.m_Instance.GetGenericSubSpecies())
+				.Select(s => s.m_SubSpeciesName).ToList();
+			foreach (AIController enemy in Object.FindObjectsOfType<AIController>())
+			{
+				Combatant fighter = enemy.GetCombatant();
+				Assert.Contains(enemy.GetUnitTag(), species);
+				// Spawned on a spawn point of a tile other than the start one, hostile, at the health the
+				// species' stats and the quest's level give it.
+				Assert.NotEqual(0, enemy.GetTileIndex());
+				Assert.Equal(tiles.WorldSpaceToTileIndex(enemy.transform.position), enemy.GetTileIndex());
+				Assert.Equal(1, fighter.m_Allegiance);
+				Assert.True(fighter.m_CurrentHealth > 0);
+				Assert.Equal(fighter.m_MaxHealth, fighter.m_CurrentHealth);
+			}
+		});
+	}
+}
