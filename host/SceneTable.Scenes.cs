@@ -97,7 +97,7 @@ public static partial class SceneTable
 				"MultiplayerPlayerCharacter.m_PlayerCombatant=@" + p + "/Player", "MultiplayerPlayerCharacter.m_PaperDollMaker=@" + doll,
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
 			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player")
-				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations"),
+				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame"),
 			// The clips the body plays (an attack stands in for a gesture the art lacks).
 			O(p + "/Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
 			O(doll, "PaperDollMaker").S("PaperDollMaker.m_Parent=@" + p + "/Player", "PaperDollMaker.m_Combatant=@" + p + "/Player",
@@ -108,6 +108,10 @@ public static partial class SceneTable
 			// The dye shop is the merchant's: the doll's reference to it is an unused, hidden one.
 			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
 			O(doll + "/LeftArm"), O(doll + "/LeftForearm"), O(doll + "/RightArm"), O(doll + "/RightForearm"), O(doll + "/LeftLeg"), O(doll + "/RightLeg"),
+			// The hero's own health bar: its bar and the poisoned and armoured effects.
+			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph"), O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
+			O(p + "/Player/HealthBarInGame/Progress Bar/Foreground", "UISprite"), O(p + "/Player/HealthBarInGame/FX-poisioned"),
+			O(p + "/Player/HealthBarInGame/FX-armoured"),
 		};
 	}
 
@@ -1062,7 +1066,13 @@ public static partial class SceneTable
 			UI("UI Root"), MainCamera(), MultiplayerLevel(),
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
 			NetworkPlayerWithPet(),
-			O("MultiplayerRoomManager", "AnD_RoomManager", "AnDBattleStatManager"),
+			// Where each team's heroes start (a place for each of the room's four players).
+			O("MultiplayerRoomManager", "AnD_RoomManager", "AnDBattleStatManager").S("AnD_RoomManager.m_StartPoints=@StartPoints/Greencloak1,@StartPoints/Greencloak2,@StartPoints/Greencloak3,@StartPoints/Greencloak4",
+				"AnD_RoomManager.m_CQStartPoints=@StartPoints/Conqueror1,@StartPoints/Conqueror2,@StartPoints/Conqueror3,@StartPoints/Conqueror4"),
+			O("StartPoints/Greencloak1").S("Transform.position=-3,0,-12"), O("StartPoints/Conqueror1").S("Transform.position=-3,0,12"),
+			O("StartPoints/Greencloak2").S("Transform.position=-1,0,-12"), O("StartPoints/Conqueror2").S("Transform.position=-1,0,12"),
+			O("StartPoints/Greencloak3").S("Transform.position=1,0,-12"), O("StartPoints/Conqueror3").S("Transform.position=1,0,12"),
+			O("StartPoints/Greencloak4").S("Transform.position=3,0,-12"), O("StartPoints/Conqueror4").S("Transform.position=3,0,12"),
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager2"),
 			O("UI Root/GoalClock", "GoalClock"),
 			O("UI Root/PvpMessageSystem", "PvpMessageSystem"),

@@ -1513,6 +1513,8 @@ public class TutorialManager : MonoBehaviour
 			return;
 		}
 
+		// The doll's own pet data is the one its scene serialised: it loads the pet just chosen.
+		m_PaperDoll.m_CurrentPetData = PersistentPlayerData.m_PlayerData.m_CurrentPet;
 		m_ActivePet = m_PaperDoll.LoadPet(false);
 		// The pet stays hidden until FadebackDone turns on its parent.
 		m_ActivePet.SetActive(false);

@@ -58,4 +58,25 @@ public class JobsCharacterTests
 			Assert.StartsWith(wasMale ? "AvatarCreator/SkinColour/GirlHead-" : "AvatarCreator/SkinColour/BoyHead-", looks.m_PlayerSkinColour);
 		});
 	}
+
+	[Fact]
+	public void TutorialWalksToTheSpiritAnimalWhichIsNamedStoredAndSummoned()
+	{
+		Fresh.Start(() =>
+		{
+			string name = Journey.ChooseSpiritAnimal();
+
+			// The name is one of the wheel's (InitialDatabase/PetNames), stored with the species the
+			// creator offered; the pet of that species is summoned beside the hero, and Olvan Lenori
+			// speaks the next line of the tutorial.
+			Assert.Contains(name, Resources.Load<TextAsset>("InitialDatabase/PetNames").text.Split(':').Select(n => n.Trim()));
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			Assert.Equal(name, data.m_PlayerProfile.m_PetName);
+			EPetSpecies species = (EPetSpecies)data.m_CurrentPet.m_PetIndex;
+			Assert.Contains(species, PetDataUtility.GetSpeciesListForGenus(PetDataUtility.GetGenusOfSpecies(species)));
+			PetManager pet = GameObject.Find("PetParent").GetComponentInChildren<PetManager>();
+			Assert.Same(GameObject.Find("Player").GetComponent<PlayerCombatant>(), pet.m_PetOwner);
+			Assert.Equal(I18nManager.GetTranslatedString("Tutorial_AfterChoosing1"), Label("UI Root/DialogueBox/Text"));
+		});
+	}
 }

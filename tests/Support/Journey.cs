@@ -195,4 +195,33 @@ public static class Journey
 		if (!World.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<LairPetManager>(), p => p.m_Manager != null && p.gameObject.activeInHierarchy), 300))
 			throw new System.InvalidOperationException("no pet in the lair: " + Application.loadedLevelName);
 	}
+
+	/// <summary>A guest's new hero in the tutorial, walked to the choice of the spirit animal: the
+	/// intro read, the hero walked to the marker by Olvan Lenori, the nectar drunk, the animal the
+	/// creator offers named from the wheel and confirmed, and the pet summoned; Olvan Lenori then
+	/// speaks again. Returns the pet's name.</summary>
+	public static string ChooseSpiritAnimal()
+	{
+		CreateCharacter();
+		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the tutorial's intro was never spoken");
+		Do("click ContinueButton");
+		Do("click MoveToTalkMarker");
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the hero never reached Olvan Lenori");
+		Do("click ContinueButton");
+		if (!World.StepUntil(() => OnScreen("PetNameButton"), 300))
+			throw new System.InvalidOperationException("the animal creator never opened");
+		Do("click PetNameButton");
+		// The name wheel fills and settles on a name.
+		World.Frames(30);
+		Do("click AcceptPetNameButton");
+		string name = GameObject.Find("UI Root/AnimalCreator/m_AnimalNameLabel").GetComponent<UILabel>().text;
+		Do("click ConfirmAnimalButton");
+		Do("click ConfirmPetButton");
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
+		return name;
+	}
 }
