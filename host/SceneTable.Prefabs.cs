@@ -22,9 +22,14 @@ public static partial class SceneTable
 		// ScriptReferenceConnector holds): name, value, the bar, and the skulls of its archetype.
 		{ "SceneTable/Combatant/m_HealthBarPrefab", HealthBar() },
 		{ "SceneTable/ScriptReferenceConnector/m_EnemyHealthBarPrefab", HealthBar() },
+		// What a fallen enemy drops (LootManager copies it and DroppedItem loads the item's model
+		// under it): on the loot layer, picked up when the hero walks into it.
+		{ "SceneTable/LootManager/m_DroppedItemPrefab", new[] { O("", "DroppedItem", "SphereCollider").L("Loot").S("SphereCollider.isTrigger=true", "SphereCollider.radius=0.5") } },
 		// The skills (DatabaseSkill's 3D asset): an object carrying the skill's script, which a
-		// fighter takes as a child.
-		{ "3D-Assets/Skills/Skill_enemy_melee", Skill("MeleeWeaponSkill_2") },
+		// fighter takes as a child; a weapon skill with its phases (the enemies' bite, the hero's
+		// bow and crossbow shots).
+		{ "3D-Assets/Skills/Skill_enemy_melee", new[] { MeleeSkill("") } },
+		{ "3D-Assets/Skills/Skill_ranged", new[] { RangedSkill("") } }, { "3D-Assets/Skills/Skill_ranged_xbow", new[] { RangedSkill("") } },
 		// The hero's body as PaperDollMaker builds it: the eyes (a mesh that plays the body's clips)
 		// and the head, whose Animation holds the hero's clips and whose skeleton carries the hands
 		// the weapon holders follow (the combiner merges every part onto its renderer's bones).
@@ -100,9 +105,37 @@ public static partial class SceneTable
 		return objects.ToArray();
 	}
 
-	static SceneObject[] Skill(string script)
+	// A weapon skill's three phases, which the scripts retime from the weapon and the database
+	// (MeleeWeaponSkill_2.SetSkillCoef and ReceiveOverrideDictionary, RangedWeaponSkill_2.ScaleAnimationSpeed):
+	// the swing (the attack clip), the blow, and the recovery that ends the skill. Each phase calls
+	// the script's steps named for it; the fighter gives the swing's and the hit's sounds.
+	static SceneObject WeaponSkill(string path, string script, string swing, string blow, string recovery, params string[] settings)
 	{
-		return new[] { O("", script) };
+		string p = script + ".m_SkillPhases";
+		string[] tags = { "Fore", "Process", "Back" }, steps = { swing, blow, recovery };
+		var all = new List<string>();
+		for (int i = 0; i < 3; i++)
+			all.AddRange(new[] { p + "[" + i + "].m_PhaseTag=" + tags[i], p + "[" + i + "].m_MethodsToCallOnStart=" + steps[i],
+				p + "[" + i + "].m_SoundsToPlay=", p + "[" + i + "].m_EffectsToSpawn=" });
+		all.AddRange(new[] { p + "[0].m_Duration=0.8", p + "[0].m_InterruptAnimation=true", p + "[0].m_AnimationToPlay=attack",
+			p + "[1].m_StartTime=0.4", p + "[2].m_StartTime=0.9", p + "[2].m_Duration=0.1",
+			p + "[2].m_NotifySkillEnd=true", p + "[2].m_NotifyCooldown=true", p + "[2].m_CanInterruptSkill=true" });
+		all.AddRange(settings);
+		return O(path, script).S(all.ToArray());
+	}
+
+	// A melee weapon skill: the fighter turns to its target and swings; the blow hurts every foe in
+	// reach in front of it (CheckDamage).
+	static SceneObject MeleeSkill(string path, params string[] settings)
+	{
+		return WeaponSkill(path, "MeleeWeaponSkill_2", "PlayerFaceTarget,SwitchToMelee,SetWeaponAnimation,CheckSoundDelay", "CheckDamage", "",
+			new[] { "MeleeWeaponSkill_2.m_AttackRange=1.5", "MeleeWeaponSkill_2.m_AngleOfEffect=120" }.Concat(settings).ToArray());
+	}
+
+	// A bow or crossbow shot: the fighter aims and draws, the arrow flies, the melee weapon comes back.
+	static SceneObject RangedSkill(string path)
+	{
+		return WeaponSkill(path, "RangedWeaponSkill_2", "RotateToTargetPosition,SwitchToRange,ScaleAnimationSpeed", "CreateProjectile", "SwitchToMelee");
 	}
 
 	static SceneObject[] HealthBar()
@@ -123,9 +156,11 @@ public static partial class SceneTable
 		const string ring = "util_selectionRing_prefab";
 		return new[]
 		{
+			// It plays its clips (its bite the attack clip) through its animation manager, and shows
+			// where it is heading to its chasers (PositionPredictor).
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
-				"EnemyDatabaseManager", "CombatantSoundManager").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
-				"AIDetection.m_TriggerSphere=@Detection"),
+				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
+				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack"),
 			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
 			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),

@@ -74,9 +74,17 @@ public static partial class SceneTable
 	{
 		return new[]
 		{
-			// Each walking at the heroes' speed.
-			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player")
-				.S("PlayerCombatant.m_MoveSpeed=3.5"),
+			// Each walking at the heroes' speed; the hero swings his melee weapon with his weapon skill,
+			// plays his clips through his animation manager and shows where he is heading to his
+			// chasers (PositionPredictor).
+			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "PositionPredictor").T("Player").L("Player")
+				.S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations"),
+			MeleeSkill("Player/MeleeSkill", "MeleeWeaponSkill_2.m_SkillTag=melee"),
+			O("Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
+			// His health bar on the screen: its bar and the poisoned and armoured effects.
+			O("Player").S("PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar"),
+			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
+			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
 			O("PetParent"),
 			// The pet sees its foes through a trigger sphere round it (its AIDetection, on its own
 			// object, sizes the sphere to its range).
@@ -871,6 +879,9 @@ public static partial class SceneTable
 		{ "scGameLevel_Dungeon", Scene(
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
+			// The dungeon's tally (attacks, enemies defeated, experience and loot gained), which
+			// DungeonManager keeps through the load of the end room.
+			O("DungeonStateManager", "DungeonStateManager"),
 			O("TileManager", "TileManager_2").S("TileManager_2.m_Player=@Player", "TileManager_2.m_Pet=@PetParent",
 				"TileManager_2.m_PlayerGrid=@TileManager/PlayerGrid"),
 			// The walk grid round the hero's tile, and the tiles' footprints rasterised onto it.

@@ -1,7 +1,11 @@
 // Jobs: multiplayer (the quest board's multiplayer choices, a friends lobby made through the Photon
-// stand-in, the raid or the battle loaded from it) and chat (the courtyard's chat box, the message
-// checked by the chat-moderation endpoint and shown in the chat list), from the program's start.
+// stand-in, the raid or the battle loaded from it, a friend invited and the invitation accepted,
+// leaving a game for the courtyard) and chat (the courtyard's chat box, the message checked by the
+// chat-moderation endpoint and shown in the chat list), from the program's start.
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -85,6 +89,110 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
 			Assert.NotNull(Object.FindObjectOfType<AnD_RoomManager>());
 			Assert.Contains((int)PhotonNetwork.player.customProperties["tm"], new[] { 0, 1 });
+		});
+	}
+
+	// A request to the game-server stand-in as another program of the account (its log-in token).
+	static string Server(string method, string url, string token, string body = "{}")
+	{
+		using (var client = new HttpClient())
+		{
+			var request = new HttpRequestMessage(new HttpMethod(method), url) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+			request.Headers.Add("Auth-Token", token);
+			return client.Send(request).Content.ReadAsStringAsync().Result;
+		}
+	}
+
+	[Fact]
+	public void FriendInvitedFromTheLobbyGetsTheInvitationAndAcceptsIt()
+	{
+		// What the host's start leaves for the friend's start (shared, as the two programs share the server).
+		var shared = new Dictionary<string, string>();
+		Fresh.Start(() =>
+		{
+			// The friend: a registered account whose hero (made on the server) the friends list shows.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			string friend = Journey.Register("secret12");
+			string friendToken = CurrentUser.instance.Token;
+			Server("POST", m_Server.Url + "api/characters.json", friendToken, "{\"character\":{\"name\":\"Meilin\",\"active\":\"true\",\"pet_name\":\"Jhi\"}}");
+			// The host, made the friend's friend on the server.
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Server("POST", m_Server.Url + "api/friends/invitations.json", CurrentUser.instance.Token, "{\"username\":\"" + friend + "\"}");
+			Server("POST", m_Server.Url + "api/friends/invitations/1/accept.json", friendToken);
+			OpenFriendsLobby("CoopWithFriendsButton");
+
+			Journey.Do("click InviteFriendButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("m_FriendBoxPrefab(Clone)")), "the friend never showed in the friends list");
+			Journey.Do("click m_FriendBoxPrefab(Clone)");
+			Assert.Contains("Meilin (" + friend + ")", GameObject.Find("InviteQuestion/Description").GetComponent<UILabel>().text, System.StringComparison.OrdinalIgnoreCase);
+			Journey.Do("click SendInviteButton");
+
+			// The slot waits for the answer, and the server holds the invitation to this room.
+			Assert.True(Journey.WaitFor(() => MultiplayerLobbyManager.Instance.m_FriendsLobbyPlayerSlots.Any(s => s.m_PlayerStatusLabel.text == "<Invitation pending...>")));
+			string sent = Server("GET", m_Server.Url + "api/multiplayer/invitations.json", friendToken);
+			Assert.Contains("\"game_data\":\"" + PhotonNetwork.room.name + "\",\"status\":\"pending\"", sent);
+			shared["friend"] = friend;
+			shared["host"] = CorePersistent.Instance.m_WebUsername;
+			shared["room"] = PhotonNetwork.room.name;
+		});
+		Fresh.Start(() =>
+		{
+			// The friend's own start: logged in, then in the courtyard, where the invitation comes.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			Journey.LogIn(shared["friend"], "secret12");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
+			Journey.Do("scene scGreenCloak_Courtyard");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("IncomingInvitationButton")), "no invitation came");
+
+			Journey.Do("click IncomingInvitationButton");
+			Assert.Contains(shared["host"], GameObject.Find("InvitationPopup/Details").GetComponent<UILabel>().text, System.StringComparison.OrdinalIgnoreCase);
+			Journey.Do("click AcceptInvitationButton");
+
+			// Accepted on the server, and the courtyard comes again to join the host's room.
+			Assert.True(Journey.WaitFor(() => CourtyardNavManager.m_ForceRoomJoinName == shared["room"]), "the host's room was never joined");
+			Assert.Contains("\"status\":\"accepted\"", Server("GET", m_Server.Url + "api/multiplayer/invitations.json", CurrentUser.instance.Token));
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("QuestMasterButton")));
+		});
+	}
+
+	[Fact]
+	public void LeavingTheRaidFromTheSettingsReturnsToTheCourtyard()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			OpenFriendsLobby("CoopWithFriendsButton");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+			string raidRoom = PhotonNetwork.room.name;
+
+			Journey.Do("click SettingsButton");
+			Journey.Do("click ExitMultiplayerButton");
+			Assert.Equal("Are you sure you want to exit multiplayer?", GameObject.Find("ExitQuestion/Description").GetComponent<UILabel>().text);
+			Journey.Do("click ExitYesButton");
+
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
+			Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != raidRoom);
+		});
+	}
+
+	[Fact]
+	public void BattleRoundStartsWithTheHeroAtItsTeamsStartPoint()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			OpenFriendsLobby("VersusWithFriendsButton");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
+
+			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
+			Assert.True(Journey.WaitFor(() => battle.m_Started), "the round never started");
+			Transform[] starts = (int)PhotonNetwork.player.customProperties["tm"] == 1 ? battle.m_CQStartPoints : battle.m_StartPoints;
+			Assert.Equal(starts[0].position, PlayerCombatant.m_Instance.m_Transform.position);
+			Assert.False(battle.m_GameOver);
 		});
 	}
 
