@@ -157,10 +157,12 @@ public static partial class SceneTable
 		return new[]
 		{
 			// It plays its clips (its bite the attack clip) through its animation manager, and shows
-			// where it is heading to its chasers (PositionPredictor).
+			// where it is heading to its chasers (PositionPredictor). Its size, tainted and (as it
+			// fades on its defeat) freed, is its model's own.
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
 				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
-				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack"),
+				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack",
+				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1"),
 			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
 			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),

@@ -1,6 +1,7 @@
 // Job tests: quests (the quest master's board in the town and taking a quest) and dungeons (the
 // maze generated for the quest, its tiles loaded and the hero placed on the start tile, and the
-// quest's enemies spawned on the tiles round him).
+// quest's enemies spawned on the tiles round him), and combat there (the hero's weapon skill
+// striking an enemy down, and what it drops).
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -72,6 +73,32 @@ public class JobsAdventureTests
 				Assert.True(fighter.m_CurrentHealth > 0);
 				Assert.Equal(fighter.m_MaxHealth, fighter.m_CurrentHealth);
 			}
+		});
+	}
+
+	[Fact]
+	public void TheHeroStrikesAnEnemyDownAndItDropsItsExperience()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			AIController[] enemies = Object.FindObjectsOfType<AIController>();
+			AIController enemy = enemies.OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First();
+			Combatant foe = enemy.GetCombatant();
+
+			// A click on its ring: the hero walks up to it and swings his weapon until it falls.
+			Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
+			Assert.True(World.StepUntil(() => foe.m_CurrentHealth < foe.m_MaxHealth, 900));
+			Assert.True(World.StepUntil(() => foe.IsDead(), 900));
+			Vector3 fell = foe.transform.position;
+
+			// The dungeon counts it (with any other foe the same blow felled), and where it fell lies
+			// the experience the loot manager gives for its level (and maybe gold), for the hero to
+			// pick up.
+			Assert.Equal(enemies.Count(e => e.GetCombatant().IsDead()), DungeonStateManager.instance.GetTotalEnemiesDefeated());
+			Assert.Contains(Object.FindObjectsOfType<DroppedItem>(), d => d.m_ItemTag.StartsWith("XP_TOKEN") && d.m_ItemCount > 0
+				&& (d.transform.position - fell).magnitude <= 1.5f);
 		});
 	}
 }

@@ -224,4 +224,13 @@ public static class Journey
 			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
 		return name;
 	}
+
+	/// <summary>The board's first quest begun and its maze loaded to the end: the loading screen
+	/// gone (the hero takes orders from then on) and the quest's enemies spawned round him.</summary>
+	public static void ReadyToFight()
+	{
+		EnterDungeon();
+		if (!World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive && Object.FindObjectsOfType<AIController>().Length > 0, 600))
+			throw new System.InvalidOperationException("the dungeon never finished loading its enemies");
+	}
 }
