@@ -1,4 +1,4 @@
-// The player's commands, one a line: click NAME, type NAME TEXT, key KEYCODE, wait N, scene NAME, dump, quit.
+// The player's commands, one a line: click NAME [right], type NAME TEXT, key KEYCODE, wait N, scene NAME, dump, quit.
 using System;
 using System.IO;
 using System.Linq;
@@ -15,9 +15,14 @@ public static class Commands
 		switch (parts[0])
 		{
 			case "click":
-				// An object's name may hold spaces (an enemy "Tainted Badger_0").
-				Click(Named(parts.Length > 2 ? arg + " " + parts[2] : arg));
+			{
+				// An object's name may hold spaces (an enemy "Tainted Badger_0"); "right" after it is
+				// the right mouse button.
+				string name = parts.Length > 2 ? arg + " " + parts[2] : arg;
+				bool right = name.EndsWith(" right");
+				Click(Named(right ? name.Substring(0, name.Length - " right".Length) : name), right ? 1 : 0);
 				break;
+			}
 			case "type":
 				UICamera.SimulateSubmit(Named(arg), parts.Length > 2 ? parts[2] : "");
 				break;
@@ -45,13 +50,14 @@ public static class Commands
 
 	/// <summary>A click on the object: on a UI object as the UI camera sends it; on a thing of the game
 	/// world (outside the UI, on a layer of its own: an enemy's EnemyClickable ring, the Ground...) the
-	/// mouse button is pressed where the main camera shows it, so the game's own raycast finds it.</summary>
-	static void Click(GameObject go)
+	/// mouse button (0 left, 1 right) is pressed where the main camera shows it, so the game's own
+	/// raycast finds it.</summary>
+	static void Click(GameObject go, int button)
 	{
 		if (go.layer != 0 && go.layer != LayerMask.NameToLayer("NGUI") && NGUITools.FindInParents<UIRoot>(go) == null && Camera.main != null)
 		{
 			Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
-			Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
+			Input.SimulateMouse(button, new Vector2(screen.x, screen.y));
 		}
 		else
 			UICamera.SimulateClick(go);

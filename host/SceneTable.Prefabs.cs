@@ -30,6 +30,23 @@ public static partial class SceneTable
 		// bow and crossbow shots).
 		{ "3D-Assets/Skills/Skill_enemy_melee", new[] { MeleeSkill("") } },
 		{ "3D-Assets/Skills/Skill_ranged", new[] { RangedSkill("") } }, { "3D-Assets/Skills/Skill_ranged_xbow", new[] { RangedSkill("") } },
+		// The hero's shot (RangedWeaponSkill_2.CreateProjectile): the projectile it reads the arrow's
+		// speed and reach from, and the arrow that flies to the enemy aimed at (a mesh it fades).
+		{ "SceneTable/RangedWeaponSkill_2/m_PrefabToInstantiate", new[] { O("", "LinearRangedSkillInstance").S("LinearRangedSkillInstance.m_MaxSpeed=15",
+			"LinearRangedSkillInstance.m_MaximumTravelDistance=10") } },
+		{ "SceneTable/RangedWeaponSkill_2/m_PlayerArrowEffectPrefab", new[] { O("", "MeshRenderer") } },
+		// The hero's charge (his first equipped skill): he rushes at a foe, stunning and pushing it.
+		// It is aimed with a line from him to the point chosen on the ground (the skill waits hidden
+		// until aimed), then he rushes there (StartCharging) for the charge's time, and the skill ends.
+		{ "3D-Assets/Skills/Skill_charge", new[] { O("", "ChargeSkill_2").S("ChargeSkill_2.m_SkillVisualData=@m_SkillVisualData",
+			"ChargeSkill_2.m_SkillPhases[0].m_PhaseTag=Fore", "ChargeSkill_2.m_SkillPhases[0].m_MethodsToCallOnStart=StartCharging",
+			"ChargeSkill_2.m_SkillPhases[0].m_Duration=0.9", "ChargeSkill_2.m_SkillPhases[0].m_SoundsToPlay=", "ChargeSkill_2.m_SkillPhases[0].m_EffectsToSpawn=",
+			"ChargeSkill_2.m_SkillPhases[1].m_PhaseTag=Back", "ChargeSkill_2.m_SkillPhases[1].m_MethodsToCallOnStart=", "ChargeSkill_2.m_SkillPhases[1].m_StartTime=1",
+			"ChargeSkill_2.m_SkillPhases[1].m_Duration=0.1", "ChargeSkill_2.m_SkillPhases[1].m_SoundsToPlay=", "ChargeSkill_2.m_SkillPhases[1].m_EffectsToSpawn=",
+			"ChargeSkill_2.m_SkillPhases[1].m_NotifySkillEnd=true", "ChargeSkill_2.m_SkillPhases[1].m_NotifyCooldown=true", "ChargeSkill_2.m_SkillPhases[1].m_CanInterruptSkill=true"),
+			O("m_SkillVisualData", "ProjLineSVD").S("ProjLineSVD.enabled=false", "ProjLineSVD.m_LineLength=6", "ProjLineSVD.m_LineWidth=1",
+				"ProjLineSVD.m_LineGraphic=@m_SkillVisualData/Line"),
+			O("m_SkillVisualData/Line", "UISprite") } },
 		// The hero's body as PaperDollMaker builds it: the eyes (a mesh that plays the body's clips)
 		// and the head, whose Animation holds the hero's clips and whose skeleton carries the hands
 		// the weapon holders follow (the combiner merges every part onto its renderer's bones).

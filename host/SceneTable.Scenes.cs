@@ -104,8 +104,16 @@ public static partial class SceneTable
 			O(p, "PhotonView", "MultiplayerPlayerCharacter").S("MultiplayerPlayerCharacter.m_PhotonView=@" + p,
 				"MultiplayerPlayerCharacter.m_PlayerCombatant=@" + p + "/Player", "MultiplayerPlayerCharacter.m_PaperDollMaker=@" + doll,
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
-			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant").T("Player").L("Player")
-				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame"),
+			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "CombatantSoundManager").T("Player").L("Player")
+				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame",
+					"PlayerCombatant.m_CSoundManager=@" + p + "/Player",
+					"PlayerCombatant.m_WeaponSkills=@" + p + "/Player/MeleeSkill",
+					"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@" + p + "/Player/SkillBar/Skill" + i))),
+			// He swings his melee weapon with his weapon skill; his four skills' buttons (icon,
+			// cooldown, level) sit on his own skill bar.
+			MeleeSkill(p + "/Player/MeleeSkill", "MeleeWeaponSkill_2.m_SkillTag=melee"),
+			O(p + "/Player/SkillBar/Skill1", "SkillButtonManager"), O(p + "/Player/SkillBar/Skill2", "SkillButtonManager"),
+			O(p + "/Player/SkillBar/Skill3", "SkillButtonManager"), O(p + "/Player/SkillBar/Skill4", "SkillButtonManager"),
 			// The clips the body plays (an attack stands in for a gesture the art lacks).
 			O(p + "/Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
 			O(doll, "PaperDollMaker").S("PaperDollMaker.m_Parent=@" + p + "/Player", "PaperDollMaker.m_Combatant=@" + p + "/Player",
@@ -129,7 +137,11 @@ public static partial class SceneTable
 	{
 		const string p = "prefab.NetworkPlayer";
 		return NetworkPlayer().Concat(new[] { O(p + "/Player").S("PlayerCombatant.m_MoveSpeed=3.5"), O(p + "/PetParent"),
-			O(p + "/PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "PetManager").S("PetCombatant.m_MoveSpeed=3.5") }).ToArray();
+			O(p + "/PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "PetManager").S("PetCombatant.m_MoveSpeed=3.5",
+				"PetCombatant.m_WeaponSkills=@" + p + "/PetParent/Pet/MeleeSkill"),
+			// The pet's bite: a wind-up and the hit, whose sounds the fighter gives from its species.
+			O(p + "/PetParent/Pet/MeleeSkill", "MeleeWeaponSkill_2").S("MeleeWeaponSkill_2.m_SkillTag=pet_melee", "MeleeWeaponSkill_2.m_SkillPhases[0].m_PhaseTag=WindUp",
+				"MeleeWeaponSkill_2.m_SkillPhases[1].m_PhaseTag=Hit") }).ToArray();
 	}
 
 	// What a multiplayer level where the heroes fight holds: the clock, the enemy managers and the
@@ -153,6 +165,10 @@ public static partial class SceneTable
 			O("UI Root/MultiplayerGesturesManager/Wheel"),
 			O("UI Root/ChatBoxManager", "ChatBoxManager"),
 			O("UI Root/ChatInput", "UIInput", "ChatMP"),
+			// The dialogue manager the hero asks before taking an order (no dialogue is spoken here),
+			// and the tally of the hero's attacks and each wave's defeated enemies and gains.
+			O("adv_DialogueManager", "adv_DialogueManager"),
+			O("DungeonStateManager", "DungeonStateManager"),
 			// The settings button opens the settings panel, whose "exit multiplayer" asks before the
 			// player leaves the game for the courtyard.
 			O("UI Root/PauseMenu", "PauseMenu").S("PauseMenu.m_SettingsPanel=@UI Root/SettingsPanel"),
@@ -237,6 +253,9 @@ public static partial class SceneTable
 			O("UI Root/WinMenu", "WinMenu", "SkillRewardsManager").Off(),
 			// The quests' dialogues (the hero takes no orders while one is spoken).
 			O("adv_DialogueManager", "adv_DialogueManager"),
+			// The messages shown on the screen (a quest's completion asks for them).
+			O("UI Root/MessageParent", "UIPanel"),
+			O("UI Root/MessageParent/MessageManager", "MessageManager"),
 		};
 	}
 
@@ -364,8 +383,13 @@ public static partial class SceneTable
 		const string ring = "util_selectionRing_prefab";
 		return new[]
 		{
+			// Its model plays its clips through its animation manager (its bite the attack clip); it
+			// shows where it is heading to its chasers (PositionPredictor); its size, tainted or freed,
+			// is its model's own.
 			O(name, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
-				"EnemyDatabaseManager", "CombatantSoundManager").S("Transform.position=" + position, "AIManager.m_SelectionRing=@" + name + "/" + ring,
+				"EnemyDatabaseManager", "CombatantSoundManager", "PositionPredictor").S("Transform.position=" + position, "AIManager.m_SelectionRing=@" + name + "/" + ring,
+				"Combatant.m_AnimManager=@" + name + "/Body", "AIManager.m_AnimationManager=@" + name + "/Body",
+				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1",
 				"AIManager.m_Detection=@" + name, "AIDetection.m_TriggerSphere=@" + name + "/Detection",
 				// Its own parts (the scene holds several walkers and fighters, so none is found by its type alone).
 				"AIManager.m_Combatant=@" + name + ":Combatant", "AIManager.m_PathAgent=@" + name + ":PathAgentComponent",
@@ -373,7 +397,8 @@ public static partial class SceneTable
 				"Combatant.m_NavAgent=@" + name, "Combatant.m_SteeringAgent=@" + name + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + name,
 				"Combatant.m_CSoundManager=@" + name, "EnemyDatabaseManager.m_Combatant=@" + name + ":Combatant", "EnemyDatabaseManager.m_CSoundManager=@" + name),
 			O(name + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
-			O(name + "/Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
+			O(name + "/Body", "SkinnedMeshRenderer", "Animation", "AnimationManager").S("Animation.clips=idle,walk,run,attack,hit,death",
+				"AnimationManager.m_AttackAnimations=attack"),
 			O(name + "/" + ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@" + name),
 			O(name + "/" + ring + "/util_selectionRing/circle", "MeshRenderer"), O(name + "/" + ring + "/util_selectionRing/glow1", "MeshRenderer"),
 			O(name + "/" + ring + "/util_selectionRing/glow2", "MeshRenderer"),
@@ -411,6 +436,39 @@ public static partial class SceneTable
 		}
 	}
 
+	// The menu between waves: a box for each of the room's four heroes (name, pet icon, award), and
+	// the "continue" buttons, shown until the hero is ready for the next wave.
+	static IEnumerable<string> RaidWinMenuBoxes()
+	{
+		yield return "MultiplayerWinMenu.m_AcceptButtonParent=@UI Root/InterWaveMenu/AcceptButtons";
+		yield return "MultiplayerWinMenu.m_RewardPrefab=@prefab.RewardTile";
+		for (int i = 0; i < 4; i++)
+		{
+			string box = "UI Root/InterWaveMenu/Award" + i, p = "MultiplayerWinMenu.m_PlayerAwardBoxes[" + i + "].";
+			yield return p + "m_Parent=@" + box;
+			yield return p + "m_PlayerIcon=@" + box + "/Icon";
+			yield return p + "m_PlayerName=@" + box + "/Name";
+			yield return p + "m_Award=@" + box + "/Award";
+			yield return p + "m_Colourables=@" + box + "/Name,@" + box + "/Award";
+		}
+	}
+
+	static IEnumerable<SceneObject> RaidWinMenuParts()
+	{
+		yield return O("UI Root/InterWaveMenu/AcceptButtons");
+		// A reward's tile (the grid takes a copy for each): its icon, name, value, type, background.
+		yield return O("prefab.RewardTile", "QuestRewardItem").S("QuestRewardItem.m_Background=@prefab.RewardTile/Background");
+		yield return O("prefab.RewardTile/Background", "UISprite");
+		for (int i = 0; i < 4; i++)
+		{
+			string box = "UI Root/InterWaveMenu/Award" + i;
+			yield return O(box);
+			yield return O(box + "/Icon", "UITexture");
+			yield return O(box + "/Name", "UILabel");
+			yield return O(box + "/Award", "UILabel");
+		}
+	}
+
 	// A raid section, 20 apart along z: the heroes' four places, its force field and where its
 	// waves come from, ahead of them.
 	static SceneObject[] RaidSection(int i)
@@ -420,6 +478,21 @@ public static partial class SceneTable
 			O(x + "/EnemySpawn", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,10") };
 		objects.AddRange(Enumerable.Range(0, 4).Select(h => O(x + "/Hero" + h).S("Transform.localPosition=" + (2 * h - 3) + ",0,2")));
 		return objects.ToArray();
+	}
+
+	// A marching units' path of the battle: its spawn point on its side (Greencloaks 0-3 at z -14,
+	// Conquerors 4-5 at z 14), the short paths (even) straight across, the long ones (odd) round by
+	// the side, ending at the other side's base.
+	static SceneObject[] BattlePath(int i)
+	{
+		string x = "Paths/Path" + i;
+		int side = i < 4 ? 1 : -1, wide = i % 2 == 0 ? 0 : 8;
+		return new[]
+		{
+			O(x, "SpawnPoint", "PathKeeper").S("Transform.position=" + wide + ",0," + (-14 * side), "PathKeeper.m_Waypoints=@" + x + "/Way0,@" + x + "/Way1,@" + x + "/Way2"),
+			O(x + "/Way0").S("Transform.position=" + wide + ",0," + (-6 * side)), O(x + "/Way1").S("Transform.position=" + wide + ",0," + (6 * side)),
+			O(x + "/Way2").S("Transform.position=0,0," + (14 * side)),
+		};
 	}
 
 	// A pet of the lair (a prefab PetMiniGameManager copies): it stands, sits, sleeps, wanders the
@@ -670,6 +743,11 @@ public static partial class SceneTable
 			O("Player").S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_AnimManager=@Player/Animations",
 					"Combatant.m_NavAgent=@Player", "Combatant.m_SteeringAgent=@Player:SteeringAgentComponent", "Combatant.m_RigidBody=@Player",
 					"PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar", "PlayerCombatant.m_Joystick=@UI Root/Joystick"),
+			// His sounds (struck, defeated, his weapons'), and his four skill buttons on the screen.
+			O("Player", "CombatantSoundManager").S("Combatant.m_CSoundManager=@Player",
+				"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@UI Root/SkillBar/Skill" + i))),
+			O("UI Root/SkillBar/Skill0", "SkillButtonManager"), O("UI Root/SkillBar/Skill1", "SkillButtonManager"),
+			O("UI Root/SkillBar/Skill2", "SkillButtonManager"), O("UI Root/SkillBar/Skill3", "SkillButtonManager"),
 			// The touch joystick, hidden: the mouse moves the hero (shown, it would size its press
 			// areas to the screen).
 			O("UI Root/Joystick", "Joystick").Off(),
@@ -751,6 +829,10 @@ public static partial class SceneTable
 				"TutorialManager.m_AnimalCreatorBox=@UI Root/AnimalCreator", "TutorialManager.m_PetNameSelector=@UI Root/PetNameMenu"),
 			// The tutorial quest's objectives are interactions: their manager (the quest's end clears them through it).
 			O("InteractiveObjectManager", "InteractiveObjectManager"),
+			// The fight's tally (every attack and hit is counted in it), as in a dungeon.
+			O("DungeonStateManager", "DungeonStateManager"),
+			// The skill keys (1 to 4) and buttons, whose presses the hero takes as his skills.
+			O("ButtonInputManager", "ButtonInputManager").S("ButtonInputManager.m_Joystick=@UI Root/Joystick"),
 			O("DungeonTutorial", "DungeonTutorial")) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list
@@ -1070,16 +1152,28 @@ public static partial class SceneTable
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager"),
 			O("UI Root/WaveBanner").Off(), O("UI Root/WaveBanner/Label", "UILabel"), O("UI Root/WaveNumber", "UILabel"),
 			O("UI Root/GameOver", "MultiplayerGameOverScreen").Off(),
-			O("UI Root/InterWaveMenu", "MultiplayerWinMenu").Off()).Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).ToArray() },
+			// The menu between waves, which also offers a skill the hero's new level brings.
+			O("UI Root/InterWaveMenu", "MultiplayerWinMenu", "SkillRewardsManager").Off().S(RaidWinMenuBoxes().ToArray()),
+			Button("UI Root/InterWaveMenu/AcceptButtons/ContinueButton", "UI Root/InterWaveMenu", "ContinuePressed"))
+			.Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).Concat(RaidWinMenuParts()).ToArray() },
 
 		// The multiplayer battle (attack and defend): towers, teams and their messages.
 		{ "Multiplayer03", Scene(
 			UI("UI Root"), MainCamera(), MultiplayerLevel(),
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
 			NetworkPlayerWithPet(),
-			// Where each team's heroes start (a place for each of the room's four players).
+			// Where each team's heroes start (a place for each of the room's four players); the two
+			// bases the marching units make for, and where the units start: the Greencloaks' short
+			// and long paths from their side (points 0 and 1), the Conquerors' from theirs (points 4
+			// and 5: the code sends conquerors from the fifth point on), each with the waypoints of
+			// its path to the other side's base.
 			O("MultiplayerRoomManager", "AnD_RoomManager", "AnDBattleStatManager").S("AnD_RoomManager.m_StartPoints=@StartPoints/Greencloak1,@StartPoints/Greencloak2,@StartPoints/Greencloak3,@StartPoints/Greencloak4",
-				"AnD_RoomManager.m_CQStartPoints=@StartPoints/Conqueror1,@StartPoints/Conqueror2,@StartPoints/Conqueror3,@StartPoints/Conqueror4"),
+				"AnD_RoomManager.m_CQStartPoints=@StartPoints/Conqueror1,@StartPoints/Conqueror2,@StartPoints/Conqueror3,@StartPoints/Conqueror4",
+				"AnD_RoomManager.m_GreencloakBase=@Bases/Greencloak", "AnD_RoomManager.m_ConquerorBase=@Bases/Conqueror",
+				"AnD_RoomManager.m_UnitSpawnPoints=" + string.Join(",", Enumerable.Range(0, 6).Select(i => "@Paths/Path" + i))),
+			O("Bases/Greencloak", "CapsuleCollider", "Combatant").S("Transform.position=0,0,-16"),
+			O("Bases/Conqueror", "CapsuleCollider", "Combatant").S("Transform.position=0,0,16"),
+			Enumerable.Range(0, 6).SelectMany(BattlePath).ToArray(),
 			O("StartPoints/Greencloak1").S("Transform.position=-3,0,-12"), O("StartPoints/Conqueror1").S("Transform.position=-3,0,12"),
 			O("StartPoints/Greencloak2").S("Transform.position=-1,0,-12"), O("StartPoints/Conqueror2").S("Transform.position=-1,0,12"),
 			O("StartPoints/Greencloak3").S("Transform.position=1,0,-12"), O("StartPoints/Conqueror3").S("Transform.position=1,0,12"),

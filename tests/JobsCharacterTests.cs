@@ -79,4 +79,25 @@ public class JobsCharacterTests
 			Assert.Equal(I18nManager.GetTranslatedString("Tutorial_AfterChoosing1"), Label("UI Root/DialogueBox/Text"));
 		});
 	}
+
+	[Fact]
+	public void TutorialFoughtToItsEndCreatesTheGuestsCharacterAndLoadsTheCourtyard()
+	{
+		Fresh.Start(() =>
+		{
+			string pet = Journey.CompleteTutorial();
+
+			// Both bile animals fell (the second to the charge learnt in the tutorial, which the hero
+			// keeps), and the guest's character was saved on the device with his name and his pet.
+			Assert.Equal("scGreenCloak_Courtyard", Application.loadedLevelName);
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			Assert.Equal("charge", data.m_PlayerCombat.m_EquippedSkills[0]);
+			Assert.True(data.m_PlayerCombat.m_AttainedSkills.ContainsKey("charge"));
+			var saved = JALVIBEXLocalSaveManager.LocallySavedCharacterToJsonDict();
+			Assert.Equal(data.m_PlayerProfile.m_PlayerName, saved["name"]);
+			Assert.Equal(pet, saved["pet_name"]);
+			Assert.Equal(((EPetSpecies)data.m_CurrentPet.m_PetIndex).ToString(), saved["pet_type"]);
+			Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/SA_SaveFile"));
+		});
+	}
 }

@@ -31,7 +31,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			OpenFriendsLobby("CoopWithFriendsButton");
 
 			Journey.Do("click StartNowButton");
@@ -50,7 +50,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			OpenFriendsLobby("CoopWithFriendsButton");
 			Journey.Do("click StartNowButton");
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
@@ -80,7 +80,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			OpenFriendsLobby("VersusWithFriendsButton");
 			Assert.Equal(1, MultiplayerLobbyManager.MapType);
 
@@ -162,7 +162,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			OpenFriendsLobby("CoopWithFriendsButton");
 			Journey.Do("click StartNowButton");
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
@@ -183,7 +183,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			OpenFriendsLobby("VersusWithFriendsButton");
 			Journey.Do("click StartNowButton");
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
@@ -193,6 +193,62 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Transform[] starts = (int)PhotonNetwork.player.customProperties["tm"] == 1 ? battle.m_CQStartPoints : battle.m_StartPoints;
 			Assert.Equal(starts[0].position, PlayerCombatant.m_Instance.m_Transform.position);
 			Assert.False(battle.m_GameOver);
+		});
+	}
+
+	[Fact]
+	public void RaidWaveEndsWhenTheHeroDefeatsItsEnemiesAndTheNextWaveIsSetUp()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			OpenFriendsLobby("CoopWithFriendsButton");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+			Assert.True(Journey.WaitFor(() => PhotonNetwork.room.customProperties.ContainsKey("nextWave")));
+			string nextWave = (string)PhotonNetwork.room.customProperties["nextWave"];
+			int experience = PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP;
+
+			// Each enemy that comes is clicked on (its ring): the hero walks up and strikes it down,
+			// until the wave's sub-waves are all spawned and defeated.
+			Assert.True(Journey.WaitFor(() =>
+			{
+				AIController foe = Object.FindObjectsOfType<AIController>().FirstOrDefault(a => !a.GetCombatant().IsDead());
+				if (foe != null)
+					Journey.Do("click " + foe.name + "/util_selectionRing_prefab/Cylinder");
+				World.Frames(30);
+				return raid.CurrentWaveNum == 1;
+			}, 30), "the first wave never ended");
+
+			// The menu between waves tells of the wave repelled and gives its experience; the wave
+			// chosen as the next one is now the current one.
+			Assert.StartsWith("Wave 1 - ", Object.FindObjectOfType<MultiplayerWinMenu>().m_MainHeading.text);
+			Assert.Equal("Wave 2", GameObject.Find("UI Root/WaveNumber").GetComponent<UILabel>().text);
+			Assert.True(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP > experience);
+			Assert.True(Journey.WaitFor(() => (string)PhotonNetwork.room.customProperties["currWave"] == nextWave));
+		});
+	}
+
+	[Fact]
+	public void LeavingTheBattleFromTheSettingsReturnsToTheCourtyard()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			OpenFriendsLobby("VersusWithFriendsButton");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
+			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
+			Assert.True(Journey.WaitFor(() => battle.m_Started), "the round never started");
+			string battleRoom = PhotonNetwork.room.name;
+
+			Journey.Do("click SettingsButton");
+			Journey.Do("click ExitMultiplayerButton");
+			Journey.Do("click ExitYesButton");
+
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
+			Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != battleRoom);
 		});
 	}
 

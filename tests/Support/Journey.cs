@@ -233,4 +233,98 @@ public static class Journey
 		if (!World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive && Object.FindObjectsOfType<AIController>().Length > 0, 600))
 			throw new System.InvalidOperationException("the dungeon never finished loading its enemies");
 	}
+
+	/// <summary>A new registered account's hero, made as the game makes one: registered (no hero yet,
+	/// so character selection goes on to the customiser), named and saved in the customiser, then in
+	/// the tutorial the spirit animal chosen and named; the tutorial's end (called as its ending
+	/// dialogue calls it; the rest of the tutorial is not walked here) creates the hero on the server
+	/// and loads the courtyard, at the list of councils. Returns the hero's name.</summary>
+	public static string RegisteredHeroInCourtyard(string apiUrl)
+	{
+		if (PhotonNetwork.connectionState != ConnectionState.Disconnected)
+		{
+			PhotonNetwork.Disconnect();
+			World.Frames(3);
+		}
+		ToMainMenu(apiUrl);
+		OpenLogIn();
+		Register("secret12");
+		if (!WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
+			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
+		World.Frames(30);
+		Do("click NameButton");
+		Do("click FirstNameDownButton");
+		World.Frames(30);
+		Do("click NameAcceptButton");
+		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
+		Do("click SaveButton");
+		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial" && speaking(), 900))
+			throw new System.InvalidOperationException("the tutorial's intro was never spoken: " + Application.loadedLevelName);
+		Do("click ContinueButton");
+		Do("click MoveToTalkMarker");
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the hero never reached Olvan Lenori");
+		Do("click ContinueButton");
+		if (!World.StepUntil(() => OnScreen("PetNameButton"), 300))
+			throw new System.InvalidOperationException("the animal creator never opened");
+		Do("click PetNameButton");
+		World.Frames(30);
+		Do("click AcceptPetNameButton");
+		Do("click ConfirmAnimalButton");
+		Do("click ConfirmPetButton");
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
+		Object.FindObjectOfType<TutorialManager>().EndTutorial();
+		if (!WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && OnScreen("CreatePublicCouncilButton")))
+			throw new System.InvalidOperationException("the hero was never saved and taken to the courtyard: " + Application.loadedLevelName);
+		return name;
+	}
+
+	/// <summary>A guest's new hero walked through the whole tutorial after the spirit animal: Olvan
+	/// Lenori's question answered yes, the sword and the bow picked up, the first bile animal struck
+	/// down (a click on its ring), the second shot with the bow (a right click on its ring) and then
+	/// charged at (key 1, then a click where to rush) until it falls; the hero walks back and the
+	/// ending is read, whose end creates the character and loads the courtyard. Returns the pet's name.</summary>
+	public static string CompleteTutorial()
+	{
+		string pet = ChooseSpiritAnimal();
+		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
+		Do("click ContinueButton");
+		Do("click ContinueButton");
+		Do("click YesButton");
+		Do("click ContinueButton");
+		foreach (string weapon in new[] { "Sword", "Bow" })
+		{
+			Do("click " + weapon);
+			if (!World.StepUntil(() => !OnScreen("Weapons/" + weapon), 300))
+				throw new System.InvalidOperationException("the hero never picked up the " + weapon);
+		}
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("Olvan Lenori never spoke after the weapons");
+		Do("click ContinueButton");
+		Do("click BileAnimal1/util_selectionRing_prefab/Cylinder");
+		if (!World.StepUntil(speaking, 900))
+			throw new System.InvalidOperationException("the first bile animal was never struck down");
+		Do("click ContinueButton");
+		Do("click BileAnimal2/util_selectionRing_prefab/Cylinder right");
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("the arrow never hit the second bile animal");
+		Do("click ContinueButton");
+		// The charge is ready a second after it is learnt, and again a second after each rush.
+		for (int i = 0; i < 30 && !speaking(); i++)
+		{
+			World.Frames(31);
+			Do("key Alpha1");
+			if (OnScreen("BileAnimal2/util_selectionRing_prefab/Cylinder"))
+				Do("click BileAnimal2/util_selectionRing_prefab/Cylinder");
+			World.StepUntil(speaking, 30);
+		}
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the second bile animal never fell to the charge");
+		Do("click ContinueButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900))
+			throw new System.InvalidOperationException("the courtyard never came after the tutorial: " + Application.loadedLevelName);
+		return pet;
+	}
 }
