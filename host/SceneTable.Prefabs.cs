@@ -18,6 +18,9 @@ public static partial class SceneTable
 		// The dungeons' enemies (DatabaseEnemySubSpecies' 3D asset), pooled by EnemyManager and given
 		// their behaviours and stats by EnemyDatabaseManager.
 		{ "3D-Assets/Enemies/Enemy_Badger", Enemy() }, { "3D-Assets/Enemies/Enemy_Adder", Enemy() },
+		// A quest's way out (the scene-transition objective's item), placed on the maze's last tile:
+		// it acts when the hero comes within its range.
+		{ "3D-Assets/Interactive/Portal_Exit", new[] { O("", "InteractiveObject").S("InteractiveObject.m_Range=2") } },
 		// The health bar a fighter shows over its head (its own, or the enemies' one that the scene's
 		// ScriptReferenceConnector holds): name, value, the bar, and the skulls of its archetype.
 		{ "SceneTable/Combatant/m_HealthBarPrefab", HealthBar() },

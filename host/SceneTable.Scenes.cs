@@ -353,6 +353,16 @@ public static partial class SceneTable
 			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4") }).ToArray();
 	}
 
+	// The maze's last tile: enemies wait there too, and its transition spawn point is where the
+	// quest's way out (its scene-transition objective) is placed.
+	static SceneObject[] DungeonEndTile(string scene)
+	{
+		string points = scene + "/SpawnPoints";
+		return DungeonTile(scene).Concat(new[] { O(points, "TileSpawnPointData").S("TileSpawnPointData.m_SpawnPoints=@" + points + "/Enemy,@" + points + "/Transition"),
+			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4"),
+			O(points + "/Transition", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Transition", "Transform.localPosition=0,0,-4") }).ToArray();
+	}
+
 	// One of the tutorial's dialogues: Olvan Lenori speaking it, its tree read from Resources/Tutorial.
 	static SceneObject TutorialDialogue(string name)
 	{
@@ -517,6 +527,14 @@ public static partial class SceneTable
 		};
 	}
 
+	// The lair's pets, indexed by EPetSpecies: the first three, and each species the tutorial's
+	// animal creator offers; any other index holds no pet (an object without one: the ball).
+	static string LairPetPrefabs()
+	{
+		string[] first = { "Tiger", "Penguin", "Fox" };
+		return string.Join(",", PetPreviewSpecies().Select((sp, i) => i < 3 ? "@prefab.Pet_" + first[i] : sp != null ? "@prefab.Pet_" + sp : "@Ball"));
+	}
+
 	// A pet of the runner's pool: its animation manager names the model's clips the runner plays.
 	static SceneObject[] RunnerPet(string species)
 	{
@@ -668,7 +686,14 @@ public static partial class SceneTable
 			O("UI Root/MainMenu/ForgotPasswordScreen", "MMForgotPasswordScreen").Off(),
 			O("UI Root/MainMenu/CodeEntryPanel", "MMCodeEntryPanel").Off(),
 			O("UI Root/MainMenu/AgeChecker", "MMAgeChecker").Off(),
-			O("UI Root/RegisterGuestAccountPopup", "RegisterGuestAccountPopup"),
+			// A guest asked to sign up (e.g. "play" with a saved hero): "sign up" or "not now".
+			O("UI Root/RegisterGuestAccountPopup", "RegisterGuestAccountPopup").S("RegisterGuestAccountPopup.m_Root=@UI Root/RegisterGuestAccountPopup/Root",
+				"RegisterGuestAccountPopup.m_CallToAction_Root=@UI Root/RegisterGuestAccountPopup/Root/CallToAction",
+				"RegisterGuestAccountPopup.m_CallToAction_MessageText=@UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message"),
+			O("UI Root/RegisterGuestAccountPopup/Root"), O("UI Root/RegisterGuestAccountPopup/Root/CallToAction"),
+			O("UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message", "UILabel"),
+			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterNowPressed"),
+			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/NotNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterLaterPressed"),
 			Popup("UI Root")) },
 
 		// The account's heroes as slots; play the selected one or create a new one.
@@ -676,14 +701,65 @@ public static partial class SceneTable
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
 			O("PreMainCharacterSelection", "PreMainCharacterSelection"),
-			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot"),
-			O("prefab.CharacterSlot", "UIImageButton", "BoxCollider", "CharacterSlot"),
-			O("UI Root/CharacterSelection/Grid", "UIGrid"),
-			Button("UI Root/CharacterSelection/PlayButton", "UI Root/CharacterSelection", "PlaySelectedChar"),
-			Button("UI Root/CharacterSelection/CreateButton", "UI Root/CharacterSelection", "CreateNewChar"),
-			Button("UI Root/CharacterSelection/DeleteButton", "UI Root/CharacterSelection", "DeletePressed"),
+			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot",
+				"CharacterSelection.m_Grid=@UI Root/CharacterSelection/Slots/Grid", "CharacterSelection.m_Draggable=@UI Root/CharacterSelection/Slots",
+				"CharacterSelection.m_CharacterPetGroup=@CharacterPetGroup", "CharacterSelection.m_PaperDoll=@CharacterPetGroup/Stage/PaperDoll",
+				"CharacterSelection.m_RightColumnHasChar=@UI Root/CharacterSelection/HasChar", "CharacterSelection.m_RightColumnNewChar=@UI Root/CharacterSelection/NewChar",
+				"CharacterSelection.m_RightColumnDeleteButton=@UI Root/CharacterSelection/HasChar/DeleteButton",
+				"CharacterSelection.m_RightPlayerName=@UI Root/CharacterSelection/HasChar/PlayerName", "CharacterSelection.m_RightPetType=@UI Root/CharacterSelection/HasChar/PetType",
+				"CharacterSelection.m_DeletePopup=@UI Root/CharacterSelection/DeletePopup", "CharacterSelection.m_MainMenuButton=@UI Root/CharacterSelection/MainMenuButton"),
+			// A slot: a hero (its name, level, last time online, avatars), a free slot or a locked one;
+			// each group's background is what the slot's button tints.
+			O("prefab.CharacterSlot", "UIImageButton", "UIButtonSound", "BoxCollider", "CharacterSlot").S("CharacterSlot.m_HasCharacterGroup=@prefab.CharacterSlot/HasCharacter",
+				"CharacterSlot.m_FreeSlotGroup=@prefab.CharacterSlot/FreeSlot", "CharacterSlot.m_LockedSlotGroup=@prefab.CharacterSlot/Locked",
+				"CharacterSlot.m_CharName=@prefab.CharacterSlot/HasCharacter/Name", "CharacterSlot.m_LevelLabel=@prefab.CharacterSlot/HasCharacter/Level",
+				"CharacterSlot.m_LastOnlineLabel=@prefab.CharacterSlot/HasCharacter/LastOnline",
+				"CharacterSlot.m_PlayerAvatar=@prefab.CharacterSlot/HasCharacter/PlayerAvatar", "CharacterSlot.m_PetAvatar=@prefab.CharacterSlot/HasCharacter/PetAvatar"),
+			O("prefab.CharacterSlot/HasCharacter"), O("prefab.CharacterSlot/HasCharacter/Background", "UISprite"),
+			O("prefab.CharacterSlot/HasCharacter/Name", "UILabel"), O("prefab.CharacterSlot/HasCharacter/Level", "UILabel"),
+			O("prefab.CharacterSlot/HasCharacter/LastOnline", "UILabel"), O("prefab.CharacterSlot/HasCharacter/PlayerAvatar", "UITexture"),
+			O("prefab.CharacterSlot/HasCharacter/PetAvatar", "UITexture"),
+			O("prefab.CharacterSlot/FreeSlot"), O("prefab.CharacterSlot/FreeSlot/Background", "UISprite"), O("prefab.CharacterSlot/Locked"),
+			O("UI Root/CharacterSelection/Slots", "UIPanel", "UIDraggablePanel"),
+			O("UI Root/CharacterSelection/Slots/Grid", "UIGrid"),
+			// The selected hero (name and level, pet), to play or delete; or "create" for a free slot.
+			O("UI Root/CharacterSelection/HasChar").Off(),
+			O("UI Root/CharacterSelection/HasChar/PlayerName", "UILabel"), O("UI Root/CharacterSelection/HasChar/PetType", "UILabel"),
+			Button("UI Root/CharacterSelection/HasChar/PlayButton", "UI Root/CharacterSelection", "PlaySelectedChar"),
+			Button("UI Root/CharacterSelection/HasChar/DeleteButton", "UI Root/CharacterSelection", "DeletePressed"),
+			O("UI Root/CharacterSelection/NewChar").Off(),
+			Button("UI Root/CharacterSelection/NewChar/CreateButton", "UI Root/CharacterSelection", "CreateNewChar"),
 			Button("UI Root/CharacterSelection/MainMenuButton", "UI Root/CharacterSelection", "BackToMainMenu"),
-			O("CharacterPetGroup/Stage/PaperDoll", "PaperDollMaker")) },
+			// Asked before a hero is deleted.
+			O("UI Root/CharacterSelection/DeletePopup", "DeletePopup").Off().S("DeletePopup.m_Title=@UI Root/CharacterSelection/DeletePopup/Title",
+				"DeletePopup.m_Description=@UI Root/CharacterSelection/DeletePopup/Description",
+				"DeletePopup.m_ButtonText=@UI Root/CharacterSelection/DeletePopup/AcceptDeleteButton/Text"),
+			O("UI Root/CharacterSelection/DeletePopup/Title", "UILabel"), O("UI Root/CharacterSelection/DeletePopup/Description", "UILabel"),
+			Button("UI Root/CharacterSelection/DeletePopup/AcceptDeleteButton", "UI Root/CharacterSelection/DeletePopup", "OnAcceptButtonClick"),
+			O("UI Root/CharacterSelection/DeletePopup/AcceptDeleteButton/Text", "UILabel"),
+			Button("UI Root/CharacterSelection/DeletePopup/CancelDeleteButton", "UI Root/CharacterSelection/DeletePopup", "OnCancelButtonClick"),
+			// The selected hero and his pet on a stage, as the paper doll builds them.
+			O("CharacterPetGroup/Stage/PaperDoll", "PaperDollMaker").S("PaperDollMaker.m_Parent=@CharacterPetGroup/Stage/Hero",
+				"PaperDollMaker.m_PetParent=@CharacterPetGroup/Stage/PetParent", "PaperDollMaker.m_AnimationManager=@CharacterPetGroup/Stage/Hero/Animations",
+				"PaperDollMaker.m_LeftArmPieces=@CharacterPetGroup/Stage/PaperDoll/LeftArm,@CharacterPetGroup/Stage/PaperDoll/LeftForearm",
+				"PaperDollMaker.m_RightArmPieces=@CharacterPetGroup/Stage/PaperDoll/RightArm,@CharacterPetGroup/Stage/PaperDoll/RightForearm",
+				"PaperDollMaker.m_LegPieces=@CharacterPetGroup/Stage/PaperDoll/LeftLeg,@CharacterPetGroup/Stage/PaperDoll/RightLeg",
+				"PaperDollMaker.m_HandPieceL=@CharacterPetGroup/Stage/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@CharacterPetGroup/Stage/PaperDoll/RightHand",
+				"PaperDollMaker.m_Combiner=@CharacterPetGroup/Stage/PaperDoll/Combiner",
+				"PaperDollMaker.m_WeaponHolders=@CharacterPetGroup/Stage/PaperDoll/WeaponHolder",
+				"PaperDollMaker.m_WeaponHolderLEFT=@CharacterPetGroup/Stage/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle",
+				"PaperDollMaker.m_DyeShopScript=@CharacterPetGroup/Stage/PaperDoll/NoDyeShop"),
+			// The dye shop is the town's: here the doll's reference to it is an unused, hidden one.
+			O("CharacterPetGroup/Stage/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
+			// The bare body's pieces (skinned meshes the skin texture colours).
+			O("CharacterPetGroup/Stage/PaperDoll/LeftArm", "SkinnedMeshRenderer"), O("CharacterPetGroup/Stage/PaperDoll/LeftForearm", "SkinnedMeshRenderer"),
+			O("CharacterPetGroup/Stage/PaperDoll/RightArm", "SkinnedMeshRenderer"), O("CharacterPetGroup/Stage/PaperDoll/RightForearm", "SkinnedMeshRenderer"),
+			O("CharacterPetGroup/Stage/PaperDoll/LeftLeg", "SkinnedMeshRenderer"), O("CharacterPetGroup/Stage/PaperDoll/RightLeg", "SkinnedMeshRenderer"),
+			O("CharacterPetGroup/Stage/PaperDoll/LeftHand", "SkinnedMeshRenderer"), O("CharacterPetGroup/Stage/PaperDoll/RightHand", "SkinnedMeshRenderer"),
+			O("CharacterPetGroup/Stage/PaperDoll/Combiner", "SkinnedSingleMeshCombiner"),
+			O("CharacterPetGroup/Stage/PaperDoll/WeaponHolder", "scrFollower_Transform"), O("CharacterPetGroup/Stage/PaperDoll/WeaponHolderLeft", "scrFollower_Transform"),
+			O("CharacterPetGroup/Stage/Hero"), O("CharacterPetGroup/Stage/Hero/Animations", "AnimationManager"),
+			O("CharacterPetGroup/Stage/PetParent")) },
 
 		// A new hero: looks, pet and names; saving starts the tutorial.
 		{ "scCharacterCustomiser", Scene(
@@ -976,7 +1052,7 @@ public static partial class SceneTable
 		// The maze's tiles (loaded additively by TileManager_2): a root named after the scene, with the
 		// tile's baked footprint (all floor) and its ground (DungeonTile).
 		{ "EuraPine_Start_01", DungeonTile("EuraPine_Start_01") },
-		{ "EuraPine_End_01", DungeonTileWithEnemies("EuraPine_End_01") },
+		{ "EuraPine_End_01", DungeonEndTile("EuraPine_End_01") },
 		{ "EuraPine_Straight_01", DungeonTileWithEnemies("EuraPine_Straight_01") },
 		{ "EuraPine_Corner_01", DungeonTileWithEnemies("EuraPine_Corner_01") },
 		{ "EuraPine_3Way_01", DungeonTileWithEnemies("EuraPine_3Way_01") },
@@ -1004,7 +1080,7 @@ public static partial class SceneTable
 			// LairCustomiser finds its PetMiniGameManager on its own object; the pet is made from the
 			// prefab of the hero's species (m_PetPrefabs is indexed by EPetSpecies) and fetches the ball.
 			O("PetMiniGameManager", "PetMiniGameManager", "LairCustomiser").S("PetMiniGameManager.m_LairCustomiser=@PetMiniGameManager",
-				"PetMiniGameManager.m_PetPrefabs=@prefab.Pet_Tiger,@prefab.Pet_Penguin,@prefab.Pet_Fox",
+				"PetMiniGameManager.m_PetPrefabs=" + LairPetPrefabs(),
 				"PetMiniGameManager.m_BallRef=@Ball", "PetMiniGameManager.m_WorldCam=@Main Camera", "PetMiniGameManager.m_InGameToy=@InGameToy",
 				"LairCustomiser.m_Manager=@PetMiniGameManager",
 				"LairCustomiser.m_GoldAmountText=@UI Root/FurnitureGold/Amount", "PetMiniGameManager.m_BondBar=@UI Root/BondBar"),
@@ -1012,6 +1088,7 @@ public static partial class SceneTable
 			O("UI Root/BondBar", "scrGui_BarGraph").S("scrGui_BarGraph.m_PlayerChatBubble=@UI Root/BondBar/ChatBubble"),
 			O("UI Root/BondBar/ChatBubble", "PlayerGesturePopup").Off(),
 			LairPet("Tiger", "TIGER"), LairPet("Penguin", "PENGUIN"), LairPet("Fox", "FOX"),
+			PetPreviewSpecies().Skip(3).Where(sp => sp != null).SelectMany(sp => LairPet(sp, sp)).ToArray(),
 			// The toy: thrown from the player's side of the room (z -4.5), it lands on the floor at the
 			// far end between the walls, where the pet fetches it; the pet then plays with the
 			// animated copy (the toy lying in the room is hidden while playing).

@@ -327,4 +327,32 @@ public static class Journey
 			throw new System.InvalidOperationException("the courtyard never came after the tutorial: " + Application.loadedLevelName);
 		return pet;
 	}
+
+	/// <summary>The next start of the same install: the game started anew on the data folder of an
+	/// earlier start (its PlayerPrefs and saves), without the server (as ToMainMenu), and run to the
+	/// main menu's first screen. Call it first in a Fresh.Start body of its own, so the game's statics
+	/// are new as in a new program start.</summary>
+	public static void NextStart(string dataFolder)
+	{
+		var options = new HostOptions { DataFolder = dataFolder, ApiUrl = "http://127.0.0.1:9/" };
+		options.DownloadUrl = options.ApiUrl + "downloads";
+		options.Apply();
+		Program.Start(Program.FirstScene);
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>The next start of an install where a guest's hero is saved: "play" on the main menu
+	/// (the guest stays signed in, and the game loads the device's save), "not now" to the offer to
+	/// sign up, then character selection lists the saved hero, selected.</summary>
+	public static void ToSavedGuestsCharacterSelection(string dataFolder)
+	{
+		NextStart(dataFolder);
+		Do("click PlayButton");
+		if (!World.StepUntil(() => OnScreen("NotNowButton"), 60))
+			throw new System.InvalidOperationException("the guest was never asked to sign up");
+		Do("click NotNowButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterSelection" && OnScreen("HasChar/PlayButton"), 300))
+			throw new System.InvalidOperationException("character selection never showed the saved hero: " + Application.loadedLevelName);
+	}
 }
