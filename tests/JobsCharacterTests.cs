@@ -1,5 +1,6 @@
-// Jobs: character customising (looks, name on the wheels, save), driven from the program's start
-// through the customiser's screens.
+// Jobs: character customising (looks, name on the wheels, save), the tutorial's hero saved, then
+// character selection and the device's save read back at the next start, driven from the
+// program's start through the screens.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -98,6 +99,142 @@ public class JobsCharacterTests
 			Assert.Equal(pet, saved["pet_name"]);
 			Assert.Equal(((EPetSpecies)data.m_CurrentPet.m_PetIndex).ToString(), saved["pet_type"]);
 			Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/SA_SaveFile"));
+		});
+	}
+
+	[Fact]
+	public void GuestsSavedHeroIsListedAtTheNextStartAndPlayedIntoTheCourtyard()
+	{
+		// The first start: a guest's hero made and taken through the tutorial, whose end saves him
+		// on the device. The next start is a new program on the same data folder.
+		string[] first = new string[3];
+		Fresh.Start(() =>
+		{
+			first[2] = Journey.CompleteTutorial();
+			first[0] = EngineLoop.DataFolder;
+			first[1] = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_PlayerName;
+		});
+		Fresh.Start(() =>
+		{
+			Journey.ToSavedGuestsCharacterSelection(first[0]);
+
+			// His slot and the selected hero's column: name, level, his pet; a guest's hero has no
+			// delete button (the game hides it for guests).
+			Assert.Equal(first[1], Label("CharacterSlot(Clone)/HasCharacter/Name"));
+			Assert.Equal("Level 1", Label("CharacterSlot(Clone)/HasCharacter/Level"));
+			Assert.Equal(first[1] + " - Level 1", Label("HasChar/PlayerName"));
+			Assert.StartsWith(first[2] + " the ", Label("HasChar/PetType"));
+			Assert.False(Journey.OnScreen("HasChar/DeleteButton"));
+
+			// Playing him loads the courtyard with the saved hero and his pet.
+			Journey.Do("click PlayButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900), Application.loadedLevelName);
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			Assert.Equal(first[1], data.m_PlayerProfile.m_PlayerName);
+			Assert.Equal(first[2], data.m_PlayerProfile.m_PetName);
+			Assert.Equal(-1, data.m_PlayerProfile.m_CharacterId);
+		});
+	}
+
+	// The quests completed and the first-visit screens the hero has seen (the lair's, after a visit).
+	static string Progress(PlayerData data)
+	{
+		TutorialScreensData seen = data.m_TutorialData;
+		return data.m_PlayerCombat.m_TotalCompletedQuests + " quests; " + string.Join(",", new[] { seen.m_FirstGreenhaven, seen.m_FirstMerchant, seen.m_FirstArmoury,
+			seen.m_FirstQuestBoard, seen.m_FirstSkillsMenu, seen.m_FirstLair, seen.m_FirstLairGold, seen.m_FirstQuest, seen.m_FirstLoginAfterv2Update });
+	}
+
+	[Fact]
+	public void GuestsGoldAndProgressSavedOnTheDeviceComeBackAtTheNextStart()
+	{
+		// The first start: the guest's hero earns gold in the pet's training run (the lair saves
+		// the hero and the gold as the run's end adds its coins).
+		string[] first = new string[8];
+		Fresh.Start(() =>
+		{
+			Journey.CompleteTutorial();
+			Journey.Do("click LairButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scPetLair" && Journey.OnScreen("TrainButton"), 600), Application.loadedLevelName);
+			Journey.Do("click TrainButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "SARunnerGame" && PlayerController.instance != null && PlayerController.instance.isDead, 3000), "the run never ended");
+			Journey.Do("click ExitButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scPetLair" && Object.FindObjectOfType<PetMiniGameManager>() != null, 300), Application.loadedLevelName);
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			Assert.True(data.m_PlayerCombat.GetGold() > 0, "no gold was earned");
+			first[0] = EngineLoop.DataFolder;
+			first[1] = data.m_PlayerCombat.GetGold().ToString();
+			first[2] = data.m_PlayerCombat.GetLevel() + "/" + data.m_PlayerCombat.m_CurrentEXP;
+			first[3] = data.m_PlayerProfile.m_PlayerName;
+			first[4] = data.m_PlayerProfile.m_PetName;
+			first[5] = data.m_CurrentPet.m_PetIndex.ToString();
+			first[6] = Progress(data);
+			first[7] = data.m_PlayerCombat.ServerUnlockedSkillsToJSON();
+		});
+		Fresh.Start(() =>
+		{
+			Journey.ToSavedGuestsCharacterSelection(first[0]);
+			Journey.Do("click PlayButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900), Application.loadedLevelName);
+
+			// What the game saved is what it loads: the gold (the profile's balance), level and
+			// experience, name, pet, quests and tutorial progress, and the skills.
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			Assert.Equal(first[1], data.m_PlayerCombat.GetGold().ToString());
+			Assert.Equal(first[1], CurrentUser.m_GoldBalance.ToString());
+			Assert.Equal(first[2], data.m_PlayerCombat.GetLevel() + "/" + data.m_PlayerCombat.m_CurrentEXP);
+			Assert.Equal(first[3], data.m_PlayerProfile.m_PlayerName);
+			Assert.Equal(first[4], data.m_PlayerProfile.m_PetName);
+			Assert.Equal(first[5], data.m_CurrentPet.m_PetIndex.ToString());
+			Assert.Equal(first[6], Progress(data));
+			Assert.Equal(first[7], data.m_PlayerCombat.ServerUnlockedSkillsToJSON());
+		});
+	}
+}
+
+// Jobs: a registered account's hero (kept by the game-server stand-in) deleted on character
+// selection.
+public class JobsCharacterServerTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsCharacterServerTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	static string Label(string name)
+	{
+		return GameObject.Find(name).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void RegisteredHeroIsDeletedFromCharacterSelectionOnceTheDeleteIsConfirmed()
+	{
+		string[] account = new string[2];
+		Fresh.Start(() =>
+		{
+			account[1] = Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			account[0] = CorePersistent.Instance.m_WebUsername;
+		});
+		Fresh.Start(() =>
+		{
+			// A new start: the account logs in and character selection shows its hero, selected.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			Journey.LogIn(account[0], "secret12");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection" && Journey.OnScreen("HasChar/DeleteButton")), Application.loadedLevelName);
+			Assert.Equal(account[1], Label("CharacterSlot(Clone)/HasCharacter/Name"));
+
+			// "Delete" asks first; confirmed, the server deletes the hero and, with none left, the
+			// game goes on to make a new one.
+			Journey.Do("click DeleteButton");
+			Assert.Equal("Do you want to delete\n" + account[1] + " (Level 1)?", Label("DeletePopup/Title"));
+			Journey.Do("click AcceptDeleteButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser"), Application.loadedLevelName);
+			int left = -1;
+			JALVIBEXServerManager.GetCharacters((ok, answer) => left = ok ? JALVIBEXServerManager.GetArrayOfDictFromResponseDict(answer.m_ResponseDict).Length : -2);
+			Assert.True(Journey.WaitFor(() => left != -1));
+			Assert.Equal(0, left);
 		});
 	}
 }
