@@ -1047,7 +1047,15 @@ public static partial class SceneTable
 				"PathGridComponent.m_numberOfColumns=132", "PathGridComponent.m_cellSize=0.5"),
 			O("DungeonLevelGenerator", "DungeonLevelGenerator_2"),
 			O("InteractiveObjectManager", "InteractiveObjectManager"),
-			O("Large_Room_Loader", "Large_Room_Loader")) },
+			O("Large_Room_Loader", "Large_Room_Loader"),
+			// The first quest's hints: the first hit taken and the first objective done each pause the
+			// game until their button is pressed.
+			O("UI Root/DungeonTutorial", "DungeonTutorial").S("DungeonTutorial.m_FirstDamageHelp=@UI Root/DungeonTutorial/FirstDamageHelp",
+				"DungeonTutorial.m_FirstObjectiveHelp=@UI Root/DungeonTutorial/FirstObjectiveHelp"),
+			O("UI Root/DungeonTutorial/FirstDamageHelp").Off(),
+			Button("UI Root/DungeonTutorial/FirstDamageHelp/FirstDamageOkButton", "UI Root/DungeonTutorial", "FirstDamageShown"),
+			O("UI Root/DungeonTutorial/FirstObjectiveHelp").Off(),
+			Button("UI Root/DungeonTutorial/FirstObjectiveHelp/FirstObjectiveOkButton", "UI Root/DungeonTutorial", "FirstObjectiveCompletedShown")) },
 
 		// The maze's tiles (loaded additively by TileManager_2): a root named after the scene, with the
 		// tile's baked footprint (all floor) and its ground (DungeonTile).
