@@ -250,13 +250,52 @@ public static partial class SceneTable
 			// The quest box's background, which grows with the lines of objectives.
 			O("UI Root/HUD/QuestBox"), O("UI Root/HUD/QuestBox/Background", "UISprite"),
 			O("UI Root/HoverTooltip", "HoverTooltip"),
-			O("UI Root/WinMenu", "WinMenu", "SkillRewardsManager").Off(),
 			// The quests' dialogues (the hero takes no orders while one is spoken).
 			O("adv_DialogueManager", "adv_DialogueManager"),
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		};
+		}.Concat(WinScreen()).ToArray();
+	}
+
+	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
+	// quest's steps ticked off (a row copied for each), the rewards (a tile copied for each item),
+	// the gold and experience gained, the level and its experience bar, the skill earned (or the
+	// note that none was), the saving note, and the button that closes it for the courtyard.
+	static SceneObject[] WinScreen()
+	{
+		const string w = "UI Root/WinMenu", panel = w + "/Panel", list = panel + "/Results", step = "prefab.QuestStepRow", tile = "prefab.WinRewardTile";
+		string[] labels = { "Title", "QuestTitle", "Coins", "TotalGold", "Exp", "ExpTillNext", "Level" };
+		return new[]
+		{
+			O(w, "WinMenu", "SkillRewardsManager").S("WinMenu.m_WinMenuPanel=@" + panel, "WinMenu.m_QuestItemList=@" + list,
+				"WinMenu.m_SkillDisplay=@" + panel + "/SkillReward", "WinMenu.m_NoSkillReward=@" + panel + "/NoSkillReward",
+				"WinMenu.m_ThingsToHide=@UI Root/HUD", "WinMenu.m_SavingMiniPopup=@" + w + "/SavingPopup"),
+			O(panel).Off(), O(w + "/SavingPopup").Off(), O(panel + "/NoSkillReward").Off(),
+			O(list, "QuestItemList").S("QuestItemList.m_WinScreenTitle=@" + panel + "/Title", "QuestItemList.m_QuestTitleLabel=@" + panel + "/QuestTitle",
+				"QuestItemList.m_CoinsText=@" + panel + "/Coins", "QuestItemList.m_TotalGoldText=@" + panel + "/TotalGold",
+				"QuestItemList.m_ExpText=@" + panel + "/Exp", "QuestItemList.m_ExpTillNextLabel=@" + panel + "/ExpTillNext",
+				"QuestItemList.m_CurrentLevelLabel=@" + panel + "/Level", "QuestItemList.m_ExperienceBar=@" + panel + "/ExperienceBar",
+				"QuestItemList.m_ProgressBarTransform=@" + panel + "/ExperienceBar/Progress Bar:Transform",
+				"QuestItemList.m_UIDraggablePanel=@" + list + "/Steps", "QuestItemList.m_QuestListUIGrid=@" + list + "/Steps/Grid",
+				"QuestItemList.m_RewardsDraggable=@" + list + "/Rewards", "QuestItemList.m_RewardsGrid=@" + list + "/Rewards/Grid",
+				"QuestItemList.m_QuestStepPrefab=@" + step, "QuestItemList.m_RewardItemPrefab=@" + tile, "QuestItemList.m_LevelCapPopup=@" + panel + "/LevelCapPopup"),
+			O(list + "/Steps", "UIPanel", "UIDraggablePanel"), O(list + "/Steps/Grid", "UIGrid"),
+			O(list + "/Rewards", "UIPanel", "UIDraggablePanel"), O(list + "/Rewards/Grid", "UIGrid"),
+			O(panel + "/ExperienceBar", "scrGui_BarGraph").S("scrGui_BarGraph.m_PlayerChatBubble=@" + panel + "/ExperienceBar/ChatBubble"),
+			O(panel + "/ExperienceBar/Progress Bar", "UISlider"), O(panel + "/ExperienceBar/ChatBubble", "PlayerGesturePopup").Off(),
+			O(panel + "/LevelCapPopup").Off(),
+			O(panel + "/SkillReward", "SkillRewardDisplay").S("SkillRewardDisplay.m_SkillDescription=@" + panel + "/SkillReward/Description",
+				"SkillRewardDisplay.m_Icon=@" + panel + "/SkillReward/Icon"),
+			O(panel + "/SkillReward/Description", "UILabel"), O(panel + "/SkillReward/Icon", "UISprite"),
+			Button(panel + "/CloseWinScreenButton", w, "CloseWinScreen"),
+			// A step's row (its text and tick) and a reward's tile (its name and icon).
+			O(step, "QuestItemCheckmark").S("QuestItemCheckmark.m_Title=@" + step + "/Title", "QuestItemCheckmark.m_CheckmarkObject=@" + step + "/Tick",
+				"QuestItemCheckmark.m_BackgroundToTint=@" + step + "/Background:UISlicedSprite"),
+			O(step + "/Title", "UILabel"), O(step + "/Tick"), O(step + "/Background", "UISlicedSprite"),
+			O(tile, "QuestRewardItem").S("QuestRewardItem.m_Background=@" + tile + "/Background:UISprite", "QuestRewardItem.m_ItemName=@" + tile + "/Name"),
+			O(tile + "/Background", "UISprite"), O(tile + "/Name", "UILabel"),
+		}.Concat(labels.Select(l => O(panel + "/" + l, "UILabel"))).ToArray();
 	}
 
 	// The quest master's board (shown when the quest master is chosen): a sign per offered quest

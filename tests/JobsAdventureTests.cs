@@ -107,4 +107,32 @@ public class JobsAdventureTests
 				&& (d.transform.position - fell).magnitude <= 1.5f);
 		});
 	}
+
+	[Fact]
+	public void TheQuestsEndShowsItsRewardOnTheWinScreenWhoseCloseButtonLeadsToTheCourtyard()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			DatabaseQuest quest = QuestManager.m_Instance.GetMainQuest();
+			string reward = quest.GetQuestRewards()[0].GetItem().ToItem().m_Name;
+
+			// As the way out ends the dungeon (when no treasure room comes first).
+			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
+			World.Frames(2);
+
+			Assert.True(Journey.OnScreen("UI Root/WinMenu/Panel"));
+			Assert.False(Journey.OnScreen("UI Root/HUD"));
+			Assert.Equal("Victory", Label("UI Root/WinMenu/Panel/Title"));
+			Assert.Equal(quest.GetQuestName(), Label("UI Root/WinMenu/Panel/QuestTitle"));
+			// The quest's reward is given (in the bag, on a tile), with the victory's gold.
+			Assert.True(adv_InventoryManager.m_InventManager.HasItem("Potion_Health"));
+			Assert.Contains(Object.FindObjectsOfType<QuestRewardItem>(), r => r.m_ItemName.text == reward);
+			Assert.True(PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold() > 0);
+			Assert.Equal(PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold().ToString("N0") + " G", Label("UI Root/WinMenu/Panel/TotalGold"));
+
+			Journey.Do("click CloseWinScreenButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900));
+		});
+	}
 }
