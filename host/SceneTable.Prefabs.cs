@@ -18,6 +18,10 @@ public static partial class SceneTable
 		// The dungeons' enemies (DatabaseEnemySubSpecies' 3D asset), pooled by EnemyManager and given
 		// their behaviours and stats by EnemyDatabaseManager.
 		{ "3D-Assets/Enemies/Enemy_Badger", Enemy() }, { "3D-Assets/Enemies/Enemy_Adder", Enemy() },
+		// The battle's marching units (AnD_RoomManager's two unit species); their path walker
+		// (WayPointWanderBehaviour) comes with the species' behaviours, as EnemyDatabaseManager adds them;
+		// no one has struck them yet (left unset, else the unit counts itself its attacker and never walks).
+		{ "3D-Assets/Enemies/Enemy_Conqueror", Unattacked(Enemy()) }, { "3D-Assets/Enemies/Enemy_Greencloak", Unattacked(Enemy()) },
 		// A quest's way out (the scene-transition objective's item), placed on the maze's last tile:
 		// it acts when the hero comes within its range.
 		{ "3D-Assets/Interactive/Portal_Exit", new[] { O("", "InteractiveObject").S("InteractiveObject.m_Range=2") } },
@@ -190,6 +194,12 @@ public static partial class SceneTable
 			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),
 			O(ring + "/util_selectionRing/glow2", "MeshRenderer"),
 		};
+	}
+
+	static SceneObject[] Unattacked(SceneObject[] enemy)
+	{
+		enemy[0].S(enemy[0].Settings.Append("AIManager.m_LastAttackedBy=").ToArray());
+		return enemy;
 	}
 
 	static SceneObject[] Hair()

@@ -1294,7 +1294,11 @@ public static partial class SceneTable
 			O("MultiplayerRoomManager", "AnD_RoomManager", "AnDBattleStatManager").S("AnD_RoomManager.m_StartPoints=@StartPoints/Greencloak1,@StartPoints/Greencloak2,@StartPoints/Greencloak3,@StartPoints/Greencloak4",
 				"AnD_RoomManager.m_CQStartPoints=@StartPoints/Conqueror1,@StartPoints/Conqueror2,@StartPoints/Conqueror3,@StartPoints/Conqueror4",
 				"AnD_RoomManager.m_GreencloakBase=@Bases/Greencloak", "AnD_RoomManager.m_ConquerorBase=@Bases/Conqueror",
-				"AnD_RoomManager.m_UnitSpawnPoints=" + string.Join(",", Enumerable.Range(0, 6).Select(i => "@Paths/Path" + i))),
+				"AnD_RoomManager.m_UnitSpawnPoints=" + string.Join(",", Enumerable.Range(0, 6).Select(i => "@Paths/Path" + i)),
+				// The two marching units' sub-species (the ones its defeat handler counts as units).
+				"AnD_RoomManager.m_BlackConquerorTag=Conqueror Guard", "AnD_RoomManager.m_MarchingGreencloakTag=Greencloak"),
+			// The ground the units plan their walk on, the whole field between the bases.
+			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-20", "PathGridComponent.m_numberOfRows=40", "PathGridComponent.m_numberOfColumns=40"),
 			O("Bases/Greencloak", "CapsuleCollider", "Combatant").S("Transform.position=0,0,-16"),
 			O("Bases/Conqueror", "CapsuleCollider", "Combatant").S("Transform.position=0,0,16"),
 			Enumerable.Range(0, 6).SelectMany(BattlePath).ToArray(),

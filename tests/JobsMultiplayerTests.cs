@@ -193,6 +193,21 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Transform[] starts = (int)PhotonNetwork.player.customProperties["tm"] == 1 ? battle.m_CQStartPoints : battle.m_StartPoints;
 			Assert.Equal(starts[0].position, PlayerCombatant.m_Instance.m_Transform.position);
 			Assert.False(battle.m_GameOver);
+
+			// Both sides' marching units wait in their pools; the side the first phase makes the
+			// attacker sends its units along its own paths, and they walk toward the other base.
+			Assert.True(Journey.WaitFor(() => battle.m_CurrentAttacker != AnD_RoomManager.AttackerTurn.NONE && Object.FindObjectsOfType<WayPointWanderBehaviour>().Length > 0), "no unit ever marched");
+			EnemyManager pools = MultiplayerSpawnManager2.instance.GetEnemyManager();
+			Assert.NotNull(pools.GetAvailableEnemyOfType("Conqueror Guard"));
+			Assert.NotNull(pools.GetAvailableEnemyOfType("Greencloak"));
+			bool greencloaks = battle.m_CurrentAttacker == AnD_RoomManager.AttackerTurn.GREENCLOAK;
+			Transform target = (greencloaks ? battle.m_ConquerorBase : battle.m_GreencloakBase).transform;
+			WayPointWanderBehaviour unit = Object.FindObjectsOfType<WayPointWanderBehaviour>()[0];
+			Assert.Equal(greencloaks ? "Greencloak" : "Conqueror Guard", unit.GetComponent<Combatant>().m_SubSpeciesName);
+			Assert.Contains(battle.m_UnitSpawnPoints.Skip(greencloaks ? 0 : 4).Take(2), p => p.GetComponent<PathKeeper>().m_Waypoints == unit.m_WayPoints);
+			float distance = Vector3.Distance(unit.transform.position, target.position);
+			World.Frames(100);
+			Assert.True(Vector3.Distance(unit.transform.position, target.position) < distance - 2, "the unit never walked its path");
 		});
 	}
 
