@@ -68,8 +68,6 @@ public class InvBaseItem
 	public string name;
 	public string description;
 	public Slot slot = Slot.None;
-	public int minItemLevel = 1;
-	public int maxItemLevel = 50;
 	public Color color = Color.white;
 	public UIAtlas iconAtlas;
 	public string iconName = "";
@@ -101,7 +99,6 @@ public class InvGameItem
 
 	[SerializeField] int mBaseItemID;
 	public Quality quality = Quality.Sturdy;
-	public int itemLevel = 1;
 
 	InvBaseItem mBaseItem;
 
@@ -172,14 +169,6 @@ public class InvDatabase : MonoBehaviour
 		return null;
 	}
 
-	public static InvBaseItem FindByName(string exact)
-	{
-		foreach (InvDatabase db in mList)
-			foreach (InvBaseItem item in db.items)
-				if (item.name == exact)
-					return item;
-		return null;
-	}
 }
 
 /// <summary>Turns the object at rotationsPerSecond (whole turns per second about each axis).</summary>

@@ -10,12 +10,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	float mActual;
 	bool mTimeStarted;
 
-	/// <summary>The real time since the last UpdateRealTimeDelta call.</summary>
-	public float realTimeDelta
-	{
-		get { return mTimeDelta; }
-	}
-
 	protected virtual void OnEnable()
 	{
 		mTimeStarted = true;

@@ -121,23 +121,6 @@ public static class NGUITools
 		return true;
 	}
 
-	/// <summary>Parses an RRGGBB colour tag.</summary>
-	public static Color ParseColor(string text, int offset)
-	{
-		int r = System.Convert.ToInt32(text.Substring(offset, 2), 16);
-		int g = System.Convert.ToInt32(text.Substring(offset + 2, 2), 16);
-		int b = System.Convert.ToInt32(text.Substring(offset + 4, 2), 16);
-		return new Color(r / 255f, g / 255f, b / 255f);
-	}
-
-	public static string EncodeColor(Color c)
-	{
-		int r = Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f);
-		int g = Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f);
-		int b = Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f);
-		return r.ToString("X2") + g.ToString("X2") + b.ToString("X2");
-	}
-
 	/// <summary>A new empty child of the parent, on its layer.</summary>
 	public static GameObject AddChild(GameObject parent)
 	{
@@ -215,27 +198,7 @@ public static class NGUITools
 		return null;
 	}
 
-	public static bool GetActive(GameObject go)
-	{
-		return go != null && go.activeInHierarchy;
-	}
-
 	public static void SetActive(GameObject go, bool state)
-	{
-		if (go != null)
-			go.SetActive(state);
-	}
-
-	public static void SetActiveChildren(GameObject go, bool state)
-	{
-		if (go == null)
-			return;
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; i++)
-			t.GetChild(i).gameObject.SetActive(state);
-	}
-
-	public static void SetActiveSelf(GameObject go, bool state)
 	{
 		if (go != null)
 			go.SetActive(state);
@@ -260,12 +223,6 @@ public static class NGUITools
 		Transform t = go.transform;
 		for (int i = 0; i < t.childCount; i++)
 			SetLayer(t.GetChild(i).gameObject, layer);
-	}
-
-	public static void MarkParentAsChanged(GameObject go)
-	{
-		foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>())
-			w.MarkAsChanged();
 	}
 
 	public static void Destroy(Object obj)

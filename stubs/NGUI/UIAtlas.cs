@@ -26,12 +26,6 @@ public class UIAtlas : MonoBehaviour
 		get { return material != null ? material.mainTexture : null; }
 	}
 
-	public List<Sprite> spriteList
-	{
-		get { return sprites; }
-		set { sprites = value; }
-	}
-
 	public Sprite GetSprite(string name)
 	{
 		if (string.IsNullOrEmpty(name))
@@ -42,11 +36,4 @@ public class UIAtlas : MonoBehaviour
 		return null;
 	}
 
-	public List<string> GetListOfSprites()
-	{
-		var names = new List<string>();
-		foreach (Sprite s in sprites)
-			names.Add(s.name);
-		return names;
-	}
 }

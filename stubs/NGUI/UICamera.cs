@@ -19,40 +19,15 @@ public class UICamera : MonoBehaviour
 		public Vector2 pos;
 		public Vector2 delta;
 		public Vector2 totalDelta;
-		public Camera pressedCam;
 		public GameObject current;
 		public GameObject pressed;
 		public GameObject dragged;
 		public float clickTime;
 		public ClickNotification clickNotification = ClickNotification.Always;
-		public bool touchBegan = true;
 		public bool pressStarted;
-		public bool dragStarted;
 	}
 
 	public static List<UICamera> list = new List<UICamera>();
-
-	public bool useMouse = true;
-	public bool useTouch = true;
-	public bool allowMultiTouch = true;
-	public bool useKeyboard = true;
-	public bool useController = true;
-	public LayerMask eventReceiverMask = -1;
-	public bool clipRaycasts = true;
-	public float tooltipDelay = 1f;
-	public bool stickyTooltip = true;
-	public float mouseDragThreshold = 4f;
-	public float mouseClickThreshold = 10f;
-	public float touchDragThreshold = 40f;
-	public float touchClickThreshold = 40f;
-	public float rangeDistance = -1f;
-	public string scrollAxisName = "Mouse ScrollWheel";
-	public string verticalAxisName = "Vertical";
-	public string horizontalAxisName = "Horizontal";
-	public KeyCode submitKey0 = KeyCode.Return;
-	public KeyCode submitKey1 = KeyCode.JoystickButton0;
-	public KeyCode cancelKey0 = KeyCode.Escape;
-	public KeyCode cancelKey1 = KeyCode.JoystickButton1;
 
 	public static Vector2 lastTouchPosition = Vector2.zero;
 	public static RaycastHit lastHit;
@@ -62,7 +37,6 @@ public class UICamera : MonoBehaviour
 	public static MouseOrTouch currentTouch;
 	public static bool inputHasFocus;
 	public static GameObject genericEventHandler;
-	public static GameObject fallThrough;
 	public static GameObject hoveredObject;
 
 	static GameObject mSel;

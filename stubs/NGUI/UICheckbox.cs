@@ -11,7 +11,6 @@ public class UICheckbox : MonoBehaviour
 
 	public UISprite checkSprite;
 	public Animation checkAnimation;
-	public bool instantTween;
 	public bool startsChecked = true;
 	public Transform radioButtonRoot;
 	public bool optionCanBeNone;

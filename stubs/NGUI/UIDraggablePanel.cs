@@ -13,28 +13,16 @@ public class UIDraggablePanel : IgnoreTimeScale
 		MomentumAndSpring,
 	}
 
-	public enum ShowCondition
-	{
-		Always,
-		OnlyIfNeeded,
-		WhenDragging,
-	}
-
 	public delegate void OnDragFinished();
 
 	public bool restrictWithinPanel = true;
 	public bool disableDragIfFits;
 	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
-	public bool smoothDragStart = true;
 	public Vector3 scale = Vector3.one;
 	public float scrollWheelFactor;
-	public float momentumAmount = 35f;
 	public Vector2 relativePositionOnReset = Vector2.zero;
-	public bool repositionClipping;
-	public bool iOSDragEmulation = true;
 	public UIScrollBar horizontalScrollBar;
 	public UIScrollBar verticalScrollBar;
-	public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
 	public OnDragFinished onDragFinished;
 	/// <summary>This project's second drag-finished callback, told after onDragFinished.</summary>
 	public OnDragFinished onDragFinished2;
@@ -138,14 +126,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 		cr.y -= relative.y;
 		panel.clipRange = cr;
 		UpdateScrollbars(false);
-	}
-
-	/// <summary>Moves the contents by a world offset.</summary>
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		Vector3 a = transform.InverseTransformPoint(absolute);
-		Vector3 b = transform.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
 	}
 
 	/// <summary>The clip rectangle: centre and size in the panel's space (the contents' bounds if not clipped).</summary>

@@ -26,14 +26,11 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public int maxChars;
-	public string caratChar = "|";
 	public Validator validator;
 	public KeyboardType type = KeyboardType.Default;
 	public bool isPassword;
-	public bool autoCorrect;
 	public bool useLabelTextAtStart;
 	public Color activeColor = Color.white;
-	public GameObject selectOnTab;
 	public GameObject eventReceiver;
 	public string functionName = "OnSubmit";
 	public OnSubmit onSubmit;
@@ -45,18 +42,6 @@ public class UIInput : MonoBehaviour
 	bool mSelected;
 
 	static UIInput mLastSelected;
-
-	/// <summary>The label's text when the field is empty.</summary>
-	public string defaultText
-	{
-		get { Init(); return mDefaultText; }
-		set
-		{
-			Init();
-			mDefaultText = value;
-			UpdateLabel();
-		}
-	}
 
 	public string text
 	{

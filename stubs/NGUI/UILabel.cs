@@ -65,13 +65,6 @@ public class UILabel : UIWidget
 		set { if (mMaxLineWidth != value) { mMaxLineWidth = value; mProcessedText = null; mChanged = true; } }
 	}
 
-	/// <summary>Maximum number of lines; 0 = any number.</summary>
-	public int maxLineCount
-	{
-		get { return mMaxLineCount; }
-		set { if (mMaxLineCount != value) { mMaxLineCount = value; mProcessedText = null; mChanged = true; } }
-	}
-
 	public bool multiLine
 	{
 		get { return mMaxLineCount != 1; }
@@ -91,24 +84,6 @@ public class UILabel : UIWidget
 		set { if (mPassword != value) { mPassword = value; mProcessedText = null; mChanged = true; } }
 	}
 
-	public bool shrinkToFit
-	{
-		get { return mShrinkToFit; }
-		set { mShrinkToFit = value; mChanged = true; }
-	}
-
-	public Effect effectStyle
-	{
-		get { return mEffectStyle; }
-		set { mEffectStyle = value; mChanged = true; }
-	}
-
-	public Color effectColor
-	{
-		get { return mEffectColor; }
-		set { mEffectColor = value; mChanged = true; }
-	}
-
 	/// <summary>Extra pixels between characters.</summary>
 	public float characterSpacing
 	{
@@ -121,17 +96,6 @@ public class UILabel : UIWidget
 	{
 		get { return mLineSpacing; }
 		set { if (mLineSpacing != value) { mLineSpacing = value; mProcessedText = null; mChanged = true; } }
-	}
-
-	/// <summary>The text as printed: wrapped to lineWidth and cut to maxLineCount.</summary>
-	public string processedText
-	{
-		get
-		{
-			if (mProcessedText == null)
-				Process();
-			return mProcessedText;
-		}
 	}
 
 	/// <summary>Printed size in font sizes: x = widest line, y = number of lines.</summary>

@@ -16,10 +16,6 @@ public class UIPanel : MonoBehaviour
 	[SerializeField] Vector4 mClipRange = Vector4.zero;
 	[SerializeField] Vector2 mClipSoftness = new Vector2(40f, 40f);
 
-	public bool showInPanelTool = true;
-	public bool generateNormals;
-	public bool depthPass;
-
 	public Clipping clipping
 	{
 		get { return mClipping; }
@@ -31,12 +27,6 @@ public class UIPanel : MonoBehaviour
 	{
 		get { return mClipRange; }
 		set { mClipRange = value; }
-	}
-
-	public Vector2 clipSoftness
-	{
-		get { return mClipSoftness; }
-		set { mClipSoftness = value; }
 	}
 
 	/// <summary>The widgets that belong to this panel (those whose nearest panel it is).</summary>

@@ -23,17 +23,12 @@ public class UIPopupList : MonoBehaviour
 	public UIAtlas atlas;
 	public UIFont font;
 	public UILabel textLabel;
-	public string backgroundSprite;
-	public string highlightSprite;
 	public Position position = Position.Auto;
 	public List<string> items = new List<string>();
 	public Vector2 padding = new Vector2(4f, 4f);
 	public float textScale = 1f;
 	public Color textColor = Color.white;
-	public Color backgroundColor = Color.white;
 	public Color highlightColor = new Color(0.6f, 1f, 0.2f, 1f);
-	public bool isAnimated = true;
-	public bool isLocalized;
 	public GameObject eventReceiver;
 	public string functionName = "OnSelectionChange";
 	public OnSelectionChange onSelectionChange;

@@ -13,30 +13,8 @@ public class UIRoot : MonoBehaviour
 
 	public static List<UIRoot> list = new List<UIRoot>();
 
-	public Scaling scalingStyle = Scaling.FixedSize;
 	public bool automatic;
 	public int manualHeight = 720;
-	public int minimumHeight = 320;
-	public int maximumHeight = 1536;
-
-	/// <summary>The height the UI is laid out for.</summary>
-	public int activeHeight
-	{
-		get
-		{
-			int height = Mathf.Max(2, Screen.height);
-			if (scalingStyle == Scaling.FixedSize || (scalingStyle == Scaling.FixedSizeOnMobiles && Application.isMobilePlatform))
-				return manualHeight;
-			if (height < minimumHeight) return minimumHeight;
-			if (height > maximumHeight) return maximumHeight;
-			return height;
-		}
-	}
-
-	public float pixelSizeAdjustment
-	{
-		get { return (float)activeHeight / Mathf.Max(2, Screen.height); }
-	}
 
 	protected virtual void OnEnable()
 	{

@@ -62,21 +62,6 @@ public class UIScrollBar : MonoBehaviour
 		}
 	}
 
-	/// <summary>The visible part of the content, 0-1.</summary>
-	public float barSize
-	{
-		get { return mSize; }
-		set
-		{
-			float val = Mathf.Clamp01(value);
-			if (mSize != val)
-			{
-				mSize = val;
-				Changed();
-			}
-		}
-	}
-
 	public float alpha
 	{
 		get { return mFG != null ? mFG.alpha : (mBG != null ? mBG.alpha : 1f); }

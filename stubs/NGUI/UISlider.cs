@@ -28,13 +28,6 @@ public class UISlider : MonoBehaviour
 	Vector2 mSize = Vector2.zero;
 	bool mInitDone;
 
-	/// <summary>The full size of the foreground (its scale at full value).</summary>
-	public Vector2 fullSize
-	{
-		get { Init(); return mSize; }
-		set { Init(); if (mSize != value) { mSize = value; ForceUpdate(); } }
-	}
-
 	public float sliderValue
 	{
 		get { return Snap(rawValue); }

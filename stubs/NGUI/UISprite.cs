@@ -70,7 +70,6 @@ public class UISprite : UIWidget
 
 public class UISlicedSprite : UISprite
 {
-	public bool fillCenter = true;
 }
 
 public class UITiledSprite : UISlicedSprite
@@ -91,12 +90,6 @@ public class UIFilledSprite : UISprite
 	[SerializeField] FillDirection mFillDirection = FillDirection.Radial360;
 	[SerializeField] float mFillAmount = 1f;
 	[SerializeField] bool mInvert;
-
-	public FillDirection fillDirection
-	{
-		get { return mFillDirection; }
-		set { if (mFillDirection != value) { mFillDirection = value; mChanged = true; } }
-	}
 
 	/// <summary>How much of the sprite shows, 0 to 1.</summary>
 	public float fillAmount

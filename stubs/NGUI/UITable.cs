@@ -19,7 +19,6 @@ public class UITable : MonoBehaviour
 	public bool sorted;
 	public bool hideInactive = true;
 	public bool repositionNow;
-	public bool keepWithinPanel;
 	public OnReposition onReposition;
 
 	bool mStarted;

@@ -15,9 +15,7 @@ public class UITextList : MonoBehaviour
 	public Style style = Style.Text;
 	public UILabel textLabel;
 	public float maxWidth;
-	public float maxHeight;
 	public int maxEntries = 50;
-	public bool supportScrollWheel = true;
 
 	readonly List<string> mParagraphs = new List<string>();
 

@@ -33,7 +33,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float delay;
 	public float duration = 1f;
 	public bool steeperCurves;
-	public int tweenGroup;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
@@ -55,13 +54,6 @@ public abstract class UITweener : IgnoreTimeScale
 			}
 			return mAmountPerDelta;
 		}
-	}
-
-	/// <summary>How far along the tween is, 0-1.</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
 	}
 
 	public Direction direction

@@ -27,9 +27,6 @@ namespace ExitGames.Client.Photon.Chat
 		public const int Offline = 0;
 		public const int Invisible = 1;
 		public const int Online = 2;
-		public const int Away = 3;
-		public const int DND = 4;
-		public const int LFG = 5;
 		public const int Playing = 6;
 	}
 

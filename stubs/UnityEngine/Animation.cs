@@ -45,7 +45,6 @@ namespace UnityEngine
 		}
 
 		public WrapMode wrapMode { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public bool legacy { get; set; } = true;
 	}
 
@@ -441,11 +440,6 @@ namespace UnityEngine
 		{
 			AnimationState s = Find(name);
 			return s != null ? s.clip : null;
-		}
-
-		public int GetClipCount()
-		{
-			return m_States.Count;
 		}
 
 		public IEnumerator GetEnumerator()

@@ -78,18 +78,6 @@ namespace UnityEngine
 			get { return m_Keys[index]; }
 		}
 
-		public WrapMode preWrapMode
-		{
-			get { return m_PreWrapMode; }
-			set { m_PreWrapMode = value; }
-		}
-
-		public WrapMode postWrapMode
-		{
-			get { return m_PostWrapMode; }
-			set { m_PostWrapMode = value; }
-		}
-
 		private void SortKeys()
 		{
 			// Stable: keys at the same time keep their order.
@@ -141,18 +129,6 @@ namespace UnityEngine
 				SmoothTangents(index, 0f);
 			}
 			return index;
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int at = AddKey(key);
-			return at;
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys.RemoveAt(index);
 		}
 
 		public void SmoothTangents(int index, float weight)

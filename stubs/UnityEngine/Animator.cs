@@ -23,12 +23,6 @@ namespace UnityEngine
 			m_Bools[name] = value;
 		}
 
-		public bool GetBool(string name)
-		{
-			bool v;
-			return m_Bools.TryGetValue(name, out v) && v;
-		}
-
 		// The state a transition is heading to; with no state machine there is none.
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
 		{

@@ -45,11 +45,9 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
-		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
-		public bool ignoreListenerVolume { get; set; }
 		public bool ignoreListenerPause { get; set; }
 
 		// Audio runs in real time, not game time.

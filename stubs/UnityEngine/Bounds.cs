@@ -73,12 +73,6 @@ namespace UnityEngine
 			m_Extents += amount * 0.5f;
 		}
 
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 a0 = min, a1 = max, b0 = bounds.min, b1 = bounds.max;
-			return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 a0 = min, a1 = max;
@@ -136,11 +130,6 @@ namespace UnityEngine
 		public Vector3 ClosestPoint(Vector3 point)
 		{
 			return Vector3.Max(min, Vector3.Min(max, point));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
 		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs)

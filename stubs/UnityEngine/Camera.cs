@@ -11,7 +11,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
@@ -43,9 +42,6 @@ namespace UnityEngine
 				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
 			}
 		}
-
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 
 		public float aspect
 		{

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 
 		internal static void Write(LogType type, object message)
 		{
@@ -35,9 +34,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 
 		public static void LogException(Exception exception) { LogException(exception, null); }
 

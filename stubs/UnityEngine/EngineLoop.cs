@@ -152,18 +152,6 @@ namespace UnityEngine
 			s_Objects.Add(go);
 		}
 
-		internal static int RootIndex(Transform t)
-		{
-			int i = 0;
-			foreach (GameObject go in s_Objects)
-			{
-				if (go.m_Destroyed || (object)go.m_Transform.m_Parent != null) continue;
-				if (ReferenceEquals(go.m_Transform, t)) return i;
-				i++;
-			}
-			return -1;
-		}
-
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
 			bool wantGameObject = type.IsAssignableFrom(typeof(GameObject));

@@ -391,12 +391,5 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.AllGameObjects())
-				if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
 	}
 }

@@ -203,57 +203,6 @@ namespace UnityEngine
 		}
 
 		// The keys behind the default input manager's buttons.
-		private static KeyCode[] ButtonKeys(string buttonName)
-		{
-			switch (buttonName)
-			{
-			case "Fire1": return new[] { KeyCode.LeftControl, KeyCode.Mouse0 };
-			case "Fire2": return new[] { KeyCode.LeftAlt, KeyCode.Mouse1 };
-			case "Fire3": return new[] { KeyCode.LeftShift, KeyCode.Mouse2 };
-			case "Jump": return new[] { KeyCode.Space };
-			case "Submit": return new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space };
-			case "Cancel": return new[] { KeyCode.Escape };
-			case "Horizontal": return new[] { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.A, KeyCode.D };
-			case "Vertical": return new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.W, KeyCode.S };
-			}
-			throw new ArgumentException("Input Button " + buttonName + " is not setup.\n To change the input settings use: Edit -> Settings -> Input");
-		}
-
-		public static bool GetButton(string buttonName)
-		{
-			foreach (KeyCode k in ButtonKeys(buttonName))
-			{
-				if (GetKey(k))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public static bool GetButtonDown(string buttonName)
-		{
-			foreach (KeyCode k in ButtonKeys(buttonName))
-			{
-				if (GetKeyDown(k))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public static bool GetButtonUp(string buttonName)
-		{
-			foreach (KeyCode k in ButtonKeys(buttonName))
-			{
-				if (GetKeyUp(k))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
 
 		// Horizontal/Vertical from the arrow keys and WASD (no smoothing: a held key gives the full value);
 		// the mouse and joystick axes stay at zero.
@@ -295,10 +244,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-
-		public static bool mousePresent { get { return true; } }
-
 		public static bool anyKey { get { return s_Held.Count > 0; } }
 
 		public static bool anyKeyDown { get { return s_Down.Count > 0; } }
@@ -314,37 +259,8 @@ namespace UnityEngine
 			throw new ArgumentException("Index out of bounds.");
 		}
 
-		public static bool touchSupported { get { return false; } }
-
-		public static bool multiTouchEnabled { get; set; }
-
-		public static bool simulateMouseWithTouches { get; set; }
-
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 
-		public static int accelerationEventCount { get { return 0; } }
-
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
-
-		public static IMECompositionMode imeCompositionMode { get; set; }
-
-		public static string compositionString { get { return string.Empty; } }
-
-		public static Vector2 compositionCursorPos { get; set; }
-
-		public static Compass compass { get { return s_Compass; } }
-
-		public static Gyroscope gyro { get { return s_Gyro; } }
-
-		private static readonly Compass s_Compass = new Compass();
-		private static readonly Gyroscope s_Gyro = new Gyroscope();
-
-		public static void ResetInputAxes()
-		{
-			s_Held.Clear();
-			s_Down.Clear();
-			s_Up.Clear();
-		}
 	}
 
 	public enum TouchPhase
@@ -360,68 +276,9 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-	}
-
-	public enum DeviceOrientation
-	{
-		Unknown,
-		Portrait,
-		PortraitUpsideDown,
-		LandscapeLeft,
-		LandscapeRight,
-		FaceUp,
-		FaceDown
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		Landscape = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
-	}
-
-	public enum IMECompositionMode
-	{
-		Auto,
-		On,
-		Off
-	}
-
-	public struct AccelerationEvent
-	{
-		public Vector3 acceleration { get { return Vector3.zero; } }
-		public float deltaTime { get { return 0f; } }
-	}
-
-	// No compass on this machine: disabled, readings stay at zero.
-	public class Compass
-	{
-		public bool enabled { get; set; }
-		public float magneticHeading { get { return 0f; } }
-		public float trueHeading { get { return 0f; } }
-		public float headingAccuracy { get { return 0f; } }
-		public Vector3 rawVector { get { return Vector3.zero; } }
-		public double timestamp { get { return 0.0; } }
-	}
-
-	// No gyroscope on this machine: readings stay at rest.
-	public class Gyroscope
-	{
-		public bool enabled { get; set; }
-		public float updateInterval { get; set; }
-		public Vector3 rotationRate { get { return Vector3.zero; } }
-		public Vector3 rotationRateUnbiased { get { return Vector3.zero; } }
-		public Vector3 gravity { get { return Vector3.zero; } }
-		public Vector3 userAcceleration { get { return Vector3.zero; } }
-		public Quaternion attitude { get { return Quaternion.identity; } }
 	}
 }

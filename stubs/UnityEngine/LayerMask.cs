@@ -75,18 +75,5 @@ namespace UnityEngine
 			return s_LayerNames[layer] ?? string.Empty;
 		}
 
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
-		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public struct Mathf
 	{
 		public const float PI = 3.14159274f;
-		public const float Infinity = float.PositiveInfinity;
 		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = 0.0174532924f;
 		public const float Rad2Deg = 57.29578f;
@@ -171,15 +170,6 @@ namespace UnityEngine
 			return a + delta * Clamp01(t);
 		}
 
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if (a != b)
-			{
-				return Clamp01((value - a) / (b - a));
-			}
-			return 0f;
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Math.Abs(target - current) <= maxDelta)
@@ -187,17 +177,6 @@ namespace UnityEngine
 				return target;
 			}
 			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-			{
-				return target;
-			}
-			target = current + delta;
-			return MoveTowards(current, target, maxDelta);
 		}
 
 		public static float SmoothStep(float from, float to, float t)
@@ -239,12 +218,6 @@ namespace UnityEngine
 			return output;
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
@@ -256,94 +229,17 @@ namespace UnityEngine
 			return length - Math.Abs(t - length);
 		}
 
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			if (delta > 180f)
-			{
-				delta -= 360f;
-			}
-			return delta;
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 		}
 
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			if (value <= 0)
-			{
-				return 0;
-			}
-			value--;
-			value |= value >> 1;
-			value |= value >> 2;
-			value |= value >> 4;
-			value |= value >> 8;
-			value |= value >> 16;
-			return value + 1;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			if (value - prev < next - value)
-			{
-				return prev;
-			}
-			return next;
-		}
-
 		// Improved gradient noise in the plane, mapped to about 0..1 (0.5 on the integer lattice).
-		public static float PerlinNoise(float x, float y)
-		{
-			int xi = (int)Math.Floor(x);
-			int yi = (int)Math.Floor(y);
-			float xf = x - xi;
-			float yf = y - yi;
-			xi &= 255;
-			yi &= 255;
-			float u = Fade(xf);
-			float v = Fade(yf);
-			int aa = Perm[Perm[xi] + yi];
-			int ab = Perm[Perm[xi] + yi + 1];
-			int ba = Perm[Perm[xi + 1] + yi];
-			int bb = Perm[Perm[xi + 1] + yi + 1];
-			float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
-			float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
-			float n = LerpUnclamped(x1, x2, v);
-			return (n + 1f) * 0.5f;
-		}
 
 		private static float Fade(float t)
 		{
 			return t * t * t * (t * (t * 6f - 15f) + 10f);
 		}
-
-		private static float Grad(int hash, float x, float y)
-		{
-			switch (hash & 7)
-			{
-			case 0: return x + y;
-			case 1: return -x + y;
-			case 2: return x - y;
-			case 3: return -x - y;
-			case 4: return x;
-			case 5: return -x;
-			case 6: return y;
-			default: return -y;
-			}
-		}
-
-		private static readonly int[] Perm = BuildPermutation();
 
 		// A fixed shuffle of 0..255 (a seeded Fisher-Yates), repeated once so lookups need no wrap.
 		private static int[] BuildPermutation()
@@ -372,14 +268,5 @@ namespace UnityEngine
 			return perm;
 		}
 
-		public static float GammaToLinearSpace(float value)
-		{
-			return (float)Math.Pow(value, 2.2);
-		}
-
-		public static float LinearToGammaSpace(float value)
-		{
-			return (float)Math.Pow(value, 1.0 / 2.2);
-		}
 	}
 }

@@ -11,16 +11,11 @@ namespace UnityEngine
 		public int boneIndex1;
 		public int boneIndex2;
 		public int boneIndex3;
-		public float weight0;
-		public float weight1;
-		public float weight2;
-		public float weight3;
 	}
 
 	public struct CombineInstance
 	{
 		public Mesh mesh;
-		public int subMeshIndex;
 		public Matrix4x4 transform;
 	}
 

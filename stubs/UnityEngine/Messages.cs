@@ -206,9 +206,5 @@ namespace UnityEngine
 			return false;
 		}
 
-		internal static bool HasMethod(Type type, string name)
-		{
-			return Methods(type, name).Length > 0;
-		}
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 	{
 		internal bool m_Awoken;
 		internal bool m_Started;
-		internal bool m_StartQueued;
-
-		public bool useGUILayout { get; set; }
 
 		public static void print(object message)
 		{
@@ -23,11 +20,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName)

@@ -238,10 +238,5 @@ namespace UnityEngine
 			Add(count);
 		}
 
-		public void ClearParticles()
-		{
-			Advance();
-			m_Particles.Clear();
-		}
 	}
 }

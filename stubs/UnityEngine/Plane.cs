@@ -39,39 +39,6 @@ namespace UnityEngine
 			set { m_Distance = value; }
 		}
 
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this = new Plane(a, b, c);
-		}
-
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
-		}
-
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-		{
-			float d0 = GetDistanceToPoint(inPt0);
-			float d1 = GetDistanceToPoint(inPt1);
-			return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
-		}
-
-		public Vector3 ClosestPointOnPlane(Vector3 point)
-		{
-			return point - m_Normal * GetDistanceToPoint(point);
-		}
-
 		// As in the engine: false for a parallel ray or one that points away (enter is then negative or zero).
 		public bool Raycast(Ray ray, out float enter)
 		{

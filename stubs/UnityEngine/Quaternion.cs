@@ -108,22 +108,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			float cw = Mathf.Clamp(q.w, -1f, 1f);
-			angle = 2f * (float)Math.Acos(cw) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1.0 - cw * cw);
-			if (s < 1E-04f)
-			{
-				axis = Vector3.right;
-			}
-			else
-			{
-				axis = new Vector3(q.x / s, q.y / s, q.z / s);
-			}
-		}
-
 		// The engine's order: rotate about Z, then X, then Y (rotation = Y * X * Z).
 		public static Quaternion Euler(float x, float y, float z)
 		{
@@ -274,11 +258,6 @@ namespace UnityEngine
 			}
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
-		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
 		}
 
 		// Angle in degrees between two rotations.

@@ -37,11 +37,6 @@ namespace UnityEngine
 
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
 		public void Set(float x, float y, float width, float height)
 		{
 			m_XMin = x;
@@ -162,16 +157,6 @@ namespace UnityEngine
 				other = OrderMinMax(other);
 			}
 			return self.Overlaps(other);
-		}
-
-		public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates)
-		{
-			return new Vector2(Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x), Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-		}
-
-		public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
-		{
-			return new Vector2(Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
 		}
 
 		public static bool operator ==(Rect lhs, Rect rhs)

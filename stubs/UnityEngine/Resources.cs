@@ -254,8 +254,6 @@ namespace UnityEngine
 			return LoadAsync(path, typeof(T));
 		}
 
-		public static void UnloadAsset(Object assetToUnload) { }
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation op = new AsyncOperation();

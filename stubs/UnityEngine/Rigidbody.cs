@@ -80,7 +80,6 @@ namespace UnityEngine
 
 		public void WakeUp() { m_Sleeping = false; }
 		public void Sleep() { m_Sleeping = true; }
-		public bool IsSleeping() { return m_Sleeping; }
 
 		public void AddForce(Vector3 force)
 		{

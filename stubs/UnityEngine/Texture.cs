@@ -32,13 +32,6 @@ namespace UnityEngine
 		Default = 7
 	}
 
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
 	public enum TextureWrapMode
 	{
 		Repeat = 0,
@@ -53,7 +46,6 @@ namespace UnityEngine
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public class Texture2D : Texture
@@ -101,41 +93,10 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0) return Color.clear;
-			x = Math.Clamp(x, 0, m_Width - 1);
-			y = Math.Clamp(y, 0, m_Height - 1);
-			return m_Pixels[y * m_Width + x];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
 			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			Color[] result = new Color[m_Pixels.Length];
-			for (int i = 0; i < result.Length; i++) result[i] = m_Pixels[i];
-			return result;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			int n = Math.Min(colors.Length, m_Pixels.Length);
-			for (int i = 0; i < n; i++) m_Pixels[i] = colors[i];
-		}
-
-		public Color32[] GetPixels32()
-		{
-			return (Color32[])m_Pixels.Clone();
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
 		}
 
 		// Pixels live in memory only, so there is nothing to upload.

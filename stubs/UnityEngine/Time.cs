@@ -19,11 +19,7 @@ namespace UnityEngine
 		static float s_FixedDeltaTime = FrameStep;
 
 		public static float time { get { return s_InFixedUpdate ? s_FixedTime : s_Time; } }
-		public static float unscaledTime { get { return s_UnscaledTime; } }
 		public static float deltaTime { get { return s_InFixedUpdate ? s_FixedDeltaTime : s_DeltaTime; } }
-		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_DeltaTime; } }
-		public static float fixedTime { get { return s_FixedTime; } }
 		public static float realtimeSinceStartup { get { return s_Realtime; } }
 		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 		public static int frameCount { get { return s_FrameCount; } }

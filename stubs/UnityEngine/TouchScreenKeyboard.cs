@@ -19,8 +19,6 @@ namespace UnityEngine
 	{
 		public static bool isSupported { get { return false; } }
 
-		public static bool hideInput { get; set; }
-
 		public static bool visible { get { return false; } }
 
 		public string text { get; set; }
@@ -28,8 +26,6 @@ namespace UnityEngine
 		public bool active { get; set; }
 
 		public bool done { get { return false; } }
-
-		public bool wasCanceled { get { return false; } }
 
 		private TouchScreenKeyboard(string text)
 		{

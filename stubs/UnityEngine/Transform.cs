@@ -115,16 +115,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(Vector3.zero);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
-		}
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -261,21 +251,6 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return m_Children[index]; }
 
-		public int GetChildCount() { return m_Children.Count; }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_Parent)
-				if (ReferenceEquals(t, parent)) return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray())
-				c.SetParent(null, true);
-		}
-
 		public Transform Find(string name)
 		{
 			if (name == null) return null;
@@ -291,26 +266,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
-		public Transform FindChild(string name) { return Find(name); }
-
-		public int GetSiblingIndex()
-		{
-			return (object)m_Parent == null ? EngineLoop.RootIndex(this) : m_Parent.m_Children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)m_Parent == null) return;
-			m_Parent.m_Children.Remove(this);
-			if (index < 0) index = 0;
-			if (index > m_Parent.m_Children.Count) index = m_Parent.m_Children.Count;
-			m_Parent.m_Children.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator()
 		{

@@ -233,21 +233,6 @@ namespace UnityEngine
 			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		}
 
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < Mathf.Epsilon)
-			{
-				return zero;
-			}
-			return onNormal * Dot(vector, onNormal) / sqr;
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
 		// Unsigned angle in degrees between the two vectors.
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -258,13 +243,6 @@ namespace UnityEngine
 			}
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float angle = Angle(from, to);
-			float sign = Math.Sign(Dot(axis, Cross(from, to)));
-			return angle * (sign == 0f ? 1f : sign);
 		}
 
 		public static float Distance(Vector3 a, Vector3 b)
@@ -289,12 +267,6 @@ namespace UnityEngine
 		public static Vector3 Max(Vector3 lhs, Vector3 rhs)
 		{
 			return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
-		}
-
-		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-		{
-			normal = Normalize(normal);
-			tangent = Normalize(ProjectOnPlane(tangent, normal));
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -92,10 +92,8 @@ namespace UnityEngine
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_IsDone; } }
 		public float progress { get { return m_IsDone ? 1f : 0f; } }
-		public float uploadProgress { get { return m_IsDone ? 1f : m_UploadProgress; } }
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public Dictionary<string, string> responseHeaders { get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase); } }
 		public ThreadPriority threadPriority { get; set; }
 

@@ -14,9 +14,7 @@ namespace UnityEngine.SceneManagement
 		internal int m_Index;
 
 		public string name { get { return m_Name; } }
-		public int buildIndex { get { return m_Index; } }
 		public bool isLoaded { get { return m_Name != null; } }
-		public bool IsValid() { return m_Name != null; }
 	}
 
 	public class SceneManager
@@ -51,9 +49,5 @@ namespace UnityEngine.SceneManagement
 			return Scenes.Request(sceneName, mode == LoadSceneMode.Additive);
 		}
 
-		public static Scene GetActiveScene()
-		{
-			return new Scene { m_Name = Scenes.s_LoadedName, m_Index = Scenes.s_LoadedIndex };
-		}
 	}
 }
