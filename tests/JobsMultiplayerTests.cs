@@ -26,6 +26,29 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 		Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
 	}
 
+	/// <summary>A registered hero from the courtyard's friends lobby into the game it starts.</summary>
+	static void IntoGame(string apiUrl, string choice, string scene)
+	{
+		Journey.RegisteredHeroInCourtyard(apiUrl);
+		OpenFriendsLobby(choice);
+		Journey.Do("click StartNowButton");
+		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == scene), scene + " never loaded: " + Application.loadedLevelName);
+	}
+
+	/// <summary>Settings, exit multiplayer (the question it asks, when given), yes: the room is left and
+	/// the courtyard loads.</summary>
+	static void ExitToCourtyard(string room, string question = null)
+	{
+		Journey.Do("click SettingsButton");
+		Journey.Do("click ExitMultiplayerButton");
+		if (question != null)
+			Assert.Equal(question, GameObject.Find("ExitQuestion/Description").GetComponent<UILabel>().text);
+		Journey.Do("click ExitYesButton");
+
+		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
+		Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != room);
+	}
+
 	[Fact]
 	public void CoopWithFriendsLobbyStartsTheWaveRaid()
 	{
@@ -50,10 +73,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			OpenFriendsLobby("CoopWithFriendsButton");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+			IntoGame(m_Server.Url, "CoopWithFriendsButton", "Multiplayer01");
 
 			Assert.True(World.StepUntil(() => MultiplayerSpawnManager.instance.m_FinishedSpawningPools, 300), "the wave's enemy pools were never made");
 
@@ -162,19 +182,10 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			OpenFriendsLobby("CoopWithFriendsButton");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+			IntoGame(m_Server.Url, "CoopWithFriendsButton", "Multiplayer01");
 			string raidRoom = PhotonNetwork.room.name;
 
-			Journey.Do("click SettingsButton");
-			Journey.Do("click ExitMultiplayerButton");
-			Assert.Equal("Are you sure you want to exit multiplayer?", GameObject.Find("ExitQuestion/Description").GetComponent<UILabel>().text);
-			Journey.Do("click ExitYesButton");
-
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
-			Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != raidRoom);
+			ExitToCourtyard(raidRoom, "Are you sure you want to exit multiplayer?");
 		});
 	}
 
@@ -183,10 +194,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			OpenFriendsLobby("VersusWithFriendsButton");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
+			IntoGame(m_Server.Url, "VersusWithFriendsButton", "Multiplayer03");
 
 			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
 			Assert.True(Journey.WaitFor(() => battle.m_Started), "the round never started");
@@ -216,10 +224,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			OpenFriendsLobby("CoopWithFriendsButton");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded: " + Application.loadedLevelName);
+			IntoGame(m_Server.Url, "CoopWithFriendsButton", "Multiplayer01");
 			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
 			Assert.True(Journey.WaitFor(() => PhotonNetwork.room.customProperties.ContainsKey("nextWave")));
 			string nextWave = (string)PhotonNetwork.room.customProperties["nextWave"];
@@ -250,20 +255,12 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	{
 		Fresh.Start(() =>
 		{
-			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			OpenFriendsLobby("VersusWithFriendsButton");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded: " + Application.loadedLevelName);
+			IntoGame(m_Server.Url, "VersusWithFriendsButton", "Multiplayer03");
 			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
 			Assert.True(Journey.WaitFor(() => battle.m_Started), "the round never started");
 			string battleRoom = PhotonNetwork.room.name;
 
-			Journey.Do("click SettingsButton");
-			Journey.Do("click ExitMultiplayerButton");
-			Journey.Do("click ExitYesButton");
-
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
-			Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != battleRoom);
+			ExitToCourtyard(battleRoom);
 		});
 	}
 
