@@ -90,13 +90,18 @@ public class JobsAdventureTests
 			// A click on its ring: the hero walks up to it and swings his weapon until it falls.
 			Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
 			Assert.True(World.StepUntil(() => foe.m_CurrentHealth < foe.m_MaxHealth, 900));
-			// The first blow the hero takes pauses the game on its hint until it is closed.
+			// The first blow the hero takes pauses the game on its hint until it is closed; then the
+			// player points the hero at the foe again.
 			Assert.True(World.StepUntil(() =>
 			{
 				if (Journey.OnScreen("FirstDamageOkButton"))
+				{
 					Journey.Do("click FirstDamageOkButton");
+					if (!foe.IsDead())
+						Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
+				}
 				return foe.IsDead();
-			}, 900));
+			}, 1800));
 			Vector3 fell = foe.transform.position;
 
 			// The dungeon counts it (with any other foe the same blow felled), and where it fell lies
