@@ -1,5 +1,7 @@
 // The player's commands, one a line: click NAME [right], type NAME TEXT, key KEYCODE, wait N, scene NAME, dump, quit.
+// NAME#N names the N-th active object of that name, in the order dump lists them.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -18,14 +20,24 @@ public static class Commands
 			{
 				// An object's name may hold spaces (an enemy "Tainted Badger_0"); "right" after it is
 				// the right mouse button.
-				string name = parts.Length > 2 ? arg + " " + parts[2] : arg;
+				string name = parts.Length > 2 ? arg + " " + parts[2] : arg ?? "";
 				bool right = name.EndsWith(" right");
-				Click(Named(right ? name.Substring(0, name.Length - " right".Length) : name), right ? 1 : 0);
+				if (right)
+					name = name.Substring(0, name.Length - " right".Length);
+				GameObject go = Named(name);
+				if (go == null)
+					return NotFound(name, output);
+				Click(go, right ? 1 : 0);
 				break;
 			}
 			case "type":
-				UICamera.SimulateSubmit(Named(arg), parts.Length > 2 ? parts[2] : "");
+			{
+				GameObject go = Named(arg);
+				if (go == null)
+					return NotFound(arg ?? "", output);
+				UICamera.SimulateSubmit(go, parts.Length > 2 ? parts[2] : "");
 				break;
+			}
 			case "key":
 				Input.SimulateKeyPress((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
@@ -63,13 +75,50 @@ public static class Commands
 			UICamera.SimulateClick(go);
 	}
 
-	/// <summary>The active object of that name (or path), as the player sees it on screen.</summary>
+	/// <summary>A name not on screen: said, and the run goes on with the next command.</summary>
+	static bool NotFound(string name, TextWriter output)
+	{
+		output.WriteLine("not found: " + name);
+		return true;
+	}
+
+	/// <summary>The active object of that name (or path), as the player sees it on screen: NAME#N is the
+	/// N-th of that name in the order dump lists them (NAME alone the first); null when there is none.</summary>
 	public static GameObject Named(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		if (go == null)
-			throw new ArgumentException("no active object named " + name);
-		return go;
+		if (string.IsNullOrEmpty(name))
+			return null;
+		int n = 1;
+		int hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+			name = name.Substring(0, hash);
+		else
+			n = 1;
+		string[] path = name.Trim('/').Split('/');
+		return OnScreen().Where(go => IsAt(go.transform, path, name[0] == '/')).Skip(n - 1).FirstOrDefault();
+	}
+
+	static bool IsAt(Transform t, string[] path, bool rooted)
+	{
+		for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+			if (t == null || t.name != path[i])
+				return false;
+		return !rooted || t == null;
+	}
+
+	/// <summary>The active objects in the order dump lists them.</summary>
+	static IEnumerable<GameObject> OnScreen()
+	{
+		var stack = new Stack<Transform>(EngineLoop.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).Select(g => g.transform).Reverse());
+		while (stack.Count > 0)
+		{
+			Transform t = stack.Pop();
+			if (!t.gameObject.activeInHierarchy)
+				continue;
+			yield return t.gameObject;
+			for (int i = t.childCount - 1; i >= 0; i--)
+				stack.Push(t.GetChild(i));
+		}
 	}
 
 	/// <summary>The screen: each active object, indented under its parent, with its label's text.</summary>

@@ -207,8 +207,8 @@ public class UICamera : MonoBehaviour
 		current = null;
 	}
 
-	/// <summary>Stand-in only: the player selects the input on the object (or under it), types the text and presses
-	/// Enter; the input keeps at most maxChars characters and submits as NGUI's does.</summary>
+	/// <summary>Stand-in only: the player selects the input on the object (or under it), clears it, types the text and
+	/// presses Enter; the input keeps at most maxChars characters and submits as NGUI's does.</summary>
 	public static void SimulateSubmit(GameObject go, string text)
 	{
 		if (go == null)
@@ -221,6 +221,7 @@ public class UICamera : MonoBehaviour
 		Point(input.gameObject);
 		Hover(input.gameObject);
 		selectedObject = input.gameObject;
+		input.text = "";
 		input.Type(text);
 		input.Submit();
 		currentTouch = null;
