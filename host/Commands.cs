@@ -1,5 +1,7 @@
-// The player's commands, one a line: click NAME [right], type NAME TEXT, key KEYCODE, wait N, scene NAME, dump, quit.
-// NAME#N names the N-th active object of that name, in the order dump lists them.
+// The player's commands, one a line: click NAME [right], press NAME [right], move NAME, release [NAME], type NAME TEXT,
+// key KEYCODE, wait N, scene NAME, dump, quit. NAME#N names the N-th active object of that name, in the order dump
+// lists them; NAME X Y Z (press, move, release) is the point at that offset in the object's own space, X Y Z alone a
+// point of the world.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +32,29 @@ public static class Commands
 				Click(go, right ? 1 : 0);
 				break;
 			}
+			case "press":
+			case "move":
+			case "release":
+			{
+				string rest = parts.Length > 2 ? arg + " " + parts[2] : arg ?? "";
+				bool right = rest.EndsWith(" right") || rest == "right";
+				if (right)
+					rest = rest.Substring(0, Math.Max(0, rest.Length - " right".Length));
+				GameObject go = null;
+				Vector3 point = Vector3.zero;
+				if ((rest.Length > 0 || parts[0] != "release") && !Target(rest, out go, out point))
+					return NotFound(rest, output);
+				if (parts[0] == "press")
+					Press(go, point, right ? 1 : 0);
+				else if (rest.Length > 0)
+					Move(go, point);
+				if (parts[0] == "release")
+				{
+					Input.SimulateMouseRelease(s_Button, Input.mousePosition);
+					UICamera.SimulateRelease();
+				}
+				break;
+			}
 			case "type":
 			{
 				GameObject go = Named(arg);
@@ -58,6 +83,54 @@ public static class Commands
 		}
 		Program.Frames(1);
 		return true;
+	}
+
+	static int s_Button;
+
+	/// <summary>The object and the world point named: NAME, NAME X Y Z (that offset in the object's own space) or
+	/// X Y Z (a point of the world, no object); false when the name is not on screen.</summary>
+	static bool Target(string text, out GameObject go, out Vector3 point)
+	{
+		string[] words = text.Split(' ');
+		float[] xyz = new float[3];
+		int n = words.Length;
+		bool offset = n >= 3 && Enumerable.Range(n - 3, 3).All(i => float.TryParse(words[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out xyz[i - n + 3]));
+		string name = offset ? string.Join(" ", words.Take(n - 3)) : text;
+		point = new Vector3(xyz[0], xyz[1], xyz[2]);
+		go = name.Length > 0 ? Named(name) : null;
+		if (go != null)
+			point = offset ? go.transform.TransformPoint(point) : go.transform.position;
+		return go != null || (offset && name.Length == 0);
+	}
+
+	/// <summary>Whether the object is a thing of the game world (outside the UI, on a layer of its own), which the
+	/// main camera shows; a world point (no object) is too.</summary>
+	static bool InWorld(GameObject go)
+	{
+		return go == null || go.layer != 0 && go.layer != LayerMask.NameToLayer("NGUI") && NGUITools.FindInParents<UIRoot>(go) == null && Camera.main != null;
+	}
+
+	static Vector2 ScreenPoint(Vector3 point)
+	{
+		Vector3 screen = Camera.main != null ? Camera.main.WorldToScreenPoint(point) : Input.mousePosition;
+		return new Vector2(screen.x, screen.y);
+	}
+
+	/// <summary>The mouse button (0 left, 1 right) goes down at the point and stays held: on a UI object the UI
+	/// camera sends its press too.</summary>
+	static void Press(GameObject go, Vector3 point, int button)
+	{
+		s_Button = button;
+		Vector2? ui = InWorld(go) ? null : UICamera.SimulatePress(go, point);
+		Input.SimulateMousePress(button, ui ?? ScreenPoint(point));
+	}
+
+	/// <summary>The mouse moves to the point, a held button staying held (a UI object pressed is dragged).</summary>
+	static void Move(GameObject go, Vector3 point)
+	{
+		bool world = InWorld(go);
+		Vector2 ui = UICamera.SimulateMove(world ? null : go, point);
+		Input.SimulateMouseMove(world ? ScreenPoint(point) : ui);
 	}
 
 	/// <summary>A click on the object: on a UI object as the UI camera sends it; on a thing of the game

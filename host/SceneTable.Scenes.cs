@@ -948,7 +948,7 @@ public static partial class SceneTable
 			O("DungeonStateManager", "DungeonStateManager"),
 			// The skill keys (1 to 4) and buttons, whose presses the hero takes as his skills.
 			O("ButtonInputManager", "ButtonInputManager").S("ButtonInputManager.m_Joystick=@UI Root/Joystick"),
-			O("DungeonTutorial", "DungeonTutorial")) },
+			O("DungeonTutorial", "DungeonTutorial"), SizeSliderInput()) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list
 		// of the multiplayer lobby, friends and chat; players are spawned over the network.

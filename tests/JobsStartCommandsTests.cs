@@ -1,5 +1,6 @@
 // Jobs: the start's commands reach the game as a player's input: a log-in retried after a wrong
-// password, a name not on screen reported, and the n-th of several objects of one name.
+// password, a name not on screen reported, the n-th of several objects of one name, and a slider
+// pressed and dragged.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -39,6 +40,33 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			Journey.Do("click CharacterSlot(Clone)#2");
 			Assert.True(Journey.OnScreen("NewChar/CreateButton"));
 			Assert.False(Journey.OnScreen("HasChar/DeleteButton"));
+		});
+	}
+
+	[Fact]
+	public void TheSpiritAnimalsSizeIsSetByPressingAndDraggingTheSlider()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.CreateCharacter();
+			System.Func<bool> speaking = () => Journey.OnScreen("UI Root/DialogueBox/Text");
+			Assert.True(World.StepUntil(speaking, 600));
+			Journey.Do("click ContinueButton");
+			Journey.Do("click MoveToTalkMarker");
+			Assert.True(World.StepUntil(speaking, 600));
+			Journey.Do("click ContinueButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("PetNameButton"), 300));
+
+			// The slider (its collider a unit long) pressed at 0.8 of its length, dragged to 0.1, let go.
+			Journey.Do("press SizeSlider 0.3 0 0");
+			Assert.Equal(0.8f, GameObject.Find("SizeSlider").GetComponent<UISlider>().sliderValue, 3);
+			Journey.Do("move SizeSlider -0.4 0 0");
+			Journey.Do("release");
+			Journey.Do("click PetNameButton");
+			World.Frames(30);
+			Journey.Do("click AcceptPetNameButton");
+			Journey.Do("click ConfirmAnimalButton");
+			Assert.Equal(0.1f, PersistentPlayerData.m_PlayerData.m_PlayerAppearance.m_PetScalar, 3);
 		});
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the NGUI 2.x UI plug-in (UICamera): the UI's event camera. There is no screen to ray-cast, so the
-// host delivers the player's clicks and typed text through SimulateClick/SimulateSubmit, which send the same
-// messages (OnHover, OnPress, OnSelect, OnClick, OnSubmit) the camera sends.
+// host delivers the player's clicks, presses, drags and typed text through SimulateClick/SimulatePress/SimulateMove/
+// SimulateRelease/SimulateSubmit, which send the same messages (OnHover, OnPress, OnSelect, OnDrag, OnDrop, OnClick,
+// OnSubmit) the camera sends. lastHit.point is the world point of the object the pointer is on.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -149,24 +150,98 @@ public class UICamera : MonoBehaviour
 
 	static void Point(GameObject go)
 	{
+		Point(go, go.transform.position);
+	}
+
+	/// <summary>The pointer on the object at a world point of it; returns its screen point.</summary>
+	static Vector2 Point(GameObject go, Vector3 point)
+	{
 		Vector2 pos = lastTouchPosition;
 		UICamera handler = eventHandler;
 		currentCamera = handler != null ? handler.cachedCamera : Camera.main;
 		if (currentCamera != null)
 		{
-			Vector3 screen = currentCamera.WorldToScreenPoint(go.transform.position);
+			Vector3 screen = currentCamera.WorldToScreenPoint(point);
 			pos = new Vector2(screen.x, screen.y);
 		}
 		mMouse.delta = pos - mMouse.pos;
 		mMouse.pos = pos;
 		lastTouchPosition = pos;
 		RaycastHit hit = new RaycastHit();
-		hit.point = go.transform.position;
+		hit.point = point;
 		hit.normal = -go.transform.forward;
 		lastHit = hit;
 		currentTouchID = -1;
 		currentTouch = mMouse;
 		current = handler;
+		return pos;
+	}
+
+	/// <summary>Stand-in only: the mouse button goes down on the object at a world point of it and stays held (hover,
+	/// press, select); returns the screen point, or null when the object takes no press.</summary>
+	public static Vector2? SimulatePress(GameObject go, Vector3 point)
+	{
+		if (!Clickable(go))
+			return null;
+		Vector2 pos = Point(go, point);
+		Hover(go);
+		mMouse.current = go;
+		mMouse.pressed = go;
+		mMouse.dragged = null;
+		mMouse.totalDelta = Vector2.zero;
+		mMouse.pressStarted = true;
+		mMouse.clickNotification = ClickNotification.Always;
+		Notify(go, "OnPress", true);
+		selectedObject = go;
+		currentTouch = null;
+		current = null;
+		return pos;
+	}
+
+	/// <summary>Stand-in only: the mouse moves onto the object (null: off the UI) at a world point of it; the pressed
+	/// object, if any, is dragged (OnDrag with the move). Returns the screen point.</summary>
+	public static Vector2 SimulateMove(GameObject go, Vector3 point)
+	{
+		Hover(go);
+		mMouse.current = go;
+		if (go == null)
+			return lastTouchPosition;
+		Vector2 pos = Point(go, point);
+		if (mMouse.pressed != null)
+		{
+			currentTouch = mMouse;
+			mMouse.totalDelta += mMouse.delta;
+			mMouse.dragged = mMouse.pressed;
+			mMouse.clickNotification = ClickNotification.None;
+			Notify(mMouse.pressed, "OnDrag", mMouse.delta);
+		}
+		currentTouch = null;
+		current = null;
+		return pos;
+	}
+
+	/// <summary>Stand-in only: the held mouse button is released where the pointer is: the pressed object is told
+	/// (OnPress false), the object under the pointer gets OnDrop after a drag, and a press not dragged off the
+	/// object is a click.</summary>
+	public static void SimulateRelease()
+	{
+		GameObject pressed = mMouse.pressed;
+		if (pressed == null)
+			return;
+		currentTouch = mMouse;
+		Notify(pressed, "OnPress", false);
+		if (mMouse.dragged != null && mMouse.current != null && mMouse.current != pressed)
+			Notify(mMouse.current, "OnDrop", pressed);
+		if (mMouse.current == pressed && mMouse.clickNotification != ClickNotification.None)
+		{
+			mMouse.clickTime = Time.realtimeSinceStartup;
+			Notify(pressed, "OnClick", null);
+		}
+		mMouse.pressed = null;
+		mMouse.dragged = null;
+		mMouse.pressStarted = false;
+		currentTouch = null;
+		current = null;
 	}
 
 	static void Hover(GameObject go)

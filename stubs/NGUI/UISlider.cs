@@ -1,5 +1,7 @@
 // Stand-in for the NGUI 2.x UI plug-in (UISlider): a 0-1 value, snapped to numberOfSteps; the foreground is
 // scaled (or filled) and the thumb moved to match, and a change is told to onValueChange and eventReceiver/functionName.
+// A press or drag on it sets the value where the pointer is (UICamera.lastHit.point) along the foreground, or along its
+// box collider when it has no foreground.
 using UnityEngine;
 
 public class UISlider : MonoBehaviour
@@ -26,6 +28,7 @@ public class UISlider : MonoBehaviour
 	[SerializeField] float rawValue = 1f;
 
 	Vector2 mSize = Vector2.zero;
+	Vector2 mOrigin = Vector2.zero;
 	bool mInitDone;
 
 	public float sliderValue
@@ -46,11 +49,40 @@ public class UISlider : MonoBehaviour
 		if (mInitDone)
 			return;
 		mInitDone = true;
+		BoxCollider box = GetComponent<BoxCollider>();
 		if (foreground != null)
 		{
 			Vector3 scale = foreground.localScale;
 			mSize = new Vector2(scale.x, scale.y);
+			mOrigin = new Vector2(foreground.localPosition.x, foreground.localPosition.y);
 		}
+		else if (box != null)
+		{
+			mSize = new Vector2(box.size.x, box.size.y);
+			mOrigin = new Vector2(box.center.x - box.size.x * 0.5f, box.center.y - box.size.y * 0.5f);
+		}
+	}
+
+	void OnPress(bool pressed)
+	{
+		if (pressed)
+			UpdateDrag();
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		UpdateDrag();
+	}
+
+	/// <summary>The value at the pointer: how far along the slider's length it is.</summary>
+	void UpdateDrag()
+	{
+		Init();
+		if (UICamera.currentTouch != null)
+			UICamera.currentTouch.clickNotification = UICamera.ClickNotification.None;
+		Vector3 local = transform.InverseTransformPoint(UICamera.lastHit.point);
+		if (direction == Direction.Horizontal ? mSize.x != 0f : mSize.y != 0f)
+			Set(direction == Direction.Horizontal ? (local.x - mOrigin.x) / mSize.x : (local.y - mOrigin.y) / mSize.y, false);
 	}
 
 	void Awake()

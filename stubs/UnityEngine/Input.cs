@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Input): there is no device; nothing is pressed unless the host
 // presses it (SimulateKeyPress / SimulateMouse). A press is down and held for one frame and released at the
-// frame's end, so GetKeyUp sees it in the next frame.
+// frame's end, so GetKeyUp sees it in the next frame; a mouse button pressed with SimulateMousePress stays held
+// (and the mouse moves with SimulateMouseMove) until SimulateMouseRelease.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> s_Kept = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
 		private static string s_InputString = string.Empty;
 		private static Vector3 s_MousePosition = Vector3.zero;
@@ -36,11 +38,38 @@ namespace UnityEngine
 			SimulateKeyPress(MouseKey(button));
 		}
 
-		// The frame's presses become releases, seen by GetKeyUp in the next frame.
+		// Stand-in only: the mouse moves to the position (screen pixels) and the button goes down there and stays held.
+		public static void SimulateMousePress(int button, Vector2 position)
+		{
+			SimulateMouse(button, position);
+			s_Kept.Add(MouseKey(button));
+		}
+
+		// Stand-in only: the mouse moves to the position (screen pixels), a held button staying held.
+		public static void SimulateMouseMove(Vector2 position)
+		{
+			s_MousePosition = new Vector3(position.x, position.y, 0f);
+		}
+
+		// Stand-in only: the mouse moves to the position and the held button is released there (GetMouseButtonUp
+		// sees it in the next frame).
+		public static void SimulateMouseRelease(int button, Vector2 position)
+		{
+			SimulateMouseMove(position);
+			KeyCode key = MouseKey(button);
+			if (s_Kept.Remove(key))
+			{
+				s_Held.Remove(key);
+				s_Up.Add(key);
+			}
+		}
+
+		// The frame's presses (but the buttons kept held) become releases, seen by GetKeyUp in the next frame.
 		private static void OnEndFrame()
 		{
-			s_Up = new HashSet<KeyCode>(s_Held);
-			s_Held.Clear();
+			s_Held.ExceptWith(s_Kept);
+			s_Up = s_Held;
+			s_Held = new HashSet<KeyCode>(s_Kept);
 			s_Down.Clear();
 			s_InputString = string.Empty;
 		}
