@@ -1,7 +1,7 @@
 // The player's commands, one a line: click NAME [right], press NAME [right], move NAME, release [NAME], type NAME TEXT,
 // key KEYCODE, wait N, scene NAME, dump, quit. NAME#N names the N-th active object of that name, in the order dump
-// lists them; NAME X Y Z (press, move, release) is the point at that offset in the object's own space, X Y Z alone a
-// point of the world.
+// lists them; NAME X Y Z (click, press, move, release) is the point at that offset in the object's own space, X Y Z
+// alone a point of the world.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,23 +19,12 @@ public static class Commands
 		switch (parts[0])
 		{
 			case "click":
-			{
-				// An object's name may hold spaces (an enemy "Tainted Badger_0"); "right" after it is
-				// the right mouse button.
-				string name = parts.Length > 2 ? arg + " " + parts[2] : arg ?? "";
-				bool right = name.EndsWith(" right");
-				if (right)
-					name = name.Substring(0, name.Length - " right".Length);
-				GameObject go = Named(name);
-				if (go == null)
-					return NotFound(name, output);
-				Click(go, right ? 1 : 0);
-				break;
-			}
 			case "press":
 			case "move":
 			case "release":
 			{
+				// An object's name may hold spaces (an enemy "Tainted Badger_0"); "right" after it is
+				// the right mouse button.
 				string rest = parts.Length > 2 ? arg + " " + parts[2] : arg ?? "";
 				bool right = rest.EndsWith(" right") || rest == "right";
 				if (right)
@@ -44,7 +33,9 @@ public static class Commands
 				Vector3 point = Vector3.zero;
 				if ((rest.Length > 0 || parts[0] != "release") && !Target(rest, out go, out point))
 					return NotFound(rest, output);
-				if (parts[0] == "press")
+				if (parts[0] == "click")
+					Click(go, point, right ? 1 : 0);
+				else if (parts[0] == "press")
 					Press(go, point, right ? 1 : 0);
 				else if (rest.Length > 0)
 					Move(go, point);
@@ -133,19 +124,16 @@ public static class Commands
 		Input.SimulateMouseMove(world ? ScreenPoint(point) : ui);
 	}
 
-	/// <summary>A click on the object: on a UI object as the UI camera sends it; on a thing of the game
-	/// world (outside the UI, on a layer of its own: an enemy's EnemyClickable ring, the Ground...) the
-	/// mouse button (0 left, 1 right) is pressed where the main camera shows it, so the game's own
-	/// raycast finds it.</summary>
-	static void Click(GameObject go, int button)
+	/// <summary>A click on the object at the point: on a UI object as the UI camera sends it; on a thing of the
+	/// game world (outside the UI, on a layer of its own: an enemy's EnemyClickable ring, the Ground...) or a
+	/// point of the world the mouse button (0 left, 1 right) is pressed where the main camera shows it, so the
+	/// game's own raycast finds it.</summary>
+	static void Click(GameObject go, Vector3 point, int button)
 	{
-		if (go.layer != 0 && go.layer != LayerMask.NameToLayer("NGUI") && NGUITools.FindInParents<UIRoot>(go) == null && Camera.main != null)
-		{
-			Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
-			Input.SimulateMouse(button, new Vector2(screen.x, screen.y));
-		}
+		if (InWorld(go))
+			Input.SimulateMouse(button, ScreenPoint(point));
 		else
-			UICamera.SimulateClick(go);
+			UICamera.SimulateClick(go, point);
 	}
 
 	/// <summary>A name not on screen: said, and the run goes on with the next command.</summary>

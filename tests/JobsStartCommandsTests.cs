@@ -1,7 +1,8 @@
 // Jobs: the start's commands reach the game as a player's input: a log-in retried after a wrong
-// password, a name not on screen reported, the n-th of several objects of one name, and a slider
-// pressed and dragged.
+// password, a name not on screen reported, the n-th of several objects of one name, a slider
+// pressed and dragged, and a click at a point of the dungeon's ground.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,26 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			Journey.Do("click AcceptPetNameButton");
 			Journey.Do("click ConfirmAnimalButton");
 			Assert.Equal(0.1f, PersistentPlayerData.m_PlayerData.m_PlayerAppearance.m_PetScalar, 3);
+		});
+	}
+
+	[Fact]
+	public void AClickAtAPointOfTheGroundSendsTheHeroThere()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.EnterDungeon();
+			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 600));
+			TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
+			Transform hero = GameObject.FindWithTag("Player").transform;
+			Vector3 start = tiles.m_PlayerTile.Position;
+
+			// A point of the start tile's ground, 6 units along and 4 across from its centre (in the tile's own
+			// directions), not the centre the tile's name alone gives.
+			Transform ground = Object.FindObjectsOfType<BoxCollider>().First(c => c.name == "Ground" && Vector3.Distance(c.transform.position, start) < 1f).transform;
+			Vector3 point = ground.TransformPoint(new Vector3(6, 0, 4));
+			Journey.Do("click " + ground.parent.name + "/Ground 6 0 4");
+			Assert.True(World.StepUntil(() => Vector3.Distance(hero.position, point) < 0.5f, 300), hero.position + " for " + point);
 		});
 	}
 }

@@ -259,9 +259,15 @@ public class UICamera : MonoBehaviour
 	/// (hover, press, select, release, click).</summary>
 	public static void SimulateClick(GameObject go)
 	{
+		SimulateClick(go, go != null ? go.transform.position : Vector3.zero);
+	}
+
+	/// <summary>Stand-in only: the same click at a world point of the object.</summary>
+	public static void SimulateClick(GameObject go, Vector3 point)
+	{
 		if (!Clickable(go))
 			return;
-		Point(go);
+		Point(go, point);
 		Hover(go);
 		mMouse.current = go;
 		mMouse.pressed = go;
