@@ -1259,7 +1259,7 @@ public static partial class SceneTable
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
-			O("UI Root/PauseDialogue", "PauseDialogue")) },
+			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerDollEvents()) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
 		// sections along z, each with its heroes' places, its force field, its start point and the

@@ -1,6 +1,7 @@
 // Jobs: the start's commands reach the game as a player's input: a log-in retried after a wrong
 // password, a name not on screen reported, the n-th of several objects of one name, a slider
-// pressed and dragged, and a click at a point of the dungeon's ground.
+// pressed and dragged, a click at a point of the dungeon's ground, and the runner's jump and slide
+// ended by their clips' events.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -88,6 +89,32 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			Vector3 point = ground.TransformPoint(new Vector3(6, 0, 4));
 			Journey.Do("click " + ground.parent.name + "/Ground 6 0 4");
 			Assert.True(World.StepUntil(() => Vector3.Distance(hero.position, point) < 0.5f, 300), hero.position + " for " + point);
+		});
+	}
+
+	[Fact]
+	public void TheRunnerJumpsTwiceAndItsSlideEnds()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToLair();
+			Journey.Do("click TrainButton");
+			Assert.True(World.StepUntil(() => PlayerController.instance != null && PlayerController.instance.GameStarted, 600), "the run never started");
+			PlayerController run = PlayerController.instance;
+
+			// The jump clip's event ends the jump (after the clip's length), so the runner can jump again.
+			Journey.Do("key UpArrow");
+			Assert.True(run.isJumping);
+			Assert.True(World.StepUntil(() => !run.isJumping, 60), "the jump never ended");
+			Journey.Do("key UpArrow");
+			Assert.True(run.isJumping, "no second jump");
+			Assert.True(World.StepUntil(() => !run.isJumping, 60));
+
+			// The slide's events lower the runner's collider and then end the slide.
+			Journey.Do("key DownArrow");
+			Assert.True(run.isSliding);
+			Assert.True(World.StepUntil(() => run.player.GetComponent<CapsuleCollider>().height < 0.5f, 5), "the collider never lowered");
+			Assert.True(World.StepUntil(() => !run.isSliding, 90), "the slide never ended");
 		});
 	}
 }

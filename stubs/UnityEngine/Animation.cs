@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationClip and their enums): the legacy
 // animation component kept as state in memory. Nothing is posed or drawn; a state's time runs with Time.time (scaled
-// by its speed), and a clip that does not loop stops once its length has passed.
+// by its speed), and a clip that does not loop stops once its length has passed. A clip's events (AnimationEvent) are
+// sent to the animation's object as its time passes theirs, each frame while it plays.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,8 +34,23 @@ namespace UnityEngine
 		BasedOnUserBounds = 3
 	}
 
+	public sealed class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
+	}
+
 	public sealed class AnimationClip : Object
 	{
+		readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+		public AnimationEvent[] events { get { return m_Events.ToArray(); } }
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_Events.Add(evt);
+		}
+
 		// Stand-in: an asset's length is not read from animation data, so it can be set; 1 second by default.
 		float m_Length = 1f;
 
@@ -155,6 +171,22 @@ namespace UnityEngine
 			}
 		}
 
+		// Sends the clip's events whose times lie in [from, to) (of each lap of a looping clip) to the animation's object.
+		void FireEvents(float from, float to)
+		{
+			if (clip == null || to <= from) return;
+			AnimationEvent[] events = clip.events;
+			float l = length;
+			bool laps = Loops && l > 0f;
+			for (float lap = laps ? Mathf.Floor(from / l) * l : 0f; lap < to; lap += l)
+			{
+				foreach (AnimationEvent e in events)
+					if (lap + e.time >= from && lap + e.time < to)
+						m_Owner.gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
+				if (!laps) break;
+			}
+		}
+
 		internal void StopNow()
 		{
 			m_Enabled = false;
@@ -168,7 +200,9 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			if (!m_Enabled) return;
+			float before = m_Time;
 			m_Time += dt * speed;
+			FireEvents(before, m_Time);
 			if (m_FadeSpeed > 0f)
 			{
 				m_Weight = Mathf.MoveTowards(m_Weight, m_TargetWeight, m_FadeSpeed * dt);
@@ -190,6 +224,20 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
+		// The animations that have played a clip with events: brought up to date at each frame's end, so the events
+		// come at their times even when nothing reads the animation.
+		static readonly List<Animation> s_WithEvents = new List<Animation>();
+
+		static Animation()
+		{
+			EngineLoop.EndFrame += () =>
+			{
+				foreach (Animation a in s_WithEvents.ToArray())
+					if (a == null) s_WithEvents.Remove(a);
+					else a.Advance();
+			};
+		}
+
 		List<AnimationState> m_States = new List<AnimationState>();   // copied (with their owner) by Instantiate
 		[NonSerialized] float m_LastTime = -1f;
 		[NonSerialized] bool m_AutoPlayDone;
@@ -241,6 +289,12 @@ namespace UnityEngine
 			}
 		}
 
+		void WatchEvents(AnimationState s)
+		{
+			if (s.clip != null && s.clip.events.Length > 0 && !s_WithEvents.Contains(this))
+				s_WithEvents.Add(this);
+		}
+
 		AnimationState Find(string name)
 		{
 			if (name == null) return null;
@@ -290,6 +344,7 @@ namespace UnityEngine
 				s.m_Enabled = true;
 				if (!fadeOthers) s.m_Weight = 1f;
 			}
+			WatchEvents(s);
 			if (fadeOthers)
 				s.FadeTo(1f, fadeLength, false);
 			else
@@ -405,6 +460,7 @@ namespace UnityEngine
 				s.m_Enabled = true;
 				s.m_Weight = 0f;
 			}
+			WatchEvents(s);
 			s.FadeTo(targetWeight, fadeLength, true);
 		}
 
