@@ -228,7 +228,7 @@ public static partial class SceneTable
 			foreach (string setting in o.Settings)
 				Set(byPath[o.Name], setting, byPath);
 		foreach (Component c in listed)
-			Wire(c, 2, listed);
+			Wire(c, FillDepth, listed);
 		foreach (SceneObject o in objects)
 			if (o.Inactive)
 				byPath[o.Name].SetActive(false);

@@ -1,7 +1,7 @@
 // Jobs: the start's commands reach the game as a player's input: a log-in retried after a wrong
 // password, a name not on screen reported, the n-th of several objects of one name, a slider
-// pressed and dragged, a click at a point of the dungeon's ground, and the runner's jump and slide
-// ended by their clips' events.
+// pressed and dragged, a click at a point of the dungeon's ground, the runner's jump and slide
+// ended by their clips' events, and the screens the scene's filler stands in for closed until shown.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -115,6 +115,26 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			Assert.True(run.isSliding);
 			Assert.True(World.StepUntil(() => run.player.GetComponent<CapsuleCollider>().height < 0.5f, 5), "the collider never lowered");
 			Assert.True(World.StepUntil(() => !run.isSliding, 90), "the slide never ended");
+		});
+	}
+
+	[Fact]
+	public void AFilledScreenStartsClosedAndHoldsItsPartsParts()
+	{
+		Fresh.Start(() =>
+		{
+			// The main menu's book advert is the code's to show: not on screen at the start.
+			Journey.ToMainMenu(m_Server.Url);
+			Assert.False(Journey.OnScreen("m_Book1PopupAd"));
+
+			// The registration screen's newsletter window is closed until the code opens it, and its
+			// medal panel has the part it slides (MedalGUI.Start reads it).
+			Journey.OpenLogIn();
+			Journey.Do("click RegisterButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("ChooseFirstWordButton")));
+			NewsletterSubscribe newsletter = Object.FindObjectOfType<MMRegistrationScreen>().m_NewsletterWindow;
+			Assert.False(newsletter.gameObject.activeInHierarchy);
+			Assert.NotNull(newsletter.m_MedalGUI.m_MovementTransform);
 		});
 	}
 }
