@@ -872,10 +872,16 @@ public static partial class SceneTable
 				"PaperDollMaker.m_AnimationManager=@Player/Animations",
 				"PaperDollMaker.m_LeftArmPieces=@Player/PaperDoll/LeftArm,@Player/PaperDoll/LeftForearm",
 				"PaperDollMaker.m_RightArmPieces=@Player/PaperDoll/RightArm,@Player/PaperDoll/RightForearm",
-				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop"),
+				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop",
+				"PaperDollMaker.m_HandPieceL=@Player/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@Player/PaperDoll/RightHand",
+				"PaperDollMaker.m_Combiner=@Player/PaperDoll/Combiner", "PaperDollMaker.m_WeaponHolders=@Player/PaperDoll/WeaponHolder",
+				"PaperDollMaker.m_WeaponHolderLEFT=@Player/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
 			O("Player/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
-			O("Player/PaperDoll/LeftArm"), O("Player/PaperDoll/LeftForearm"), O("Player/PaperDoll/RightArm"), O("Player/PaperDoll/RightForearm"),
-			O("Player/PaperDoll/LeftLeg"), O("Player/PaperDoll/RightLeg"),
+			O("Player/PaperDoll/LeftArm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightArm", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/RightForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftLeg", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightLeg", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/LeftHand", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightHand", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/Combiner", "SkinnedSingleMeshCombiner"),
+			O("Player/PaperDoll/WeaponHolder", "scrFollower_Transform"), O("Player/PaperDoll/WeaponHolderLeft", "scrFollower_Transform"),
 			// The hero's health bar on the screen: its bar and the poisoned and armoured effects.
 			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
 			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
@@ -1045,10 +1051,10 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/MerchantButton", "UI Root/CourtyardNavManager", "SwitchToShadyMerchant"),
 			Button("UI Root/CourtyardNavManager/SkillsButton", "UI Root/CourtyardNavManager", "SwitchToSkills"),
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
-			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "SwitchToInitial"),
+			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"),
-			Popup("UI Root")) },
+			Popup("UI Root"), CourtyardPlaces()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(

@@ -1,12 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// Armoury screen: tracks the item being dragged from the storage list to an equipment slot, shows
-/// the popup for a clicked item, and equips what is dropped or accepted.
+/// Armoury screen: lists the bag's equipment and what the hero wears, tracks the item being dragged
+/// from the storage list to an equipment slot, shows the popup for a clicked item, and equips what
+/// is dropped or accepted.
 /// </summary>
 public class ArmouryItemListManager : MonoBehaviour
 {
 	public PopupDisplay m_PopupDisplay;
+
+	public UIItemListGUI m_ItemList;
+
+	public UIDraggablePanel m_DraggablePanel;
+
+	public UIEquipmentSlotGUI[] m_EquipmentSlots;
+
+	public ArmouryStatsWindow m_StatsWindow;
 
 	private static bool m_IsDragging = false;
 	private static UIItemSlotGUI m_DraggedItem = null;
@@ -47,6 +56,48 @@ public class ArmouryItemListManager : MonoBehaviour
 		UIItemSlotBaseGUI.JustStartedItemDrag += OnItemDragStarted;
 		UIItemSlotBaseGUI.JustSuccessfullyEndedItemDrag += OnItemDragSucceeded;
 		UIItemSlotBaseGUI.JustFailedItemDrag += OnItemDragFailed;
+		RefreshItemList();
+	}
+
+	/// <summary>
+	/// The bag's equipment that the hero doesn't wear fills the list (a worn item keeps one copy in
+	/// the bag), what he wears fills its slot, and the stats window shows the sum.
+	/// </summary>
+	private void RefreshItemList()
+	{
+		adv_Equipment[] equipped = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems;
+		bool[] wornCopyFound = new bool[equipped.Length];
+		int index = 0;
+		foreach (adv_Container bag in adv_InventoryManager.m_InventManager.GetContainers())
+		{
+			foreach (adv_Item item in bag.m_ItemSlots)
+			{
+				adv_Equipment equipment = item as adv_Equipment;
+				if (equipment == null)
+				{
+					continue;
+				}
+				int slot = (int)equipment.m_Slot;
+				for (int i = 0; i < equipment.m_CurrentStack; i++)
+				{
+					if (!wornCopyFound[slot] && equipped[slot] != null && equipped[slot].m_ItemTag == equipment.m_ItemTag)
+					{
+						wornCopyFound[slot] = true;
+						continue;
+					}
+					m_ItemList.Replace(index++, equipment, m_DraggablePanel);
+				}
+			}
+		}
+		for (; index < m_ItemList.maxItemCount; index++)
+		{
+			m_ItemList.Replace(index, null, m_DraggablePanel);
+		}
+		foreach (UIEquipmentSlotGUI equipmentSlot in m_EquipmentSlots)
+		{
+			equipmentSlot.Replace(equipped[(int)equipmentSlot.slot]);
+		}
+		m_StatsWindow.UpdateStrings();
 	}
 
 	private void OnDisable()
@@ -76,6 +127,7 @@ public class ArmouryItemListManager : MonoBehaviour
 		}
 		m_IsDragging = false;
 		m_DraggedItem = null;
+		RefreshItemList();
 	}
 
 	private void OnItemDragFailed()
@@ -118,6 +170,7 @@ public class ArmouryItemListManager : MonoBehaviour
 		if (m_SelectedItem != null)
 		{
 			Equip(m_SelectedItem);
+			RefreshItemList();
 		}
 		OnPopupClosed();
 	}
