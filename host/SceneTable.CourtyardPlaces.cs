@@ -88,8 +88,9 @@ public static partial class SceneTable
 				"SkillGUIListManager.m_LeftSlots=" + string.Join(",", kinds.Select(s => "@" + k + "/Slots/" + s))),
 			O(k + "/List", "UIPanel", "UIDraggablePanel"),
 			O(k + "/List/Skills", "UISkillListGUI").S("UISkillListGUI.template=@" + tile, "UISkillListGUI.m_SkillGuiManager=@" + k + "/Manager"),
-			O(tile, "BoxCollider", "UISkillSlotGUI").L("NGUI").S("UISkillSlotGUI.background=@" + tile + "/Background:UISprite", "UISkillSlotGUI.label=@" + tile + "/Name"),
-			O(tile + "/Background", "UISprite"), O(tile + "/Name", "UILabel"),
+			// Its background is a texture (a sprite background takes the sprite of the art's textures).
+			O(tile, "BoxCollider", "UISkillSlotGUI").L("NGUI").S("UISkillSlotGUI.background=@" + tile + "/Background:UITexture", "UISkillSlotGUI.label=@" + tile + "/Name"),
+			O(tile + "/Background", "UITexture"), O(tile + "/Name", "UILabel"),
 		}.Concat(kinds.SelectMany(s => new[]
 		{
 			O(k + "/Slots/" + s, "BoxCollider", "UIEquippedSkillGUI").L("NGUI").S("UIEquippedSkillGUI.slot=" + s,
