@@ -1,7 +1,7 @@
 // Jobs: multiplayer (the quest board's multiplayer choices, a friends lobby made through the Photon
 // stand-in, the raid or the battle loaded from it, a friend invited and the invitation accepted,
 // leaving a game for the courtyard) and chat (the courtyard's chat box, the message checked by the
-// chat-moderation endpoint and shown in the chat list), from the program's start.
+// chat-moderation endpoint and shown in the chat list, or refused), from the program's start.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -280,6 +280,15 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Assert.Equal("hello council", shown.m_Message);
 			Assert.Contains("hello council", shown.m_Label.text);
 			Assert.Equal(1, ChatBoxManager.Instance.m_SpawnedMessages.Count);
+
+			// The moderation refuses a rude word, a phone number and an address: the game's own line, masked.
+			Journey.Do("type ChatInput you are stupid, call me at 555-0123 my address is 12 Elm Street");
+			Assert.True(Journey.WaitFor(() => ChatBoxManager.Instance.m_SpawnedMessages.Count > 1), "the refused message was not reported");
+			string refused = NGUITools.StripSymbols(ChatBoxManager.Instance.m_SpawnedMessages.Last().m_Label.text);
+			Assert.Contains("MESSAGE NOT SENT", refused);
+			Assert.DoesNotContain("stupid", refused);
+			Assert.DoesNotContain("555-0123", refused);
+			Assert.DoesNotContain("Elm Street", refused);
 		});
 	}
 

@@ -1201,15 +1201,16 @@ namespace GameServer
 			});
 		}
 
-		// The moderation service is not rebuilt: text passes through unchanged.
+		// The moderation stand-in (Moderation.cs) masks blocked words, phone numbers and addresses and refuses them.
 		Result CheckContent(Request r)
 		{
 			string content = r.Query("Content") ?? string.Empty;
+			(string filtered, int result) = Moderation.Check(content);
 			return Web.Ok(new JsonObject
 			{
 				["Original"] = content,
-				["Filtered"] = content,
-				["Result"] = 0,
+				["Filtered"] = filtered,
+				["Result"] = result,
 				["Error"] = null,
 			});
 		}
