@@ -733,7 +733,7 @@ public static partial class SceneTable
 			O("UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message", "UILabel"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterNowPressed"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/NotNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterLaterPressed"),
-			Popup("UI Root")) },
+			Popup("UI Root"), MainMenu()) },
 
 		// The account's heroes as slots; play the selected one or create a new one.
 		{ "scCharacterSelection", Scene(

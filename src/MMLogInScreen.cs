@@ -12,6 +12,7 @@ public class MMLogInScreen : MonoBehaviour {
 	public UILabel m_ErrorLabel;
 	public MMRegistrationScreen m_RegistrationScreen;
 	public MMForgotPasswordScreen m_ForgotPasswordScreen;
+	public MMAgeChecker m_AgeChecker;
 	public GameObject m_AddBooksParent;
 	public bool m_PreventSceneChange = false;
 
@@ -164,7 +165,8 @@ public class MMLogInScreen : MonoBehaviour {
 	}
 
 	public void RegisterPressed() {
-		m_RegistrationScreen.Initialise();
+		// The age gate comes first: passed (now or before), the registration screen opens.
+		m_AgeChecker.ShowAgeChecker(m_RegistrationScreen.Initialise, null);
 	}
 
 	public void ClosePressed() {

@@ -1,6 +1,7 @@
 // Stand-in for the NGUI 2.x UI plug-in (UICamera): the UI's event camera. There is no screen to ray-cast, so the
 // host delivers the player's clicks and typed text through SimulateClick/SimulateSubmit, which send the same
-// messages (OnHover, OnPress, OnSelect, OnClick, OnSubmit) the camera sends.
+// messages (OnHover, OnPress, OnSelect, OnClick, OnSubmit) the camera sends; a collider in front of the object
+// (nearer the camera, over it) takes the click, as the camera's ray would hit it first.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -147,6 +148,32 @@ public class UICamera : MonoBehaviour
 		return image == null || image.isEnabled;
 	}
 
+	/// <summary>The camera's ray to the object hits the nearest collider first: one that stands nearer the camera
+	/// and covers the object (a popup's backdrop in front of the screen) takes the click instead.</summary>
+	static GameObject HitFirst(GameObject go)
+	{
+		UICamera cam = FindCameraForLayer(go.layer);
+		if (cam == null)
+			return go;
+		Transform view = cam.transform;
+		float depth = view.InverseTransformPoint(go.transform.position).z;
+		Ray ray = new Ray(go.transform.position - view.forward * 1000f, view.forward);
+		GameObject hit = go;
+		foreach (Collider c in Object.FindObjectsOfType<Collider>())
+		{
+			float z = view.InverseTransformPoint(c.transform.position).z;
+			bool under = false;
+			for (Transform t = go.transform; t != null; t = t.parent)
+				under |= t == c.transform;
+			if (z < depth && !under && c.gameObject.layer == go.layer && c.Raycast(ray, out RaycastHit info, 2000f))
+			{
+				depth = z;
+				hit = c.gameObject;
+			}
+		}
+		return hit;
+	}
+
 	static void Point(GameObject go)
 	{
 		Vector2 pos = lastTouchPosition;
@@ -186,6 +213,7 @@ public class UICamera : MonoBehaviour
 	{
 		if (!Clickable(go))
 			return;
+		go = HitFirst(go);
 		Point(go);
 		Hover(go);
 		mMouse.current = go;

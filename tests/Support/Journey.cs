@@ -18,7 +18,7 @@ public static class Journey
 	}
 
 	/// <summary>A fresh world (data folder), the game started and run past the splash to the main
-	/// menu's first screen. Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
+	/// menu's first screen (its version check done). Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
 	public static void ToMainMenu(string apiUrl = null)
 	{
 		// The game's singletons live in statics, which a new program start has fresh: the user of an
@@ -33,7 +33,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -66,6 +66,7 @@ public static class Journey
 	public static string Register(string password, string email = "parent@example.com")
 	{
 		Do("click RegisterButton");
+		PassAgeGate();
 		if (!WaitFor(() => OnScreen("ChooseFirstWordButton")))
 			throw new System.InvalidOperationException("the registration screen never opened");
 		foreach (string wheel in new[] { "ChooseFirstWordButton", "ChooseSecondWordButton" })
@@ -338,7 +339,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -354,5 +355,17 @@ public static class Journey
 		Do("click NotNowButton");
 		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterSelection" && OnScreen("HasChar/PlayButton"), 300))
 			throw new System.InvalidOperationException("character selection never showed the saved hero: " + Application.loadedLevelName);
+	}
+
+	/// <summary>The age gate, if it shows (a pass is kept on the device): the year wheel turned back
+	/// the given years from this year (1 January), then Continue.</summary>
+	public static void PassAgeGate(int years = 20)
+	{
+		if (!World.StepUntil(() => OnScreen("ContinueButton"), 5))
+			return;
+		World.Frames(5);
+		for (int i = 0; i < years; i++)
+			Do("click YearDownButton");
+		Do("click ContinueButton");
 	}
 }
