@@ -1048,7 +1048,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "SwitchToInitial"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"),
-			Popup("UI Root")) },
+			Popup("UI Root"), CourtyardShops(), CourtyardSocial()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(

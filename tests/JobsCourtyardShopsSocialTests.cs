@@ -1,0 +1,145 @@
+// Job tests: the courtyard's merchant (mystery box, barber), its friends panel between two
+// accounts and its first-visit hints, from the start.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsCourtyardShopsSocialTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	// A guest's new hero in the town (spawned in the private council), saved as the tutorial's end has it.
+	static void GuestInTown()
+	{
+		Journey.CreateCharacter();
+		Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
+		Journey.Do("scene scGreenCloak_Courtyard");
+		Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+		PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+	}
+
+	// The town's merchant button: the merchant's screen, once the hero is at his stall.
+	static void ToMerchant()
+	{
+		Journey.Do("click MerchantButton");
+		Assert.True(World.StepUntil(() => Journey.OnScreen("ShadyMerchant/Merchant"), 120), "the merchant never opened");
+	}
+
+	static string Label(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void MysteryBoxChargesItsPriceOpensAndPutsItsItemInTheBag()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			combat.AddGold(100);
+			int items = adv_InventoryManager.m_InventManager.NumItems();
+			ToMerchant();
+			Journey.Do("click OthersButton");
+			MerchantItemDisplay box = null;
+			Assert.True(World.StepUntil(() => (box = Object.FindObjectsOfType<MerchantItemDisplay>().FirstOrDefault(t => t.m_Item.m_ItemTag == MerchantScript.MYSTERY_BOX_TAG)) != null, 60));
+			int price = box.m_Item.m_ItemValueBuy;
+			UICamera.SimulateClick(box.gameObject);
+			Journey.Do("click PopupAcceptButton");
+
+			Assert.Equal(100 - price, combat.GetGold());
+			Assert.Equal(items + 1, adv_InventoryManager.m_InventManager.NumItems());
+			// The box's own view opens (the UI hidden meanwhile), then closes to the merchant.
+			Assert.True(World.StepUntil(() => Journey.OnScreen("MysteryBox/RewardParent"), 90), "the box never showed its reward");
+			Assert.True(World.StepUntil(() => !Journey.OnScreen("MysteryBox") && Journey.OnScreen("UI Root/Camera"), 150), "the box never closed");
+			Assert.StartsWith("Inside you've found", Label("ItemPopup/m_Description"));
+		});
+	}
+
+	[Fact]
+	public void BarberChargesTokensForANewHairStyleAndKeepsIt()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			combat.AddGreenheartTokens(3);
+			string hair = PersistentPlayerData.m_PlayerData.m_PlayerAppearance.m_PlayerHairstyle;
+			ToMerchant();
+			Journey.Do("click BarberButton");
+			Journey.Do("click NextHairStyleButton");
+			Assert.Equal("2", Label("Barber/CostLabel"));
+
+			Journey.Do("click BuyHairButton");
+			Assert.Equal(1, combat.GetGreenheartTokens());
+			Assert.NotEqual(hair, PersistentPlayerData.m_PlayerData.m_PlayerAppearance.m_PlayerHairstyle);
+			Assert.False(Journey.OnScreen("Barber"));
+			Assert.True(Journey.OnScreen("ShadyMerchant/Merchant"));
+		});
+	}
+
+	[Fact]
+	public void FriendRequestSentAcceptedAndListedAndAnUnknownNameRefused()
+	{
+		var shared = new Dictionary<string, string>();
+		Fresh.Start(() =>
+		{
+			// The friend's account, then the player's, who asks for him from the friends panel.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			shared["friend"] = Journey.Register("secret12");
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			shared["player"] = CorePersistent.Instance.m_WebUsername;
+			Journey.Do("click FriendsButton");
+			Journey.Do("click AddFriendTab");
+			Journey.Do("type FriendNameInput " + shared["friend"]);
+			Journey.Do("click SendFriendRequestButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("AddFriend/Information") && Label("AddFriend/Information") == "Friend Request successfully sent!"), "the request was never sent");
+
+			Journey.Do("type FriendNameInput nobodyatall");
+			Journey.Do("click SendFriendRequestButton");
+			Assert.True(Journey.WaitFor(() => Label("AddFriend/Information").StartsWith("Error sending friend request.")), "an unknown name was not refused");
+		});
+		Fresh.Start(() =>
+		{
+			// The friend's start: the badge counts the request, which he accepts; both are then friends.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			Journey.LogIn(shared["friend"], "secret12");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
+			Journey.Do("scene scGreenCloak_Courtyard");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendsButton/Badge")), "the request was never counted");
+			Assert.Equal("1", Label("FriendsButton/Badge/Count"));
+
+			Journey.Do("click FriendsButton");
+			Journey.Do("click RequestsTab");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("RequestBox(Clone)/Name")), "the request was never shown");
+			Assert.Equal(shared["player"], Label("RequestBox(Clone)/Name"), true);
+			Journey.Do("click AcceptRequestButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendBox(Clone)/Account")), "the friend was never listed");
+			Assert.Equal(shared["player"], Label("FriendBox(Clone)/Account"), true);
+			Assert.False(Journey.OnScreen("FriendsButton/Badge"));
+		});
+	}
+
+	[Fact]
+	public void TownHintIsHiddenUntilItsPlaceOpensItAndItsButtonClosesIt()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			Assert.False(Journey.OnScreen("QuickNavTutorial/MerchantHelp"));
+			ToMerchant();
+			Assert.True(Journey.OnScreen("QuickNavTutorial/MerchantHelp"));
+			Journey.Do("click CloseMerchantHelpButton");
+			Assert.False(Journey.OnScreen("QuickNavTutorial/MerchantHelp"));
+			Assert.True(PersistentPlayerData.m_PlayerData.m_TutorialData.m_FirstMerchant);
+		});
+	}
+}
