@@ -1054,7 +1054,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"),
-			Popup("UI Root"), CourtyardPlaces()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(
