@@ -29,6 +29,10 @@ public static class Commands
 			case "key":
 				Input.SimulateKeyPress((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				break;
+			case "keys":
+				// Typed outside an input field (what Input.inputString gives the game).
+				Input.SimulateTyping(line.Substring(line.IndexOf(' ') + 1));
+				break;
 			case "wait":
 				Program.Frames(int.Parse(arg));
 				return true;

@@ -125,7 +125,8 @@ public static partial class SceneTable
 			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
 			O(doll + "/LeftArm"), O(doll + "/LeftForearm"), O(doll + "/RightArm"), O(doll + "/RightForearm"), O(doll + "/LeftLeg"), O(doll + "/RightLeg"),
 			// The hero's own health bar: its bar and the poisoned and armoured effects.
-			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph"), O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
+			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph").S("scrGui_BarGraph.guiBar=@" + p + "/Player/HealthBarInGame/Progress Bar"),
+			O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
 			O(p + "/Player/HealthBarInGame/Progress Bar/Foreground", "UISprite"), O(p + "/Player/HealthBarInGame/FX-poisioned"),
 			O(p + "/Player/HealthBarInGame/FX-armoured"),
 		};
@@ -176,7 +177,7 @@ public static partial class SceneTable
 			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
 				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
 			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
-		}.Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+		}.Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -255,7 +256,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -654,7 +655,8 @@ public static partial class SceneTable
 			O("SoundManager", "SoundManager").S("SoundManager.m_AudioSourcePrefab=@prefab.AudioSource"),
 			O("prefab.AudioSource", "AudioSource", "ManagedAudioSource").S("ManagedAudioSource.m_Target=@prefab.AudioSource"),
 			O("jalvibexAssetBundleManager", "jalvibexAssetBundleManager"),
-			O("DownloadURLGrabber", "DownloadURLGrabber")) },
+			O("DownloadURLGrabber", "DownloadURLGrabber"),
+			PersistentCheatsAndQuality()) },
 
 		// Every LoadLevelThroughBlank passes here: BlankSceneScript loads the target.
 		{ "scBlank", Scene(
@@ -733,7 +735,8 @@ public static partial class SceneTable
 			O("UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message", "UILabel"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterNowPressed"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/NotNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterLaterPressed"),
-			Popup("UI Root")) },
+			Popup("UI Root"),
+			MainMenuSettings()) },
 
 		// The account's heroes as slots; play the selected one or create a new one.
 		{ "scCharacterSelection", Scene(
@@ -1038,6 +1041,7 @@ public static partial class SceneTable
 			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
+			CourtyardSettings(),
 			O("UI Root/HoverTooltip", "HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),

@@ -29,6 +29,13 @@ namespace UnityEngine
 			s_InputString += TypedText(key);
 		}
 
+		// Stand-in only: text typed on the keyboard outside an input field, as the game reads it from
+		// inputString in the next frame's Update (upper and lower case kept).
+		public static void SimulateTyping(string text)
+		{
+			s_InputString += text;
+		}
+
 		// Stand-in only: the mouse moves to the position (screen pixels) and the button is clicked there.
 		public static void SimulateMouse(int button, Vector2 position)
 		{
