@@ -13,7 +13,8 @@ public static partial class SceneTable
 		{
 			// The hero asks it whether a dialogue is open before he takes the pointer's orders.
 			O("adv_DialogueManager", "adv_DialogueManager"),
-			// He walks at the heroes' speed; his pet is the one his paper doll loads (it hands him its PetManager then).
+			// He walks at the heroes' speed. His PetManager is the pet his paper doll loads, which it loads
+			// outside the town only: here he has none (a bare one would run with no fighter or detection).
 			O(p + "/Player").S("PlayerCombatant.m_PetManager=", "PlayerCombatant.m_MoveSpeed=3.5"),
 			// His paper doll: the bare body's pieces (skinned meshes the skin texture colours), the hands,
 			// the mesh combiner, the weapon holders and the clip the armour is set to.
