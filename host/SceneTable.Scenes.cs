@@ -621,6 +621,9 @@ public static partial class SceneTable
 			Button("PersistentAll/UI Root/InvitationReceived/InvitationPopup/DeclineInvitationButton", "PersistentAll/UI Root/InvitationReceived", "DeclineInvitation"),
 			O("PersistentAll/UI Root/InvitationReceived/LoadingPopup").Off(), O("PersistentAll/UI Root/InvitationReceived/LoadingPopup/Label", "UILabel"),
 			O("PersistentAll/ConstantsHolder", "ConstantsHolder"),
+			// Loads the account's heroes once after the first log-in, for the first entry to character
+			// selection (which loads them itself on any later entry).
+			O("PersistentAll/PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
@@ -739,7 +742,6 @@ public static partial class SceneTable
 		{ "scCharacterSelection", Scene(
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
-			O("PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot",
 				"CharacterSelection.m_Grid=@UI Root/CharacterSelection/Slots/Grid", "CharacterSelection.m_Draggable=@UI Root/CharacterSelection/Slots",
 				"CharacterSelection.m_CharacterPetGroup=@CharacterPetGroup", "CharacterSelection.m_PaperDoll=@CharacterPetGroup/Stage/PaperDoll",

@@ -193,8 +193,9 @@ public class CharacterSelection : MonoBehaviour
 			"Delete"
 		);
 
-		// The handler is removed again in OnCharacterDelete so that reopening the popup does not
-		// delete twice.
+		// The handler is removed again in OnCharacterDelete, and first here (a cancelled popup keeps
+		// it), so that reopening the popup does not delete twice.
+		m_DeletePopup.OnAcceptButtonClicked -= OnCharacterDelete;
 		m_DeletePopup.OnAcceptButtonClicked += OnCharacterDelete;
 	}
 

@@ -365,6 +365,8 @@ public class MainMenuManager : MonoBehaviour
 
     public void UpgradeGuestToFullAccount()
     {
+        // The guest's save is loaded here too, as PlayPressed does: the migration reads it.
+        JALVIBEXLocalSaveManager.LoadLocalSaveData();
         HideInitialScreen();
         m_LogInScreen.m_RegistrationScreen.InitialiseToMigrateGuestAccount();
     }
