@@ -67,6 +67,8 @@ public static partial class SceneTable
 		{ "3D-Assets/Armour/Boots_RoughCloth", Armour() }, { "3D-Assets/Armour/Boots_RoughCloth_Female", Armour() },
 		{ "3D-Assets/Armour/Cloak_01", Armour() },
 		{ "3D-Assets/Weapons/Weapon", Weapon() }, { "3D-Assets/Weapons/Weapon_600", Weapon() },
+		// The furniture the merchant sells for the lair (LairCustomiser places it).
+		{ "3D-Assets/Furniture/Furniture_Chair", Furniture() },
 	}.Concat(new[]
 	{
 		// The hero's fighting pets, one for each species PaperDollMaker.LoadPet names.

@@ -912,6 +912,8 @@ public static partial class SceneTable
 				"PetNameSelector.m_FirstNamePanel=@UI Root/PetNameMenu/Names"),
 			NameWheel("UI Root/PetNameMenu/Names", "cellHeight=40"),
 			Button("UI Root/PetNameMenu/AcceptPetNameButton", "UI Root/PetNameMenu", "AcceptName"),
+			Button("UI Root/PetNameMenu/NameUpButton", "UI Root/PetNameMenu", "NameUp"),
+			Button("UI Root/PetNameMenu/NameDownButton", "UI Root/PetNameMenu", "NameDown"),
 			O("UI Root/AfterChoosingPet").Off(),
 			Button("UI Root/AfterChoosingPet/ConfirmPetButton", "TutorialManager", "ClassSelectedByPlayer"),
 			O("OlvanLenori", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent").S("Transform.position=-2,0,4"),
@@ -1154,7 +1156,7 @@ public static partial class SceneTable
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
 			// Play with the pet: the ball is thrown with a press, drag and release of the mouse.
 			Button("UI Root/PlayBallButton", "PetMiniGameManager", "StartPlaying"),
-			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
+			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame"), LairParts()) },
 
 		// The pet's runner mini-game: the track, the runner and its sounds.
 		// The hero (its body built by the paper doll, which starts the run) rides with the pet along
@@ -1198,8 +1200,8 @@ public static partial class SceneTable
 			// each an animation manager over its model; the chosen one runs under the animal.
 			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal",
 				"SimplePetChooser.m_PetHolder=@Runner/Animal", "SimplePetChooser.m_PetPoolHolder=@Runner/PetPool",
-				"SimplePetChooser.m_arrPets=@Runner/PetPool/Tiger,@Runner/PetPool/Penguin,@Runner/PetPool/Fox"),
-			RunnerPet("Tiger"), RunnerPet("Penguin"), RunnerPet("Fox"),
+				"SimplePetChooser.m_arrPets=" + RunnerPetList()),
+			RunnerPets(),
 			O("TrackGenerator", "TrackGenerator").S(
 				"TrackGenerator.trackSegmentPrefabs=@prefab.Road,@prefab.PitStart,@prefab.PitMiddle,@prefab.PitEnd,@prefab.BridgeStart,@prefab.BridgeMiddle,@prefab.BridgeEnd",
 				"TrackGenerator.environmentPrefabs=@prefab.TreesLeft,@prefab.TreesRight",
@@ -1259,7 +1261,7 @@ public static partial class SceneTable
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
-			O("UI Root/PauseDialogue", "PauseDialogue")) },
+			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerParts()) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
 		// sections along z, each with its heroes' places, its force field, its start point and the
