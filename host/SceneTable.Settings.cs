@@ -10,7 +10,8 @@ public static partial class SceneTable
 	// checkboxes (a click sends the panel its handler once, as the handlers flip the setting), the
 	// quality button with its list (a row copied for each level, a click on one sets it), the main
 	// menu button, and the close button, which sends 'close' to 'closeTarget' (the panel's own Close,
-	// or the pause menu's UnSettings where the pause menu opened it).
+	// or the pause menu's UnSettings where the pause menu opened it). Its question before leaving a
+	// multiplayer game is the multiplayer levels' (left unset elsewhere, as its button is hidden).
 	static SceneObject[] SettingsPanel(string p, string closeTarget, string close)
 	{
 		const string item = "prefab.QualityItem";
@@ -70,7 +71,7 @@ public static partial class SceneTable
 	// The main menu's settings button, and its panel (closed by its own Close).
 	static SceneObject[] MainMenuSettings()
 	{
-		return Scene(Opener("UI Root/MainMenu/InitialScreen/SettingsButton", "UI Root/SettingsPanel"),
+		return Scene(Opener("UI Root/MainMenu/InitialScreen/SettingsButton", "UI Root/SettingsPanel"), O("UI Root/SettingsPanel").S("SettingsPanel.m_SimplePopup="),
 			SettingsPanel("UI Root/SettingsPanel", "UI Root/SettingsPanel", "Close"));
 	}
 
@@ -80,7 +81,7 @@ public static partial class SceneTable
 	{
 		const string o = "UI Root/OptionsButtonPopup";
 		return Scene(
-			O(o).S("OptionsButtonPopup.m_Popup=@" + o + "/Popup"), O(o + "/Popup"),
+			O(o).S("OptionsButtonPopup.m_Popup=@" + o + "/Popup"), O(o + "/Popup"), O("UI Root/SettingsPanel").S("SettingsPanel.m_SimplePopup="),
 			Opener(o + "/Popup/SettingsButton", "UI Root/SettingsPanel"), Button(o + "/Popup/SettingsButton", o, "HidePopup"),
 			SettingsPanel("UI Root/SettingsPanel", "UI Root/SettingsPanel", "Close"));
 	}
@@ -97,7 +98,7 @@ public static partial class SceneTable
 			O(m, "PauseMenu").S("PauseMenu.m_PauseMenuPanel=@" + panel, "PauseMenu.m_SettingsPanel=@UI Root/SettingsPanel",
 				"PauseMenu.m_QuestItemList=@" + panel + "/QuestSteps", "PauseMenu.m_ThingsToHide=@UI Root/HUD,@" + m + "/Buttons"),
 			Button(m + "/Buttons/PauseButton", m, "Pause"), Button(m + "/Buttons/SettingsButton", m, "Settings"),
-			Button(panel + "/ResumeButton", m, "UnPause"),
+			Button(panel + "/ResumeButton", m, "UnPause"), O("UI Root/SettingsPanel").S("SettingsPanel.m_SimplePopup="),
 			O(panel + "/QuestSteps", "QuestItemList").S("QuestItemList.m_QuestTitleLabel=@" + panel + "/QuestSteps/Title",
 				"QuestItemList.m_QuestListUIGrid=@" + panel + "/QuestSteps/Steps/Grid", "QuestItemList.m_UIDraggablePanel=@" + panel + "/QuestSteps/Steps",
 				"QuestItemList.m_QuestStepPrefab=@prefab.QuestStepRow"),
