@@ -129,6 +129,25 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void CouncilLeftIsListedAndJoinedAgainFromTheList()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			string council = PhotonNetwork.room.name;
+			Journey.Do("click LeaveCouncilButton");
+			Journey.Do("click LeaveYesButton");
+			// Listed once the client is back in the lobby.
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("Councils/List/998_000 Single Player Room") && PhotonNetwork.connectionStateDetailed == PeerState.JoinedLobby), "the council left was never listed");
+			Assert.Equal("Rejoin " + council + " Council", Label("998_000 Single Player Room/Name"));
+
+			Journey.Do("click 998_000 Single Player Room");
+			Assert.True(Journey.WaitFor(() => PhotonNetwork.room != null && PhotonNetwork.room.name == council && !Journey.OnScreen("Councils")), "the listed council was never joined");
+		});
+	}
+
+	[Fact]
 	public void TownHintIsHiddenUntilItsPlaceOpensItAndItsButtonClosesIt()
 	{
 		Fresh.Start(() =>
