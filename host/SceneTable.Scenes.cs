@@ -106,7 +106,7 @@ public static partial class SceneTable
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
 			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "CombatantSoundManager").T("Player").L("Player")
 				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame",
-					"PlayerCombatant.m_CSoundManager=@" + p + "/Player",
+					"PlayerCombatant.m_CSoundManager=@" + p + "/Player", "PlayerCombatant.m_Joystick=", "SteeringAgentComponent.m_arrivalDistance=0.25",
 					"PlayerCombatant.m_WeaponSkills=@" + p + "/Player/MeleeSkill",
 					"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@" + p + "/Player/SkillBar/Skill" + i))),
 			// He swings his melee weapon with his weapon skill; his four skills' buttons (icon,
@@ -1047,7 +1047,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "SwitchToInitial"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
-			Merchant("UI Root/ShadyMerchant"),
+			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
 			Popup("UI Root")) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).

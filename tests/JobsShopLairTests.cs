@@ -46,7 +46,7 @@ public class JobsShopLairTests
 			Journey.Do("click MerchantButton");
 			MerchantItemDisplay[] tiles = null;
 			Assert.True(World.StepUntil(() => (tiles = Object.FindObjectsOfType<MerchantItemDisplay>()
-				.Where(t => t.m_Item is adv_Equipment && t.gameObject.activeInHierarchy).OrderBy(t => t.m_Item.m_ItemValueBuy).ToArray()).Length > 1, 120), "the merchant shows no equipment");
+				.Where(t => t.m_Item is adv_Equipment && !t.m_Item.m_CostsTokens && t.gameObject.activeInHierarchy).OrderBy(t => t.m_Item.m_ItemValueBuy).ToArray()).Length > 1, 120), "the merchant shows no equipment");
 			adv_Item cheap = tiles.First().m_Item, dear = tiles.Last().m_Item;
 			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
 			// The gold of a quest: enough for the cheapest item only.
