@@ -1,13 +1,14 @@
 // The scene table's data for the pet's lair (scPetLair), added to its scene in SceneTable.Scenes.cs:
 // the furniture mode (the list of the hero's furniture, the floor the pieces are placed on), the
 // first-visit hints and the room's own labels; and the furniture pieces' 3D assets.
+using System.Linq;
+
 public static partial class SceneTable
 {
 	static SceneObject[] LairParts()
 	{
 		const string list = "UI Root/FurnitureButtons/FurnitureList", button = "prefab.FurnitureButton";
-		return new[]
-		{
+		return Scene(
 			// The gold and tokens of the hero, each on its own label; the furniture's gold label
 			// (shown in furniture mode) is another.
 			O("PetMiniGameManager").S("PetMiniGameManager.m_GoldLabel=@UI Root/GoldLabel", "PetMiniGameManager.m_TokensLabel=@UI Root/TokensLabel",
@@ -29,14 +30,24 @@ public static partial class SceneTable
 				"FurnitureButtonDisplay.m_FurnitureName=@" + button + "/Name", "FurnitureButtonDisplay.m_FurnitureSize=@" + button + "/Size",
 				"FurnitureButtonDisplay.m_BannerGroup=@" + button + "/Banner"),
 			O(button + "/Icon", "UITexture"), O(button + "/Name", "UILabel"), O(button + "/Size", "UILabel"), O(button + "/Banner").Off(),
-			O("UI Root/HoverTooltip", "HoverTooltip"),
+			Tooltip("UI Root/HoverTooltip"),
 			// The floor the pieces stand on (the pointer's ray finds it on the Ground layer).
 			O("Floor", "BoxCollider").L("Ground").S("BoxCollider.center=1,-0.5,3", "BoxCollider.size=14,1,10"),
 			// The first-visit hints, each shown once by the code and closed with its button.
 			O("LairTutorial").S("LairTutorial.m_PetLairHelp=@UI Root/PetLairHelp", "LairTutorial.m_GoldLairHelp=@UI Root/GoldLairHelp"),
 			O("UI Root/PetLairHelp").Off(), Button("UI Root/PetLairHelp/CloseLairHelpButton", "LairTutorial", "CloseLairHelp"),
-			O("UI Root/GoldLairHelp").Off(), Button("UI Root/GoldLairHelp/CloseGoldHelpButton", "LairTutorial", "CloseGoldHelp"),
-		};
+			O("UI Root/GoldLairHelp").Off(), Button("UI Root/GoldLairHelp/CloseGoldHelpButton", "LairTutorial", "CloseGoldHelp"));
+	}
+
+	// The tooltip an item shows while the pointer is over it: placed by the UI camera beside the
+	// pointer, at the corner of its layout (one for each kind of tooltip) toward the screen's centre.
+	static SceneObject[] Tooltip(string path)
+	{
+		string[] layouts = { "m_WeaponAnchors", "m_ArmourAnchors", "m_GeneralItemAnchors", "m_SkillAnchors", "m_SingleWeaponAnchors", "m_SingleArmourAnchors" },
+			corners = { "m_TopLeft", "m_TopRight", "m_BottomLeft", "m_BottomRight" };
+		return new[] { O(path, "HoverTooltip").S(layouts.SelectMany(l => corners.Select(c => "HoverTooltip." + l + "." + c + "=@" + path + "/" + l + "/" + c))
+				.Append("HoverTooltip.uiCamera=@UI Root/Camera").ToArray()) }
+			.Concat(layouts.SelectMany(l => corners.Select(c => O(path + "/" + l + "/" + c)))).ToArray();
 	}
 
 	// A piece of furniture (its item's 3D asset): the piece the customiser places on the floor (a

@@ -1049,7 +1049,7 @@ public static partial class SceneTable
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
 			CourtyardSettings(),
-			O("UI Root/HoverTooltip", "HoverTooltip"),
+			Tooltip("UI Root/HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),
 			Button("UI Root/CourtyardNavManager/ArmouryButton", "UI Root/CourtyardNavManager", "SwitchToArmoury"),
