@@ -106,7 +106,7 @@ public static partial class SceneTable
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
 			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "CombatantSoundManager").T("Player").L("Player")
 				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame",
-					"PlayerCombatant.m_CSoundManager=@" + p + "/Player",
+					"PlayerCombatant.m_CSoundManager=@" + p + "/Player", "PlayerCombatant.m_Joystick=", "SteeringAgentComponent.m_arrivalDistance=0.25",
 					"PlayerCombatant.m_WeaponSkills=@" + p + "/Player/MeleeSkill",
 					"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@" + p + "/Player/SkillBar/Skill" + i))),
 			// He swings his melee weapon with his weapon skill; his four skills' buttons (icon,
@@ -622,6 +622,9 @@ public static partial class SceneTable
 			Button("PersistentAll/UI Root/InvitationReceived/InvitationPopup/DeclineInvitationButton", "PersistentAll/UI Root/InvitationReceived", "DeclineInvitation"),
 			O("PersistentAll/UI Root/InvitationReceived/LoadingPopup").Off(), O("PersistentAll/UI Root/InvitationReceived/LoadingPopup/Label", "UILabel"),
 			O("PersistentAll/ConstantsHolder", "ConstantsHolder"),
+			// Loads the account's heroes once after the first log-in, for the first entry to character
+			// selection (which loads them itself on any later entry).
+			O("PersistentAll/PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
@@ -741,7 +744,6 @@ public static partial class SceneTable
 		{ "scCharacterSelection", Scene(
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
-			O("PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot",
 				"CharacterSelection.m_Grid=@UI Root/CharacterSelection/Slots/Grid", "CharacterSelection.m_Draggable=@UI Root/CharacterSelection/Slots",
 				"CharacterSelection.m_CharacterPetGroup=@CharacterPetGroup", "CharacterSelection.m_PaperDoll=@CharacterPetGroup/Stage/PaperDoll",
@@ -920,6 +922,8 @@ public static partial class SceneTable
 				"PetNameSelector.m_FirstNamePanel=@UI Root/PetNameMenu/Names"),
 			NameWheel("UI Root/PetNameMenu/Names", "cellHeight=40"),
 			Button("UI Root/PetNameMenu/AcceptPetNameButton", "UI Root/PetNameMenu", "AcceptName"),
+			Button("UI Root/PetNameMenu/NameUpButton", "UI Root/PetNameMenu", "NameUp"),
+			Button("UI Root/PetNameMenu/NameDownButton", "UI Root/PetNameMenu", "NameDown"),
 			O("UI Root/AfterChoosingPet").Off(),
 			Button("UI Root/AfterChoosingPet/ConfirmPetButton", "TutorialManager", "ClassSelectedByPlayer"),
 			O("OlvanLenori", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent").S("Transform.position=-2,0,4"),
@@ -956,7 +960,7 @@ public static partial class SceneTable
 			O("DungeonStateManager", "DungeonStateManager"),
 			// The skill keys (1 to 4) and buttons, whose presses the hero takes as his skills.
 			O("ButtonInputManager", "ButtonInputManager").S("ButtonInputManager.m_Joystick=@UI Root/Joystick"),
-			O("DungeonTutorial", "DungeonTutorial")) },
+			O("DungeonTutorial", "DungeonTutorial"), SizeSliderInput()) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list
 		// of the multiplayer lobby, friends and chat; players are spawned over the network.
@@ -1047,7 +1051,7 @@ public static partial class SceneTable
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
 			CourtyardSettings(),
-			O("UI Root/HoverTooltip", "HoverTooltip"),
+			Tooltip("UI Root/HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),
 			Button("UI Root/CourtyardNavManager/ArmouryButton", "UI Root/CourtyardNavManager", "SwitchToArmoury"),
@@ -1056,7 +1060,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
-			Merchant("UI Root/ShadyMerchant"),
+			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
 			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
@@ -1163,7 +1167,7 @@ public static partial class SceneTable
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
 			// Play with the pet: the ball is thrown with a press, drag and release of the mouse.
 			Button("UI Root/PlayBallButton", "PetMiniGameManager", "StartPlaying"),
-			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
+			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame"), LairParts()) },
 
 		// The pet's runner mini-game: the track, the runner and its sounds.
 		// The hero (its body built by the paper doll, which starts the run) rides with the pet along
@@ -1207,8 +1211,8 @@ public static partial class SceneTable
 			// each an animation manager over its model; the chosen one runs under the animal.
 			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal",
 				"SimplePetChooser.m_PetHolder=@Runner/Animal", "SimplePetChooser.m_PetPoolHolder=@Runner/PetPool",
-				"SimplePetChooser.m_arrPets=@Runner/PetPool/Tiger,@Runner/PetPool/Penguin,@Runner/PetPool/Fox"),
-			RunnerPet("Tiger"), RunnerPet("Penguin"), RunnerPet("Fox"),
+				"SimplePetChooser.m_arrPets=" + RunnerPetList()),
+			RunnerPets(),
 			O("TrackGenerator", "TrackGenerator").S(
 				"TrackGenerator.trackSegmentPrefabs=@prefab.Road,@prefab.PitStart,@prefab.PitMiddle,@prefab.PitEnd,@prefab.BridgeStart,@prefab.BridgeMiddle,@prefab.BridgeEnd",
 				"TrackGenerator.environmentPrefabs=@prefab.TreesLeft,@prefab.TreesRight",
@@ -1268,7 +1272,7 @@ public static partial class SceneTable
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
-			O("UI Root/PauseDialogue", "PauseDialogue")) },
+			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerParts(), RunnerDollEvents()) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
 		// sections along z, each with its heroes' places, its force field, its start point and the
