@@ -110,9 +110,8 @@ public static partial class SceneTable
 		string c = Menu + "/CodeEntryPanel";
 		return new[]
 		{
-			O(Menu + "/InitialScreen/AddBookOrCodeButton", "UIButtonPlayAnimation").L("NGUI").S("UIButtonPlayAnimation.target=@" + c,
-				"UIButtonPlayAnimation.ifDisabledOnPlay=EnableThenPlay"),
-			O(c, "Animation").S("MMCodeEntryPanel.m_CodeEntryParent=@" + c + "/CodeEntry", "MMCodeEntryPanel.m_CodeEntry=@" + c + "/CodeEntry/CodeInput",
+			Opener(Menu + "/InitialScreen/AddBookOrCodeButton", c),
+			O(c).S("MMCodeEntryPanel.m_CodeEntryParent=@" + c + "/CodeEntry", "MMCodeEntryPanel.m_CodeEntry=@" + c + "/CodeEntry/CodeInput",
 				"MMCodeEntryPanel.m_CodeEntryErrorLabel=@" + c + "/CodeEntry/CodeErrorLabel",
 				"MMCodeEntryPanel.m_MultiWordEntryParent=@" + c + "/MultiWord", "MMCodeEntryPanel.m_Word1Input=@" + c + "/MultiWord/Word1Input",
 				"MMCodeEntryPanel.m_Word2Input=@" + c + "/MultiWord/Word2Input", "MMCodeEntryPanel.m_Word1Label=@" + c + "/MultiWord/Word1",

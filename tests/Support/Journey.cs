@@ -368,4 +368,57 @@ public static class Journey
 			Do("click YearDownButton");
 		Do("click ContinueButton");
 	}
+
+	/// <summary>The next start of the same install (as NextStart) with the game-server stand-in: a saved
+	/// account logs itself in as the menu opens.</summary>
+	public static void NextStartOnServer(string dataFolder, string apiUrl)
+	{
+		var options = new HostOptions { DataFolder = dataFolder, ApiUrl = apiUrl, DownloadUrl = apiUrl + "downloads" };
+		options.Apply();
+		Program.Start(Program.FirstScene);
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
+			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>From character selection with a hero selected: the free slot chosen and "create", a new
+	/// hero named (first name two down) and saved, the tutorial's spirit animal chosen, and the
+	/// tutorial's end called (as RegisteredHeroInCourtyard), which creates him on the server and loads
+	/// the courtyard. Returns his name.</summary>
+	public static string SecondHeroFromSelection()
+	{
+		CharacterSlot free = System.Array.Find(Object.FindObjectsOfType<CharacterSlot>(), s => s.m_FreeSlotGroup.activeSelf);
+		UICamera.SimulateClick(free.gameObject);
+		Do("click CreateButton");
+		if (!WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
+			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
+		World.Frames(30);
+		Do("click NameButton");
+		Do("click FirstNameDownButton");
+		Do("click FirstNameDownButton");
+		World.Frames(30);
+		Do("click NameAcceptButton");
+		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
+		Do("click SaveButton");
+		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial" && speaking(), 900))
+			throw new System.InvalidOperationException("the tutorial's intro was never spoken: " + Application.loadedLevelName);
+		Do("click ContinueButton");
+		Do("click MoveToTalkMarker");
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the hero never reached Olvan Lenori");
+		Do("click ContinueButton");
+		if (!World.StepUntil(() => OnScreen("PetNameButton"), 300))
+			throw new System.InvalidOperationException("the animal creator never opened");
+		Do("click PetNameButton");
+		World.Frames(30);
+		Do("click AcceptPetNameButton");
+		Do("click ConfirmAnimalButton");
+		Do("click ConfirmPetButton");
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
+		Object.FindObjectOfType<TutorialManager>().EndTutorial();
+		if (!WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && OnScreen("CreatePublicCouncilButton")))
+			throw new System.InvalidOperationException("the hero was never saved and taken to the courtyard: " + Application.loadedLevelName);
+		return name;
+	}
 }
