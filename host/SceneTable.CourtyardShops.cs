@@ -1,6 +1,5 @@
 // The scene table's courtyard shops: the merchant's mystery box (the 3D view where the box opens
 // and shows its reward), the barber and the dye shop that the merchant's buttons open.
-using System;
 using System.Linq;
 
 public static partial class SceneTable
@@ -84,13 +83,14 @@ public static partial class SceneTable
 	{
 		string s = "UI Root/DyeShop";
 		string[] slots = { "CHEST", "HANDS", "LEGS", "FEET", "WEAPON", "RANGED_WEAPON" };
-		string[] colours = Enum.GetNames(typeof(DyeColours)).Where(c => c != "COUNT" && c != "LUMINANCE").ToArray();
+		string[] colours = { "RED", "BLUE", "GREEN", "YELLOW", "CYAN", "PINK", "WHITE", "BLACK", "BROWN", "PURPLE" };
 		return new[]
 		{
 			O(s, "DyeShopScript").Off().S(new[] { "DyeShopScript.m_MerchantParent=@UI Root/ShadyMerchant", "DyeShopScript.m_PlayerPetParent=@" + Stage,
 				"DyeShopScript.m_DyeShopCamera=@" + Stage + "/DyeShopCamera", "DyeShopScript.m_RotateAvatar=@" + Stage + "/Hero",
 				"DyeShopScript.m_PaperDollRef=@" + StageDoll, "DyeShopScript.m_BuyButton=@" + s + "/BuyDyeButton", "DyeShopScript.m_CostLabel=@" + s + "/CostLabel",
-				"DyeShopScript.m_DyeButtons=" + string.Join(",", colours.Select(c => "@" + s + "/Dye" + c)),
+				"DyeShopScript.m_DyeButtons=" + string.Join(",", colours.Select(c => "@" + s + "/Dyes/Dye" + c)),
+				"DyeShopScript.m_DyeButtonBlocker=@" + s + "/Dyes/DyeButtonBlocker",
 				"DyeShopScript.m_NotEnoughTokensPopup=@" + s + "/NotEnoughGold", "DyeShopScript.m_PlayerParent=@" + Stage + "/Hero",
 				"DyeShopScript.m_PetParent=@" + Stage + "/PetParent" }
 				.Concat(slots.Select((slot, i) => "DyeShopScript.m_DyeShopSlots[" + i + "].m_Button=@" + s + "/Slot" + slot)).ToArray()),
@@ -98,9 +98,13 @@ public static partial class SceneTable
 			O(s + "/BuyDyeButton", "BoxCollider", "UIButton", "UIButtonMessage").L("NGUI").S("UIButtonMessage.target=@" + s, "UIButtonMessage.functionName=BuyDyeChanges"),
 			Button(s + "/CancelDyeButton", s, "CancelDyeChanges"),
 			O(s + "/NotEnoughGold").Off(), O(s + "/NotEnoughGold/NotEnoughGoldOkayButton", "UIButtonMessage").L("NGUI"),
+			// The colours sit below the slots; while no slot is chosen the blocker in front of them
+			// takes their clicks.
+			O(s + "/Dyes").S("Transform.localPosition=0,-200,0"),
+			O(s + "/Dyes/DyeButtonBlocker", "BoxCollider").L("NGUI").S("Transform.localPosition=0,0,-1", "BoxCollider.size=10,10,1"),
 		}.Concat(slots.Select(slot => O(s + "/Slot" + slot, "BoxCollider", "DyeEqSlot").L("NGUI").S("DyeEqSlot.m_Slot=" + slot, "DyeEqSlot.m_DyeShop=@" + s)))
-		.Concat(colours.Select(c => O(s + "/Dye" + c, "BoxCollider", "DyeColourButton").L("NGUI").S("DyeColourButton.m_DyeColour=" + c,
-			"DyeColourButton.m_DyeShop=@" + s, "DyeColourButton.m_LockedSprite=@" + s + "/Dye" + c + "/Locked"))
+		.Concat(colours.Select(c => O(s + "/Dyes/Dye" + c, "BoxCollider", "DyeColourButton").L("NGUI").S("DyeColourButton.m_DyeColour=" + c,
+			"DyeColourButton.m_DyeShop=@" + s, "DyeColourButton.m_LockedSprite=@" + s + "/Dyes/Dye" + c + "/Locked"))
 			.SelectMany(o => new[] { o, O(o.Name + "/Locked", "UISprite") })).ToArray();
 	}
 }
