@@ -117,7 +117,9 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendsButton/Badge")), "the request was never counted");
 			Assert.Equal("1", Label("FriendsButton/Badge/Count"));
 
+			// The panel loads the friends and the requests (its tab counts them) before the tab is chosen.
 			Journey.Do("click FriendsButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CourtyardFriendsGUI/Friends") && Label("RequestsTab/Label") == "Requests (1)"), "the panel never loaded");
 			Journey.Do("click RequestsTab");
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("RequestBox(Clone)/Name")), "the request was never shown");
 			Assert.Equal(shared["player"], Label("RequestBox(Clone)/Name"), true);
