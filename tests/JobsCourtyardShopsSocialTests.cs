@@ -85,6 +85,36 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void DyeShopChargesGoldAndDyesTheChosenPiece()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			// Rare gloves worn (as the armoury equips loot) and a dye in the bag (as a quest's reward
+			// gives it), and the gold of a quest.
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			var gloves = (adv_Equipment)DatabaseManagerSpiritAnimals.m_DatabaseData.GetAllEquipment().First(e => e.GetItemTag() == "Gloves_Rare_01").ToItem();
+			data.m_PlayerEquipment.m_EquippedItems[(int)EquipmentSlot.HANDS] = gloves;
+			data.m_PlayerCombat.AddGold(100);
+			ToMerchant();
+			Journey.Do("click DyeShopButton");
+			DyeShopScript shop = Object.FindObjectOfType<DyeShopScript>();
+			DyeColours colour = shop.m_DyeShopSlots[(int)DyeShopScript.DyeSlot.HANDS].m_OriginalColour == DyeColours.RED ? DyeColours.BLUE : DyeColours.RED;
+			data.m_PlayerCombat.AddDyeToInventory(colour, 1);
+
+			Journey.Do("click SlotHANDS");
+			Journey.Do("click Dye" + colour);
+			int price = 2 * gloves.m_ItemValueSell;
+			Assert.Equal(price.ToString(), Label("DyeShop/CostLabel"));
+			Journey.Do("click BuyDyeButton");
+			Assert.Equal(100 - price, data.m_PlayerCombat.GetGold());
+			Assert.Equal((int)colour, data.m_PlayerCombat.m_DyeChoices["Gloves_Rare_01"]);
+			Assert.False(Journey.OnScreen("DyeShop"));
+			Assert.True(Journey.OnScreen("ShadyMerchant/Merchant"));
+		});
+	}
+
+	[Fact]
 	public void FriendRequestSentAcceptedAndListedAndAnUnknownNameRefused()
 	{
 		var shared = new Dictionary<string, string>();
