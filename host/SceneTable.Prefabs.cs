@@ -36,7 +36,7 @@ public static partial class SceneTable
 		// fighter takes as a child; a weapon skill with its phases (the enemies' bite, the hero's
 		// bow and crossbow shots).
 		{ "3D-Assets/Skills/Skill_enemy_melee", new[] { MeleeSkill("") } },
-		{ "3D-Assets/Skills/Skill_ranged", new[] { RangedSkill("") } }, { "3D-Assets/Skills/Skill_ranged_xbow", new[] { RangedSkill("") } },
+		{ "3D-Assets/Skills/Skill_ranged", new[] { RangedSkill("") } }, { "3D-Assets/Skills/Skill_heal", HealSkill() }, { "3D-Assets/Skills/Skill_ranged_xbow", new[] { RangedSkill("") } },
 		// The hero's shot (RangedWeaponSkill_2.CreateProjectile): the projectile it reads the arrow's
 		// speed and reach from, and the arrow that flies to the enemy aimed at (a mesh it fades).
 		{ "SceneTable/RangedWeaponSkill_2/m_PrefabToInstantiate", new[] { O("", "LinearRangedSkillInstance").S("LinearRangedSkillInstance.m_MaxSpeed=15",
@@ -75,20 +75,18 @@ public static partial class SceneTable
 		"Komodo", "BeardedDragon", "FireSalamander", "Gecko", "PenguinEmperor", "PenguinRoyal", "PenguinBlue",
 	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).ToDictionary(p => p.Key, p => p.Value);
 
-	// A fighting pet: its body (collider, walker, fighter, AI) with the trigger sphere it sees its
-	// foes through (AIDetection sizes it to its range), and its model with the clips it plays.
+	// A fighting pet: its body (collider, walker, fighter, AI) with the unit trigger sphere it sees
+	// its foes through (AIDetection scales it to its range), its model with the clips it plays, and what
+	// it fights with (PetFighter).
 	static SceneObject[] Pet()
 	{
 		return new[]
 		{
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
-				.S("PetManager.m_Detection=@", "AIDetection.m_TriggerSphere=@Detection", "PetCombatant.m_WeaponSkills=@MeleeSkill"),
-			// Its bite: a wind-up and the hit, whose sounds the fighter gives from its species.
-			O("MeleeSkill", "MeleeWeaponSkill_2").S("MeleeWeaponSkill_2.m_SkillTag=pet_melee", "MeleeWeaponSkill_2.m_SkillPhases[0].m_PhaseTag=WindUp",
-				"MeleeWeaponSkill_2.m_SkillPhases[1].m_PhaseTag=Hit"),
-			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
+				.S("PetManager.m_Detection=@", "AIDetection.m_TriggerSphere=@Detection"),
+			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=Idle,CombatIdle,Run,Attack,Summon"),
-		};
+		}.Concat(PetFighter("")).ToArray();
 	}
 
 	static SceneObject[] Armour()
@@ -182,13 +180,16 @@ public static partial class SceneTable
 		{
 			// It plays its clips (its bite the attack clip) through its animation manager, and shows
 			// where it is heading to its chasers (PositionPredictor). Its size, tainted and (as it
-			// fades on its defeat) freed, is its model's own.
+			// fades on its defeat) freed, is its model's own. It is on the enemies' side (its trigger
+			// sphere takes that side in Awake, so it sees the hero and his pet as its foes), and no one
+			// has struck it yet.
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
 				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
 				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack",
-				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1"),
-			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
-			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
+				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "Combatant.m_Allegiance=1",
+				"AIManager.m_LastAttackedBy="),
+			// What the enemy sees: a unit trigger sphere round it, which AIDetection scales to its range.
+			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
 			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@"),
 			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),

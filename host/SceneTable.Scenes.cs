@@ -78,20 +78,23 @@ public static partial class SceneTable
 			// plays his clips through his animation manager and shows where he is heading to his
 			// chasers (PositionPredictor).
 			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "PositionPredictor").T("Player").L("Player")
-				.S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations"),
+				.S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations",
+					// No chat bubble over a hero who plays alone (it names his multiplayer controller).
+					"PlayerCombatant.m_PlayerGesturePopup="),
 			MeleeSkill("Player/MeleeSkill", "MeleeWeaponSkill_2.m_SkillTag=melee"),
 			O("Player/Animations", "AnimationManager").S("AnimationManager.m_AttackAnimations=Attack01,Attack02"),
-			// His health bar on the screen: its bar and the poisoned and armoured effects.
+			// His health bar on the screen (with his health in figures): its bar and the poisoned and
+			// armoured effects.
 			O("Player").S("PlayerCombatant.m_HealthBarInGame=@UI Root/HeroHealthBar"),
-			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
+			O("UI Root/HeroHealthBar", "scrGui_BarGraph").S("scrGui_BarGraph.detailed=true"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
 			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
 			O("PetParent"),
-			// The pet sees its foes through a trigger sphere round it (its AIDetection, on its own
-			// object, sizes the sphere to its range).
+			// The pet sees its foes through a unit trigger sphere round it (its AIDetection, on its own
+			// object, scales the sphere to its range).
 			O("PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
 				.S("PetCombatant.m_MoveSpeed=3.5", "PetManager.m_Detection=@PetParent/Pet", "AIDetection.m_TriggerSphere=@PetParent/Pet/Detection"),
-			O("PetParent/Pet/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
-		};
+			O("PetParent/Pet/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
+		}.Concat(PetFighter("PetParent/Pet")).ToArray();
 	}
 
 	// The hero as the network spawns it in the town (MultiplayerSceneHelper.m_NetworkPlayerToClone):
@@ -384,12 +387,12 @@ public static partial class SceneTable
 	}
 
 	// A tile where enemies wait: its spawn point data lists an enemy spawn point a few steps from the
-	// tile's centre (TileManager_2 copies the data onto each tile that uses the scene).
+	// tile's centre, and a chest's (TileManager_2 copies the data onto each tile that uses the scene).
 	static SceneObject[] DungeonTileWithEnemies(string scene)
 	{
 		string points = scene + "/SpawnPoints";
-		return DungeonTile(scene).Concat(new[] { O(points, "TileSpawnPointData").S("TileSpawnPointData.m_SpawnPoints=@" + points + "/Enemy"),
-			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4") }).ToArray();
+		return DungeonTile(scene).Concat(new[] { O(points, "TileSpawnPointData").S("TileSpawnPointData.m_SpawnPoints=@" + points + "/Enemy,@" + points + "/Chest"),
+			O(points + "/Enemy", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,4"), ChestPoint(points) }).ToArray();
 	}
 
 	// The maze's last tile: enemies wait there too, and its transition spawn point is where the
@@ -1074,7 +1077,7 @@ public static partial class SceneTable
 
 		// A quest's maze of tiles (DungeonManager runs here only; its tiles load additively).
 		{ "scGameLevel_Dungeon", Scene(
-			UI("UI Root"), HeroCamera(), Hero(), GameLevel(),
+			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(), QuestStartHelp(), HeroDefeat(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
 			// The dungeon's tally (attacks, enemies defeated, experience and loot gained), which
 			// DungeonManager keeps through the load of the end room.
@@ -1115,8 +1118,8 @@ public static partial class SceneTable
 
 		// The treasure room after a dungeon: chests to open, then the exit.
 		{ "TreasureRoom", Scene(
-			UI("UI Root"), MainCamera(), Hero(), GameLevel(),
-			O("TreasureRoomHelper", "TreasureRoomHelper")) },
+			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(),
+			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom()) },
 
 		// The hero's room: furniture and the pet; training starts the runner mini-game (RunnerGameLoader,
 		// a plain class made by PetMiniGameManager).

@@ -1033,6 +1033,7 @@ public class InteractiveSpawnManager : MonoBehaviour
         if( m_TileManager == null )
         {
             m_TileManager = FindObjectOfType( typeof( TileManager_2 ) ) as TileManager_2;
+        }
 
             // copy the tile array into a list so we can sort the tile array my min distance to tile 0
             List<Tile_2> workingList = new List<Tile_2>();
@@ -1071,7 +1072,6 @@ public class InteractiveSpawnManager : MonoBehaviour
                     }
                 }
             }
-        }
 
         return sortedIndices;
     }

@@ -355,4 +355,25 @@ public static class Journey
 		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterSelection" && OnScreen("HasChar/PlayButton"), 300))
 			throw new System.InvalidOperationException("character selection never showed the saved hero: " + Application.loadedLevelName);
 	}
+
+	/// <summary>In the dungeon: a click on the ground at a point of the maze (as the start's click on a
+	/// thing of the game world: the left mouse button pressed where the main camera shows it), which
+	/// sends the hero there.</summary>
+	public static void ClickGround(Vector3 point)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(point);
+		Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
+		World.Frames(1);
+	}
+
+	/// <summary>In the dungeon: the hero sent on to the maze's tile, through the edge of his own tile
+	/// (the next tile's ground loads as he nears it), to its middle.</summary>
+	public static void WalkToTile(int tile)
+	{
+		TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
+		Vector3 middle = tiles.GetTileArray()[tile].Position, from = tiles.m_PlayerTile.Position;
+		ClickGround(from + (middle - from) * 0.45f);
+		World.StepUntil(() => tiles.m_PlayerTile == tiles.GetTileArray()[tile] || (PlayerCombatant.m_Instance.transform.position - from).magnitude > 9, 300);
+		ClickGround(middle);
+	}
 }
