@@ -109,7 +109,7 @@ public static partial class SceneTable
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
 			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "CombatantSoundManager").T("Player").L("Player")
 				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame",
-					"PlayerCombatant.m_CSoundManager=@" + p + "/Player",
+					"PlayerCombatant.m_CSoundManager=@" + p + "/Player", "PlayerCombatant.m_Joystick=", "SteeringAgentComponent.m_arrivalDistance=0.25",
 					"PlayerCombatant.m_WeaponSkills=@" + p + "/Player/MeleeSkill",
 					"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@" + p + "/Player/SkillBar/Skill" + i))),
 			// He swings his melee weapon with his weapon skill; his four skills' buttons (icon,
@@ -128,7 +128,8 @@ public static partial class SceneTable
 			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
 			O(doll + "/LeftArm"), O(doll + "/LeftForearm"), O(doll + "/RightArm"), O(doll + "/RightForearm"), O(doll + "/LeftLeg"), O(doll + "/RightLeg"),
 			// The hero's own health bar: its bar and the poisoned and armoured effects.
-			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph"), O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
+			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph").S("scrGui_BarGraph.guiBar=@" + p + "/Player/HealthBarInGame/Progress Bar"),
+			O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
 			O(p + "/Player/HealthBarInGame/Progress Bar/Foreground", "UISprite"), O(p + "/Player/HealthBarInGame/FX-poisioned"),
 			O(p + "/Player/HealthBarInGame/FX-armoured"),
 		};
@@ -179,7 +180,7 @@ public static partial class SceneTable
 			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
 				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
 			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
-		}.Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+		}.Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -258,7 +259,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -624,6 +625,9 @@ public static partial class SceneTable
 			Button("PersistentAll/UI Root/InvitationReceived/InvitationPopup/DeclineInvitationButton", "PersistentAll/UI Root/InvitationReceived", "DeclineInvitation"),
 			O("PersistentAll/UI Root/InvitationReceived/LoadingPopup").Off(), O("PersistentAll/UI Root/InvitationReceived/LoadingPopup/Label", "UILabel"),
 			O("PersistentAll/ConstantsHolder", "ConstantsHolder"),
+			// Loads the account's heroes once after the first log-in, for the first entry to character
+			// selection (which loads them itself on any later entry).
+			O("PersistentAll/PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
@@ -657,7 +661,8 @@ public static partial class SceneTable
 			O("SoundManager", "SoundManager").S("SoundManager.m_AudioSourcePrefab=@prefab.AudioSource"),
 			O("prefab.AudioSource", "AudioSource", "ManagedAudioSource").S("ManagedAudioSource.m_Target=@prefab.AudioSource"),
 			O("jalvibexAssetBundleManager", "jalvibexAssetBundleManager"),
-			O("DownloadURLGrabber", "DownloadURLGrabber")) },
+			O("DownloadURLGrabber", "DownloadURLGrabber"),
+			PersistentCheatsAndQuality()) },
 
 		// Every LoadLevelThroughBlank passes here: BlankSceneScript loads the target.
 		{ "scBlank", Scene(
@@ -736,13 +741,12 @@ public static partial class SceneTable
 			O("UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message", "UILabel"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterNowPressed"),
 			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/NotNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterLaterPressed"),
-			Popup("UI Root")) },
+			Popup("UI Root"), MainMenu(), MainMenuSettings()) },
 
 		// The account's heroes as slots; play the selected one or create a new one.
 		{ "scCharacterSelection", Scene(
 			UI("UI Root"), MainCamera(),
 			O("scrTimeKeeper", "scrTimeKeeper").S("scrTimeKeeper.b_autoStart=true"),
-			O("PreMainCharacterSelection", "PreMainCharacterSelection"),
 			O("UI Root/CharacterSelection", "CharacterSelection").S("CharacterSelection.m_SlotPrefab=@prefab.CharacterSlot",
 				"CharacterSelection.m_Grid=@UI Root/CharacterSelection/Slots/Grid", "CharacterSelection.m_Draggable=@UI Root/CharacterSelection/Slots",
 				"CharacterSelection.m_CharacterPetGroup=@CharacterPetGroup", "CharacterSelection.m_PaperDoll=@CharacterPetGroup/Stage/PaperDoll",
@@ -875,10 +879,16 @@ public static partial class SceneTable
 				"PaperDollMaker.m_AnimationManager=@Player/Animations",
 				"PaperDollMaker.m_LeftArmPieces=@Player/PaperDoll/LeftArm,@Player/PaperDoll/LeftForearm",
 				"PaperDollMaker.m_RightArmPieces=@Player/PaperDoll/RightArm,@Player/PaperDoll/RightForearm",
-				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop"),
+				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop",
+				"PaperDollMaker.m_HandPieceL=@Player/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@Player/PaperDoll/RightHand",
+				"PaperDollMaker.m_Combiner=@Player/PaperDoll/Combiner", "PaperDollMaker.m_WeaponHolders=@Player/PaperDoll/WeaponHolder",
+				"PaperDollMaker.m_WeaponHolderLEFT=@Player/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
 			O("Player/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
-			O("Player/PaperDoll/LeftArm"), O("Player/PaperDoll/LeftForearm"), O("Player/PaperDoll/RightArm"), O("Player/PaperDoll/RightForearm"),
-			O("Player/PaperDoll/LeftLeg"), O("Player/PaperDoll/RightLeg"),
+			O("Player/PaperDoll/LeftArm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightArm", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/RightForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftLeg", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightLeg", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/LeftHand", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightHand", "SkinnedMeshRenderer"),
+			O("Player/PaperDoll/Combiner", "SkinnedSingleMeshCombiner"),
+			O("Player/PaperDoll/WeaponHolder", "scrFollower_Transform"), O("Player/PaperDoll/WeaponHolderLeft", "scrFollower_Transform"),
 			// The hero's health bar on the screen: its bar and the poisoned and armoured effects.
 			O("UI Root/HeroHealthBar", "scrGui_BarGraph"), O("UI Root/HeroHealthBar/Progress Bar", "UISlider"),
 			O("UI Root/HeroHealthBar/Progress Bar/Foreground", "UISprite"), O("UI Root/HeroHealthBar/FX-poisioned"), O("UI Root/HeroHealthBar/FX-armoured"),
@@ -915,6 +925,8 @@ public static partial class SceneTable
 				"PetNameSelector.m_FirstNamePanel=@UI Root/PetNameMenu/Names"),
 			NameWheel("UI Root/PetNameMenu/Names", "cellHeight=40"),
 			Button("UI Root/PetNameMenu/AcceptPetNameButton", "UI Root/PetNameMenu", "AcceptName"),
+			Button("UI Root/PetNameMenu/NameUpButton", "UI Root/PetNameMenu", "NameUp"),
+			Button("UI Root/PetNameMenu/NameDownButton", "UI Root/PetNameMenu", "NameDown"),
 			O("UI Root/AfterChoosingPet").Off(),
 			Button("UI Root/AfterChoosingPet/ConfirmPetButton", "TutorialManager", "ClassSelectedByPlayer"),
 			O("OlvanLenori", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent").S("Transform.position=-2,0,4"),
@@ -951,7 +963,7 @@ public static partial class SceneTable
 			O("DungeonStateManager", "DungeonStateManager"),
 			// The skill keys (1 to 4) and buttons, whose presses the hero takes as his skills.
 			O("ButtonInputManager", "ButtonInputManager").S("ButtonInputManager.m_Joystick=@UI Root/Joystick"),
-			O("DungeonTutorial", "DungeonTutorial")) },
+			O("DungeonTutorial", "DungeonTutorial"), SizeSliderInput()) },
 
 		// The town: the menu of places (quest master, armoury, merchant, skills, lair), the room list
 		// of the multiplayer lobby, friends and chat; players are spawned over the network.
@@ -1041,17 +1053,18 @@ public static partial class SceneTable
 			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
-			O("UI Root/HoverTooltip", "HoverTooltip"),
+			CourtyardSettings(),
+			Tooltip("UI Root/HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),
 			Button("UI Root/CourtyardNavManager/ArmouryButton", "UI Root/CourtyardNavManager", "SwitchToArmoury"),
 			Button("UI Root/CourtyardNavManager/MerchantButton", "UI Root/CourtyardNavManager", "SwitchToShadyMerchant"),
 			Button("UI Root/CourtyardNavManager/SkillsButton", "UI Root/CourtyardNavManager", "SwitchToSkills"),
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
-			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "SwitchToInitial"),
+			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
-			Merchant("UI Root/ShadyMerchant"),
-			Popup("UI Root")) },
+			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(
@@ -1157,7 +1170,7 @@ public static partial class SceneTable
 			Button("UI Root/TrainButton", "PetMiniGameManager", "TrainButtonPressed"),
 			// Play with the pet: the ball is thrown with a press, drag and release of the mouse.
 			Button("UI Root/PlayBallButton", "PetMiniGameManager", "StartPlaying"),
-			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame")) },
+			Button("UI Root/ExitButton", "PetMiniGameManager", "ExitGame"), LairParts()) },
 
 		// The pet's runner mini-game: the track, the runner and its sounds.
 		// The hero (its body built by the paper doll, which starts the run) rides with the pet along
@@ -1201,8 +1214,8 @@ public static partial class SceneTable
 			// each an animation manager over its model; the chosen one runs under the animal.
 			O("Runner/Animal/PetChooser", "SimplePetChooser").S("SimplePetChooser.m_Controller=@Runner/Animal",
 				"SimplePetChooser.m_PetHolder=@Runner/Animal", "SimplePetChooser.m_PetPoolHolder=@Runner/PetPool",
-				"SimplePetChooser.m_arrPets=@Runner/PetPool/Tiger,@Runner/PetPool/Penguin,@Runner/PetPool/Fox"),
-			RunnerPet("Tiger"), RunnerPet("Penguin"), RunnerPet("Fox"),
+				"SimplePetChooser.m_arrPets=" + RunnerPetList()),
+			RunnerPets(),
 			O("TrackGenerator", "TrackGenerator").S(
 				"TrackGenerator.trackSegmentPrefabs=@prefab.Road,@prefab.PitStart,@prefab.PitMiddle,@prefab.PitEnd,@prefab.BridgeStart,@prefab.BridgeMiddle,@prefab.BridgeEnd",
 				"TrackGenerator.environmentPrefabs=@prefab.TreesLeft,@prefab.TreesRight",
@@ -1262,7 +1275,7 @@ public static partial class SceneTable
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
-			O("UI Root/PauseDialogue", "PauseDialogue")) },
+			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerParts(), RunnerDollEvents()) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
 		// sections along z, each with its heroes' places, its force field, its start point and the

@@ -18,7 +18,7 @@ public static class Journey
 	}
 
 	/// <summary>A fresh world (data folder), the game started and run past the splash to the main
-	/// menu's first screen. Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
+	/// menu's first screen (its version check done). Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
 	public static void ToMainMenu(string apiUrl = null)
 	{
 		// The game's singletons live in statics, which a new program start has fresh: the user of an
@@ -33,7 +33,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -66,6 +66,7 @@ public static class Journey
 	public static string Register(string password, string email = "parent@example.com")
 	{
 		Do("click RegisterButton");
+		PassAgeGate();
 		if (!WaitFor(() => OnScreen("ChooseFirstWordButton")))
 			throw new System.InvalidOperationException("the registration screen never opened");
 		foreach (string wheel in new[] { "ChooseFirstWordButton", "ChooseSecondWordButton" })
@@ -338,7 +339,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -356,6 +357,18 @@ public static class Journey
 			throw new System.InvalidOperationException("character selection never showed the saved hero: " + Application.loadedLevelName);
 	}
 
+	/// <summary>The age gate, if it shows (a pass is kept on the device): the year wheel turned back
+	/// the given years from this year (1 January), then Continue.</summary>
+	public static void PassAgeGate(int years = 20)
+	{
+		if (!World.StepUntil(() => OnScreen("ContinueButton"), 5))
+			return;
+		World.Frames(5);
+		for (int i = 0; i < years; i++)
+			Do("click YearDownButton");
+		Do("click ContinueButton");
+	}
+
 	/// <summary>In the dungeon: a click on the ground at a point of the maze (as the start's click on a
 	/// thing of the game world: the left mouse button pressed where the main camera shows it), which
 	/// sends the hero there.</summary>
@@ -364,16 +377,5 @@ public static class Journey
 		Vector3 screen = Camera.main.WorldToScreenPoint(point);
 		Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
 		World.Frames(1);
-	}
-
-	/// <summary>In the dungeon: the hero sent on to the maze's tile, through the edge of his own tile
-	/// (the next tile's ground loads as he nears it), to its middle.</summary>
-	public static void WalkToTile(int tile)
-	{
-		TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
-		Vector3 middle = tiles.GetTileArray()[tile].Position, from = tiles.m_PlayerTile.Position;
-		ClickGround(from + (middle - from) * 0.45f);
-		World.StepUntil(() => tiles.m_PlayerTile == tiles.GetTileArray()[tile] || (PlayerCombatant.m_Instance.transform.position - from).magnitude > 9, 300);
-		ClickGround(middle);
 	}
 }
