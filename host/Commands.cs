@@ -1,5 +1,5 @@
 // The player's commands, one a line: click NAME [right], press NAME [right], move NAME, release [NAME], type NAME TEXT,
-// key KEYCODE, wait N, scene NAME, dump, quit. NAME#N names the N-th active object of that name, in the order dump
+// key KEYCODE, keys TEXT, wait N, scene NAME, dump, quit. NAME#N names the N-th active object of that name, in the order dump
 // lists them; NAME X Y Z (press, move, release) is the point at that offset in the object's own space, X Y Z alone a
 // point of the world.
 using System;
@@ -68,7 +68,7 @@ public static class Commands
 				break;
 			case "keys":
 				// Typed outside an input field (what Input.inputString gives the game).
-				Input.SimulateTyping(line.Substring(line.IndexOf(' ') + 1));
+				Input.SimulateTyping(parts.Length > 1 ? line.Substring(line.IndexOf(' ') + 1) : "");
 				break;
 			case "wait":
 				Program.Frames(int.Parse(arg));
@@ -198,7 +198,7 @@ public static class Commands
 		}
 	}
 
-	/// <summary>The screen: each active object, indented under its parent, with its label's text.</summary>
+	/// <summary>The screen: each active object, indented under its parent, with its label's text, slider's value or checkbox's tick.</summary>
 	public static string Dump()
 	{
 		var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
@@ -215,6 +215,13 @@ public static class Commands
 		UILabel label = t.GetComponent<UILabel>();
 		if (label != null && label.enabled)
 			text.Append(" \"").Append(label.text).Append('"');
+		// Where a slider's thumb stands, and whether a checkbox is ticked.
+		UISlider slider = t.GetComponent<UISlider>();
+		if (slider != null)
+			text.Append(" [").Append(slider.sliderValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append(']');
+		UICheckbox checkbox = t.GetComponent<UICheckbox>();
+		if (checkbox != null)
+			text.Append(checkbox.isChecked ? " [x]" : " [ ]");
 		text.Append('\n');
 		for (int i = 0; i < t.childCount; i++)
 			Write(t.GetChild(i), depth + 1, text);

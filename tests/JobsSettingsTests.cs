@@ -14,6 +14,48 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void MainMenuSettingsSetTheVolumesAndQualityAndTheVolumeIsKeptAtTheNextStart()
+	{
+		string[] data = new string[1];
+		Fresh.Start(() =>
+		{
+			Journey.ToMainMenu();
+			data[0] = EngineLoop.DataFolder;
+			Journey.Do("click SettingsButton");
+			Assert.True(Journey.OnScreen("UI Root/SettingsPanel"));
+			// A press halfway along the music slider and three quarters along the dialogue one.
+			Journey.Do("press MusicVolumeSlider 100 0 0");
+			Journey.Do("release");
+			Journey.Do("press DialogueVolumeSlider 150 0 0");
+			Journey.Do("release");
+			Assert.Equal(0.5f, AudioHelper.MusicVolume, 3);
+			Assert.Equal(0.75f, AudioHelper.DialogueVolume, 3);
+			// The quality list: the third level chosen sets it and closes the list.
+			Journey.Do("click QualityButton");
+			Journey.Do("click QualityItem(Clone)#3");
+			Assert.Equal(JALVIBEXQualityLevel.High, scrQualitySelector.CurrentQualityLevel);
+			Assert.Equal("High", GameObject.Find("QualityButton/Label").GetComponent<UILabel>().text);
+			Journey.Do("click CloseButton");
+			Assert.False(Journey.OnScreen("UI Root/SettingsPanel"));
+
+			// A wrong word typed outside an input field reaches the cheat menu, which stays shut.
+			Journey.Do("keys NOTTHEWORD");
+			CheatManager cheats = CheatManager.instance;
+			Assert.EndsWith("NOTTHEWORD", (string)typeof(CheatManager).GetField("m_CheatEnteredString",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cheats));
+			Assert.False(cheats.m_CheatMenu.activeInHierarchy);
+			Assert.False(cheats.m_EnableCheatMenu.gameObject.activeInHierarchy);
+		});
+		Fresh.Start(() =>
+		{
+			Journey.NextStart(data[0]);
+			Journey.Do("click SettingsButton");
+			Assert.Equal(0.5f, GameObject.Find("MusicVolumeSlider").GetComponent<UISlider>().sliderValue, 3);
+			Assert.Equal(JALVIBEXQualityLevel.High, scrQualitySelector.CurrentQualityLevel);
+		});
+	}
+
+	[Fact]
 	public void TownOptionsOpenTheSettingsWhereBothCheckboxesChangeTheirSettingOnce()
 	{
 		Fresh.Start(() =>
