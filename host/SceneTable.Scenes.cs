@@ -106,7 +106,7 @@ public static partial class SceneTable
 				"MultiplayerPlayerCharacter.m_AnimationManager=@" + p + "/Player/Animations"),
 			O(p + "/Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "CombatantSoundManager").T("Player").L("Player")
 				.S("PlayerCombatant.m_AnimManager=@" + p + "/Player/Animations", "PlayerCombatant.m_HealthBarInGame=@" + p + "/Player/HealthBarInGame",
-					"PlayerCombatant.m_CSoundManager=@" + p + "/Player",
+					"PlayerCombatant.m_CSoundManager=@" + p + "/Player", "PlayerCombatant.m_Joystick=", "SteeringAgentComponent.m_arrivalDistance=0.25",
 					"PlayerCombatant.m_WeaponSkills=@" + p + "/Player/MeleeSkill",
 					"PlayerCombatant.m_SkillButtons=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@" + p + "/Player/SkillBar/Skill" + i))),
 			// He swings his melee weapon with his weapon skill; his four skills' buttons (icon,
@@ -1051,7 +1051,7 @@ public static partial class SceneTable
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
 			CourtyardSettings(),
-			O("UI Root/HoverTooltip", "HoverTooltip"),
+			Tooltip("UI Root/HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),
 			Button("UI Root/CourtyardNavManager/ArmouryButton", "UI Root/CourtyardNavManager", "SwitchToArmoury"),
@@ -1060,7 +1060,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
-			Merchant("UI Root/ShadyMerchant"),
+			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
 			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
@@ -1272,7 +1272,7 @@ public static partial class SceneTable
 			O("UI Root/GameOver/Coins", "UILabel"), O("UI Root/GameOver/GoldEarned", "UILabel"), O("UI Root/GameOver/ExpEarned", "UILabel"),
 			O("UI Root/GameOver/ReplayButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ReplayButton/Text", "UILabel"),
 			O("UI Root/GameOver/ExitButton", "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"), O("UI Root/GameOver/ExitButton/Text", "UILabel"),
-			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerParts()) },
+			O("UI Root/PauseDialogue", "PauseDialogue"), RunnerParts(), RunnerDollEvents()) },
 
 		// The multiplayer raid: players spawned over the network, waves of enemies. The arena's two
 		// sections along z, each with its heroes' places, its force field, its start point and the
