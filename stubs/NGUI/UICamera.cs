@@ -1,7 +1,8 @@
 // Stand-in for the NGUI 2.x UI plug-in (UICamera): the UI's event camera. There is no screen to ray-cast, so the
 // host delivers the player's clicks, presses, drags and typed text through SimulateClick/SimulatePress/SimulateMove/
 // SimulateRelease/SimulateSubmit, which send the same messages (OnHover, OnPress, OnSelect, OnDrag, OnDrop, OnClick,
-// OnSubmit) the camera sends. lastHit.point is the world point of the object the pointer is on.
+// OnSubmit) the camera sends. lastHit.point is the world point of the object the pointer is on. A collider in front of
+// the object (nearer the camera, over it) takes the click, as the camera's ray would hit it first.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -148,6 +149,32 @@ public class UICamera : MonoBehaviour
 		return image == null || image.isEnabled;
 	}
 
+	/// <summary>The camera's ray to the object hits the nearest collider first: one that stands nearer the camera
+	/// and covers the object (a popup's backdrop in front of the screen) takes the click instead.</summary>
+	static GameObject HitFirst(GameObject go)
+	{
+		UICamera cam = FindCameraForLayer(go.layer);
+		if (cam == null)
+			return go;
+		Transform view = cam.transform;
+		float depth = view.InverseTransformPoint(go.transform.position).z;
+		Ray ray = new Ray(go.transform.position - view.forward * 1000f, view.forward);
+		GameObject hit = go;
+		foreach (Collider c in Object.FindObjectsOfType<Collider>())
+		{
+			float z = view.InverseTransformPoint(c.transform.position).z;
+			bool under = false;
+			for (Transform t = go.transform; t != null; t = t.parent)
+				under |= t == c.transform;
+			if (z < depth && !under && c.gameObject.layer == go.layer && c.Raycast(ray, out RaycastHit info, 2000f))
+			{
+				depth = z;
+				hit = c.gameObject;
+			}
+		}
+		return hit;
+	}
+
 	static void Point(GameObject go)
 	{
 		Point(go, go.transform.position);
@@ -267,6 +294,7 @@ public class UICamera : MonoBehaviour
 	{
 		if (!Clickable(go))
 			return;
+		go = HitFirst(go);
 		Point(go, point);
 		Hover(go);
 		mMouse.current = go;

@@ -18,7 +18,7 @@ public static class Journey
 	}
 
 	/// <summary>A fresh world (data folder), the game started and run past the splash to the main
-	/// menu's first screen. Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
+	/// menu's first screen (its version check done). Pass the game-server stand-in's address (GameServerFixture.Url) for a registered account's flows.</summary>
 	public static void ToMainMenu(string apiUrl = null)
 	{
 		// The game's singletons live in statics, which a new program start has fresh: the user of an
@@ -33,7 +33,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -66,6 +66,7 @@ public static class Journey
 	public static string Register(string password, string email = "parent@example.com")
 	{
 		Do("click RegisterButton");
+		PassAgeGate();
 		if (!WaitFor(() => OnScreen("ChooseFirstWordButton")))
 			throw new System.InvalidOperationException("the registration screen never opened");
 		foreach (string wheel in new[] { "ChooseFirstWordButton", "ChooseSecondWordButton" })
@@ -338,7 +339,7 @@ public static class Journey
 		options.DownloadUrl = options.ApiUrl + "downloads";
 		options.Apply();
 		Program.Start(Program.FirstScene);
-		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton")))
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
 			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
 	}
 
@@ -354,5 +355,80 @@ public static class Journey
 		Do("click NotNowButton");
 		if (!World.StepUntil(() => Application.loadedLevelName == "scCharacterSelection" && OnScreen("HasChar/PlayButton"), 300))
 			throw new System.InvalidOperationException("character selection never showed the saved hero: " + Application.loadedLevelName);
+	}
+
+	/// <summary>The age gate, if it shows (a pass is kept on the device): the year wheel turned back
+	/// the given years from this year (1 January), then Continue.</summary>
+	public static void PassAgeGate(int years = 20)
+	{
+		if (!World.StepUntil(() => OnScreen("ContinueButton"), 5))
+			return;
+		World.Frames(5);
+		for (int i = 0; i < years; i++)
+			Do("click YearDownButton");
+		Do("click ContinueButton");
+	}
+
+	/// <summary>The next start of the same install (as NextStart) with the game-server stand-in: a saved
+	/// account logs itself in as the menu opens.</summary>
+	public static void NextStartOnServer(string dataFolder, string apiUrl)
+	{
+		var options = new HostOptions { DataFolder = dataFolder, ApiUrl = apiUrl, DownloadUrl = apiUrl + "downloads" };
+		options.Apply();
+		Program.Start(Program.FirstScene);
+		if (!World.StepUntil(() => Application.loadedLevelName == "scMainMenu" && OnScreen("PlayButton") && !OnScreen("VersionCheckPopup")))
+			throw new System.InvalidOperationException("the main menu never came: " + Application.loadedLevelName);
+	}
+
+	/// <summary>From character selection with a hero selected: the free slot chosen and "create", a new
+	/// hero named (first name two down) and saved, the tutorial's spirit animal chosen, and the
+	/// tutorial's end called (as RegisteredHeroInCourtyard), which creates him on the server and loads
+	/// the courtyard. Returns his name.</summary>
+	public static string SecondHeroFromSelection()
+	{
+		CharacterSlot free = System.Array.Find(Object.FindObjectsOfType<CharacterSlot>(), s => s.m_FreeSlotGroup.activeSelf);
+		UICamera.SimulateClick(free.gameObject);
+		Do("click CreateButton");
+		if (!WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
+			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
+		World.Frames(30);
+		Do("click NameButton");
+		Do("click FirstNameDownButton");
+		Do("click FirstNameDownButton");
+		World.Frames(30);
+		Do("click NameAcceptButton");
+		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
+		Do("click SaveButton");
+		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial" && speaking(), 900))
+			throw new System.InvalidOperationException("the tutorial's intro was never spoken: " + Application.loadedLevelName);
+		Do("click ContinueButton");
+		Do("click MoveToTalkMarker");
+		if (!World.StepUntil(speaking, 600))
+			throw new System.InvalidOperationException("the hero never reached Olvan Lenori");
+		Do("click ContinueButton");
+		if (!World.StepUntil(() => OnScreen("PetNameButton"), 300))
+			throw new System.InvalidOperationException("the animal creator never opened");
+		Do("click PetNameButton");
+		World.Frames(30);
+		Do("click AcceptPetNameButton");
+		Do("click ConfirmAnimalButton");
+		Do("click ConfirmPetButton");
+		if (!World.StepUntil(speaking, 300))
+			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
+		Object.FindObjectOfType<TutorialManager>().EndTutorial();
+		if (!WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && OnScreen("CreatePublicCouncilButton")))
+			throw new System.InvalidOperationException("the hero was never saved and taken to the courtyard: " + Application.loadedLevelName);
+		return name;
+	}
+
+	/// <summary>In the dungeon: a click on the ground at a point of the maze (as the start's click on a
+	/// thing of the game world: the left mouse button pressed where the main camera shows it), which
+	/// sends the hero there.</summary>
+	public static void ClickGround(Vector3 point)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(point);
+		Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
+		World.Frames(1);
 	}
 }

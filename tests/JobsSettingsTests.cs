@@ -1,0 +1,102 @@
+// Job tests: the settings panel (its volume sliders, checkboxes, quality list and close) opened
+// from the main menu, the town's options popup and the dungeon's pause menu; a volume kept at the
+// next start; the dungeon's pause; the cheat menu left shut by a wrong word typed.
+using UnityEngine;
+using Xunit;
+
+public class JobsSettingsTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsSettingsTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	[Fact]
+	public void MainMenuSettingsSetTheVolumesAndQualityAndTheVolumeIsKeptAtTheNextStart()
+	{
+		string[] data = new string[1];
+		Fresh.Start(() =>
+		{
+			Journey.ToMainMenu();
+			data[0] = EngineLoop.DataFolder;
+			Journey.Do("click SettingsButton");
+			Assert.True(Journey.OnScreen("UI Root/SettingsPanel"));
+			// A press halfway along the music slider and three quarters along the dialogue one.
+			Journey.Do("press MusicVolumeSlider 100 0 0");
+			Journey.Do("release");
+			Journey.Do("press DialogueVolumeSlider 150 0 0");
+			Journey.Do("release");
+			Assert.Equal(0.5f, AudioHelper.MusicVolume, 3);
+			Assert.Equal(0.75f, AudioHelper.DialogueVolume, 3);
+			// The quality list: the third level chosen sets it and closes the list.
+			Journey.Do("click QualityButton");
+			Journey.Do("click QualityItem(Clone)#3");
+			Assert.Equal(JALVIBEXQualityLevel.High, scrQualitySelector.CurrentQualityLevel);
+			Assert.Equal("High", GameObject.Find("QualityButton/Label").GetComponent<UILabel>().text);
+			Journey.Do("click CloseButton");
+			Assert.False(Journey.OnScreen("UI Root/SettingsPanel"));
+
+			// A wrong word typed outside an input field reaches the cheat menu, which stays shut.
+			Journey.Do("keys NOTTHEWORD");
+			CheatManager cheats = CheatManager.instance;
+			Assert.EndsWith("NOTTHEWORD", (string)typeof(CheatManager).GetField("m_CheatEnteredString",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cheats));
+			Assert.False(cheats.m_CheatMenu.activeInHierarchy);
+			Assert.False(cheats.m_EnableCheatMenu.gameObject.activeInHierarchy);
+		});
+		Fresh.Start(() =>
+		{
+			Journey.NextStart(data[0]);
+			Journey.Do("click SettingsButton");
+			Assert.Equal(0.5f, GameObject.Find("MusicVolumeSlider").GetComponent<UISlider>().sliderValue, 3);
+			Assert.Equal(JALVIBEXQualityLevel.High, scrQualitySelector.CurrentQualityLevel);
+		});
+	}
+
+	[Fact]
+	public void TownOptionsOpenTheSettingsWhereBothCheckboxesChangeTheirSettingOnce()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.Do("click OptionsButtonPopup");
+			Journey.Do("click OptionsButtonPopup/Popup/SettingsButton");
+			Assert.False(Journey.OnScreen("OptionsButtonPopup/Popup"));
+			bool notifications = SettingsHelper.DisplayNotifications, chat = SettingsHelper.EnableChat;
+			Journey.Do("click NotificationsCheckbox");
+			Journey.Do("click EnableChatCheckbox");
+			Assert.Equal(!notifications, SettingsHelper.DisplayNotifications);
+			Assert.Equal(!chat, SettingsHelper.EnableChat);
+			Assert.Equal(!chat, GameObject.Find("EnableChatCheckbox").GetComponent<UICheckbox>().isChecked);
+			Journey.Do("click CloseButton");
+			Assert.False(Journey.OnScreen("UI Root/SettingsPanel"));
+		});
+	}
+
+	[Fact]
+	public void DungeonPausesWithTheQuestsStepsResumesAndOpensTheSettings()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			Journey.Do("click PauseButton");
+			Assert.True(scrTimeKeeper.Instance.b_paused);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(GameObject.Find("PauseMenu/Panel/QuestSteps/Steps/Grid").transform.childCount > 0);
+			Journey.Do("click PauseQuestButton(Clone)");
+			Assert.True(GameObject.Find("PauseMenu/Panel/QuestPanel/Steps/Grid").transform.childCount > 0);
+			Assert.False(Journey.OnScreen("PauseMenu/Buttons/PauseButton"));
+			Journey.Do("click ResumeButton");
+			Assert.False(scrTimeKeeper.Instance.b_paused);
+
+			Journey.Do("click SettingsButton");
+			Assert.True(Journey.OnScreen("UI Root/SettingsPanel"));
+			Assert.True(scrTimeKeeper.Instance.b_paused);
+			Journey.Do("click CloseButton");
+			Assert.False(Journey.OnScreen("UI Root/SettingsPanel"));
+			Assert.False(scrTimeKeeper.Instance.b_paused);
+		});
+	}
+}
