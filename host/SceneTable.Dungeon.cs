@@ -125,4 +125,13 @@ public static partial class SceneTable
 			O("UI Root/WinMenu/Panel/Results").S("QuestItemList.m_SimplePopupDisplay=@UI Root/WinMenu/RetryPopup"),
 		}.Concat(QuestionPopup("UI Root/WinMenu/RetryPopup", "RetryButton", "AbandonButton")).ToArray();
 	}
+
+	// An enemy of the dungeons and the raid, on the enemies' side in its asset: its trigger sphere
+	// takes that side in Awake (before Reinitialise sets it again), so it sees the hero and his pet
+	// as its foes.
+	static SceneObject[] Hostile(SceneObject[] enemy)
+	{
+		enemy[0].S(enemy[0].Settings.Append("Combatant.m_Allegiance=1").ToArray());
+		return enemy;
+	}
 }

@@ -17,7 +17,7 @@ public static partial class SceneTable
 		{ "AvatarCreator/HairStyle/F_hair1_prefab", Hair() }, { "AvatarCreator/HairStyle/F_hair2_prefab", Hair() },
 		// The dungeons' enemies (DatabaseEnemySubSpecies' 3D asset), pooled by EnemyManager and given
 		// their behaviours and stats by EnemyDatabaseManager.
-		{ "3D-Assets/Enemies/Enemy_Badger", Enemy() }, { "3D-Assets/Enemies/Enemy_Adder", Enemy() },
+		{ "3D-Assets/Enemies/Enemy_Badger", Hostile(Enemy()) }, { "3D-Assets/Enemies/Enemy_Adder", Hostile(Enemy()) },
 		// The battle's marching units (AnD_RoomManager's two unit species); their path walker
 		// (WayPointWanderBehaviour) comes with the species' behaviours, as EnemyDatabaseManager adds them;
 		// no one has struck them yet (left unset, else the unit counts itself its attacker and never walks).
@@ -182,16 +182,13 @@ public static partial class SceneTable
 		{
 			// It plays its clips (its bite the attack clip) through its animation manager, and shows
 			// where it is heading to its chasers (PositionPredictor). Its size, tainted and (as it
-			// fades on its defeat) freed, is its model's own. It is on the enemies' side (its trigger
-			// sphere takes that side in Awake, so it sees the hero and his pet as its foes), and no one
-			// has struck it yet.
+			// fades on its defeat) freed, is its model's own; no one has struck it yet.
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
 				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
 				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack",
-				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "Combatant.m_Allegiance=1",
-				"AIManager.m_LastAttackedBy="),
-			// What the enemy sees: a unit trigger sphere round it, which AIDetection scales to its range.
-			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
+				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy="),
+			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
+			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
 			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@"),
 			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),

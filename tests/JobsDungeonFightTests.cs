@@ -45,7 +45,7 @@ public class JobsDungeonFightTests
 			Vector3 waited = enemy.transform.position;
 
 			// The hero walks up near the nearest enemy and strikes no one: it comes at him and bites.
-			Journey.ClickGround(waited + (hero.transform.position - waited).normalized * 4);
+			Journey.ClickGround(waited + (hero.transform.position - waited).normalized * 2.5f);
 			Assert.True(World.StepUntil(() =>
 			{
 				if (Journey.OnScreen("FirstDamageOkButton"))
@@ -89,5 +89,61 @@ public class JobsDungeonFightTests
 				return enemy.GetCombatant().m_IsStunned;
 			}, 900));
 		});
+	}
+
+	[Fact]
+	public void TheHeroWhoWalksTheMazeWithoutStrikingFallsAndIsOfferedARetry()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			Journey.Do("click QuestStartOkButton");
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			TileManager_2 tiles = Object.FindObjectOfType<TileManager_2>();
+			// (The first blow taken and the first objective done, the badgers defeated by his pet,
+			// each pause the game on a hint until it is closed.)
+			System.Func<System.Func<bool>, System.Func<bool>> untilDead = done => () =>
+			{
+				foreach (string hint in new[] { "FirstDamageOkButton", "FirstObjectiveOkButton" })
+					if (Journey.OnScreen(hint))
+						Journey.Do("click " + hint);
+				return hero.IsDead() || done();
+			};
+
+			// The hero walks the whole maze, into each of its ways and back, tile by tile (through the
+			// edge of each, so the next one loads), and on each waits for its enemies, who come at him;
+			// he strikes no one.
+			foreach (Tile_2 tile in Tour(tiles.m_PlayerTile, null).Skip(1))
+			{
+				Vector3 from = tiles.GetTileArray()[tiles.WorldSpaceToTileIndex(hero.transform.position)].Position;
+				Journey.ClickGround(from + (tile.Position - from) * 0.45f);
+				World.StepUntil(untilDead(() => (hero.transform.position - from).magnitude > 9), 300);
+				Journey.ClickGround(tile.Position);
+				World.StepUntil(untilDead(() => (hero.transform.position - tile.Position).magnitude < 1.5f), 600);
+				World.StepUntil(untilDead(() => false), 1500);
+				if (hero.IsDead())
+					break;
+			}
+			Assert.True(hero.IsDead());
+
+			// The screen fades and the quest is failed: retry (or abandon) it.
+			Assert.True(World.StepUntil(() => Journey.OnScreen("RetryButton"), 600));
+			Journey.Do("click RetryButton");
+			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive && PlayerCombatant.m_Instance != null
+				&& !PlayerCombatant.m_Instance.IsDead() && PlayerCombatant.m_Instance.m_CurrentHealth == PlayerCombatant.m_Instance.m_MaxHealth, 900));
+		});
+	}
+
+	// A walk through every tile of the maze from a tile, through the tiles' exits: into each way
+	// and back out of it.
+	static System.Collections.Generic.IEnumerable<Tile_2> Tour(Tile_2 tile, Tile_2 from)
+	{
+		yield return tile;
+		foreach (Tile_2 next in tile.GetFullNeighbours().Where(n => n != null && n != from))
+		{
+			foreach (Tile_2 t in Tour(next, tile))
+				yield return t;
+			yield return tile;
+		}
 	}
 }
