@@ -974,7 +974,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePrivateCouncilOnClick"),
 			O("UI Root/QuickNavDialogueManager", "QuickNavDialogueManager"),
 			O("UI Root/QuickNavTutorial", "QuickNavTutorial"),
-			QuestBoard("UI Root/QuestMaster"),
+			QuestBoard("UI Root/QuestMaster"), QuestBoardNotEnoughCoins("UI Root/QuestMaster"),
 			// On the quest board: solo quests, or a multiplayer game, the raid (co-op) or the battle
 			// (versus), in the public queue or with friends. The lobby (MultiplayerLobbyManager, its
 			// RPCs through its scene PhotonView) opens in the board's place.
@@ -1273,6 +1273,7 @@ public static partial class SceneTable
 				"MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
 			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-10", "PathGridComponent.m_numberOfRows=60", "PathGridComponent.m_numberOfColumns=40"),
 			O("MultiplayerRoomManager", "MultiplayerRoomManager").S(RaidSections().ToArray()),
+			NoFriendsList("MultiplayerRoomManager"),
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager"),
 			O("UI Root/WaveBanner").Off(), O("UI Root/WaveBanner/Label", "UILabel"), O("UI Root/WaveNumber", "UILabel"),
 			O("UI Root/GameOver", "MultiplayerGameOverScreen").Off(),
@@ -1310,7 +1311,7 @@ public static partial class SceneTable
 			O("UI Root/GoalClock", "GoalClock"),
 			O("UI Root/PvpMessageSystem", "PvpMessageSystem"),
 			O("UI Root/WinScreen", "AnDWinScreenManager").Off(),
-			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off()) },
+			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off(), NoFriendsList("AnD_RoomManager")) },
 
 		// The particle tool scene (a name in Constants; nothing loads it).
 		{ "scParticleMakerScene", Scene(
