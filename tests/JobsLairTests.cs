@@ -65,14 +65,11 @@ public class JobsLairTests
 			Assert.True(Journey.OnScreen("FurnitureGold"));
 			World.Frames(60);
 			Assert.Equal("Chair", Label("FurnitureButton(Clone)/Name"));
-			Vector3 from = Camera.main.WorldToScreenPoint(new Vector3(0, 0, 0.5f)), to = Camera.main.WorldToScreenPoint(new Vector3(2, 0, 2.5f));
-			Input.SimulateMouse(0, from);
+			Journey.Do("press 0 0 1");
 			Journey.Do("click FurnitureButton(Clone)");
-			for (int i = 1; i <= 5; i++)
-			{
-				Input.SimulateMouse(0, Vector3.Lerp(from, to, i / 5f));
-				World.Frames(1);
-			}
+			Journey.Do("move 1 0 2");
+			Journey.Do("move 2 0 2.5");
+			Journey.Do("release");
 			World.Frames(2);
 			Assert.Equal(new Vector2(2, 2.5f), Object.FindObjectOfType<LairCustomiser>().m_Furniture.Single().m_GridPosition);
 
