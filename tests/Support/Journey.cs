@@ -421,4 +421,14 @@ public static class Journey
 			throw new System.InvalidOperationException("the hero was never saved and taken to the courtyard: " + Application.loadedLevelName);
 		return name;
 	}
+
+	/// <summary>In the dungeon: a click on the ground at a point of the maze (as the start's click on a
+	/// thing of the game world: the left mouse button pressed where the main camera shows it), which
+	/// sends the hero there.</summary>
+	public static void ClickGround(Vector3 point)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(point);
+		Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
+		World.Frames(1);
+	}
 }
