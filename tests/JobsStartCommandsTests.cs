@@ -131,6 +131,7 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			// medal panel has the part it slides (MedalGUI.Start reads it).
 			Journey.OpenLogIn();
 			Journey.Do("click RegisterButton");
+			Journey.PassAgeGate();
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("ChooseFirstWordButton")));
 			NewsletterSubscribe newsletter = Object.FindObjectOfType<MMRegistrationScreen>().m_NewsletterWindow;
 			Assert.False(newsletter.gameObject.activeInHierarchy);
