@@ -39,12 +39,12 @@ public static partial class SceneTable
 		};
 	}
 
-	// The hero's heal (the skill earned at level 2): he heals himself at once (StartHeal gives him
-	// its heal condition), and the skill ends.
+	// The hero's heal (the skill earned at level 2): not aimed (no visual to aim it with), he heals
+	// himself at once (StartHeal gives him its heal condition), and the skill ends.
 	static SceneObject[] HealSkill()
 	{
 		const string p = "HealSkill_2.m_SkillPhases";
-		return new[] { O("", "HealSkill_2").S(p + "[0].m_PhaseTag=Fore", p + "[0].m_MethodsToCallOnStart=StartHeal", p + "[0].m_Duration=0.5",
+		return new[] { O("", "HealSkill_2").S("HealSkill_2.m_SkillVisualData=", p + "[0].m_PhaseTag=Fore", p + "[0].m_MethodsToCallOnStart=StartHeal", p + "[0].m_Duration=0.5",
 			p + "[0].m_SoundsToPlay=", p + "[0].m_EffectsToSpawn=", p + "[1].m_PhaseTag=Back", p + "[1].m_MethodsToCallOnStart=", p + "[1].m_StartTime=0.5",
 			p + "[1].m_Duration=0.1", p + "[1].m_SoundsToPlay=", p + "[1].m_EffectsToSpawn=", p + "[1].m_NotifySkillEnd=true", p + "[1].m_NotifyCooldown=true",
 			p + "[1].m_CanInterruptSkill=true") };
