@@ -1,4 +1,7 @@
 // Scene-table data of issue 14 (item data, the raid's later waves, versus rounds, the match scenes).
+using System.Collections.Generic;
+using System.Linq;
+
 public static partial class SceneTable
 {
 	// The item tooltip's panels that compare a hovered weapon or armour with the one worn (two of
@@ -30,5 +33,71 @@ public static partial class SceneTable
 	static SceneObject NoFriendsList(string manager)
 	{
 		return O("MultiplayerRoomManager").S(manager + ".m_FriendsListGUI=");
+	}
+
+	// A battle unit's side (its prefab's allegiance): 0 the Greencloaks', 1 the Conquerors'.
+	static SceneObject[] Side(SceneObject[] enemy, int allegiance)
+	{
+		enemy[0].S(enemy[0].Settings.Append("Combatant.m_Allegiance=" + allegiance).ToArray());
+		// Its ring's colour, friend or foe, goes on the ring's own renderer ("circle", which the
+		// ring's script finds when its reference is left unset).
+		SceneObject ring = enemy.First(o => o.Name.EndsWith("/Cylinder"));
+		ring.S(ring.Settings.Concat(new[] { "SelectionRingID.m_Ring=", "SelectionRingID.m_Pointer=" }).ToArray());
+		return enemy;
+	}
+
+	// The battle's two bases, towers of the room manager (which registers them with the match, so a
+	// fall is told to all) with a tower's health (AnD_RoomManager.TOWER_DEFAULT_HEALTH): each on its
+	// side, seeing its attackers through a trigger sphere, struck down by the other side's units.
+	static SceneObject[] BattleBases()
+	{
+		var objects = new List<SceneObject>
+		{
+			O("MultiplayerRoomManager").S("AnD_RoomManager.m_Towers=@Bases/Greencloak,@Bases/Conqueror", "AnD_RoomManager.m_MainCamera=@Main Camera"),
+			// The camera follows the hero, and at the end the base that fell.
+			O("Main Camera", "scrFollower_TransformOffset").S("Transform.eulerAngles=55,0,0", "scrFollower_TransformOffset.offset=0,12,-8.5"),
+			O("MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
+			// The heroes' health bars (as the raid's), and where each side's fallen heroes wait to
+			// be revived, behind their base.
+			O("MultiplayerRoomManager").S("AnD_RoomManager.m_HealthBarParents=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@UI Root/HealthBars/Place" + i)),
+				"AnD_RoomManager.m_PlayerHealthBars=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@UI Root/HealthBars/Place" + i + "/Bar")),
+				"AnD_RoomManager.m_DeadSpawnPoints=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@DeadZone/Greencloak" + i)),
+				"AnD_RoomManager.m_CQDeadSpawnPoints=" + string.Join(",", Enumerable.Range(1, 4).Select(i => "@DeadZone/Conqueror" + i))),
+		};
+		objects.AddRange(RaidHealthBars());
+		for (int i = 1; i <= 4; i++)
+		{
+			objects.Add(O("DeadZone/Greencloak" + i).S("Transform.position=" + (2 * i - 5) + ",0,-19"));
+			objects.Add(O("DeadZone/Conqueror" + i).S("Transform.position=" + (2 * i - 5) + ",0,19"));
+		}
+		foreach (string side in new[] { "Greencloak", "Conqueror" })
+		{
+			string b = "Bases/" + side;
+			objects.Add(O(b, "Rigidbody", "AIDetection").S("Rigidbody.isKinematic=true", "Combatant.m_Allegiance=" + (side == "Greencloak" ? 0 : 1), "AIDetection.m_TriggerSphere=@" + b + "/Detection",
+				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250"));
+			objects.Add(O(b + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
+		}
+		return objects.ToArray();
+	}
+
+	// The battle's end screen: the room's battle stats, and the victory or defeat window (shown by
+	// its code) with the rewards of the round, a tile each.
+	static SceneObject[] VersusEndScreen(string root)
+	{
+		string w = root + "/VictoryOrDefeat", p = w + "/Window", tile = "prefab.VersusRewardTile";
+		return new[]
+		{
+			O(root).S("AnDWinScreenManager.m_VictoryOrDefeatManager=@" + w, "AnDWinScreenManager.m_BattleStatManager=@MultiplayerRoomManager"),
+			O(w, "AnDVictoryOrDefeatmanager").S("AnDVictoryOrDefeatmanager.m_Parent=@" + p, "AnDVictoryOrDefeatmanager.m_VictoryGroup=@" + p + "/Victory",
+				"AnDVictoryOrDefeatmanager.m_DefeatGroup=@" + p + "/Defeat", "AnDVictoryOrDefeatmanager.m_RewardGrid=@" + p + "/Rewards",
+				"AnDVictoryOrDefeatmanager.m_RewardPrefab=@" + tile),
+			O(p).Off(), O(p + "/Victory"), O(p + "/Defeat"), O(p + "/Rewards", "UIGrid"),
+			// The battle stats: a row for each of the room's four heroes (kills, award).
+			O("MultiplayerRoomManager").S("AnDBattleStatManager.m_Parent=@" + root + "/BattleStats",
+				"AnDBattleStatManager.m_PlayerUI=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@" + root + "/BattleStats/Player" + i))),
+			O(root + "/BattleStats").Off(), O(root + "/BattleStats/Player0", "WinScreenPlayer"), O(root + "/BattleStats/Player1", "WinScreenPlayer"),
+			O(root + "/BattleStats/Player2", "WinScreenPlayer"), O(root + "/BattleStats/Player3", "WinScreenPlayer"),
+			O(tile, "QuestRewardItem").S("QuestRewardItem.m_Background=@" + tile + "/Background"), O(tile + "/Background", "UISprite"),
+		};
 	}
 }

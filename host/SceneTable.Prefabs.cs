@@ -21,7 +21,7 @@ public static partial class SceneTable
 		// The battle's marching units (AnD_RoomManager's two unit species); their path walker
 		// (WayPointWanderBehaviour) comes with the species' behaviours, as EnemyDatabaseManager adds them;
 		// no one has struck them yet (left unset, else the unit counts itself its attacker and never walks).
-		{ "3D-Assets/Enemies/Enemy_Conqueror", Unattacked(Enemy()) }, { "3D-Assets/Enemies/Enemy_Greencloak", Unattacked(Enemy()) },
+		{ "3D-Assets/Enemies/Enemy_Conqueror", Side(Unattacked(Enemy()), 1) }, { "3D-Assets/Enemies/Enemy_Greencloak", Side(Unattacked(Enemy()), 0) },
 		// A quest's way out (the scene-transition objective's item), placed on the maze's last tile:
 		// it acts when the hero comes within its range.
 		{ "3D-Assets/Interactive/Portal_Exit", new[] { O("", "InteractiveObject").S("InteractiveObject.m_Range=2") } },

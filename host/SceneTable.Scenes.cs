@@ -1300,8 +1300,9 @@ public static partial class SceneTable
 				"AnD_RoomManager.m_BlackConquerorTag=Conqueror Guard", "AnD_RoomManager.m_MarchingGreencloakTag=Greencloak"),
 			// The ground the units plan their walk on, the whole field between the bases.
 			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-20", "PathGridComponent.m_numberOfRows=40", "PathGridComponent.m_numberOfColumns=40"),
-			O("Bases/Greencloak", "CapsuleCollider", "Combatant").S("Transform.position=0,0,-16"),
-			O("Bases/Conqueror", "CapsuleCollider", "Combatant").S("Transform.position=0,0,16"),
+			O("Bases/Greencloak", "CapsuleCollider", "TowerCombatant").S("Transform.position=0,0,-16"),
+			O("Bases/Conqueror", "CapsuleCollider", "TowerCombatant").S("Transform.position=0,0,16"),
+			BattleBases(),
 			Enumerable.Range(0, 6).SelectMany(BattlePath).ToArray(),
 			O("StartPoints/Greencloak1").S("Transform.position=-3,0,-12"), O("StartPoints/Conqueror1").S("Transform.position=-3,0,12"),
 			O("StartPoints/Greencloak2").S("Transform.position=-1,0,-12"), O("StartPoints/Conqueror2").S("Transform.position=-1,0,12"),
@@ -1310,7 +1311,7 @@ public static partial class SceneTable
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager2"),
 			O("UI Root/GoalClock", "GoalClock"),
 			O("UI Root/PvpMessageSystem", "PvpMessageSystem"),
-			O("UI Root/WinScreen", "AnDWinScreenManager").Off(),
+			O("UI Root/WinScreen", "AnDWinScreenManager"), VersusEndScreen("UI Root/WinScreen"),
 			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off(), NoFriendsList("AnD_RoomManager")) },
 
 		// The particle tool scene (a name in Constants; nothing loads it).

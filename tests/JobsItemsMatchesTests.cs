@@ -65,4 +65,26 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 			Assert.True(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 3);
 		});
 	}
+
+	[Fact]
+	public void VersusRoundEndsWhenABaseFallsWithItsEndScreen()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.Do("click QuestMasterButton");
+			Journey.Do("click VersusWithFriendsButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded");
+			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
+
+			// The attacking side's units march on the other side's base and strike it down; the
+			// round ends and its end screen tells the hero's side whether it won, with the rewards.
+			Assert.True(Journey.WaitFor(() => { World.Frames(30); return battle.m_GameOver; }, 120), "no base fell");
+			bool won = battle.m_ConquerorBase.IsDead() == (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak);
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("WinScreen/VictoryOrDefeat/Window/" + (won ? "Victory" : "Defeat")), 10), "no end screen");
+			Assert.NotEmpty(GameObject.Find("WinScreen/VictoryOrDefeat/Window/Rewards").GetComponentsInChildren<QuestRewardItem>());
+		});
+	}
 }
