@@ -27,6 +27,9 @@ public static class Journey
 		if ((object)CurrentUser.instance != null)
 			CurrentUser.instance.ResetInstance();
 		World.Reset();
+		// The game's own generator (PRNG: the maze, the loot) seeds itself from the clock: a test fixes
+		// its seed so that its run repeats.
+		PRNG.SetSeed(1);
 		// As the start's settings do: no server by default (a closed loopback port), else its API
 		// and its download folder.
 		var options = new HostOptions { DataFolder = EngineLoop.DataFolder, ApiUrl = apiUrl ?? "http://127.0.0.1:9/" };
