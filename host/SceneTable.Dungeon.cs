@@ -52,8 +52,11 @@ public static partial class SceneTable
 
 	// The loot chests InteractiveSpawnManager copies (a gold, an experience, an equipment and a mega
 	// chest): each a DestructibleObject of its type that the hero's blows open (its collider is what
-	// a swing reaches; it is not on the hero's side, whose blows spare their own), and the part round its foot on the clickable layer, so a click on it sends
-	// the hero to strike it (PlayerCombatant takes the clicked part's parent as the chest). Opened,
+	// a swing reaches; it is not on the hero's side, whose blows spare their own; a body, as it is put
+	// a unit above its place and falls to the ground of its tile once the tile is loaded), and the part
+	// round it on the clickable layer, so a click on it sends
+	// the hero to strike it (PlayerCombatant takes the clicked part's parent as the chest: the part
+	// encloses the chest's own box, which the treasure room puts on the same layer). Opened,
 	// it hands its type to the loot manager, which drops the loot where it stood.
 	static SceneObject[] Chests()
 	{
@@ -62,8 +65,8 @@ public static partial class SceneTable
 		for (int i = 0; i < types.Length; i++)
 		{
 			string chest = "prefab." + fields[i] + "Chest";
-			objects.Add(O(chest, "BoxCollider", "DestructibleObject").S("DestructibleObject.m_ChestType=" + types[i], "DestructibleObject.m_Allegiance=1", "BoxCollider.center=0,0.5,0", "BoxCollider.size=1,1,1"));
-			objects.Add(O(chest + "/Clickable", "BoxCollider").L("EnemyClickable").S("BoxCollider.center=0,0.5,0", "BoxCollider.size=1.2,1,1.2"));
+			objects.Add(O(chest, "BoxCollider", "DestructibleObject", "Rigidbody").S("DestructibleObject.m_ChestType=" + types[i], "DestructibleObject.m_Allegiance=1", "BoxCollider.center=0,0.5,0", "BoxCollider.size=1,1,1"));
+			objects.Add(O(chest + "/Clickable", "BoxCollider").L("EnemyClickable").S("BoxCollider.center=0,0.6,0", "BoxCollider.size=1.2,1.2,1.2"));
 		}
 		return objects.ToArray();
 	}

@@ -631,8 +631,10 @@ public static partial class SceneTable
 			O("PersistentAll/MedalFramework", "MedalFramework"),
 			O("PersistentAll/PlayerSettingsLoader", "PlayerSettingsLoader"),
 			O("PersistentAll/LevelMusicManager", "AudioSource", "LevelMusicManager"),
-			// The loot manager follows the save and the quest's start (from the town), so it lives here.
-			O("PersistentAll/LootManager", "LootManager", "PseudoRandomDistributionManager"),
+			// The loot manager follows the save and the quest's start (from the town), so it lives here; a
+			// dropped piece of gear shows the model of its slot (armour: one for each slot after the weapon's) or weapon class.
+			O("PersistentAll/LootManager", "LootManager", "PseudoRandomDistributionManager").S("LootManager.m_ArmourDropPrefabPaths=" + string.Join(",", Enumerable.Repeat("3D-Assets/Loot/Loot_Armour", 10)),
+				"LootManager.m_WeaponDropPrefabPaths=" + string.Join(",", Enumerable.Repeat("3D-Assets/Loot/Loot_Weapon", 8))),
 			// So does the difficulty manager: the quest's start readies its curve and spawn waves in the
 			// town, and the dungeon's spawner uses them.
 			O("PersistentAll/DifficultyControlManager", "DifficultyControlManager"),
