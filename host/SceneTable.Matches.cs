@@ -1,4 +1,4 @@
-// Scene-table data of issue 14 (item data, the raid's later waves, versus rounds, the match scenes).
+// Scene-table data: the item tooltip's comparison panels, the quest board's "not enough coins" panel, and the match levels (sides, bases, the versus end screen).
 using System.Collections.Generic;
 using System.Linq;
 
