@@ -253,36 +253,7 @@ public static class Journey
 		ToMainMenu(apiUrl);
 		OpenLogIn();
 		Register("secret12");
-		if (!WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
-			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
-		World.Frames(30);
-		Do("click NameButton");
-		Do("click FirstNameDownButton");
-		World.Frames(30);
-		Do("click NameAcceptButton");
-		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
-		Do("click SaveButton");
-		System.Func<bool> speaking = () => OnScreen("UI Root/DialogueBox/Text");
-		if (!World.StepUntil(() => Application.loadedLevelName == "scTutorial" && speaking(), 900))
-			throw new System.InvalidOperationException("the tutorial's intro was never spoken: " + Application.loadedLevelName);
-		Do("click ContinueButton");
-		Do("click MoveToTalkMarker");
-		if (!World.StepUntil(speaking, 600))
-			throw new System.InvalidOperationException("the hero never reached Olvan Lenori");
-		Do("click ContinueButton");
-		if (!World.StepUntil(() => OnScreen("PetNameButton"), 300))
-			throw new System.InvalidOperationException("the animal creator never opened");
-		Do("click PetNameButton");
-		World.Frames(30);
-		Do("click AcceptPetNameButton");
-		Do("click ConfirmAnimalButton");
-		Do("click ConfirmPetButton");
-		if (!World.StepUntil(speaking, 300))
-			throw new System.InvalidOperationException("Olvan Lenori never spoke after the pet came");
-		Object.FindObjectOfType<TutorialManager>().EndTutorial();
-		if (!WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && OnScreen("CreatePublicCouncilButton")))
-			throw new System.InvalidOperationException("the hero was never saved and taken to the courtyard: " + Application.loadedLevelName);
-		return name;
+		return HeroFromCustomiser(1);
 	}
 
 	/// <summary>A guest's new hero walked through the whole tutorial after the spirit animal: Olvan
@@ -392,12 +363,20 @@ public static class Journey
 		CharacterSlot free = System.Array.Find(Object.FindObjectsOfType<CharacterSlot>(), s => s.m_FreeSlotGroup.activeSelf);
 		UICamera.SimulateClick(free.gameObject);
 		Do("click CreateButton");
+		return HeroFromCustomiser(2);
+	}
+
+	// From the customiser: the first name turned the given steps down and accepted, "save", the
+	// tutorial's spirit animal chosen, and the tutorial's end called, which saves the hero and loads
+	// the courtyard. Returns his name.
+	static string HeroFromCustomiser(int firstNameSteps)
+	{
 		if (!WaitFor(() => Application.loadedLevelName == "scCharacterCustomiser" && OnScreen("SaveButton")))
 			throw new System.InvalidOperationException("the character customiser never came: " + Application.loadedLevelName);
 		World.Frames(30);
 		Do("click NameButton");
-		Do("click FirstNameDownButton");
-		Do("click FirstNameDownButton");
+		for (int i = 0; i < firstNameSteps; i++)
+			Do("click FirstNameDownButton");
 		World.Frames(30);
 		Do("click NameAcceptButton");
 		string name = GameObject.Find("NameLabel").GetComponent<UILabel>().text;
