@@ -210,6 +210,9 @@ public static class Commands
 		UICheckbox checkbox = t.GetComponent<UICheckbox>();
 		if (checkbox != null)
 			text.Append(checkbox.isChecked ? " [x]" : " [ ]");
+		// Where a thing of the game world stands, as the player sees it (a point for `click X Y Z`).
+		if (t.GetComponent<Collider>() != null && InWorld(t.gameObject))
+			text.Append(" @ ").Append(string.Join(" ", new[] { t.position.x, t.position.y, t.position.z }.Select(v => v.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture))));
 		text.Append('\n');
 		for (int i = 0; i < t.childCount; i++)
 			Write(t.GetChild(i), depth + 1, text);
