@@ -210,6 +210,10 @@ public static class Commands
 		UICheckbox checkbox = t.GetComponent<UICheckbox>();
 		if (checkbox != null)
 			text.Append(checkbox.isChecked ? " [x]" : " [ ]");
+		// The clips a model plays (a fighter's swing, run or idle).
+		Animation animation = t.GetComponent<Animation>();
+		if (animation != null && animation.isPlaying)
+			text.Append(" (").Append(string.Join(",", animation.Cast<AnimationState>().Where(s => animation.IsPlaying(s.name)).Select(s => s.name))).Append(')');
 		// Where a thing of the game world stands, as the player sees it (a point for `click X Y Z`).
 		if (t.GetComponent<Collider>() != null && InWorld(t.gameObject))
 			text.Append(" @ ").Append(string.Join(" ", new[] { t.position.x, t.position.y, t.position.z }.Select(v => v.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture))));

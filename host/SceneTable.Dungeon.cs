@@ -10,7 +10,7 @@ public static partial class SceneTable
 	// melee weapon skill (the hit's sounds the fighter gives from its species), and its behaviours,
 	// following its owner and biting the foe it sees; its AI drives its own fighter. It shows no
 	// health bar of its own (PetCombatant.SetupHealthBar makes none), and its size is its model's
-	// own (the AI sets the pet's scale to these).
+	// own (the AI sets the pet's scale to these); its body (PetBody).
 	static SceneObject[] PetFighter(string pet)
 	{
 		string skill = pet.Length == 0 ? "MeleeSkill" : pet + "/MeleeSkill";
@@ -19,7 +19,7 @@ public static partial class SceneTable
 			O(pet, "FollowBehaviour", "PetMeleeAtkBehaviour").S("PetCombatant.m_WeaponSkills=@" + skill, "PetCombatant.m_HealthBarPrefab=", "PetManager.m_Combatant=@" + pet + ":PetCombatant",
 				"PetManager.m_Behaviours=@" + pet + ":FollowBehaviour,@" + pet + ":PetMeleeAtkBehaviour", "PetManager.m_BileUnitScale=1", "PetManager.m_NormalUnitScale=1"),
 			MeleeSkill(skill, "MeleeWeaponSkill_2.m_SkillTag=pet_melee"),
-		};
+		}.Concat(PetBody(pet)).ToArray();
 	}
 
 	// What the hero of a dungeon level fights with besides his weapon, as in the tutorial: his sounds

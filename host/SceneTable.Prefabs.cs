@@ -78,8 +78,8 @@ public static partial class SceneTable
 	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).ToDictionary(p => p.Key, p => p.Value);
 
 	// A fighting pet: its body (collider, walker, fighter, AI) with the unit trigger sphere it sees
-	// its foes through (AIDetection scales it to its range), its model with the clips it plays, and what
-	// it fights with (PetFighter).
+	// its foes through (AIDetection scales it to its range), and what it fights with and its model with
+	// the clips it plays (PetFighter).
 	static SceneObject[] Pet()
 	{
 		return new[]
@@ -87,7 +87,6 @@ public static partial class SceneTable
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
 				.S("PetManager.m_Detection=@", "AIDetection.m_TriggerSphere=@Detection"),
 			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
-			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=Idle,CombatIdle,Run,Attack,Summon"),
 		}.Concat(PetFighter("")).ToArray();
 	}
 

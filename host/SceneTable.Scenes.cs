@@ -1092,7 +1092,7 @@ public static partial class SceneTable
 
 		// A quest's maze of tiles (DungeonManager runs here only; its tiles load additively).
 		{ "scGameLevel_Dungeon", Scene(
-			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(), QuestStartHelp(), HeroDefeat(),
+			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(), QuestStartHelp(), HeroDefeat(), DamagePopups(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
 			// The dungeon's tally (attacks, enemies defeated, experience and loot gained), which
 			// DungeonManager keeps through the load of the end room.
