@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobsS2cTests
+public class JobsPetFightTests
 {
 	[Fact]
 	public void ThePetsBiteIsPlayedOnItsOwnBodyAndItsFoesLossRisesFromIt()
