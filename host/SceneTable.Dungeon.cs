@@ -40,11 +40,14 @@ public static partial class SceneTable
 	}
 
 	// The hero's heal (the skill earned at level 2): not aimed (no visual to aim it with), he heals
-	// himself at once (StartHeal gives him its heal condition), and the skill ends.
+	// himself at once (StartHeal gives him its heal condition: a buff that restores his health in one
+	// tick, at once), and the skill ends; it is ready again after its cooldown (a second, as the
+	// tutorial gives each skill).
 	static SceneObject[] HealSkill()
 	{
-		const string p = "HealSkill_2.m_SkillPhases";
-		return new[] { O("", "HealSkill_2").S("HealSkill_2.m_SkillVisualData=", p + "[0].m_PhaseTag=Fore", p + "[0].m_MethodsToCallOnStart=StartHeal", p + "[0].m_Duration=0.5",
+		const string p = "HealSkill_2.m_SkillPhases", c = "HealSkill_2.m_HealCondition.";
+		return new[] { O("", "HealSkill_2").S("HealSkill_2.m_SkillVisualData=", "HealSkill_2.m_Cooldown=1", c + "m_ConditionID=Heal", c + "m_IsBuff=true", c + "m_TickNumber=1",
+			c + "m_TickAtTimeZero=true", c + "m_ChanceToOccur=1", p + "[0].m_PhaseTag=Fore", p + "[0].m_MethodsToCallOnStart=StartHeal", p + "[0].m_Duration=0.5",
 			p + "[0].m_SoundsToPlay=", p + "[0].m_EffectsToSpawn=", p + "[1].m_PhaseTag=Back", p + "[1].m_MethodsToCallOnStart=", p + "[1].m_StartTime=0.5",
 			p + "[1].m_Duration=0.1", p + "[1].m_SoundsToPlay=", p + "[1].m_EffectsToSpawn=", p + "[1].m_NotifySkillEnd=true", p + "[1].m_NotifyCooldown=true",
 			p + "[1].m_CanInterruptSkill=true") };

@@ -29,6 +29,8 @@ public static partial class SceneTable
 		// ScriptReferenceConnector holds): name, value, the bar, and the skulls of its archetype.
 		{ "SceneTable/Combatant/m_HealthBarPrefab", HealthBar() },
 		{ "SceneTable/ScriptReferenceConnector/m_EnemyHealthBarPrefab", HealthBar() },
+		// The popup text a fight shows over a fighter (PopupTextManager copies it).
+		{ "SceneTable/PopupTextManager/m_PopupTextPrefab", PopupTextPrefab() },
 		// What a fallen enemy drops (LootManager copies it and DroppedItem loads the item's model
 		// under it): on the loot layer, picked up when the hero walks into it.
 		{ "SceneTable/LootManager/m_DroppedItemPrefab", new[] { O("", "DroppedItem", "SphereCollider").L("Loot").S("SphereCollider.isTrigger=true", "SphereCollider.radius=0.5") } },
@@ -44,8 +46,9 @@ public static partial class SceneTable
 		{ "SceneTable/RangedWeaponSkill_2/m_PlayerArrowEffectPrefab", new[] { O("", "MeshRenderer") } },
 		// The hero's charge (his first equipped skill): he rushes at a foe, stunning and pushing it.
 		// It is aimed with a line from him to the point chosen on the ground (the skill waits hidden
-		// until aimed), then he rushes there (StartCharging) for the charge's time, and the skill ends.
-		{ "3D-Assets/Skills/Skill_charge", new[] { O("", "ChargeSkill_2").S("ChargeSkill_2.m_SkillVisualData=@m_SkillVisualData",
+		// until aimed), then he rushes there (StartCharging) for the charge's time, and the skill ends;
+		// it is ready again after its cooldown (a second, as the tutorial gives each skill).
+		{ "3D-Assets/Skills/Skill_charge", new[] { O("", "ChargeSkill_2").S("ChargeSkill_2.m_SkillVisualData=@m_SkillVisualData", "ChargeSkill_2.m_Cooldown=1",
 			"ChargeSkill_2.m_SkillPhases[0].m_PhaseTag=Fore", "ChargeSkill_2.m_SkillPhases[0].m_MethodsToCallOnStart=StartCharging",
 			"ChargeSkill_2.m_SkillPhases[0].m_Duration=0.9", "ChargeSkill_2.m_SkillPhases[0].m_SoundsToPlay=", "ChargeSkill_2.m_SkillPhases[0].m_EffectsToSpawn=",
 			"ChargeSkill_2.m_SkillPhases[1].m_PhaseTag=Back", "ChargeSkill_2.m_SkillPhases[1].m_MethodsToCallOnStart=", "ChargeSkill_2.m_SkillPhases[1].m_StartTime=1",

@@ -1093,6 +1093,7 @@ public static partial class SceneTable
 		// A quest's maze of tiles (DungeonManager runs here only; its tiles load additively).
 		{ "scGameLevel_Dungeon", Scene(
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(), QuestStartHelp(), HeroDefeat(),
+			PopupTexts(),
 			O("DungeonManager", "DungeonManager").S("DungeonManager.m_TileManager_2=@TileManager"),
 			// The dungeon's tally (attacks, enemies defeated, experience and loot gained), which
 			// DungeonManager keeps through the load of the end room.
@@ -1134,7 +1135,7 @@ public static partial class SceneTable
 		// The treasure room after a dungeon: chests to open, then the exit.
 		{ "TreasureRoom", Scene(
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(),
-			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom()) },
+			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom(), PopupTexts()) },
 
 		// The hero's room: furniture and the pet; training starts the runner mini-game (RunnerGameLoader,
 		// a plain class made by PetMiniGameManager).

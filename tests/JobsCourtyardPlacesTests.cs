@@ -78,9 +78,9 @@ public class JobsCourtyardPlacesTests
 			Journey.Do("click BackButton");
 
 			Journey.Do("click SkillsButton");
-			Journey.Do("click Slots/POTION");
+			Journey.Do("click Slots/DEFENSIVE");
 			Journey.Do("click SkillItem(Clone)");
-			Assert.Equal("heal", combat.m_EquippedSkills[(int)DatabaseSkill.SkillType.POTION]);
+			Assert.Equal("heal", combat.m_EquippedSkills[(int)DatabaseSkill.SkillType.DEFENSIVE]);
 			Journey.Do("click BackButton");
 			first[0] = EngineLoop.DataFolder;
 		});
@@ -91,7 +91,7 @@ public class JobsCourtyardPlacesTests
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900), Application.loadedLevelName);
 			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
 			Assert.Equal("Weapon_Sword_02", PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)EquipmentSlot.WEAPON].m_ItemTag);
-			Assert.Equal("heal", combat.m_EquippedSkills[(int)DatabaseSkill.SkillType.POTION]);
+			Assert.Equal("heal", combat.m_EquippedSkills[(int)DatabaseSkill.SkillType.DEFENSIVE]);
 		});
 	}
 }
