@@ -1,6 +1,6 @@
 // The scene table's data for a pet's fight as the player sees it: the pet's own body and the clips it
 // plays (PetFighter adds it to each fighting pet), and the figures that rise from a fighter whose
-// health changes (added to the dungeon in SceneTable.Scenes.cs).
+// health changes (added to the dungeon and the treasure room in SceneTable.Scenes.cs).
 public static partial class SceneTable
 {
 	// A fighting pet's body (its object at the path; "" for a prefab's root): on the hero's layer, as

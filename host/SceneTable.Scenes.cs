@@ -1134,7 +1134,7 @@ public static partial class SceneTable
 		// The treasure room after a dungeon: chests to open, then the exit.
 		{ "TreasureRoom", Scene(
 			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(),
-			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom()) },
+			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom(), DamagePopups()) },
 
 		// The hero's room: furniture and the pet; training starts the runner mini-game (RunnerGameLoader,
 		// a plain class made by PetMiniGameManager).
