@@ -6,7 +6,11 @@ namespace UnityEngine
 	{
 		private int m_Mask;
 
-		// The engine's built-in layers, then the names the game asks for, from 8 on (case-sensitive, as in the engine).
+		// The engine's built-in layers, then the names the game asks for, from 8 on (case-sensitive, as in the engine),
+		// at the numbers the game's own raw uses imply: the ground clicks walk on 8, "Obstacle" 9 (TrackGenerator's
+		// 512), the hero's side 12, AttackableObject 18 (scrSplashDamage), the enemies' root 21 (Combatant), the
+		// treasure chest's click layer 28 (TreasureRoomHelper); 13, 14, 15, 17 and 27, which the code uses by number
+		// only, stay unnamed; the other names fill free slots in their order.
 		private static readonly string[] s_LayerNames = BuildNames();
 
 		private static string[] BuildNames()
@@ -19,9 +23,9 @@ namespace UnityEngine
 			names[5] = "UI";
 			string[] user =
 			{
-				"MultiForceFields", "Ground", "ChargeColliderLayer", "NGUI", "Obstacle", "DecoyColliderLayer", "Player",
-				"EnemyClickable", "Loot", "NGUICursor", "Coin", "Screenshot", "AttackableObject", "PowerUp",
-				"Enemy-RootDefault", "TrackSegment", "ground"
+				"Ground", "Obstacle", "MultiForceFields", "ground", "Player", null, null, null, "ChargeColliderLayer", null,
+				"AttackableObject", "NGUI", "DecoyColliderLayer", "Enemy-RootDefault", "Loot", "NGUICursor", "Coin",
+				"Screenshot", "PowerUp", null, "EnemyClickable", "TrackSegment"
 			};
 			for (int i = 0; i < user.Length; i++)
 			{
