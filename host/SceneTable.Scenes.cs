@@ -180,7 +180,7 @@ public static partial class SceneTable
 			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
 				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
 			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
-		}.Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+		}.Concat(ItemTooltip()).Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -259,7 +259,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).Concat(SinglePlayerPause()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -290,8 +290,8 @@ public static partial class SceneTable
 			O(panel + "/ExperienceBar/Progress Bar", "UISlider"), O(panel + "/ExperienceBar/ChatBubble", "PlayerGesturePopup").Off(),
 			O(panel + "/LevelCapPopup").Off(),
 			O(panel + "/SkillReward", "SkillRewardDisplay").S("SkillRewardDisplay.m_SkillDescription=@" + panel + "/SkillReward/Description",
-				"SkillRewardDisplay.m_Icon=@" + panel + "/SkillReward/Icon"),
-			O(panel + "/SkillReward/Description", "UILabel"), O(panel + "/SkillReward/Icon", "UISprite"),
+				"SkillRewardDisplay.m_Icon=@" + panel + "/SkillReward/Icon", "SkillRewardDisplay.m_Background=@" + panel + "/SkillReward/Background"),
+			O(panel + "/SkillReward/Description", "UILabel"), O(panel + "/SkillReward/Icon", "UISprite"), O(panel + "/SkillReward/Background", "UISprite"),
 			Button(panel + "/CloseWinScreenButton", w, "CloseWinScreen"),
 			// A step's row (its text and tick) and a reward's tile (its name and icon).
 			O(step, "QuestItemCheckmark").S("QuestItemCheckmark.m_Title=@" + step + "/Title", "QuestItemCheckmark.m_CheckmarkObject=@" + step + "/Tick",
@@ -1298,7 +1298,7 @@ public static partial class SceneTable
 			// The menu between waves, which also offers a skill the hero's new level brings.
 			O("UI Root/InterWaveMenu", "MultiplayerWinMenu", "SkillRewardsManager").Off().S(RaidWinMenuBoxes().ToArray()),
 			Button("UI Root/InterWaveMenu/AcceptButtons/ContinueButton", "UI Root/InterWaveMenu", "ContinuePressed"))
-			.Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).Concat(RaidWinMenuParts()).ToArray() },
+			.Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).Concat(RaidWinMenuParts()).Concat(RaidRewards()).ToArray() },
 
 		// The multiplayer battle (attack and defend): towers, teams and their messages.
 		{ "Multiplayer03", Scene(

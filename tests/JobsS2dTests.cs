@@ -1,0 +1,60 @@
+// Job tests: an item's tooltip in the levels where the hero fights (a reward of the raid's wave
+// hovered), from the start.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsS2dTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsS2dTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	[Fact]
+	public void RaidWavesRewardHoveredShowsItsTooltipBesideThePointer()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.Do("click QuestMasterButton");
+			Journey.Do("click CoopWithFriendsButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded");
+
+			// The first wave fought to its end: the menu between waves lists its rewards.
+			const string tile = "InterWaveMenu/Rewards/Grid/RewardTile(Clone)";
+			Assert.True(Journey.WaitFor(() =>
+			{
+				AIController foe = Object.FindObjectsOfType<AIController>().FirstOrDefault(a => !a.GetCombatant().IsDead());
+				if (foe != null)
+					Journey.Do("click " + foe.name + "/util_selectionRing_prefab/Cylinder");
+				World.Frames(30);
+				return Journey.OnScreen(tile);
+			}, 60), "no reward was listed after the first wave");
+
+			// The pointer rests on the first reward: after its delay the tooltip shows the item, placed
+			// beside the pointer by the corner of its layout.
+			HoverTooltip tip = HoverTooltip.instance;
+			string item = GameObject.Find(tile + "/m_ItemName").GetComponent<UILabel>().text;
+			var log = new System.IO.StringWriter();
+			System.IO.TextWriter console = System.Console.Out;
+			System.Console.SetOut(log);
+			try
+			{
+				Journey.Do("move " + tile);
+				World.Frames(15);
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+			Assert.DoesNotContain("EXCEPTION", log.ToString());
+			Assert.Contains(new[] { tip.m_WeaponsHoverParent, tip.m_ArmourHoverParent, tip.m_GeneralItemsHoverParent }, p => p.activeSelf);
+			Assert.Contains(item, tip.GetComponentsInChildren<UILabel>().Select(l => l.text));
+		});
+	}
+}
