@@ -44,8 +44,9 @@ public static partial class SceneTable
 		{ "SceneTable/RangedWeaponSkill_2/m_PlayerArrowEffectPrefab", new[] { O("", "MeshRenderer") } },
 		// The hero's charge (his first equipped skill): he rushes at a foe, stunning and pushing it.
 		// It is aimed with a line from him to the point chosen on the ground (the skill waits hidden
-		// until aimed), then he rushes there (StartCharging) for the charge's time, and the skill ends.
-		{ "3D-Assets/Skills/Skill_charge", new[] { O("", "ChargeSkill_2").S("ChargeSkill_2.m_SkillVisualData=@m_SkillVisualData",
+		// until aimed), then he rushes there (StartCharging) for the charge's time, and the skill ends;
+		// it is ready again after its cooldown (a second, as the tutorial gives each skill).
+		{ "3D-Assets/Skills/Skill_charge", new[] { O("", "ChargeSkill_2").S("ChargeSkill_2.m_SkillVisualData=@m_SkillVisualData", "ChargeSkill_2.m_Cooldown=1",
 			"ChargeSkill_2.m_SkillPhases[0].m_PhaseTag=Fore", "ChargeSkill_2.m_SkillPhases[0].m_MethodsToCallOnStart=StartCharging",
 			"ChargeSkill_2.m_SkillPhases[0].m_Duration=0.9", "ChargeSkill_2.m_SkillPhases[0].m_SoundsToPlay=", "ChargeSkill_2.m_SkillPhases[0].m_EffectsToSpawn=",
 			"ChargeSkill_2.m_SkillPhases[1].m_PhaseTag=Back", "ChargeSkill_2.m_SkillPhases[1].m_MethodsToCallOnStart=", "ChargeSkill_2.m_SkillPhases[1].m_StartTime=1",
@@ -78,8 +79,8 @@ public static partial class SceneTable
 	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).ToDictionary(p => p.Key, p => p.Value);
 
 	// A fighting pet: its body (collider, walker, fighter, AI) with the unit trigger sphere it sees
-	// its foes through (AIDetection scales it to its range), its model with the clips it plays, and what
-	// it fights with (PetFighter).
+	// its foes through (AIDetection scales it to its range), and what it fights with and its model with
+	// the clips it plays (PetFighter).
 	static SceneObject[] Pet()
 	{
 		return new[]
@@ -87,7 +88,6 @@ public static partial class SceneTable
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager")
 				.S("PetManager.m_Detection=@", "AIDetection.m_TriggerSphere=@Detection"),
 			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1"),
-			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=Idle,CombatIdle,Run,Attack,Summon"),
 		}.Concat(PetFighter("")).ToArray();
 	}
 
