@@ -53,7 +53,8 @@ public class JobsS2dTests : IClassFixture<GameServerFixture>
 				System.Console.SetOut(console);
 			}
 			Assert.DoesNotContain("EXCEPTION", log.ToString());
-			Assert.Contains(new[] { tip.m_WeaponsHoverParent, tip.m_ArmourHoverParent, tip.m_GeneralItemsHoverParent }, p => p.activeSelf);
+			Assert.Contains(new[] { tip.m_WeaponsHoverParent, tip.m_ArmourHoverParent, tip.m_SingleWeaponsHoverParent, tip.m_SingleArmourHoverParent,
+				tip.m_GeneralItemsHoverParent }, p => p.activeSelf);
 			Assert.Contains(item, tip.GetComponentsInChildren<UILabel>().Select(l => l.text));
 		});
 	}
