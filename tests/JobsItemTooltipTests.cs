@@ -4,11 +4,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobsS2dTests : IClassFixture<GameServerFixture>
+public class JobsItemTooltipTests : IClassFixture<GameServerFixture>
 {
 	readonly GameServerFixture m_Server;
 
-	public JobsS2dTests(GameServerFixture server)
+	public JobsItemTooltipTests(GameServerFixture server)
 	{
 		m_Server = server;
 	}
