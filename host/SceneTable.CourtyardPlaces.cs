@@ -6,7 +6,7 @@ public static partial class SceneTable
 {
 	static SceneObject[] CourtyardPlaces()
 	{
-		const string p = "prefab.NetworkPlayer", doll = p + "/Player/PaperDoll", map = "CourtyardMapManager";
+		const string p = "prefab.NetworkPlayer", map = "CourtyardMapManager";
 		// Where each place stands in the town: the map walks the hero to it.
 		string[] places = { "Armoury=12,0,10", "Merchant=-12,0,10", "TopLair=-14,0,16", "Quests=0,0,16", "Quests2=6,0,16", "Skills=12,0,-10", "Lair=-12,0,-10" };
 		return new[]
@@ -16,11 +16,6 @@ public static partial class SceneTable
 			// He walks at the heroes' speed. His PetManager is the pet his paper doll loads, which it loads
 			// outside the town only: here he has none (a bare one would run with no fighter or detection).
 			O(p + "/Player").S("PlayerCombatant.m_PetManager=", "PlayerCombatant.m_MoveSpeed=3.5"),
-			// His paper doll: the bare body's pieces (skinned meshes the skin texture colours), the hands,
-			// the mesh combiner, the weapon holders and the clip the armour is set to.
-			O(doll).S("PaperDollMaker.m_HandPieceL=@" + doll + "/LeftHand", "PaperDollMaker.m_HandPieceR=@" + doll + "/RightHand",
-				"PaperDollMaker.m_Combiner=@" + doll + "/Combiner", "PaperDollMaker.m_WeaponHolders=@" + doll + "/WeaponHolder",
-				"PaperDollMaker.m_WeaponHolderLEFT=@" + doll + "/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
 			// The camera follows the hero from above and behind; the map's tween moves it up to the
 			// town's overview and back.
 			O("Main Camera", "scrFollower_TransformOffset", "TweenTransform").S("Transform.eulerAngles=55,0,0", "scrFollower_TransformOffset.offset=0,12,-8.5",
@@ -38,9 +33,7 @@ public static partial class SceneTable
 			O(map + "/Overview").S("Transform.position=0,40,-12", "Transform.eulerAngles=75,0,0"),
 			Button("UI Root/MapButton", map, "ToggleMap"), O("UI Root/MapButton/Label", "UILabel").S("UILabel.text=MAP"),
 			O("UI Root/CourtyardNavManager").S("CourtyardNavManager.m_ArmouryCam=@UI Root/Armoury", "CourtyardNavManager.m_SkillsCam=@UI Root/Skills"),
-		}.Concat(new[] { "LeftArm", "LeftForearm", "RightArm", "RightForearm", "LeftLeg", "RightLeg", "LeftHand", "RightHand" }.Select(piece => O(doll + "/" + piece, "SkinnedMeshRenderer")))
-		.Concat(new[] { O(doll + "/Combiner", "SkinnedSingleMeshCombiner"), O(doll + "/WeaponHolder", "scrFollower_Transform"), O(doll + "/WeaponHolderLeft", "scrFollower_Transform") })
-		.Concat(places.Select(l => O(map + "/" + l.Split('=')[0]).S("Transform.position=" + l.Split('=')[1]))).Concat(Armoury("UI Root/Armoury")).Concat(Skills("UI Root/Skills")).ToArray();
+		}.Concat(places.Select(l => O(map + "/" + l.Split('=')[0]).S("Transform.position=" + l.Split('=')[1]))).Concat(Armoury("UI Root/Armoury")).Concat(Skills("UI Root/Skills")).ToArray();
 	}
 
 	// The armoury (CourtyardNavManager.m_ArmouryCam): the bag's equipment in a list (a tile made from

@@ -123,10 +123,18 @@ public static partial class SceneTable
 				"PaperDollMaker.m_AnimationManager=@" + p + "/Player/Animations",
 				"PaperDollMaker.m_LeftArmPieces=@" + doll + "/LeftArm,@" + doll + "/LeftForearm",
 				"PaperDollMaker.m_RightArmPieces=@" + doll + "/RightArm,@" + doll + "/RightForearm",
-				"PaperDollMaker.m_LegPieces=@" + doll + "/LeftLeg,@" + doll + "/RightLeg", "PaperDollMaker.m_DyeShopScript=@" + doll + "/NoDyeShop"),
+				"PaperDollMaker.m_LegPieces=@" + doll + "/LeftLeg,@" + doll + "/RightLeg", "PaperDollMaker.m_DyeShopScript=@" + doll + "/NoDyeShop",
+				"PaperDollMaker.m_HandPieceL=@" + doll + "/LeftHand", "PaperDollMaker.m_HandPieceR=@" + doll + "/RightHand",
+				"PaperDollMaker.m_Combiner=@" + doll + "/Combiner", "PaperDollMaker.m_WeaponHolders=@" + doll + "/WeaponHolder",
+				"PaperDollMaker.m_WeaponHolderLEFT=@" + doll + "/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
 			// The dye shop is the merchant's: the doll's reference to it is an unused, hidden one.
 			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
-			O(doll + "/LeftArm"), O(doll + "/LeftForearm"), O(doll + "/RightArm"), O(doll + "/RightForearm"), O(doll + "/LeftLeg"), O(doll + "/RightLeg"),
+			// The bare body's pieces (skinned meshes the skin texture colours), the hands, the mesh combiner
+			// and the weapon holders.
+			O(doll + "/LeftArm", "SkinnedMeshRenderer"), O(doll + "/LeftForearm", "SkinnedMeshRenderer"), O(doll + "/RightArm", "SkinnedMeshRenderer"),
+			O(doll + "/RightForearm", "SkinnedMeshRenderer"), O(doll + "/LeftLeg", "SkinnedMeshRenderer"), O(doll + "/RightLeg", "SkinnedMeshRenderer"),
+			O(doll + "/LeftHand", "SkinnedMeshRenderer"), O(doll + "/RightHand", "SkinnedMeshRenderer"), O(doll + "/Combiner", "SkinnedSingleMeshCombiner"),
+			O(doll + "/WeaponHolder", "scrFollower_Transform"), O(doll + "/WeaponHolderLeft", "scrFollower_Transform"),
 			// The hero's own health bar: its bar and the poisoned and armoured effects.
 			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph").S("scrGui_BarGraph.guiBar=@" + p + "/Player/HealthBarInGame/Progress Bar"),
 			O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
@@ -141,11 +149,11 @@ public static partial class SceneTable
 	{
 		const string p = "prefab.NetworkPlayer";
 		return NetworkPlayer().Concat(new[] { O(p + "/Player").S("PlayerCombatant.m_MoveSpeed=3.5"), O(p + "/PetParent"),
-			O(p + "/PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "PetManager").S("PetCombatant.m_MoveSpeed=3.5",
-				"PetCombatant.m_WeaponSkills=@" + p + "/PetParent/Pet/MeleeSkill"),
-			// The pet's bite: a wind-up and the hit, whose sounds the fighter gives from its species.
-			O(p + "/PetParent/Pet/MeleeSkill", "MeleeWeaponSkill_2").S("MeleeWeaponSkill_2.m_SkillTag=pet_melee", "MeleeWeaponSkill_2.m_SkillPhases[0].m_PhaseTag=WindUp",
-				"MeleeWeaponSkill_2.m_SkillPhases[1].m_PhaseTag=Hit") }).ToArray();
+			// The pet sees its foes through its trigger sphere, and fights as the dungeon's pet does.
+			O(p + "/PetParent/Pet", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PetCombatant", "AIDetection", "PetManager").S("PetCombatant.m_MoveSpeed=3.5",
+				"PetManager.m_Detection=@" + p + "/PetParent/Pet", "AIDetection.m_TriggerSphere=@" + p + "/PetParent/Pet/Detection"),
+			O(p + "/PetParent/Pet/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true", "SphereCollider.radius=1") })
+			.Concat(PetFighter(p + "/PetParent/Pet")).ToArray();
 	}
 
 	// What a multiplayer level where the heroes fight holds: the clock, the enemy managers and the
