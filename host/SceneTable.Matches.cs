@@ -81,14 +81,15 @@ public static partial class SceneTable
 	}
 
 	// The battle's end screen: the room's battle stats, and the victory or defeat window (shown by
-	// its code) with the rewards of the round, a tile each.
+	// its code) with the rewards of the round, a tile each, and the skill a level gained brings (its
+	// SkillRewardsManager, as the raid's menu has).
 	static SceneObject[] VersusEndScreen(string root)
 	{
 		string w = root + "/VictoryOrDefeat", p = w + "/Window", tile = "prefab.VersusRewardTile";
 		return new[]
 		{
 			O(root).S("AnDWinScreenManager.m_VictoryOrDefeatManager=@" + w, "AnDWinScreenManager.m_BattleStatManager=@MultiplayerRoomManager"),
-			O(w, "AnDVictoryOrDefeatmanager").S("AnDVictoryOrDefeatmanager.m_Parent=@" + p, "AnDVictoryOrDefeatmanager.m_VictoryGroup=@" + p + "/Victory",
+			O(w, "AnDVictoryOrDefeatmanager", "SkillRewardsManager").S("AnDVictoryOrDefeatmanager.m_Parent=@" + p, "AnDVictoryOrDefeatmanager.m_VictoryGroup=@" + p + "/Victory",
 				"AnDVictoryOrDefeatmanager.m_DefeatGroup=@" + p + "/Defeat", "AnDVictoryOrDefeatmanager.m_RewardGrid=@" + p + "/Rewards",
 				"AnDVictoryOrDefeatmanager.m_RewardPrefab=@" + tile),
 			O(p).Off(), O(p + "/Victory"), O(p + "/Defeat"), O(p + "/Rewards", "UIGrid"),

@@ -14,7 +14,7 @@ public static partial class SceneTable
 		{
 			O(pet, "AnimationManager").L("Player").S("PetCombatant.m_AnimManager=@" + pet, "PetManager.m_AnimationManager=@" + pet,
 				"PetManager.m_CapsuleCollider=@" + pet, "AnimationManager.m_AttackAnimations=attack", "AnimationManager.m_IdleAnimation=idle",
-				"AnimationManager.m_RunAnimation=run", "AnimationManager.m_Model=@" + body),
+				"AnimationManager.m_RunAnimation=run", "AnimationManager.m_Model=@" + body, "PetManager.m_BodyMesh=@" + body + ":SkinnedMeshRenderer"),
 			O(body, "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,run,attack"),
 		};
 	}

@@ -137,8 +137,8 @@ public static partial class SceneTable
 			O(doll + "/WeaponHolder", "scrFollower_Transform"), O(doll + "/WeaponHolderLeft", "scrFollower_Transform"),
 			// The hero's own health bar: its bar and the poisoned and armoured effects.
 			O(p + "/Player/HealthBarInGame", "scrGui_BarGraph").S("scrGui_BarGraph.guiBar=@" + p + "/Player/HealthBarInGame/Progress Bar"),
-			O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider"),
-			O(p + "/Player/HealthBarInGame/Progress Bar/Foreground", "UISprite"), O(p + "/Player/HealthBarInGame/FX-poisioned"),
+			O(p + "/Player/HealthBarInGame/Progress Bar", "UISlider").S("UISlider.foreground=@" + p + "/Player/HealthBarInGame/Progress Bar/Foreground"),
+			O(p + "/Player/HealthBarInGame/Progress Bar/Foreground", "UIFilledSprite"), O(p + "/Player/HealthBarInGame/FX-poisioned"),
 			O(p + "/Player/HealthBarInGame/FX-armoured"),
 		};
 	}
@@ -1338,7 +1338,10 @@ public static partial class SceneTable
 			O("UI Root/GoalClock", "GoalClock"),
 			O("UI Root/PvpMessageSystem", "PvpMessageSystem"),
 			O("UI Root/WinScreen", "AnDWinScreenManager"), VersusEndScreen("UI Root/WinScreen"),
-			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off(), NoFriendsList("AnD_RoomManager")) },
+			O("UI Root/WinMenu", "MultiplayerWinMenu2").Off(), NoFriendsList("AnD_RoomManager"),
+			// The after-images round a Conqueror hero: its camera and the quad it copies for each image.
+			O("ConquerorAuraEffect", "ConquerorAuraEffect").S("ConquerorAuraEffect.m_RenderQuad=@ConquerorAuraEffect/RenderQuad"),
+			O("ConquerorAuraEffect/RenderQuad", "MeshRenderer", "ConquerorAuraParticle").Off()) },
 
 		// The particle tool scene (a name in Constants; nothing loads it).
 		{ "scParticleMakerScene", Scene(

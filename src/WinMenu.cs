@@ -197,7 +197,8 @@ public class WinMenu : MonoBehaviour
                     for (int i = _LocalNumOfSkillsCurrent; i < _NumOfSkillsWeShouldHave; i++)
                     {
                         var _SkillFoundLocal = SkillRewardsManager.instance.GetNextAvailableSkill();
-                        PersistentPlayerData.m_PlayerData.m_PlayerCombat.SetAttainedSkill(_SkillFoundLocal.Key, _SkillFoundLocal.Value, true);
+                        if (!string.IsNullOrEmpty(_SkillFoundLocal.Key))
+                            PersistentPlayerData.m_PlayerData.m_PlayerCombat.SetAttainedSkill(_SkillFoundLocal.Key, _SkillFoundLocal.Value, true);
                     }
                 }
                 else
@@ -311,7 +312,8 @@ public class WinMenu : MonoBehaviour
             for (int i = _LocalNumOfSkillsCurrent; i < _NumOfSkillsWeShouldHave; i++)
             {
                 var _SkillFoundLocal = SkillRewardsManager.instance.GetNextAvailableSkill();
-                PersistentPlayerData.m_PlayerData.m_PlayerCombat.SetAttainedSkill(_SkillFoundLocal.Key, _SkillFoundLocal.Value, true);
+                if (!string.IsNullOrEmpty(_SkillFoundLocal.Key))
+                    PersistentPlayerData.m_PlayerData.m_PlayerCombat.SetAttainedSkill(_SkillFoundLocal.Key, _SkillFoundLocal.Value, true);
             }
         }
         else
