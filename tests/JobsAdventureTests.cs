@@ -140,4 +140,26 @@ public class JobsAdventureTests
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900));
 		});
 	}
+
+	[Fact]
+	public void AWinThatRaisesTheHeroToTheFourthLevelGivesTheSkillsFoundAndIsSaved()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			// The experience of three levels won in the maze: the skills of the levels reached are
+			// given at the win, those found (the heal; a new hero has no class, so no animal skill is).
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			while (combat.m_Level < 4)
+				combat.AddExp(10);
+			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
+
+			World.Frames(2);
+
+			// The win is saved on the device, at the level reached, with the heal.
+			Assert.Equal("Victory", Label("UI Root/WinMenu/Panel/Title"));
+			Assert.True(combat.m_AttainedSkills.ContainsKey("heal"));
+			Assert.Equal("4", JALVIBEXLocalSaveManager.LocallySavedCharacterToJsonDict()["level"].ToString());
+		});
+	}
 }
