@@ -11,10 +11,7 @@ public class JobsCourtyardGearTests
 		Fresh.Start(() =>
 		{
 			Journey.ReadyToFight();
-			TreasureRoomHelper.EnterTreasureRoom();
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "TreasureRoom" && !LoadingScreen.IsLoadingScreenActive, 900));
-			World.Frames(30);
-			Journey.Do("click FirstTreasureRoomOkButton");
+			Journey.EnterTreasureRoom();
 			PlayerCombatant hero = PlayerCombatant.m_Instance;
 			DestructibleObject chest = Object.FindObjectsOfType<DestructibleObject>().Single(c => c.m_ChestType == ChestType.MegaChest);
 			// A click on the chest's body (in the treasure room on the clickable layer too) sends the hero

@@ -14,10 +14,7 @@ public class JobsDungeonFightTests
 			Journey.ReadyToFight();
 			// The maze holds its chests, on the chest places of its tiles.
 			Assert.NotEmpty(Object.FindObjectsOfType<DestructibleObject>());
-			TreasureRoomHelper.EnterTreasureRoom();
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "TreasureRoom" && !LoadingScreen.IsLoadingScreenActive, 900));
-			World.Frames(30);
-			Journey.Do("click FirstTreasureRoomOkButton");
+			Journey.EnterTreasureRoom();
 			PlayerCombatant hero = PlayerCombatant.m_Instance;
 			// The great chest (gold, experience and gear) among the room's chests, ahead of the hero.
 			DestructibleObject chest = Object.FindObjectsOfType<DestructibleObject>().Single(c => c.m_ChestType == ChestType.MegaChest);
@@ -67,27 +64,25 @@ public class JobsDungeonFightTests
 		Fresh.Start(() =>
 		{
 			Journey.CompleteTutorial();
-			Journey.Do("click QuestMasterButton");
-			Journey.Do("click QuestSign0");
-			Journey.Do("click BeginQuestButton");
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && !LoadingScreen.IsLoadingScreenActive
-				&& Object.FindObjectsOfType<AIController>().Length > 0, 1500));
-			Journey.Do("click QuestStartOkButton");
+			Journey.BeginFirstQuest();
 			PlayerCombatant hero = PlayerCombatant.m_Instance;
 			AIController enemy = Object.FindObjectsOfType<AIController>().OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First();
 
 			// Key 1 readies the charge (the first of the skill bar's buttons), a click on the enemy
-			// aims it: the hero rushes at the enemy, which is stunned.
+			// aims it: the hero rushes at the enemy, which is stunned, and "Stunned!" shows over it; the
+			// charge is ready again after its cooldown (its bar's slider hidden).
 			Assert.Equal("charge", GameObject.Find("UI Root/SkillBar/Skill0").GetComponent<SkillButtonManager>().m_SkillTag);
+			System.Func<bool> stunShown = () => Object.FindObjectsOfType<PopupText>().Any(p => p.m_UILabel.text == "Stunned!"
+				&& (p.transform.position - enemy.transform.position).magnitude < 1.5f);
 			Assert.True(World.StepUntil(() =>
 			{
 				if (Journey.OnScreen("FirstDamageOkButton"))
 					Journey.Do("click FirstDamageOkButton");
 				Journey.Do("key Alpha1");
 				Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
-				World.Frames(30);
-				return enemy.GetCombatant().m_IsStunned;
+				return World.StepUntil(stunShown, 30) && enemy.GetCombatant().m_IsStunned;
 			}, 900));
+			Assert.True(World.StepUntil(() => !Journey.OnScreen("SkillBar/Skill0/m_Slider"), 60));
 		});
 	}
 

@@ -1,5 +1,4 @@
-// Job tests: the hero's skills in the dungeon, as the player sees them: the charge's stun shown over the enemy,
-// the charge ready again after its cooldown, and the heal (earned with the first quest won) restoring his health.
+// Job test: the hero's heal in the dungeon (earned with the first quest won) restoring his health.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,7 +6,7 @@ using Xunit;
 public class JobsDungeonSkillsTests
 {
 	[Fact]
-	public void TheChargeShowsItsStunOverTheEnemyAndTheHealRestoresTheHurtHero()
+	public void TheHealEarnedWithTheFirstQuestWonRestoresTheHurtHero()
 	{
 		Fresh.Start(() =>
 		{
@@ -18,12 +17,7 @@ public class JobsDungeonSkillsTests
 			Journey.Do("click Slots/DEFENSIVE");
 			Journey.Do("click SkillItem(Clone)");
 			Journey.Do("click BackButton");
-			Journey.Do("click QuestMasterButton");
-			Journey.Do("click QuestSign0");
-			Journey.Do("click BeginQuestButton");
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && !LoadingScreen.IsLoadingScreenActive
-				&& Object.FindObjectsOfType<AIController>().Length > 0, 1500));
-			Journey.Do("click QuestStartOkButton");
+			Journey.BeginFirstQuest();
 			PlayerCombatant hero = PlayerCombatant.m_Instance;
 			AIController enemy = Object.FindObjectsOfType<AIController>().OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First();
 
@@ -39,21 +33,6 @@ public class JobsDungeonSkillsTests
 			float hurt = hero.m_CurrentHealth;
 			Journey.Do("key Alpha2");
 			Assert.True(World.StepUntil(() => hero.m_CurrentHealth > hurt + 8, 30));
-
-			// Key 1 and a click on the enemy: the hero rushes at it, and "Stunned!" shows over it; the
-			// charge is ready again after its cooldown (its bar's slider hidden).
-			enemy = Object.FindObjectsOfType<AIController>().OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First();
-			System.Func<bool> stunShown = () => Object.FindObjectsOfType<PopupText>().Any(p => p.m_UILabel.text == "Stunned!"
-				&& (p.transform.position - enemy.transform.position).magnitude < 1.5f);
-			Assert.True(World.StepUntil(() =>
-			{
-				if (Journey.OnScreen("FirstDamageOkButton"))
-					Journey.Do("click FirstDamageOkButton");
-				Journey.Do("key Alpha1");
-				Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
-				return World.StepUntil(stunShown, 30);
-			}, 900));
-			Assert.True(World.StepUntil(() => !Journey.OnScreen("SkillBar/Skill0/m_Slider"), 60));
 		});
 	}
 }

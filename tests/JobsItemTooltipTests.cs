@@ -19,11 +19,7 @@ public class JobsItemTooltipTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			Journey.Do("click QuestMasterButton");
-			Journey.Do("click CoopWithFriendsButton");
-			Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded");
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
 
 			// The first wave fought to its end: the menu between waves lists its rewards.
 			const string tile = "InterWaveMenu/Rewards/Grid/RewardTile(Clone)";

@@ -42,11 +42,7 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			Journey.Do("click QuestMasterButton");
-			Journey.Do("click CoopWithFriendsButton");
-			Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01"), "the raid never loaded");
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
 			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
 
 			// Each enemy that comes is clicked on; each wave's end rolls rewards of any rarity from the
@@ -72,11 +68,7 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			Journey.RegisteredHeroInCourtyard(m_Server.Url);
-			Journey.Do("click QuestMasterButton");
-			Journey.Do("click VersusWithFriendsButton");
-			Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
-			Journey.Do("click StartNowButton");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer03"), "the battle never loaded");
+			Journey.StartMatchWithFriends("VersusWithFriendsButton", "Multiplayer03");
 			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
 
 			// The attacking side's units march on the other side's base and strike it down; the

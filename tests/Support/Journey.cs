@@ -413,4 +413,40 @@ public static class Journey
 		Input.SimulateMouse(0, new Vector2(screen.x, screen.y));
 		World.Frames(1);
 	}
+
+	/// <summary>From the town, the quest board's first quest begun: the dungeon loaded with its enemies,
+	/// its first hint closed.</summary>
+	public static void BeginFirstQuest()
+	{
+		Do("click QuestMasterButton");
+		Do("click QuestSign0");
+		Do("click BeginQuestButton");
+		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && !LoadingScreen.IsLoadingScreenActive
+			&& Object.FindObjectsOfType<AIController>().Length > 0, 1500))
+			throw new System.InvalidOperationException("the dungeon never came: " + Application.loadedLevelName);
+		Do("click QuestStartOkButton");
+	}
+
+	/// <summary>From the town, the quest master's match with friends (its button) started at once from
+	/// its lobby: the match's level loaded.</summary>
+	public static void StartMatchWithFriends(string button, string level)
+	{
+		Do("click QuestMasterButton");
+		Do("click " + button);
+		if (!WaitFor(() => OnScreen("StartNowButton") && PhotonNetwork.room != null))
+			throw new System.InvalidOperationException("the friends lobby never opened");
+		Do("click StartNowButton");
+		if (!WaitFor(() => Application.loadedLevelName == level))
+			throw new System.InvalidOperationException(level + " never loaded");
+	}
+
+	/// <summary>In the dungeon, the treasure room entered as the way out enters it, its first hint closed.</summary>
+	public static void EnterTreasureRoom()
+	{
+		TreasureRoomHelper.EnterTreasureRoom();
+		if (!World.StepUntil(() => Application.loadedLevelName == "TreasureRoom" && !LoadingScreen.IsLoadingScreenActive, 900))
+			throw new System.InvalidOperationException("the treasure room never came");
+		World.Frames(30);
+		Do("click FirstTreasureRoomOkButton");
+	}
 }
