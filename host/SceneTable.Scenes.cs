@@ -1074,7 +1074,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
-			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(
