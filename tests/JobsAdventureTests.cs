@@ -31,6 +31,37 @@ public class JobsAdventureTests
 	}
 
 	[Fact]
+	public void TheSecondQuestBoardShowsItsIntroOnceThenOffersTheSecondSeriesQuestsAndBeginsOne()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			Journey.Do("click BackButton");
+
+			// The first press plays the board's intro; its end opens the board.
+			Journey.Do("click QuestMaster2Button");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("QuestBoard2IntroNextButton"), 60));
+			Assert.False(Journey.OnScreen("UI Root/QuestMaster2"));
+			Journey.Do("click QuestBoard2IntroNextButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/QuestMaster2/QuestMasterGUI/QuestSign0"), 30));
+			DatabaseQuest quest = DatabaseManagerSpiritAnimals.m_DatabaseData.m_QuestsDatabase
+				.First(q => q.IsValidForSeries(QuestSeries.Series2) && q.IsValidForTier(QuestTier.Tier1));
+			Assert.Equal(quest.GetQuestName(), Label("UI Root/QuestMaster2/QuestMasterGUI/QuestSign0/Title"));
+			Assert.Equal("Free", Label("UI Root/QuestMaster2/QuestMasterGUI/QuestSign0/Cost"));
+
+			// The next press opens the board at once, and its sign begins the quest.
+			Journey.Do("click BackButton");
+			Journey.Do("click QuestMaster2Button");
+			World.Frames(30);
+			Assert.False(Journey.OnScreen("QuestBoard2IntroNextButton"));
+			Journey.Do("click QuestSign0");
+			Journey.Do("click BeginQuestButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon", 900));
+			Assert.Equal(quest.GetQuestTag(), QuestManager.m_Instance.GetMainQuest().GetQuestTag());
+		});
+	}
+
+	[Fact]
 	public void BeginningAQuestGeneratesTheMazeAndPlacesTheHeroOnItsStartTile()
 	{
 		Fresh.Start(() =>
