@@ -199,6 +199,15 @@ public static class Commands
 	{
 		if (!t.gameObject.activeInHierarchy)
 			return;
+		// A widget whose component is turned off is not drawn: its line is left out, and its children
+		// (drawn on their own) stand in its place.
+		UIWidget[] widgets = t.GetComponents<UIWidget>();
+		if (widgets.Length > 0 && widgets.All(w => !w.enabled))
+		{
+			for (int i = 0; i < t.childCount; i++)
+				Write(t.GetChild(i), depth, text);
+			return;
+		}
 		text.Append(' ', depth * 2).Append(t.name);
 		UILabel label = t.GetComponent<UILabel>();
 		if (label != null && label.enabled)
