@@ -1,7 +1,8 @@
 // Jobs: the start's commands reach the game as a player's input: a log-in retried after a wrong
 // password, a name not on screen reported, the n-th of several objects of one name, a slider
 // pressed and dragged, a click at a point of the dungeon's ground, the runner's jump and slide
-// ended by their clips' events, and the screens the scene's filler stands in for closed until shown.
+// ended by their clips' events, the screens the scene's filler stands in for closed until shown, and a
+// widget that is not drawn (the dye shop's lock over a dye owned) left out of dump.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -136,6 +137,28 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			NewsletterSubscribe newsletter = Object.FindObjectOfType<MMRegistrationScreen>().m_NewsletterWindow;
 			Assert.False(newsletter.gameObject.activeInHierarchy);
 			Assert.NotNull(newsletter.m_MedalGUI.m_MovementTransform);
+		});
+	}
+
+	[Fact]
+	public void DumpLeavesOutTheDyeShopsLocksThatAreNotDrawn()
+	{
+		Fresh.Start(() =>
+		{
+			// A guest's hero in the town with a blue dye in the bag (as a quest's reward gives it): the
+			// dye shop turns the lock off (its sprite's component) over blue only, and dump shows so.
+			Journey.CreateCharacter();
+			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
+			Journey.Do("scene scGreenCloak_Courtyard");
+			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddDyeToInventory(DyeColours.BLUE, 1);
+			Journey.Do("click MerchantButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("ShadyMerchant/Merchant"), 120), "the merchant never opened");
+			Journey.Do("click DyeShopButton");
+
+			string screen = Commands.Dump();
+			Assert.Matches(@"\n( +)DyeRED\n\1  Locked\n", screen);
+			Assert.DoesNotMatch(@"\n( +)DyeBLUE\n\1  Locked\n", screen);
 		});
 	}
 }
