@@ -267,7 +267,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).Concat(PathManager()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -952,7 +952,7 @@ public static partial class SceneTable
 			TutorialEnemy("BileAnimal1", "0,0,14"), TutorialEnemy("BileAnimal2", "0,0,16"),
 			TutorialDialogue("Intro"), TutorialDialogue("TalkToOlvanLenori"), TutorialDialogue("AfterChoosingPart1"),
 			TutorialDialogue("AfterChoosingPart3"), TutorialDialogue("AfterChoosingPart3d"), TutorialDialogue("AfterChoosingPart3e"),
-			TutorialDialogue("AnotherBileAnimal"), TutorialDialogue("ChargeSkill"), TutorialDialogue("Ending"),
+			TutorialDialogue("AnotherBileAnimal"), TutorialDialogue("ChargeSkill"), TutorialDialogue("Ending"), TutorialPetDialogues(),
 			O("TutorialManager", "TutorialManager").S("TutorialManager.m_IntroDialogue=@Dialogues/Intro",
 				"TutorialManager.m_TalkToOlvanLenoriDialogue=@Dialogues/TalkToOlvanLenori", "TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart1=@Dialogues/AfterChoosingPart1",
 				"TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart3=@Dialogues/AfterChoosingPart3", "TutorialManager.m_AfterChoosingSpiritAnimalDialoguePart3d=@Dialogues/AfterChoosingPart3d",
@@ -999,7 +999,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePrivateCouncilOnClick"),
 			O("UI Root/QuickNavDialogueManager", "QuickNavDialogueManager"),
 			O("UI Root/QuickNavTutorial", "QuickNavTutorial"),
-			QuestBoard("UI Root/QuestMaster"), QuestBoardNotEnoughCoins("UI Root/QuestMaster"),
+			QuestBoard("UI Root/QuestMaster"), QuestBoardNotEnoughCoins("UI Root/QuestMaster"), QuestBoardFullBag("UI Root/QuestMaster"),
 			// On the quest board: solo quests, or a multiplayer game, the raid (co-op) or the battle
 			// (versus), in the public queue or with friends. The lobby (MultiplayerLobbyManager, its
 			// RPCs through its scene PhotonView) opens in the board's place.
@@ -1140,9 +1140,11 @@ public static partial class SceneTable
 			O("DungeonManager", "DungeonManager")) },
 
 		// The treasure room after a dungeon: chests to open, then the exit.
+		// (Its helper wakes first: as it wakes it waits for the loading screen to hide, to show the room's
+		// text, and the room's sound manager hides it as it wakes.)
 		{ "TreasureRoom", Scene(
-			UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(),
-			O("TreasureRoomHelper", "TreasureRoomHelper"), TreasureRoom(), DamagePopups()) },
+			O("TreasureRoomHelper", "TreasureRoomHelper"), UI("UI Root"), HeroCamera(), Hero(), GameLevel(), HeroSkills(), Chests(),
+			TreasureRoom(), DamagePopups(), TreasureRoomFoundText()) },
 
 		// The hero's room: furniture and the pet; training starts the runner mini-game (RunnerGameLoader,
 		// a plain class made by PetMiniGameManager).
