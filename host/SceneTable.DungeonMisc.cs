@@ -4,8 +4,9 @@ using System.Linq;
 
 public static partial class SceneTable
 {
-	// The path manager of a level where the hero fights, held in the connector's script references,
-	// where each enemy's AI asks for it (AIManager.SetUpPathManaging); it plans on the scene's walk grid.
+	// The path manager of a level where heroes fight (the tutorial, a quest's levels, the matches), held
+	// in the connector's script references, where each AI asks for it (AIManager.SetUpPathManaging); it
+	// plans on the scene's walk grid.
 	static SceneObject[] PathManager()
 	{
 		return new[] { O("ScriptReferenceConnector").S("ScriptReferenceConnector.m_ScriptReferences=@PathManager:PathManagerComponent"),

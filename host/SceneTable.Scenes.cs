@@ -1293,7 +1293,7 @@ public static partial class SceneTable
 		// sections along z, each with its heroes' places, its force field, its start point and the
 		// spawn point of its waves, all on a walkable grid.
 		{ "Multiplayer01", Scene(
-			UI("UI Root"), MultiplayerLevel(), NetworkPlayerWithPet(),
+			UI("UI Root"), MultiplayerLevel(), PathManager(), NetworkPlayerWithPet(),
 			// The camera above and behind the local hero, following him once he is spawned.
 			O("Main Camera", "Camera", "AudioListener", "scrFollower_TransformOffset").T("MainCamera").S("Transform.eulerAngles=55,0,0",
 				"scrFollower_TransformOffset.offset=0,12,-8.5"),
@@ -1312,7 +1312,7 @@ public static partial class SceneTable
 
 		// The multiplayer battle (attack and defend): towers, teams and their messages.
 		{ "Multiplayer03", Scene(
-			UI("UI Root"), MainCamera(), MultiplayerLevel(),
+			UI("UI Root"), MainCamera(), MultiplayerLevel(), PathManager(),
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer"),
 			NetworkPlayerWithPet(),
 			// Where each team's heroes start (a place for each of the room's four players); the two
