@@ -74,8 +74,12 @@ public static partial class SceneTable
 		{
 			string b = "Bases/" + side;
 			objects.Add(O(b, "Rigidbody", "AIDetection").S("Rigidbody.isKinematic=true", "Combatant.m_Allegiance=" + (side == "Greencloak" ? 0 : 1), "AIDetection.m_TriggerSphere=@" + b + "/Detection",
-				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250"));
+				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250",
+				"Combatant.m_HealthBarParent=@" + b + "/HealthBar/Parent"));
 			objects.Add(O(b + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
+			// Its health bar's place: the set-up centres the place's holder on the base (a bar's
+			// place straight under the base would move the base itself to the middle of the field).
+			objects.Add(O(b + "/HealthBar/Parent"));
 		}
 		return objects.ToArray();
 	}
@@ -100,5 +104,23 @@ public static partial class SceneTable
 			O(root + "/BattleStats/Player2", "WinScreenPlayer"), O(root + "/BattleStats/Player3", "WinScreenPlayer"),
 			O(tile, "QuestRewardItem").S("QuestRewardItem.m_Background=@" + tile + "/Background"), O(tile + "/Background", "UISprite"),
 		};
+	}
+
+	// The raid's two sections' bounds along z (the raid manager's restrictions, which keep the heroes
+	// and their pets in the wave's section): each from 2 units behind its heroes' places to 2 past
+	// its enemies' spawn point.
+	static SceneObject[] RaidSectionBounds()
+	{
+		var objects = new List<SceneObject>
+		{
+			O("MultiplayerRoomManager").S("MultiplayerRoomManager.m_SectionMinimumZRestriction=@Section0/MinimumZ,@Section1/MinimumZ",
+				"MultiplayerRoomManager.m_SectionMaximumZRestriction=@Section0/MaximumZ,@Section1/MaximumZ"),
+		};
+		for (int i = 0; i < 2; i++)
+		{
+			objects.Add(O("Section" + i + "/MinimumZ").S("Transform.localPosition=0,0,0"));
+			objects.Add(O("Section" + i + "/MaximumZ").S("Transform.localPosition=0,0,12"));
+		}
+		return objects.ToArray();
 	}
 }

@@ -188,7 +188,7 @@ public static partial class SceneTable
 			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
 				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
 			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
-		}.Concat(ItemTooltip()).Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+		}.Concat(ItemTooltip()).Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).Concat(PoolManager()).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -267,7 +267,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).Concat(PoolManager()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -647,7 +647,6 @@ public static partial class SceneTable
 			// town, and the dungeon's spawner uses them.
 			O("PersistentAll/DifficultyControlManager", "DifficultyControlManager"),
 			O("PersistentAll/BaseStatsManager", "BaseStatsManager"),
-			O("PersistentAll/GameObjectPoolManager", "GameObjectPoolManager").S("GameObjectPoolManager.m_Prefab=@prefab.GameObjectPool"),
 			O("PersistentAll/InventoryManager", "adv_InventoryManager"),
 			// The mouse cursor (its look follows the scene: set again as each level loads).
 			O("PersistentAll/IngameCursor", "IngameCursor"),
@@ -661,7 +660,7 @@ public static partial class SceneTable
 			O("PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
 			Button("PersistentAll/UI Root/GameSaveBrokenPopup/Popup/RetrySaveButton", "PersistentAll/UI Root/GameSaveBrokenPopup", "RetrySaving"),
 			Button("PersistentAll/UI Root/GameSaveBrokenPopup/Popup/ContinueAnywayButton", "PersistentAll/UI Root/GameSaveBrokenPopup", "ContinueAnyway"),
-			O("prefab.GameObjectPool", "GameObjectPool"),
+			PoolManager(),
 			O("CurrentUser", "CurrentUser"),
 			O("DatabaseUpdater", "DatabaseUpdater"),
 			O("DatabaseManagerSpiritAnimals", "DatabaseManagerSpiritAnimals"),
@@ -1299,6 +1298,7 @@ public static partial class SceneTable
 				"MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
 			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-10", "PathGridComponent.m_numberOfRows=60", "PathGridComponent.m_numberOfColumns=40"),
 			O("MultiplayerRoomManager", "MultiplayerRoomManager").S(RaidSections().ToArray()),
+			RaidSectionBounds(),
 			NoFriendsList("MultiplayerRoomManager"),
 			O("MultiplayerSpawnManager", "MultiplayerSpawnManager"),
 			O("UI Root/WaveBanner").Off(), O("UI Root/WaveBanner/Label", "UILabel"), O("UI Root/WaveNumber", "UILabel"),
