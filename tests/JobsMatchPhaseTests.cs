@@ -53,4 +53,26 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			Assert.DoesNotContain(Object.FindObjectsOfType<AIController>(), a => a.GetCombatant().m_Allegiance == side && !a.GetCombatant().IsDead());
 		});
 	}
+
+	[Fact]
+	public void RaidWaveStartsWithThePetPlacedInItsSection()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			var errors = new System.Collections.Generic.List<string>();
+			Application.RegisterLogCallback((text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(text); });
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+
+			// The wave begins: the hero's pet is summoned beside him, within the wave's section.
+			bool started = Journey.WaitFor(() => raid.m_Started, 60);
+			World.Frames(60);
+			Application.RegisterLogCallback(null);
+			Assert.True(started, "the first wave never began");
+			Assert.DoesNotContain(errors, e => e.Contains("move pet"));
+			float z = PlayerCombatant.m_Instance.m_PetManager.m_Combatant.m_Transform.position.z;
+			Assert.InRange(z, raid.GetSectionMinimumZTransform(raid.CurrentSectionNum).position.z, raid.GetSectionMaximumZTransform(raid.CurrentSectionNum).position.z);
+		});
+	}
 }
