@@ -25,7 +25,7 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			Assert.True(Journey.WaitFor(() => { World.Frames(30); return battle.m_CurrentAttacker != AnD_RoomManager.AttackerTurn.NONE; }, 60), "no side ever attacked");
 			AnD_RoomManager.AttackerTurn attacker = battle.m_CurrentAttacker;
 			int side = attacker == AnD_RoomManager.AttackerTurn.GREENCLOAK ? Allegiance.Greencloak : Allegiance.Conqueror;
-			Assert.NotEqual(side, PlayerCombatant.m_Instance.m_Allegiance);
+			Assert.True(side != PlayerCombatant.m_Instance.m_Allegiance, "the hero's own side attacked first (he cannot strike its units)");
 			UILabel counter = attacker == AnD_RoomManager.AttackerTurn.GREENCLOAK ? battle.m_GcCreepsLeft : battle.m_CqCreepsLeft;
 			// The lone hero stands for a room of heroes: he is kept standing (the combatant's god mode).
 			PlayerCombatant.m_Instance.m_GodMode = true;
