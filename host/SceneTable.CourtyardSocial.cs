@@ -79,6 +79,9 @@ public static partial class SceneTable
 				"CourtyardNavManager.m_ChatButton=@UI Root/CourtyardNavManager/ChatButton"),
 			Button("UI Root/CourtyardNavManager/LeaveCouncilButton", l, "ReturnToLobby"),
 			Button("UI Root/CourtyardNavManager/ChatButton", "UI Root/ChatInput", "ShowChatLogButtonPressed"),
+			// The chat box shows from the start, and its script holds it as shown (the button's
+			// first press hides it).
+			O("UI Root/ChatInput").S("ChatMP.m_IsVisible=true"),
 		}.Concat(QuestionPopup(l + "/LeaveQuestion", "LeaveYesButton", "LeaveNoButton")).ToArray();
 	}
 

@@ -188,7 +188,7 @@ public static partial class SceneTable
 			O("UI Root/SettingsPanel", "SettingsPanel").Off().S("SettingsPanel.m_ExitMultiplayerButton=@UI Root/SettingsPanel/ExitMultiplayerButton",
 				"SettingsPanel.m_SimplePopup=@UI Root/ExitQuestion"),
 			Button("UI Root/SettingsPanel/ExitMultiplayerButton", "UI Root/SettingsPanel", "OnExitMultiplayer"),
-		}.Concat(ItemTooltip()).Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
+		}.Concat(ItemTooltip()).Concat(SettingsPanel("UI Root/SettingsPanel", "UI Root/PauseMenu", "UnSettings")).Concat(QuestionPopup("UI Root/ExitQuestion", "ExitYesButton", "ExitNoButton")).Concat(RegisterGuestAccount()).Concat(gestures.SelectMany(g => new[] { O(g, "SingleGestureGUI").S("SingleGestureGUI.m_GestureLabel=@" + g + "/Label"), O(g + "/Label", "UILabel") })).ToArray();
 	}
 
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
@@ -267,7 +267,7 @@ public static partial class SceneTable
 			// The messages shown on the screen (a quest's completion asks for them).
 			O("UI Root/MessageParent", "UIPanel"),
 			O("UI Root/MessageParent/MessageManager", "MessageManager"),
-		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).ToArray();
+		}.Concat(WinScreen()).Concat(SinglePlayerPause()).Concat(ItemTooltip()).Concat(RegisterGuestAccount()).ToArray();
 	}
 
 	// The screen the quest's end shows (WinMenu): its panel (hidden until then) with the title, the
@@ -744,13 +744,7 @@ public static partial class SceneTable
 			O("UI Root/MainMenu/CodeEntryPanel", "MMCodeEntryPanel").Off(),
 			O("UI Root/MainMenu/AgeChecker", "MMAgeChecker").Off(),
 			// A guest asked to sign up (e.g. "play" with a saved hero): "sign up" or "not now".
-			O("UI Root/RegisterGuestAccountPopup", "RegisterGuestAccountPopup").S("RegisterGuestAccountPopup.m_Root=@UI Root/RegisterGuestAccountPopup/Root",
-				"RegisterGuestAccountPopup.m_CallToAction_Root=@UI Root/RegisterGuestAccountPopup/Root/CallToAction",
-				"RegisterGuestAccountPopup.m_CallToAction_MessageText=@UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message"),
-			O("UI Root/RegisterGuestAccountPopup/Root"), O("UI Root/RegisterGuestAccountPopup/Root/CallToAction"),
-			O("UI Root/RegisterGuestAccountPopup/Root/CallToAction/Message", "UILabel"),
-			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterNowPressed"),
-			Button("UI Root/RegisterGuestAccountPopup/Root/CallToAction/NotNowButton", "UI Root/RegisterGuestAccountPopup", "CallToAction_RegisterLaterPressed"),
+			RegisterGuestAccount(),
 			Popup("UI Root"), MainMenu(), MainMenuSettings()) },
 
 		// The account's heroes as slots; play the selected one or create a new one.
@@ -990,11 +984,12 @@ public static partial class SceneTable
 				"CourtyardNavManager.m_ShadyMerchantCam=@UI Root/ShadyMerchant",
 				"CourtyardNavManager.m_MultiplayerSwitcher=@UI Root/QuestMaster/SoloOrMultiplayer", "CourtyardNavManager.m_LobbyManager=@UI Root/QuestMaster/MultiplayerLobby"),
 			// The councils (courtyard rooms) to join, shown until the hero is in one: a new public
-			// council or a private (offline) one.
+			// council or a private (offline) one. The list covers the town as a screen does (its
+			// collider in front takes the clicks meant for the town behind it).
 			O("UI Root/CourtyardLobbyManager", "CourtyardLobbyManager").S("CourtyardLobbyManager.m_RoomListParent=@UI Root/CourtyardLobbyManager/Councils",
 				"CourtyardLobbyManager.m_CreatePublicRoomButton=@UI Root/CourtyardLobbyManager/Councils/CreatePublicCouncilButton",
 				"CourtyardLobbyManager.m_PrivateRoomButton=@UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton"),
-			O("UI Root/CourtyardLobbyManager/Councils").Off(),
+			O("UI Root/CourtyardLobbyManager/Councils", "BoxCollider").L("NGUI").Off().S("Transform.localPosition=0,0,-1", "BoxCollider.size=4000,4000,1"),
 			Button("UI Root/CourtyardLobbyManager/Councils/CreatePublicCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePublicCouncilClicked"),
 			Button("UI Root/CourtyardLobbyManager/Councils/PrivateCouncilButton", "UI Root/CourtyardLobbyManager", "CreatePrivateCouncilOnClick"),
 			O("UI Root/QuickNavDialogueManager", "QuickNavDialogueManager"),
@@ -1063,7 +1058,7 @@ public static partial class SceneTable
 			O("UI Root/MultiplayerGesturesManager", "MultiplayerGesturesManager"),
 			O("UI Root/OptionsButtonPopup", "OptionsButtonPopup"),
 			O("UI Root/SettingsPanel", "SettingsPanel").Off(),
-			CourtyardSettings(),
+			CourtyardSettings(), RegisterGuestAccount(),
 			Tooltip("UI Root/HoverTooltip"),
 			O("UI Root/DailyReward", "DailyRewardQuickNav"),
 			Button("UI Root/CourtyardNavManager/QuestMasterButton", "UI Root/CourtyardNavManager", "SwitchToQuestMaster"),

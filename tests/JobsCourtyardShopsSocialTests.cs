@@ -126,6 +126,8 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			shared["friend"] = Journey.Register("secret12");
 			Journey.RegisteredInCourtyard(m_Server.Url);
 			shared["player"] = CorePersistent.Instance.m_WebUsername;
+			// The list of councils covers the town: a council first.
+			Journey.CreatePublicCouncil();
 			Journey.Do("click FriendsButton");
 			Journey.Do("click AddFriendTab");
 			Journey.Do("type FriendNameInput " + shared["friend"]);
@@ -146,6 +148,8 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			Journey.Do("scene scGreenCloak_Courtyard");
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendsButton/Badge")), "the request was never counted");
 			Assert.Equal("1", Label("FriendsButton/Badge/Count"));
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CreatePublicCouncilButton")), "the council list never came");
+			Journey.CreatePublicCouncil();
 
 			// The panel loads the friends and the requests (its tab counts them) before the tab is chosen.
 			Journey.Do("click FriendsButton");

@@ -18,9 +18,11 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 		m_Server = server;
 	}
 
-	// The quest board, then one of its multiplayer choices: a friends lobby the hero leads.
+	// From the list of councils, which covers the town: a new public council, then the quest board
+	// and one of its multiplayer choices: a friends lobby the hero leads.
 	static void OpenFriendsLobby(string choice)
 	{
+		Journey.CreatePublicCouncil();
 		Journey.Do("click QuestMasterButton");
 		Journey.Do("click " + choice);
 		Assert.True(Journey.WaitFor(() => Journey.OnScreen("StartNowButton") && PhotonNetwork.room != null), "the friends lobby never opened");
@@ -36,7 +38,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	}
 
 	/// <summary>Settings, exit multiplayer (the question it asks, when given), yes: the room is left and
-	/// the courtyard loads.</summary>
+	/// the courtyard loads, where the hero is back in the council he left for the game.</summary>
 	static void ExitToCourtyard(string room, string question = null)
 	{
 		Journey.Do("click SettingsButton");
@@ -45,8 +47,9 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Assert.Equal(question, GameObject.Find("ExitQuestion/Description").GetComponent<UILabel>().text);
 		Journey.Do("click ExitYesButton");
 
-		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("CreatePublicCouncilButton")), "the courtyard never came: " + Application.loadedLevelName);
-		Assert.True(PhotonNetwork.room == null || PhotonNetwork.room.name != room);
+		Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && PhotonNetwork.room != null
+			&& PhotonNetwork.room.name == SettingsHelper.SavedCouncilName), "the courtyard never came: " + Application.loadedLevelName);
+		Assert.NotEqual(room, PhotonNetwork.room.name);
 	}
 
 	[Fact]

@@ -61,6 +61,7 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
 			Journey.Do("click OptionsButtonPopup");
 			Journey.Do("click OptionsButtonPopup/Popup/SettingsButton");
 			Assert.False(Journey.OnScreen("OptionsButtonPopup/Popup"));

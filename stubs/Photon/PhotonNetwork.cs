@@ -672,14 +672,14 @@ public static class PhotonNetwork
 		}
 	}
 
-	/// <summary>Offline, the room is there at once; its callbacks still come on the next frame.</summary>
+	/// <summary>Offline, the room is there at once and its callbacks come at once, inside the call, as PUN's offline mode gives them.</summary>
 	private static void EnterOfflineRoom(Room a_Room)
 	{
 		a_Room.isOffline = true;
 		a_Room.lastActorId = 0;
 		EnterRoom(a_Room);
-		PhotonMessageQueue.SendMonoMessage("OnCreatedRoom");
-		PhotonMessageQueue.SendMonoMessage("OnJoinedRoom");
+		PhotonMessageQueue.Send("OnCreatedRoom");
+		PhotonMessageQueue.Send("OnJoinedRoom");
 	}
 
 	/// <summary>Takes the local player out of the online room; an empty room is gone. True if it was in one.</summary>

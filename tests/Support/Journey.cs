@@ -427,10 +427,11 @@ public static class Journey
 		Do("click QuestStartOkButton");
 	}
 
-	/// <summary>From the town, the quest master's match with friends (its button) started at once from
-	/// its lobby: the match's level loaded.</summary>
+	/// <summary>From the town's list of councils (which covers the town), a new public council, then the
+	/// quest master's match with friends (its button) started at once from its lobby: the match's level loaded.</summary>
 	public static void StartMatchWithFriends(string button, string level)
 	{
+		CreatePublicCouncil();
 		Do("click QuestMasterButton");
 		Do("click " + button);
 		if (!WaitFor(() => OnScreen("StartNowButton") && PhotonNetwork.room != null))

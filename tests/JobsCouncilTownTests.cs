@@ -1,0 +1,81 @@
+// Job tests: the town's list of councils (over the town, and the way back to it from a council),
+// its chat button, and a guest's offer to sign up in the town, from the start.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsCouncilTownTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	// What the game writes to the console while the body runs.
+	static string Logged(Action body)
+	{
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			body();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	[Fact]
+	public void CouncilListCoversTheTownSoItsPlacesTakeNoClickBeforeACouncilIsJoined()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			string log = Logged(() =>
+			{
+				foreach (string button in new[] { "MerchantButton", "ArmouryButton", "SkillsButton", "MapButton" })
+				{
+					Journey.Do("click " + button);
+					World.Frames(10);
+				}
+			});
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("CourtyardLobbyManager/Councils"));
+			Assert.False(CourtyardMapManager.m_InMapMode);
+			Assert.False(Journey.OnScreen("ShadyMerchant/Merchant"));
+		});
+	}
+
+	[Fact]
+	public void ChatButtonsFirstPressHidesTheCouncilsChatBox()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("ChatInput/m_Background")), "the chat box never showed");
+			Journey.Do("click ChatButton");
+			Assert.False(Journey.OnScreen("ChatInput/m_Background"));
+			Assert.False(ChatMP.Instance.m_IsVisible);
+		});
+	}
+
+	[Fact]
+	public void GuestsCoopWithFriendsInTheTownOffersToSignUp()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			string log = Logged(() => Journey.Do("click CoopWithFriendsButton"));
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton"));
+			Journey.Do("click NotNowButton");
+			Assert.False(Journey.OnScreen("RegisterGuestAccountPopup/Root"));
+		});
+	}
+}
