@@ -52,6 +52,32 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void LeavingThePrivateCouncilOnTheWayToAFriendsLobbyShowsTheListAgain()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.Do("click PrivateCouncilButton");
+			Assert.True(Journey.WaitFor(() => PhotonNetwork.offlineMode && PhotonNetwork.room != null && !Journey.OnScreen("Councils")), "the private council was never joined");
+			Journey.Do("click QuestMasterButton");
+			// Co-op with friends leaves the private council for the online lobby; before that lobby
+			// has a room, the council is left.
+			Journey.Do("click CoopWithFriendsButton");
+			string log = Logged(() =>
+			{
+				Journey.Do("click LeaveCouncilButton");
+				Journey.Do("click LeaveYesButton");
+				World.Frames(30);
+			});
+			Assert.DoesNotContain("threw", log);
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("Councils/CreatePublicCouncilButton"));
+			Assert.Null(PhotonNetwork.room);
+			Assert.Equal("Private Council", SettingsHelper.SavedCouncilName);
+		});
+	}
+
+	[Fact]
 	public void ChatButtonsFirstPressHidesTheCouncilsChatBox()
 	{
 		Fresh.Start(() =>
