@@ -1,0 +1,107 @@
+// Job tests: the town's list of councils (over the town, and the way back to it from a council),
+// its chat button, and a guest's offer to sign up in the town, from the start.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsCouncilTownTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	// What the game writes to the console while the body runs.
+	static string Logged(Action body)
+	{
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			body();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	[Fact]
+	public void CouncilListCoversTheTownSoItsPlacesTakeNoClickBeforeACouncilIsJoined()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			string log = Logged(() =>
+			{
+				foreach (string button in new[] { "MerchantButton", "ArmouryButton", "SkillsButton", "MapButton" })
+				{
+					Journey.Do("click " + button);
+					World.Frames(10);
+				}
+			});
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("CourtyardLobbyManager/Councils"));
+			Assert.False(CourtyardMapManager.m_InMapMode);
+			Assert.False(Journey.OnScreen("ShadyMerchant/Merchant"));
+		});
+	}
+
+	[Fact]
+	public void LeavingThePrivateCouncilOnTheWayToAFriendsLobbyShowsTheListAgain()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.Do("click PrivateCouncilButton");
+			Assert.True(Journey.WaitFor(() => PhotonNetwork.offlineMode && PhotonNetwork.room != null && !Journey.OnScreen("Councils")), "the private council was never joined");
+			Journey.Do("click QuestMasterButton");
+			// Co-op with friends leaves the private council for the online lobby; before that lobby
+			// has a room, the council is left.
+			Journey.Do("click CoopWithFriendsButton");
+			string log = Logged(() =>
+			{
+				Journey.Do("click LeaveCouncilButton");
+				Journey.Do("click LeaveYesButton");
+				World.Frames(30);
+			});
+			Assert.DoesNotContain("threw", log);
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("Councils/CreatePublicCouncilButton"));
+			Assert.Null(PhotonNetwork.room);
+			Assert.Equal("Private Council", SettingsHelper.SavedCouncilName);
+		});
+	}
+
+	[Fact]
+	public void ChatButtonsFirstPressHidesTheCouncilsChatBox()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("ChatInput/m_Background")), "the chat box never showed");
+			Journey.Do("click ChatButton");
+			Assert.False(Journey.OnScreen("ChatInput/m_Background"));
+			Assert.False(ChatMP.Instance.m_IsVisible);
+		});
+	}
+
+	[Fact]
+	public void GuestsCoopWithFriendsInTheTownOffersToSignUp()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			string log = Logged(() => Journey.Do("click CoopWithFriendsButton"));
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.True(Journey.OnScreen("RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton"));
+			Journey.Do("click NotNowButton");
+			Assert.False(Journey.OnScreen("RegisterGuestAccountPopup/Root"));
+		});
+	}
+}
