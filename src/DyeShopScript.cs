@@ -587,7 +587,7 @@ public class DyeShopScript : MonoBehaviour
                 // the dyed avatar is still shown.
                 PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(-m_TotalCost, true);
 
-                AppMeasurementBinding.SpiritAnimals_Merchant_ItemPurchased(GetTaggingItemTag(), 0, m_TotalCost);
+                AppMeasurementBinding.SpiritAnimals_Merchant_ItemPurchased(GetTaggingItemTag(), m_TotalCost, 0);
 
 				m_TotalCost = 0;
 				m_DyeShopCamera.gameObject.SetActive(false);
