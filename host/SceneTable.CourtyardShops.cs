@@ -92,9 +92,12 @@ public static partial class SceneTable
 				"DyeShopScript.m_DyeButtons=" + string.Join(",", colours.Select(c => "@" + s + "/Dyes/Dye" + c)),
 				"DyeShopScript.m_DyeButtonBlocker=@" + s + "/Dyes/DyeButtonBlocker",
 				"DyeShopScript.m_NotEnoughTokensPopup=@" + s + "/NotEnoughGold", "DyeShopScript.m_PlayerParent=@" + Stage + "/Hero",
-				"DyeShopScript.m_PetParent=@" + Stage + "/PetParent" }
+				"DyeShopScript.m_PetParent=@" + Stage + "/PetParent", "DyeShopScript.m_DyeLockedPopupBackground=@" + s + "/DyeLockedPopup",
+				"DyeShopScript.m_DyeLockedPopupLabel=@" + s + "/DyeLockedPopup/Label" }
 				.Concat(slots.Select((slot, i) => "DyeShopScript.m_DyeShopSlots[" + i + "].m_Button=@" + s + "/Slot" + slot)).ToArray()),
 			O(s + "/CostLabel", "UILabel"),
+			// The message a colour not in the bag shows (the shop turns it on and fades it out).
+			O(s + "/DyeLockedPopup", "UISprite"), O(s + "/DyeLockedPopup/Label", "UILabel").S("UILabel.text=You don't have this dye yet."),
 			O(s + "/BuyDyeButton", "BoxCollider", "UIButton", "UIButtonMessage").L("NGUI").S("UIButtonMessage.target=@" + s, "UIButtonMessage.functionName=BuyDyeChanges"),
 			Button(s + "/CancelDyeButton", s, "CancelDyeChanges"),
 			O(s + "/NotEnoughGold").Off(), O(s + "/NotEnoughGold/NotEnoughGoldOkayButton", "UIButtonMessage").L("NGUI"),

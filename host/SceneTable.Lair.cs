@@ -16,9 +16,12 @@ public static partial class SceneTable
 				// hero's furniture shows, its grid taking a button for each piece.
 				"LairCustomiser.m_3DCamera=@Main Camera", "LairCustomiser.m_FurnitureButtons=@UI Root/FurnitureButtons",
 				"LairCustomiser.m_FurnitureDragList=@" + list, "LairCustomiser.m_UIGrid=@" + list + "/Grid",
-				"LairCustomiser.m_DraggablePanel=@" + list, "LairCustomiser.m_FurnitureButtonPrefab=@" + button),
+				"LairCustomiser.m_DraggablePanel=@" + list, "LairCustomiser.m_FurnitureButtonPrefab=@" + button,
+				"LairCustomiser.m_NoFurnitureLabel=@UI Root/FurnitureButtons/NoFurnitureLabel"),
 			O("UI Root/GoldLabel", "UILabel"), O("UI Root/TokensLabel", "UILabel"),
 			O("UI Root/FurnitureButtons"),
+			// Shown in furniture mode when the hero has no furniture.
+			O("UI Root/FurnitureButtons/NoFurnitureLabel", "UILabel").Off().S("UILabel.text=You have no furniture yet. Buy some from the merchant!"),
 			O(list, "UIPanel", "UIDraggablePanel", "LairFurnitureSelectList").S("LairFurnitureSelectList.m_LairCustomiser=@PetMiniGameManager",
 				"LairFurnitureSelectList.m_DraggablePanel=@" + list, "LairFurnitureSelectList.m_Grid=@" + list + "/Grid",
 				"LairFurnitureSelectList.m_FurnitureButtonPrefab=@" + button),

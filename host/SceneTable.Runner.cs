@@ -36,7 +36,7 @@ public static partial class SceneTable
 				"PauseDialogue.RestartButton=@" + pause + "/RestartButton", "PauseDialogue.HelpButton=@" + pause + "/HelpButton",
 				"PauseDialogue.ExitButton=@" + pause + "/ExitButton", "PauseDialogue.volumeSFX=@" + pause + "/SFXVolume",
 				"PauseDialogue.volumeMusic=@" + pause + "/MusicVolume", "PauseDialogue.volumeVO=@" + pause + "/VoiceVolume"),
-			O(pause + "/Caption", "UILabel"),
+			O(pause + "/Caption", "UILabel").S("UILabel.text=Paused"),
 			O(pause + "/SFXVolume", "UISlider"), O(pause + "/MusicVolume", "UISlider"), O(pause + "/VoiceVolume", "UISlider"),
 		}.Concat(new[] { "ResumeButton", "RestartButton", "HelpButton", "ExitButton" }
 			.Select(b => O(pause + "/" + b, "UIButton", "BoxCollider", "UIButtonHandler").L("NGUI"))).ToArray();

@@ -1070,11 +1070,11 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/ArmouryButton", "UI Root/CourtyardNavManager", "SwitchToArmoury"),
 			Button("UI Root/CourtyardNavManager/MerchantButton", "UI Root/CourtyardNavManager", "SwitchToShadyMerchant"),
 			Button("UI Root/CourtyardNavManager/SkillsButton", "UI Root/CourtyardNavManager", "SwitchToSkills"),
-			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "GoToLair"),
+			Button("UI Root/CourtyardNavManager/LairButton", "UI Root/CourtyardNavManager", "SwitchToLair"),
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
-			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), TownMisc()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(
@@ -1087,7 +1087,7 @@ public static partial class SceneTable
 			O("UI Root/QuickNavExpBar", "QuickNavExpBar"),
 			O("UI Root/QuickNavSaveBox", "QuickNavSaveBox"),
 			O("UI Root/QuestMasterGUI", "QuestMasterGUI"),
-			O("UI Root/DailyReward", "DailyRewardQuickNav"),
+			O("UI Root/DailyReward", "DailyRewardQuickNav"), DailyRewardPopup("UI Root/DailyReward"),
 			O("UI Root/HoverTooltip", "HoverTooltip"),
 			Button("UI Root/QuickNavPopupManager/QuestMasterButton", "UI Root/QuickNavPopupManager", "SwitchToQuestMaster"),
 			Button("UI Root/QuickNavPopupManager/LibraryButton", "UI Root/QuickNavPopupManager", "SwitchToLibrary"),
