@@ -1,0 +1,162 @@
+// Job tests (issue 22, points 5 to 8): the daily reward's message, the town's map left behind when
+// the hero goes to his lair, the labels the town's shops, the lair and the runner show, and a dye
+// bought tracked as gold, from the start.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobsTownMiscTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture m_Server;
+
+	public JobsTownMiscTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
+	static string Label(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	// A guest's new hero in the town with the tutorial's blue penguin (the tutorial's pet and end
+	// stored as it stores them), his paper doll merged and the camera's first pan over the map done.
+	static void GuestInTown()
+	{
+		Journey.CreateCharacter();
+		Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
+		PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex = (int)EPetSpecies.PENGUIN_BLUEPENGUIN;
+		PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+		Journey.Do("scene scGreenCloak_Courtyard");
+		Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance != null
+			&& MultiplayerSceneHelper.Instance.m_CameraFollowTransform.target == PlayerCombatant.m_Instance.m_Transform, 300), "the camera never followed the hero");
+		World.Frames(90);
+	}
+
+	[Fact]
+	public void TheDailyRewardsMessageShowsOnTheFourthTownEntryAndItsButtonClosesIt()
+	{
+		Fresh.Start(() =>
+		{
+			// A registered hero (whose last daily reward the server doesn't hold: long past) enters the
+			// town four times; each entry is counted when the server's time comes.
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			for (int entry = 2; entry <= 4; entry++)
+			{
+				Assert.True(Journey.WaitFor(() => PlayerPrefs.GetInt("quickNavEntryCount", 0) == entry - 1), "entry " + (entry - 1) + " was never counted");
+				Journey.Do("scene scGreenCloak_Courtyard");
+			}
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("DailyReward/MessagePopup")), "no daily reward message");
+			Assert.Equal("Your daily reward is ready! Visit your pet's lair to collect it.", Label("DailyReward/MessagePopup/Text"));
+
+			Journey.Do("click DailyReward/MessagePopup/CloseButton");
+			Assert.False(Journey.OnScreen("DailyReward/MessagePopup"));
+		});
+	}
+
+	[Fact]
+	public void TheLairButtonOnTheOpenMapWalksTheHeroThereAndLeavesNoMapModeForTheRunner()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			Journey.Do("click MapButton");
+			World.Frames(45);
+			var log = new System.IO.StringWriter();
+			System.IO.TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				// On the map the lair's button walks the hero to the lair's door, which closes the map
+				// before the lair loads.
+				Journey.Do("click CourtyardNavManager/LairButton");
+				Assert.True(World.StepUntil(() => Application.loadedLevelName == "scPetLair" && Journey.OnScreen("TrainButton"), 1200), "the lair never came");
+				Assert.False(CourtyardMapManager.m_InMapMode);
+				Journey.Do("click TrainButton");
+				Assert.True(World.StepUntil(() => PlayerController.instance != null && PlayerController.instance.GameStarted, 600), "the run never started");
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.DoesNotContain("EXCEPTION", log.ToString());
+		});
+	}
+
+	[Fact]
+	public void TheMerchantsLairTabTheLairsFurnitureModeAndTheRunnersPauseShowTheirTexts()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			// The room items: the merchant's one piece of furniture is all there is to buy.
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			Journey.Do("click Merchant/LairButton");
+			World.Frames(5);
+			Assert.Equal("You have bought all the furniture!", Label("Merchant/AllFurnitureBought"));
+			Journey.Do("click CourtyardNavManager/BackButton");
+			World.Frames(30);
+
+			// The lair's furniture mode with none in the bag.
+			Journey.Do("click CourtyardNavManager/LairButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scPetLair" && Journey.OnScreen("TrainButton"), 600), "the lair never came");
+			World.Frames(30);
+			Journey.Do("click CloseLairHelpButton");
+			Journey.Do("click UI Root/FurnitureButton");
+			World.Frames(30);
+			Assert.Equal("You have no furniture yet. Buy some from the merchant!", Label("FurnitureButtons/NoFurnitureLabel"));
+			Journey.Do("click UI Root/FurnitureButton");
+			World.Frames(30);
+
+			// The runner paused.
+			Journey.Do("click TrainButton");
+			Assert.True(World.StepUntil(() => PlayerController.instance != null && PlayerController.instance.GameStarted, 600), "the run never started");
+			Journey.Do("click PauseButton");
+			World.Frames(30);
+			Assert.Equal("Paused", Label("PauseDialogue/Caption"));
+		});
+	}
+
+	[Fact]
+	public void ALockedDyeSaysSoAndADyeBoughtIsTrackedAsGold()
+	{
+		Fresh.Start(() =>
+		{
+			GuestInTown();
+			// Rare gloves worn, the gold of a quest and a red dye in the bag (as a quest's reward gives it).
+			PlayerData data = PersistentPlayerData.m_PlayerData;
+			var gloves = (adv_Equipment)DatabaseManagerSpiritAnimals.m_DatabaseData.GetAllEquipment().First(e => e.GetItemTag() == "Gloves_Rare_01").ToItem();
+			data.m_PlayerEquipment.m_EquippedItems[(int)EquipmentSlot.HANDS] = gloves;
+			data.m_PlayerCombat.AddGold(100);
+			data.m_PlayerCombat.AddDyeToInventory(DyeColours.RED, 1);
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			Journey.Do("click DyeShopButton");
+			World.Frames(30);
+			Journey.Do("click SlotHANDS");
+
+			// Blue isn't in the bag: its message shows.
+			Journey.Do("click DyeBLUE");
+			Assert.Equal("You don't have this dye yet.", Label("DyeShop/DyeLockedPopup/Label"));
+			Assert.True(GameObject.Find("DyeShop/DyeLockedPopup/Label").GetComponent<UILabel>().enabled);
+
+			// Red is, and its price is paid in gold, which the analytics are told.
+			Journey.Do("click DyeRED");
+			string price = Label("DyeShop/CostLabel");
+			string tracked = null;
+			Application.RegisterLogCallback((text, stack, type) => tracked = text.Contains("Item Purchased") ? text : tracked);
+			try
+			{
+				Journey.Do("click BuyDyeButton");
+			}
+			finally
+			{
+				Application.RegisterLogCallback(null);
+			}
+			Assert.Equal(100 - int.Parse(price), data.m_PlayerCombat.GetGold());
+			Assert.Contains("|C:Gold:" + price, tracked);
+		});
+	}
+}
