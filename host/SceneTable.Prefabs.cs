@@ -60,14 +60,6 @@ public static partial class SceneTable
 		// the weapon holders follow (the combiner merges every part onto its renderer's bones).
 		{ "AvatarCreator/EyeMesh/M_eyes_prefab", Eyes() }, { "AvatarCreator/EyeMesh/F_eyes_prefab", Eyes() },
 		{ "AvatarCreator/HeadMesh/BoyHead_prefab", Head("BoyHead") }, { "AvatarCreator/HeadMesh/GirlHead_prefab", Head("GirlHead") },
-		// The starting clothes (a skinned mesh with its Animation, which the doll merges and gives
-		// the body's clips) and weapons (a mesh whose first child is the handle's end, and the
-		// locators the doll places it and its enchantment glow by).
-		{ "3D-Assets/Armour/Chest_RoughCloth", Armour() }, { "3D-Assets/Armour/Chest_RoughCloth_Female", Armour() },
-		{ "3D-Assets/Armour/Pants_RoughCloth", Armour() }, { "3D-Assets/Armour/Pants_RoughCloth_Female", Armour() },
-		{ "3D-Assets/Armour/Boots_RoughCloth", Armour() }, { "3D-Assets/Armour/Boots_RoughCloth_Female", Armour() },
-		{ "3D-Assets/Armour/Cloak_01", Armour() },
-		{ "3D-Assets/Weapons/Weapon", Weapon() }, { "3D-Assets/Weapons/Weapon_600", Weapon() },
 		// The furniture the merchant sells for the lair (LairCustomiser places it).
 		{ "3D-Assets/Furniture/Furniture_Chair", Furniture() },
 	}.Concat(new[]
@@ -76,7 +68,7 @@ public static partial class SceneTable
 		"BearKermode", "BearGrizzly", "BearMoon", "BearBlue", "BirdHawk", "BirdOsprey", "BirdRaven", "Tiger", "FelinePanther", "FelineCheetah",
 		"Fox", "CanineHusky", "CanineRedWolf", "HorseFell", "HorseZebra", "HorseMutstang", "HorseSabino", "Civet", "Racoon", "RedPanda",
 		"Komodo", "BeardedDragon", "FireSalamander", "Gecko", "PenguinEmperor", "PenguinRoyal", "PenguinBlue",
-	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).ToDictionary(p => p.Key, p => p.Value);
+	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).Concat(GearModels()).ToDictionary(p => p.Key, p => p.Value);
 
 	// A fighting pet: its body (collider, walker, fighter, AI) with the unit trigger sphere it sees
 	// its foes through (AIDetection scales it to its range), and what it fights with and its model with
@@ -91,11 +83,15 @@ public static partial class SceneTable
 		}.Concat(PetFighter("")).ToArray();
 	}
 
+	// A piece of armour: a skinned mesh with its Animation, which the doll merges and gives the body's
+	// clips (a pet's harness plays the pet's).
 	static SceneObject[] Armour()
 	{
 		return new[] { O("", "Animation", "SkinnedMeshRenderer") };
 	}
 
+	// A weapon: a mesh whose first child is the handle's end, and the locators the doll places it and
+	// its enchantment glow by.
 	static SceneObject[] Weapon()
 	{
 		return new[] { O("", "MeshRenderer"), O("handle_locator"), O("head_locator") };
@@ -174,7 +170,7 @@ public static partial class SceneTable
 	}
 
 	// An enemy: its body (collider, walker, fighter, AI), and the selection ring round its feet
-	// whose cylinder is what a click on the enemy hits (layer EnemyClickable).
+	// whose cylinder is what a click on the enemy hits (layer EnemyClickable); both stand on its feet.
 	static SceneObject[] Enemy()
 	{
 		const string ring = "util_selectionRing_prefab";
@@ -182,15 +178,16 @@ public static partial class SceneTable
 		{
 			// It plays its clips (its bite the attack clip) through its animation manager, and shows
 			// where it is heading to its chasers (PositionPredictor). Its size, tainted and (as it
-			// fades on its defeat) freed, is its model's own; no one has struck it yet.
+			// fades on its defeat) freed, is its model's own; no one has struck it yet. Its body's
+			// capsule is raised by half its height, so that its bottom is at the feet.
 			O("", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "UnitController", "Combatant", "AIDetection", "AIManager", "AIController",
-				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
+				"EnemyDatabaseManager", "CombatantSoundManager", "AnimationManager", "PositionPredictor").S("CapsuleCollider.center=0,1,0", "AIManager.m_SelectionRing=@" + ring, "AIManager.m_Detection=@",
 				"AIDetection.m_TriggerSphere=@Detection", "Combatant.m_AnimManager=@", "AIManager.m_AnimationManager=@", "AnimationManager.m_AttackAnimations=attack",
 				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy="),
 			// What the enemy sees: a trigger sphere round it (AIDetection sizes it to its range).
 			O("Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"),
 			O("Body", "SkinnedMeshRenderer", "Animation").S("Animation.clips=idle,walk,run,attack,hit,death"),
-			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@"),
+			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("CapsuleCollider.center=0,1,0", "SelectionRingID.m_Combatant=@"),
 			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"),
 			O(ring + "/util_selectionRing/glow2", "MeshRenderer"),
 		};

@@ -76,9 +76,9 @@ public static partial class SceneTable
 		{
 			// Each walking at the heroes' speed; the hero swings his melee weapon with his weapon skill,
 			// plays his clips through his animation manager and shows where he is heading to his
-			// chasers (PositionPredictor).
+			// chasers (PositionPredictor). His body's capsule stands on his feet (raised by half its height).
 			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "PositionPredictor").T("Player").L("Player")
-				.S("PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations",
+				.S("CapsuleCollider.center=0,1,0", "PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations",
 					// No chat bubble over a hero who plays alone (it names his multiplayer controller).
 					"PlayerCombatant.m_PlayerGesturePopup="),
 			MeleeSkill("Player/MeleeSkill", "MeleeWeaponSkill_2.m_SkillTag=melee"),
@@ -940,7 +940,7 @@ public static partial class SceneTable
 			O("UI Root/AfterChoosingPet").Off(),
 			Button("UI Root/AfterChoosingPet/ConfirmPetButton", "TutorialManager", "ClassSelectedByPlayer"),
 			O("OlvanLenori", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent").S("Transform.position=-2,0,4"),
-			O("MoveToTalkMarker", "SphereCollider", "CallFunctionOnPlayerCollision").L("Ground").S("Transform.position=0,0,8", "SphereCollider.isTrigger=true",
+			O("MoveToTalkMarker", "SphereCollider", "CallFunctionOnPlayerCollision").L("Ground").S("Transform.position=0,0,8", "SphereCollider.isTrigger=true", "SphereCollider.radius=1",
 				"CallFunctionOnPlayerCollision.m_TargetGameObject=@TutorialManager", "CallFunctionOnPlayerCollision.m_TargetFunction=TalkToOlvanLenori"),
 			O("Positions/Entrance").S("Transform.position=0,0,2"), O("Positions/KeithEntrance").S("Transform.position=-2,0,6"),
 			O("Positions/PlayerMoveTo").S("Transform.position=0,0,8"), O("Positions/PlayerLookAt").S("Transform.position=0,0,12"),
