@@ -18,10 +18,11 @@ public class JobsCourtyardGearTests
 			// to strike it, as a click round its foot does.
 			Journey.Do("click MegaChest(Clone)");
 			Assert.True(World.StepUntil(() => chest.GetState() == DestructibleObject.State.DEAD, 600));
-			// Among its loot a piece of the level's gear; the hero walks on through it and picks it up.
+			// Among its loot (fallen a random way round the chest) a piece of the level's gear; the hero walks on
+			// through it and picks it up.
 			DroppedItem gear = Object.FindObjectsOfType<DroppedItem>().First(d => DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseItem(d.m_ItemTag) is DatabaseEquipment);
 			string tag = gear.m_ItemTag;
-			Journey.ClickGround(chest.transform.position + (chest.transform.position - hero.transform.position).normalized * 2);
+			Journey.ClickGround(gear.transform.position + (gear.transform.position - hero.transform.position).normalized * 2);
 			Assert.True(World.StepUntil(() => adv_InventoryManager.m_InventManager.HasItem(tag), 300));
 		});
 	}
