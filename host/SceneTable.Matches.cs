@@ -46,14 +46,14 @@ public static partial class SceneTable
 		return enemy;
 	}
 
-	// The battle's two bases, towers of the room manager (which registers them with the match, so a
-	// fall is told to all) with a tower's health (AnD_RoomManager.TOWER_DEFAULT_HEALTH): each on its
+	// The battle's two bases, towers of the room manager with the path towers (which it registers
+	// with the match, so a fall is told to all) with a tower's health (AnD_RoomManager.TOWER_DEFAULT_HEALTH): each on its
 	// side, seeing its attackers through a trigger sphere, struck down by the other side's units.
 	static SceneObject[] BattleBases()
 	{
 		var objects = new List<SceneObject>
 		{
-			O("MultiplayerRoomManager").S("AnD_RoomManager.m_Towers=@Bases/Greencloak,@Bases/Conqueror", "AnD_RoomManager.m_MainCamera=@Main Camera"),
+			O("MultiplayerRoomManager").S("AnD_RoomManager.m_Towers=@Bases/Greencloak,@Bases/Conqueror," + string.Join(",", PathTowers.Select(t => "@" + t)), "AnD_RoomManager.m_MainCamera=@Main Camera"),
 			// The camera follows the hero, and at the end the base that fell.
 			O("Main Camera", "scrFollower_TransformOffset").S("Transform.eulerAngles=55,0,0", "scrFollower_TransformOffset.offset=0,12,-8.5"),
 			O("MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
@@ -75,7 +75,8 @@ public static partial class SceneTable
 			string b = "Bases/" + side;
 			objects.Add(O(b, "Rigidbody", "AIDetection").S("Rigidbody.isKinematic=true", "Combatant.m_Allegiance=" + (side == "Greencloak" ? 0 : 1), "AIDetection.m_TriggerSphere=@" + b + "/Detection",
 				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250",
-				"Combatant.m_HealthBarParent=@" + b + "/HealthBar/Parent"));
+				"Combatant.m_HealthBarParent=@" + b + "/HealthBar/Parent", "Combatant.m_AnimManager=@" + b + "/Model"));
+			objects.Add(TowerModel(b));
 			objects.Add(O(b + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
 			// Its health bar's place: the set-up centres the place's holder on the base (a bar's
 			// place straight under the base would move the base itself to the middle of the field).
@@ -121,6 +122,23 @@ public static partial class SceneTable
 			objects.Add(O("Section" + i + "/MinimumZ").S("Transform.localPosition=0,0,0"));
 			objects.Add(O("Section" + i + "/MaximumZ").S("Transform.localPosition=0,0,12"));
 		}
+		return objects.ToArray();
+	}
+
+	// The raid's dead zone, behind the first section: where the heroes are spawned and wait before
+	// the first wave, and where a fallen hero waits to be revived (the scene helper's spawn
+	// positions, a place for each of the room's four heroes), bounded along z by the room manager's
+	// dead-zone restriction, short of the first section.
+	static SceneObject[] RaidDeadZone()
+	{
+		var objects = new List<SceneObject>
+		{
+			O("MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_PlayerSpawnPositions=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@DeadZone/Hero" + i))),
+			O("MultiplayerRoomManager").S("MultiplayerRoomManager.m_DeadZoneMaximumZRestriction=@DeadZone/MaximumZ"),
+			O("DeadZone/MaximumZ").S("Transform.position=0,0,-4"),
+		};
+		for (int i = 0; i < 4; i++)
+			objects.Add(O("DeadZone/Hero" + i).S("Transform.position=" + (2 * i - 3) + ",0,-6"));
 		return objects.ToArray();
 	}
 }

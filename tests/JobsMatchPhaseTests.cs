@@ -25,14 +25,12 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			Assert.True(Journey.WaitFor(() => { World.Frames(30); return battle.m_CurrentAttacker != AnD_RoomManager.AttackerTurn.NONE; }, 60), "no side ever attacked");
 			AnD_RoomManager.AttackerTurn attacker = battle.m_CurrentAttacker;
 			int side = attacker == AnD_RoomManager.AttackerTurn.GREENCLOAK ? Allegiance.Greencloak : Allegiance.Conqueror;
-			Assert.True(side != PlayerCombatant.m_Instance.m_Allegiance, "the hero's own side attacked first (he cannot strike its units)");
 			UILabel counter = attacker == AnD_RoomManager.AttackerTurn.GREENCLOAK ? battle.m_GcCreepsLeft : battle.m_CqCreepsLeft;
-			// The lone hero stands for a room of heroes: he is kept standing (the combatant's god mode).
-			PlayerCombatant.m_Instance.m_GodMode = true;
 			var seen = new System.Collections.Generic.List<string>();
 			AIController[] alive = null;
 
-			// Each of the attacking side's units is clicked on until the phase changes.
+			// Each of the attacking side's units is clicked on until the phase changes (the hero strikes
+			// the other side's; the towers of the side attacked shoot them all as they march past).
 			Assert.True(Journey.WaitFor(() =>
 			{
 				alive = Object.FindObjectsOfType<AIController>().Where(a => a.GetCombatant().m_Allegiance == side && !a.GetCombatant().IsDead()).ToArray();
@@ -73,6 +71,33 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			Assert.DoesNotContain(errors, e => e.Contains("move pet"));
 			float z = PlayerCombatant.m_Instance.m_PetManager.m_Combatant.m_Transform.position.z;
 			Assert.InRange(z, raid.GetSectionMinimumZTransform(raid.CurrentSectionNum).position.z, raid.GetSectionMaximumZTransform(raid.CurrentSectionNum).position.z);
+		});
+	}
+
+	[Fact]
+	public void RaidHeroWhoFallsWaitsInTheDeadZone()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+			Assert.True(Journey.WaitFor(() => raid.m_Started, 60), "the first wave never began");
+			var errors = new System.Collections.Generic.List<string>();
+			Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Exception) errors.Add(text); });
+
+			// The lone hero falls in the wave: after his death's pause he is taken to his place in
+			// the dead zone (the scene helper's), behind its bound, and the round is over.
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			hero.CurrentHealth = 0;
+			World.Frames(150);
+			Application.RegisterLogCallback(null);
+			Assert.Empty(errors);
+			Assert.True(hero.m_InDeadZone);
+			Transform place = MultiplayerSceneHelper.Instance.GetPlayerSpawnPosition(MultiplayerPhotonManager.GetPhotonPlayerIndex(PhotonNetwork.player));
+			Assert.NotSame(MultiplayerSceneHelper.Instance.transform, place);
+			Assert.Equal(place.position, hero.m_Transform.position);
+			Assert.True(hero.m_Transform.position.z < raid.m_DeadZoneMaximumZRestriction.position.z);
 		});
 	}
 }

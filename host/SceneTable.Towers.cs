@@ -1,0 +1,65 @@
+// Scene-table data: the battle's path towers (AnD_RoomManager's towers of each side's short and long
+// path), which shoot the other side's units marching past them on their way to the base.
+using System.Collections.Generic;
+using System.Linq;
+
+public static partial class SceneTable
+{
+	// A tower for each side's half of each path (the short path straight across at x 0, the long one
+	// round by the side at x 8), beside it, halfway between the field's middle and the side's base.
+	static string[] PathTowers => new[] { "Towers/GreencloakShort", "Towers/GreencloakLong", "Towers/ConquerorShort", "Towers/ConquerorLong" };
+
+	static SceneObject[] BattleTowers()
+	{
+		var objects = new List<SceneObject>
+		{
+			O("MultiplayerRoomManager").S("AnD_RoomManager.m_ShortPathGCTowers=@Towers/GreencloakShort", "AnD_RoomManager.m_LongPathGCTowers=@Towers/GreencloakLong",
+				"AnD_RoomManager.m_ShortPathConqTowers=@Towers/ConquerorShort", "AnD_RoomManager.m_LongPathConqTowers=@Towers/ConquerorLong",
+				"AnD_RoomManager.m_DeadTowerPrefab=@prefab.DeadTower"),
+			O("Towers"), O("prefab.DeadTower"),
+			// A tower's shot: an arrow that follows the unit aimed at (its hit the skill's attack, of
+			// the tower's damage), drawn as the arrow effect it carries.
+			O("prefab.TowerArrow", "FollowTargetRangedSkillInstance", "MeshRenderer"),
+			O("prefab.TowerArrowEffect", "MeshRenderer"),
+		};
+		foreach (string t in PathTowers)
+		{
+			bool greencloak = t.Contains("Greencloak");
+			string x = t.EndsWith("Short") ? "-2" : "6", z = greencloak ? "-7" : "7";
+			// It stands (kinematic), sees the units coming through its trigger sphere, and shoots the
+			// nearest foe in reach with its skill (RangedAttackBehaviour); its health bar's place under
+			// a holder, as the bases'; its icons (normal, attacked, fallen) under a holder that stays
+			// shown where it stood when it falls.
+			objects.Add(O(t, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "TowerCombatant", "AIDetection", "AIManager", "RangedAttackBehaviour").S(
+				"Transform.position=" + x + ",0," + z, "Rigidbody.isKinematic=true", "Combatant.m_Allegiance=" + (greencloak ? 0 : 1),
+				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250",
+				"Combatant.m_HealthBarParent=@" + t + "/HealthBar/Parent", "Combatant.m_RangedWeaponSkills=@" + t + "/Bow",
+				"AIDetection.m_TriggerSphere=@" + t + "/Detection",
+				"AIManager.m_Combatant=@" + t + ":TowerCombatant", "AIManager.m_Detection=@" + t, "AIManager.m_Behaviours=@" + t + ":RangedAttackBehaviour",
+				"AIManager.m_PathAgent=@" + t + ":PathAgentComponent", "AIManager.m_NavigationAgent=@" + t, "AIManager.m_SteeringAgent=@" + t + ":SteeringAgentComponent",
+				"AIManager.m_AnimationManager=@" + t + "/Model", "Combatant.m_AnimManager=@" + t + "/Model",
+				"Combatant.m_NavAgent=@" + t, "Combatant.m_SteeringAgent=@" + t + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + t,
+				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy=",
+				"RangedAttackBehaviour.m_SkillTag=TowerShot",
+				"TowerCombatant.m_IconNormal=@" + t + "/Icons/Normal", "TowerCombatant.m_IconAttacked=@" + t + "/Icons/Attacked", "TowerCombatant.m_IconDead=@" + t + "/Icons/Dead"));
+			objects.Add(O(t + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
+			objects.Add(TowerModel(t));
+			objects.Add(O(t + "/HealthBar/Parent"));
+			objects.Add(O(t + "/Icons"));
+			objects.Add(O(t + "/Icons/Normal", "UISprite"));
+			objects.Add(O(t + "/Icons/Attacked", "UISprite").Off());
+			objects.Add(O(t + "/Icons/Dead", "UISprite").Off());
+			// Its bow: it turns to the foe and the arrow flies.
+			objects.Add(WeaponSkill(t + "/Bow", "RangedWeaponSkill_2", "RotateToTargetPosition", "CreateProjectile", "", "RangedWeaponSkill_2.m_SkillTag=TowerShot",
+				"RangedWeaponSkill_2.m_PrefabToInstantiate=@prefab.TowerArrow", "RangedWeaponSkill_2.m_PlayerArrowEffectPrefab=@prefab.TowerArrowEffect",
+				"RangedWeaponSkill_2.m_SkillPhases[0].m_InterruptAnimation=false"));
+		}
+		return objects.ToArray();
+	}
+
+	// A tower's model (the bases' too), playing its clips through its animation manager.
+	static SceneObject TowerModel(string tower)
+	{
+		return O(tower + "/Model", "Animation", "AnimationManager").S("Animation.clips=idle,attack", "AnimationManager.m_AttackAnimations=attack");
+	}
+}
