@@ -28,6 +28,9 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			UILabel counter = attacker == AnD_RoomManager.AttackerTurn.GREENCLOAK ? battle.m_GcCreepsLeft : battle.m_CqCreepsLeft;
 			var seen = new System.Collections.Generic.List<string>();
 			AIController[] alive = null;
+			// Whether a tower (of the side attacked, by its path) shot one of the marching units.
+			bool shotByTower = false;
+			var watched = new System.Collections.Generic.HashSet<Combatant>();
 
 			// Each of the attacking side's units is clicked on until the phase changes (the hero strikes
 			// the other side's; the towers of the side attacked shoot them all as they march past).
@@ -36,6 +39,9 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 				alive = Object.FindObjectsOfType<AIController>().Where(a => a.GetCombatant().m_Allegiance == side && !a.GetCombatant().IsDead()).ToArray();
 				if (alive.Length == 4)
 					seen.Add(counter.text);
+				foreach (AIController unit in alive)
+					if (watched.Add(unit.GetCombatant()))
+						unit.GetCombatant().LastAttackedByChanged += by => shotByTower |= by is TowerCombatant;
 				if (alive.Length > 0 && PlayerCombatant.m_Instance.m_CurrTarget != alive[0].gameObject)
 					Journey.Do("click " + alive[0].name + "/util_selectionRing_prefab/Cylinder");
 				World.Frames(30);
@@ -45,6 +51,7 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 			// With both waves on the field the counter showed its four units; the phase changed to
 			// the rest between attacks once none was left, the round going on.
 			Assert.NotEmpty(seen);
+			Assert.True(shotByTower, "no tower shot the marching units");
 			Assert.All(seen, t => Assert.EndsWith(": 4", t));
 			Assert.False(battle.m_GameOver);
 			Assert.Equal(AnD_RoomManager.AttackerTurn.NONE, battle.m_CurrentAttacker);
