@@ -46,9 +46,9 @@ public static partial class SceneTable
 		return enemy;
 	}
 
-	// The battle's two bases, towers of the room manager with the path towers (which it registers
-	// with the match, so a fall is told to all) with a tower's health (AnD_RoomManager.TOWER_DEFAULT_HEALTH): each on its
-	// side, seeing its attackers through a trigger sphere, struck down by the other side's units.
+	// The battle's two bases, towers of the room manager as the path towers are (it registers them
+	// with the match, so a fall is told to all), with a tower's health (AnD_RoomManager.TOWER_DEFAULT_HEALTH):
+	// each on its side, seeing its attackers through a trigger sphere, struck down by the other side's units.
 	static SceneObject[] BattleBases()
 	{
 		var objects = new List<SceneObject>
@@ -140,5 +140,12 @@ public static partial class SceneTable
 		for (int i = 0; i < 4; i++)
 			objects.Add(O("DeadZone/Hero" + i).S("Transform.position=" + (2 * i - 3) + ",0,-6"));
 		return objects.ToArray();
+	}
+
+	// A match level's ground, walkable: a box on the ground layer (where the hero's click sends him)
+	// over its path grid, which starts at the ground's own place (columns along x, rows along z).
+	static SceneObject MatchGround(int columns, int rows)
+	{
+		return O("Ground", "BoxCollider").L("Ground").S("BoxCollider.center=" + columns / 2 + ",-0.5," + rows / 2, "BoxCollider.size=" + columns + ",1," + rows);
 	}
 }

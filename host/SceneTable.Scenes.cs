@@ -1299,6 +1299,7 @@ public static partial class SceneTable
 			O("MultiplayerSceneHelper", "MultiplayerSceneHelper").S("MultiplayerSceneHelper.m_NetworkPlayerToClone=@prefab.NetworkPlayer",
 				"MultiplayerSceneHelper.m_CameraFollowTransform=@Main Camera"),
 			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-10", "PathGridComponent.m_numberOfRows=60", "PathGridComponent.m_numberOfColumns=40"),
+			MatchGround(40, 60),
 			O("MultiplayerRoomManager", "MultiplayerRoomManager").S(RaidSections().ToArray()),
 			RaidSectionBounds(),
 			RaidDeadZone(),
@@ -1329,6 +1330,7 @@ public static partial class SceneTable
 				"AnD_RoomManager.m_BlackConquerorTag=Conqueror Guard", "AnD_RoomManager.m_MarchingGreencloakTag=Greencloak"),
 			// The ground the units plan their walk on, the whole field between the bases.
 			O("Ground", "PathGridComponent").S("Transform.position=-20,0,-20", "PathGridComponent.m_numberOfRows=40", "PathGridComponent.m_numberOfColumns=40"),
+			MatchGround(40, 40),
 			O("Bases/Greencloak", "CapsuleCollider", "TowerCombatant").S("Transform.position=0,0,-16"),
 			O("Bases/Conqueror", "CapsuleCollider", "TowerCombatant").S("Transform.position=0,0,16"),
 			BattleBases(),

@@ -6,7 +6,7 @@ using System.Linq;
 public static partial class SceneTable
 {
 	// A tower for each side's half of each path (the short path straight across at x 0, the long one
-	// round by the side at x 8), beside it, halfway between the field's middle and the side's base.
+	// round by the side at x 8), beside it, about halfway between the field's middle and the side's base.
 	static string[] PathTowers => new[] { "Towers/GreencloakShort", "Towers/GreencloakLong", "Towers/ConquerorShort", "Towers/ConquerorLong" };
 
 	static SceneObject[] BattleTowers()
@@ -16,6 +16,7 @@ public static partial class SceneTable
 			O("MultiplayerRoomManager").S("AnD_RoomManager.m_ShortPathGCTowers=@Towers/GreencloakShort", "AnD_RoomManager.m_LongPathGCTowers=@Towers/GreencloakLong",
 				"AnD_RoomManager.m_ShortPathConqTowers=@Towers/ConquerorShort", "AnD_RoomManager.m_LongPathConqTowers=@Towers/ConquerorLong",
 				"AnD_RoomManager.m_DeadTowerPrefab=@prefab.DeadTower"),
+			// The skulls left where a tower fell.
 			O("Towers"), O("prefab.DeadTower"),
 			// A tower's shot: an arrow that follows the unit aimed at (its hit the skill's attack, of
 			// the tower's damage), drawn as the arrow effect it carries.
