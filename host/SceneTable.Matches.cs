@@ -77,6 +77,7 @@ public static partial class SceneTable
 				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250",
 				"Combatant.m_HealthBarParent=@" + b + "/HealthBar/Parent", "Combatant.m_AnimManager=@" + b + "/Model"));
 			objects.Add(TowerModel(b));
+			objects.AddRange(TowerRing(b));
 			objects.Add(O(b + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
 			// Its health bar's place: the set-up centres the place's holder on the base (a bar's
 			// place straight under the base would move the base itself to the middle of the field).

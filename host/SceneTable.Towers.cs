@@ -40,11 +40,12 @@ public static partial class SceneTable
 				"AIManager.m_PathAgent=@" + t + ":PathAgentComponent", "AIManager.m_NavigationAgent=@" + t, "AIManager.m_SteeringAgent=@" + t + ":SteeringAgentComponent",
 				"AIManager.m_AnimationManager=@" + t + "/Model", "Combatant.m_AnimManager=@" + t + "/Model",
 				"Combatant.m_NavAgent=@" + t, "Combatant.m_SteeringAgent=@" + t + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + t,
-				"AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy=",
+				"AIManager.m_SelectionRing=@" + t + "/util_selectionRing_prefab", "AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy=",
 				"RangedAttackBehaviour.m_SkillTag=TowerShot",
 				"TowerCombatant.m_IconNormal=@" + t + "/Icons/Normal", "TowerCombatant.m_IconAttacked=@" + t + "/Icons/Attacked", "TowerCombatant.m_IconDead=@" + t + "/Icons/Dead"));
 			objects.Add(O(t + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
 			objects.Add(TowerModel(t));
+			objects.AddRange(TowerRing(t));
 			objects.Add(O(t + "/HealthBar/Parent"));
 			objects.Add(O(t + "/Icons"));
 			objects.Add(O(t + "/Icons/Normal", "UISprite"));
@@ -56,6 +57,18 @@ public static partial class SceneTable
 				"RangedWeaponSkill_2.m_SkillPhases[0].m_InterruptAnimation=false"));
 		}
 		return objects.ToArray();
+	}
+
+	// A tower's selection ring (the bases' too), round its foot: a click on it (layer EnemyClickable)
+	// sends the hero at the tower; coloured friend or foe by the tower's own renderer ("circle").
+	static SceneObject[] TowerRing(string tower)
+	{
+		string ring = tower + "/util_selectionRing_prefab";
+		return new[]
+		{
+			O(ring + "/Cylinder", "CapsuleCollider", "SelectionRingID").L("EnemyClickable").S("SelectionRingID.m_Combatant=@" + tower, "SelectionRingID.m_Ring=", "SelectionRingID.m_Pointer="),
+			O(ring + "/util_selectionRing/circle", "MeshRenderer"), O(ring + "/util_selectionRing/glow1", "MeshRenderer"), O(ring + "/util_selectionRing/glow2", "MeshRenderer"),
+		};
 	}
 
 	// A tower's model (the bases' too), playing its clips through its animation manager.

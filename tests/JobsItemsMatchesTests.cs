@@ -51,7 +51,7 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 			{
 				AIController foe = Object.FindObjectsOfType<AIController>().FirstOrDefault(a => !a.GetCombatant().IsDead());
 				if (foe != null)
-					Journey.Do("click " + foe.name + "/util_selectionRing_prefab/Cylinder");
+					Journey.Do("click Bases/" + foe.name + "/util_selectionRing_prefab/Cylinder");
 				World.Frames(30);
 				return raid.CurrentWaveNum == 4;
 			}, 120), "the raid stopped at wave " + (raid.CurrentWaveNum + 1));
@@ -71,9 +71,16 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 			Journey.StartMatchWithFriends("VersusWithFriendsButton", "Multiplayer03");
 			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
 
-			// The attacking side's units march on the other side's base and strike it down; the
-			// round ends and its end screen tells the hero's side whether it won, with the rewards.
-			Assert.True(Journey.WaitFor(() => { World.Frames(30); return battle.m_GameOver; }, 120), "no base fell");
+			// The hero strikes the other side's base down (clicking on it, the units held by the towers);
+			// the round ends and its end screen tells the hero's side whether it won, with the rewards.
+			Combatant foe = PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak ? battle.m_ConquerorBase : battle.m_GreencloakBase;
+			Assert.True(Journey.WaitFor(() =>
+			{
+				if (PlayerCombatant.m_Instance.m_CurrTarget != foe.gameObject)
+					Journey.Do("click Bases/" + foe.name + "/util_selectionRing_prefab/Cylinder");
+				World.Frames(30);
+				return battle.m_GameOver;
+			}, 180), "no base fell");
 			bool won = battle.m_ConquerorBase.IsDead() == (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak);
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("WinScreen/VictoryOrDefeat/Window/" + (won ? "Victory" : "Defeat")), 10), "no end screen");
 			Assert.NotEmpty(GameObject.Find("WinScreen/VictoryOrDefeat/Window/Rewards").GetComponentsInChildren<QuestRewardItem>());
