@@ -51,7 +51,7 @@ public class JobsItemsMatchesTests : IClassFixture<GameServerFixture>
 			{
 				AIController foe = Object.FindObjectsOfType<AIController>().FirstOrDefault(a => !a.GetCombatant().IsDead());
 				if (foe != null)
-					Journey.Do("click Bases/" + foe.name + "/util_selectionRing_prefab/Cylinder");
+					Journey.Do("click " + foe.name + "/util_selectionRing_prefab/Cylinder");
 				World.Frames(30);
 				return raid.CurrentWaveNum == 4;
 			}, 120), "the raid stopped at wave " + (raid.CurrentWaveNum + 1));
