@@ -1,6 +1,6 @@
 // The town's second quest board (CourtyardNavManager.m_QuestMaster2Cam): its button beside the first
 // board's, and its screen built as the first board's is, a QuestMasterGUI of the second series with
-// its quest signs and popup, and the selector that its opening sets to the solo quests
+// its quest signs, popup and full-bag popup, and the selector that its opening sets to the solo quests
 // (m_refQM2AutoSelectSoloScript). The town has one multiplayer lobby, the first board's.
 using System.Linq;
 
@@ -9,7 +9,7 @@ public static partial class SceneTable
 	static SceneObject[] QuestBoard2()
 	{
 		string root = "UI Root/QuestMaster2", nav = "UI Root/CourtyardNavManager", s = root + "/SoloOrMultiplayer";
-		return QuestBoard(root).Concat(QuestBoardNotEnoughCoins(root)).Concat(new[]
+		return QuestBoard(root).Concat(QuestBoardNotEnoughCoins(root)).Concat(QuestBoardFullBag(root)).Concat(new[]
 		{
 			O(root + "/QuestMasterGUI").S("QuestMasterGUI.m_QuestSeries=Series2"),
 			O(nav).S("CourtyardNavManager.m_QuestMaster2Cam=@" + root, "CourtyardNavManager.m_refQM2AutoSelectSoloScript=@" + s),

@@ -1,4 +1,4 @@
-// The scene table's town odds and ends (issue 22, points 5 and 7): the daily reward's message popup
+// The scene table's town odds and ends: the daily reward's message popup
 // with its text and close button, and the merchant's furniture labels (shown on its lair tab), with
 // the plain texts the scene holds.
 public static partial class SceneTable

@@ -1,4 +1,4 @@
-// Job tests: the courtyard's merchant (mystery box, barber), its friends panel between two
+// Job tests: the courtyard's merchant (mystery box, barber, dye shop), its friends panel between two
 // accounts and its first-visit hints, from the start.
 using System.Collections.Generic;
 using System.Linq;
@@ -103,11 +103,26 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			data.m_PlayerCombat.AddDyeToInventory(colour, 1);
 
 			Journey.Do("click SlotHANDS");
+			// A colour not in the bag says so.
+			Journey.Do("click Dye" + (colour == DyeColours.RED ? DyeColours.GREEN : DyeColours.RED));
+			Assert.Equal("You don't have this dye yet.", Label("DyeShop/DyeLockedPopup/Label"));
+			Assert.True(GameObject.Find("DyeShop/DyeLockedPopup/Label").GetComponent<UILabel>().enabled);
 			Journey.Do("click Dye" + colour);
 			int price = 2 * gloves.m_ItemValueSell;
 			Assert.Equal(price.ToString(), Label("DyeShop/CostLabel"));
-			Journey.Do("click BuyDyeButton");
+			// Paid in gold, which the analytics are told.
+			string tracked = null;
+			Application.RegisterLogCallback((text, stack, type) => tracked = text.Contains("Item Purchased") ? text : tracked);
+			try
+			{
+				Journey.Do("click BuyDyeButton");
+			}
+			finally
+			{
+				Application.RegisterLogCallback(null);
+			}
 			Assert.Equal(100 - price, data.m_PlayerCombat.GetGold());
+			Assert.Contains("|C:Gold:" + price, tracked);
 			Assert.Equal((int)colour, data.m_PlayerCombat.m_DyeChoices["Gloves_Rare_01"]);
 			Assert.False(Journey.OnScreen("DyeShop"));
 			Assert.True(Journey.OnScreen("ShadyMerchant/Merchant"));

@@ -1,8 +1,6 @@
-// Job tests (issue 22, points 5 to 8): the daily reward's message, the town's map left behind when
-// the hero goes to his lair, the labels the town's shops, the lair and the runner show, and a dye
-// bought tracked as gold, from the start.
+// Job tests: the daily reward's message, the town's map left behind when the hero goes to his lair,
+// and the labels the town's shops, the lair and the runner show, from the start.
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -116,47 +114,6 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 			Journey.Do("click PauseButton");
 			World.Frames(30);
 			Assert.Equal("Paused", Label("PauseDialogue/Caption"));
-		});
-	}
-
-	[Fact]
-	public void ALockedDyeSaysSoAndADyeBoughtIsTrackedAsGold()
-	{
-		Fresh.Start(() =>
-		{
-			GuestInTown();
-			// Rare gloves worn, the gold of a quest and a red dye in the bag (as a quest's reward gives it).
-			PlayerData data = PersistentPlayerData.m_PlayerData;
-			var gloves = (adv_Equipment)DatabaseManagerSpiritAnimals.m_DatabaseData.GetAllEquipment().First(e => e.GetItemTag() == "Gloves_Rare_01").ToItem();
-			data.m_PlayerEquipment.m_EquippedItems[(int)EquipmentSlot.HANDS] = gloves;
-			data.m_PlayerCombat.AddGold(100);
-			data.m_PlayerCombat.AddDyeToInventory(DyeColours.RED, 1);
-			Journey.Do("click MerchantButton");
-			World.Frames(30);
-			Journey.Do("click DyeShopButton");
-			World.Frames(30);
-			Journey.Do("click SlotHANDS");
-
-			// Blue isn't in the bag: its message shows.
-			Journey.Do("click DyeBLUE");
-			Assert.Equal("You don't have this dye yet.", Label("DyeShop/DyeLockedPopup/Label"));
-			Assert.True(GameObject.Find("DyeShop/DyeLockedPopup/Label").GetComponent<UILabel>().enabled);
-
-			// Red is, and its price is paid in gold, which the analytics are told.
-			Journey.Do("click DyeRED");
-			string price = Label("DyeShop/CostLabel");
-			string tracked = null;
-			Application.RegisterLogCallback((text, stack, type) => tracked = text.Contains("Item Purchased") ? text : tracked);
-			try
-			{
-				Journey.Do("click BuyDyeButton");
-			}
-			finally
-			{
-				Application.RegisterLogCallback(null);
-			}
-			Assert.Equal(100 - int.Parse(price), data.m_PlayerCombat.GetGold());
-			Assert.Contains("|C:Gold:" + price, tracked);
 		});
 	}
 }
