@@ -86,8 +86,9 @@ public static partial class SceneTable
 	}
 
 	// The town's first-visit hints, each shown once by its place and closed by its button, and
-	// the second quest board's introduction (a dialogue of one panel, shown after the dialogue's
-	// own start has hidden its panels; its button ends it).
+	// the second quest board's introduction (a dialogue of one panel, whose own start hides its
+	// panel and mouse blocker as the town loads; the blocker, in front of the town, takes its clicks
+	// while the dialogue shows, and the panel stands in front of it; its button ends it).
 	static SceneObject[] TownHints()
 	{
 		string t = "UI Root/QuickNavTutorial", intro = t + "/QuestBoard2Intro";
@@ -97,9 +98,10 @@ public static partial class SceneTable
 		{
 			O(t).S(hints.Select(h => "QuickNavTutorial.m_" + h.Item1 + "Help=@" + t + "/" + h.Item1 + "Help")
 				.Concat(new[] { "QuickNavTutorial.m_QuestBoard2_IntroDialogue=@" + intro }).ToArray()),
-			O(intro, "SimpleDialogueManager").Off().S("SimpleDialogueManager.m_arrDialogueWindowSequence[0].m_goDialoguePanel=@" + intro + "/Panel",
+			O(intro, "SimpleDialogueManager").S("SimpleDialogueManager.m_arrDialogueWindowSequence[0].m_goDialoguePanel=@" + intro + "/Panel",
 				"SimpleDialogueManager.m_arrDialogueWindowSequence[0].m_fActivationDelay=0.5", "SimpleDialogueManager.m_goMouseBlocker=@" + intro + "/MouseBlocker"),
-			O(intro + "/MouseBlocker"), O(intro + "/Panel"), Button(intro + "/Panel/QuestBoard2IntroNextButton", intro, "NextDialogue"),
+			O(intro + "/MouseBlocker", "BoxCollider").L("NGUI").S("Transform.localPosition=0,0,-1", "BoxCollider.size=4000,4000,1"),
+			O(intro + "/Panel").S("Transform.localPosition=0,0,-2"), Button(intro + "/Panel/QuestBoard2IntroNextButton", intro, "NextDialogue"),
 		}.Concat(hints.SelectMany(h => new[] { O(t + "/" + h.Item1 + "Help").Off(),
 			Button(t + "/" + h.Item1 + "Help/Close" + h.Item1 + "HelpButton", t, "Close" + h.Item2) })).ToArray();
 	}

@@ -4,8 +4,9 @@
 // multiplayer levels' chat.
 public static partial class SceneTable
 {
-	// The offer, hidden by its own start: its message, "sign up" (the main menu's registration,
-	// unless its opener asks otherwise) or "not now".
+	// The offer, hidden by its own start: its message (the label's own text, the main menu's
+	// sentence, unless its opener gives one), "sign up" (the main menu's registration, unless its
+	// opener asks otherwise) or "not now".
 	static SceneObject[] RegisterGuestAccount()
 	{
 		const string p = "UI Root/RegisterGuestAccountPopup";
@@ -15,7 +16,7 @@ public static partial class SceneTable
 				"RegisterGuestAccountPopup.m_CallToAction_Root=@" + p + "/Root/CallToAction",
 				"RegisterGuestAccountPopup.m_CallToAction_MessageText=@" + p + "/Root/CallToAction/Message"),
 			O(p + "/Root"), O(p + "/Root/CallToAction"),
-			O(p + "/Root/CallToAction/Message", "UILabel"),
+			O(p + "/Root/CallToAction/Message", "UILabel").S("UILabel.text=You need to sign up for an account to access online features. To play and chat with friends, and play new game modes, tap Sign Up now!"),
 			Button(p + "/Root/CallToAction/RegisterNowButton", p, "CallToAction_RegisterNowPressed"),
 			Button(p + "/Root/CallToAction/NotNowButton", p, "CallToAction_RegisterLaterPressed"),
 		};

@@ -40,7 +40,11 @@ public class JobsAdventureTests
 
 			// The first press plays the board's intro; its end opens the board.
 			Journey.Do("click QuestMaster2Button");
+			// Its blocker takes the clicks meant for the town until its end.
+			Journey.Do("click MerchantButton");
 			Assert.True(World.StepUntil(() => Journey.OnScreen("QuestBoard2IntroNextButton"), 60));
+			Journey.Do("click MerchantButton");
+			Assert.False(Journey.OnScreen("UI Root/ShadyMerchant"));
 			Assert.False(Journey.OnScreen("UI Root/QuestMaster2"));
 			Journey.Do("click QuestBoard2IntroNextButton");
 			Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/QuestMaster2/QuestMasterGUI/QuestSign0"), 30));

@@ -91,6 +91,7 @@ public class JobsCharacterTests
 			// Both bile animals fell (the second to the charge learnt in the tutorial, which the hero
 			// keeps), and the guest's character was saved on the device with his name and his pet.
 			Assert.Equal("scGreenCloak_Courtyard", Application.loadedLevelName);
+			Assert.Equal("Well done! Now come with me to the town.", I18nManager.GetTranslatedString("Tutorial_Ending"));
 			PlayerData data = PersistentPlayerData.m_PlayerData;
 			Assert.Equal("charge", data.m_PlayerCombat.m_EquippedSkills[0]);
 			Assert.True(data.m_PlayerCombat.m_AttainedSkills.ContainsKey("charge"));

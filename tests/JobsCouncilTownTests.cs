@@ -100,6 +100,7 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 			string log = Logged(() => Journey.Do("click CoopWithFriendsButton"));
 			Assert.DoesNotContain("EXCEPTION", log);
 			Assert.True(Journey.OnScreen("RegisterGuestAccountPopup/Root/CallToAction/RegisterNowButton"));
+			Assert.StartsWith("You need to sign up for an account", GameObject.Find("RegisterGuestAccountPopup/Root/CallToAction/Message").GetComponent<UILabel>().text);
 			Journey.Do("click NotNowButton");
 			Assert.False(Journey.OnScreen("RegisterGuestAccountPopup/Root"));
 		});
