@@ -176,7 +176,8 @@ public static partial class SceneTable
 				"MultiplayerGesturesManager.m_GestureButtons=" + string.Join(",", gestures.Select(g => "@" + g + "/Label"))),
 			O("UI Root/MultiplayerGesturesManager/Wheel"),
 			O("UI Root/ChatBoxManager", "ChatBoxManager"),
-			O("UI Root/ChatInput", "UIInput", "ChatMP"),
+			// The chat box shows from the start, and its script holds it as shown (the first Enter hides it).
+			O("UI Root/ChatInput", "UIInput", "ChatMP").S("ChatMP.m_IsVisible=true"),
 			// The dialogue manager the hero asks before taking an order (no dialogue is spoken here),
 			// and the tally of the hero's attacks and each wave's defeated enemies and gains.
 			O("adv_DialogueManager", "adv_DialogueManager"),
@@ -1068,7 +1069,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
-			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc(), MatchLobby()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(

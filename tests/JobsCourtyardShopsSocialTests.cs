@@ -144,6 +144,11 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			// The list of councils covers the town: a council first.
 			Journey.CreatePublicCouncil();
 			Journey.Do("click FriendsButton");
+			// No friend yet: the list says so, and each tab reads.
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("Friends/NoFriendsLabel")), "the empty list never showed");
+			Assert.Equal("You have no friends yet.", Label("Friends/NoFriendsLabel"));
+			Assert.Equal("Council", Label("CouncilTab/Label"));
+			Assert.Equal("Add Friend", Label("AddFriendTab/Label"));
 			Journey.Do("click AddFriendTab");
 			Journey.Do("type FriendNameInput " + shared["friend"]);
 			Journey.Do("click SendFriendRequestButton");

@@ -115,6 +115,35 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 		});
 	}
 
+	[Fact]
+	public void AFullBagsPopupInTheLobbyClosesAndInTheRaidTheFirstEnterHidesTheChat()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			// The bag filled through the game's own inventory, with swords.
+			for (int i = 0; i < 200 && !adv_InventoryManager.m_InventManager.IsFull(); i++)
+				adv_InventoryManager.m_InventManager.AddItem("Weapon_Sword_02");
+			OpenFriendsLobby("CoopWithFriendsButton");
+
+			string popup = "MultiplayerLobby/FullInventoryPopup";
+			Assert.True(Journey.OnScreen(popup));
+			Assert.Equal("Inventory Full", GameObject.Find(popup + "/Title").GetComponent<UILabel>().text);
+			Assert.Equal("Continue", GameObject.Find(popup + "/FullInventoryContinueButton/Text").GetComponent<UILabel>().text);
+			Journey.Do("click FullInventoryContinueButton");
+			Assert.False(Journey.OnScreen(popup));
+			Journey.Do("click StartNowButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "Multiplayer01" && ChatMP.Instance != null), "the raid never loaded");
+
+			// The chat box shows as the raid begins; the first Enter hides it.
+			World.Frames(30);
+			Assert.True(ChatMP.Instance.m_Background.gameObject.activeSelf);
+			Journey.Do("key Return");
+			World.Frames(2);
+			Assert.False(ChatMP.Instance.m_Background.gameObject.activeSelf);
+		});
+	}
+
 	// A request to the game-server stand-in as another program of the account (its log-in token).
 	static string Server(string method, string url, string token, string body = "{}")
 	{
