@@ -60,8 +60,10 @@ public static partial class SceneTable
 		// the weapon holders follow (the combiner merges every part onto its renderer's bones).
 		{ "AvatarCreator/EyeMesh/M_eyes_prefab", Eyes() }, { "AvatarCreator/EyeMesh/F_eyes_prefab", Eyes() },
 		{ "AvatarCreator/HeadMesh/BoyHead_prefab", Head("BoyHead") }, { "AvatarCreator/HeadMesh/GirlHead_prefab", Head("GirlHead") },
-		// The furniture the merchant sells for the lair (LairCustomiser places it).
+		// The lair's furniture (LairCustomiser places it): the chair the merchant sells, each pet's own piece and the food dish.
 		{ "3D-Assets/Furniture/Furniture_Chair", Furniture() },
+		{ "3D-Assets/Furniture/Furniture_ScratchingPost", Furniture() }, { "3D-Assets/Furniture/Furniture_IceBlock", Furniture() },
+		{ "3D-Assets/Furniture/Furniture_ChewBone", Furniture() }, { "3D-Assets/Furniture/Furniture_HeatStone", Furniture() }, { "3D-Assets/Furniture/FoodDish01", Furniture() },
 	}.Concat(new[]
 	{
 		// The hero's fighting pets, one for each species PaperDollMaker.LoadPet names.

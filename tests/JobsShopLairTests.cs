@@ -67,4 +67,49 @@ public class JobsShopLairTests
 			Assert.False(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem(dear.m_ItemTag));
 		});
 	}
+
+	[Fact]
+	public void LairTabSellsTheChairAndThePetsPieceThenSaysAllIsBoughtAndThePieceIsPlaced()
+	{
+		Fresh.Start(() =>
+		{
+			NewHeroInTown();
+			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(200);
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			Journey.Do("click Merchant/LairButton");
+			World.Frames(5);
+			// The chair and the tiger's own piece; the other pets' pieces and the food dish are not sold.
+			MerchantItemDisplay[] tiles = Object.FindObjectsOfType<MerchantItemDisplay>().Where(t => t.gameObject.activeInHierarchy).ToArray();
+			Assert.Equal(new[] { "Chair", "Scratching Post" }, tiles.Select(t => t.m_Item.m_Name).OrderBy(n => n));
+			Assert.False(Journey.OnScreen("Merchant/AllFurnitureBought"));
+			for (int i = 0; i < tiles.Length; i++)
+			{
+				Journey.Do("click MerchantItem(Clone)");
+				Journey.Do("click PopupAcceptButton");
+				World.Frames(3);
+			}
+			Assert.True(Journey.OnScreen("Merchant/AllFurnitureBought"), "no \"all bought\" message");
+			Assert.Equal("You have bought all the furniture!", GameObject.Find("Merchant/AllFurnitureBought").GetComponent<UILabel>().text);
+
+			// The tiger's piece placed in the lair, as the chair is.
+			Journey.Do("click CourtyardNavManager/BackButton");
+			World.Frames(30);
+			Journey.Do("click CourtyardNavManager/LairButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("TrainButton"), 600), "the lair never came");
+			World.Frames(30);
+			Journey.Do("click CloseLairHelpButton");
+			Journey.Do("click UI Root/FurnitureButton");
+			World.Frames(60);
+			Journey.Do("press 0 0 1");
+			Journey.Do("click FurnitureButton(Clone)#2");
+			Journey.Do("move 1 0 2");
+			Journey.Do("move 2 0 2.5");
+			Journey.Do("release");
+			World.Frames(2);
+			Assert.Equal("Furniture_ScratchingPost", Object.FindObjectOfType<LairCustomiser>().m_Furniture.Single().m_FurnitureId);
+		});
+	}
 }

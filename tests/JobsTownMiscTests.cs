@@ -83,20 +83,11 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
-	public void TheMerchantsLairTabTheLairsFurnitureModeAndTheRunnersPauseShowTheirTexts()
+	public void TheLairsFurnitureModeAndTheRunnersPauseShowTheirTexts()
 	{
 		Fresh.Start(() =>
 		{
 			GuestInTown();
-			// The room items: the merchant's one piece of furniture is all there is to buy.
-			Journey.Do("click MerchantButton");
-			World.Frames(30);
-			Journey.Do("click Merchant/LairButton");
-			World.Frames(5);
-			Assert.Equal("You have bought all the furniture!", Label("Merchant/AllFurnitureBought"));
-			Journey.Do("click CourtyardNavManager/BackButton");
-			World.Frames(30);
-
 			// The lair's furniture mode with none in the bag.
 			Journey.Do("click CourtyardNavManager/LairButton");
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scPetLair" && Journey.OnScreen("TrainButton"), 600), "the lair never came");
