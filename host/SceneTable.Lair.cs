@@ -33,7 +33,7 @@ public static partial class SceneTable
 				"FurnitureButtonDisplay.m_FurnitureName=@" + button + "/Name", "FurnitureButtonDisplay.m_FurnitureSize=@" + button + "/Size",
 				"FurnitureButtonDisplay.m_BannerGroup=@" + button + "/Banner"),
 			O(button + "/Icon", "UITexture"), O(button + "/Name", "UILabel"), O(button + "/Size", "UILabel"), O(button + "/Banner").Off(),
-			Tooltip("UI Root/HoverTooltip"),
+			Tooltip("UI Root/HoverTooltip"), HoverTooltipPanels("UI Root/HoverTooltip"),
 			// The floor the pieces stand on (the pointer's ray finds it on the Ground layer).
 			O("Floor", "BoxCollider").L("Ground").S("BoxCollider.center=1,-0.5,3", "BoxCollider.size=14,1,10"),
 			// The first-visit hints, each shown once by the code and closed with its button.

@@ -1,17 +1,28 @@
-// Scene-table data: the item tooltip's comparison panels, the quest board's "not enough coins" panel, and the match levels (sides, bases, the versus end screen).
+// Scene-table data: the item tooltip's panels, the quest board's "not enough coins" panel, and the match levels (sides, bases, the versus end screen).
 using System.Collections.Generic;
 using System.Linq;
 
 public static partial class SceneTable
 {
-	// The item tooltip's panels that compare a hovered weapon or armour with the one worn (two of
-	// each: the hovered item and the worn one), as HoverTooltip.InitEqItem fills them.
+	// The item tooltip's panels, each kind under the parent the tooltip shows and hides: a hovered
+	// weapon or armour compared with the one worn (two panels, as HoverTooltip.InitEqItem fills them),
+	// or alone when it is the one worn; a general item; a skill.
 	static SceneObject[] HoverTooltipPanels(string p)
 	{
 		return new[]
 		{
-			O(p).S("HoverTooltip.m_WeaponHovers=@" + p + "/Weapon0,@" + p + "/Weapon1", "HoverTooltip.m_ArmourHovers=@" + p + "/Armour0,@" + p + "/Armour1"),
-			O(p + "/Weapon0", "WeaponGUIStats"), O(p + "/Weapon1", "WeaponGUIStats"), O(p + "/Armour0", "ArmourGUIStats"), O(p + "/Armour1", "ArmourGUIStats"),
+			O(p).S("HoverTooltip.m_WeaponsHoverParent=@" + p + "/Weapons", "HoverTooltip.m_WeaponHovers=@" + p + "/Weapons/Weapon0,@" + p + "/Weapons/Weapon1",
+				"HoverTooltip.m_ArmourHoverParent=@" + p + "/Armour", "HoverTooltip.m_ArmourHovers=@" + p + "/Armour/Armour0,@" + p + "/Armour/Armour1",
+				"HoverTooltip.m_SingleWeaponsHoverParent=@" + p + "/SingleWeapon", "HoverTooltip.m_SingleWeaponHover=@" + p + "/SingleWeapon/Weapon",
+				"HoverTooltip.m_SingleArmourHoverParent=@" + p + "/SingleArmour", "HoverTooltip.m_SingleArmourHover=@" + p + "/SingleArmour/Armour",
+				"HoverTooltip.m_GeneralItemsHoverParent=@" + p + "/GeneralItem", "HoverTooltip.m_GeneralItemHover=@" + p + "/GeneralItem/Item",
+				"HoverTooltip.m_SkillHoverParent=@" + p + "/Skill", "HoverTooltip.m_SkillHover=@" + p + "/Skill/Skill"),
+			O(p + "/Weapons").Off(), O(p + "/Weapons/Weapon0", "WeaponGUIStats"), O(p + "/Weapons/Weapon1", "WeaponGUIStats"),
+			O(p + "/Armour").Off(), O(p + "/Armour/Armour0", "ArmourGUIStats"), O(p + "/Armour/Armour1", "ArmourGUIStats"),
+			O(p + "/SingleWeapon").Off(), O(p + "/SingleWeapon/Weapon", "WeaponGUIStats"),
+			O(p + "/SingleArmour").Off(), O(p + "/SingleArmour/Armour", "ArmourGUIStats"),
+			O(p + "/GeneralItem").Off(), O(p + "/GeneralItem/Item", "ItemGUIStats"),
+			O(p + "/Skill").Off(), O(p + "/Skill/Skill", "SkillGUIStats"),
 		};
 	}
 

@@ -1305,7 +1305,7 @@ public static partial class SceneTable
 			// The menu between waves, which also offers a skill the hero's new level brings.
 			O("UI Root/InterWaveMenu", "MultiplayerWinMenu", "SkillRewardsManager").Off().S(RaidWinMenuBoxes().ToArray()),
 			Button("UI Root/InterWaveMenu/AcceptButtons/ContinueButton", "UI Root/InterWaveMenu", "ContinuePressed"))
-			.Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).Concat(RaidWinMenuParts()).Concat(RaidRewards()).ToArray() },
+			.Concat(Enumerable.Range(0, 2).SelectMany(RaidSection)).Concat(RaidHealthBars()).Concat(RaidWinMenuParts()).Concat(RaidRewards()).Concat(RaidGameOver()).ToArray() },
 
 		// The multiplayer battle (attack and defend): towers, teams and their messages.
 		{ "Multiplayer03", Scene(

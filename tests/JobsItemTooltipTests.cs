@@ -14,7 +14,7 @@ public class JobsItemTooltipTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
-	public void RaidWavesRewardHoveredShowsItsTooltipBesideThePointer()
+	public void RaidWavesRewardHoveredShowsItsTooltipOnlyWhileThePointerIsOnIt()
 	{
 		Fresh.Start(() =>
 		{
@@ -49,9 +49,16 @@ public class JobsItemTooltipTests : IClassFixture<GameServerFixture>
 				System.Console.SetOut(console);
 			}
 			Assert.DoesNotContain("EXCEPTION", log.ToString());
-			Assert.Contains(new[] { tip.m_WeaponsHoverParent, tip.m_ArmourHoverParent, tip.m_SingleWeaponsHoverParent, tip.m_SingleArmourHoverParent,
-				tip.m_GeneralItemsHoverParent }, p => p.activeSelf);
-			Assert.Contains(item, tip.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			GameObject[] parents = { tip.m_WeaponsHoverParent, tip.m_ArmourHoverParent, tip.m_SingleWeaponsHoverParent, tip.m_SingleArmourHoverParent,
+				tip.m_GeneralItemsHoverParent, tip.m_SkillHoverParent };
+			GameObject shown = Assert.Single(parents, p => p.activeSelf);
+			Assert.Contains(item, shown.GetComponentsInChildren<UILabel>().Select(l => l.text));
+
+			// The pointer leaves the reward: the tooltip hides, no panel left showing the item.
+			Journey.Do("move WaveNumber");
+			World.Frames(15);
+			Assert.DoesNotContain(parents, p => p.activeSelf);
+			Assert.DoesNotContain(item, tip.GetComponentsInChildren<UILabel>().Select(l => l.text));
 		});
 	}
 }

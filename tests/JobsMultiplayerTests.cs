@@ -193,6 +193,37 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void RaidGameOverPlaysTheRaidAgainAndItsExitLeavesForTheCourtyard()
+	{
+		Fresh.Start(() =>
+		{
+			IntoGame(m_Server.Url, "CoopWithFriendsButton", "Multiplayer01");
+			string raidRoom = PhotonNetwork.room.name;
+			// The waves come on (each menu between them continued) until the hero falls: the game over.
+			System.Func<bool> gameOver = () =>
+			{
+				if (Journey.OnScreen("InterWaveMenu/AcceptButtons/ContinueButton"))
+					Journey.Do("click ContinueButton");
+				World.Frames(30);
+				return Journey.OnScreen("GameOver/PlayAgainButton");
+			};
+			Assert.True(Journey.WaitFor(gameOver, 240), "no game over");
+			MultiplayerRoomManager first = MultiplayerRoomManager.Instance;
+
+			Journey.Do("click PlayAgainButton");
+			Assert.True(Journey.WaitFor(() => MultiplayerRoomManager.Instance != first && Application.loadedLevelName == "Multiplayer01"
+				&& !Journey.OnScreen("GameOver")), "the raid never began again");
+			Assert.Equal(0, MultiplayerRoomManager.Instance.CurrentWaveNum);
+
+			Assert.True(Journey.WaitFor(gameOver, 240), "no second game over");
+			Journey.Do("click ExitButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && PhotonNetwork.room != null
+				&& PhotonNetwork.room.name == SettingsHelper.SavedCouncilName), "the courtyard never came: " + Application.loadedLevelName);
+			Assert.NotEqual(raidRoom, PhotonNetwork.room.name);
+		});
+	}
+
+	[Fact]
 	public void BattleRoundStartsWithTheHeroAtItsTeamsStartPoint()
 	{
 		Fresh.Start(() =>
