@@ -654,7 +654,7 @@ public static partial class SceneTable
 			O("PersistentAll/TouchInputManager", "TouchInputManager"),
 			O("PersistentAll/UI Root/Cursor", "UICursor").L("NGUI"),
 			// Shown when a save fails, in any scene (over the loading screen).
-			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen/Screen",
+			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen",
 				"GameSaveBrokenPopup.m_PopupParent=@PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
 			// Its buttons: save again, or play on without the save.
 			O("PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
@@ -1068,7 +1068,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
-			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc(), TownLoad()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(

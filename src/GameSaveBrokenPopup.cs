@@ -139,6 +139,7 @@ public class GameSaveBrokenPopup : MonoBehaviour {
 	public void FinishSaveRetry()
 	{
 		Time.timeScale = 1;
+		m_ShowPopup = false;
 		
 		Reset();
 		
@@ -152,6 +153,7 @@ public class GameSaveBrokenPopup : MonoBehaviour {
 	void ContinueAnyway()
 	{
 		Time.timeScale = 1;
+		m_ShowPopup = false;
 		
 		m_PopupParent.SetActive(false);
 		m_PopupShowParent.SetActive(m_PopupShowParentWasActive);

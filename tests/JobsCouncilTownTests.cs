@@ -1,5 +1,6 @@
 // Job tests: the town's list of councils (over the town, and the way back to it from a council),
-// its chat button, and a guest's offer to sign up in the town, from the start.
+// its loading blocker and its saves, its chat button, and a guest's offer to sign up in the town,
+// from the start.
 using System;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,7 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 			Journey.RegisteredInCourtyard(m_Server.Url);
 			Journey.Do("click PrivateCouncilButton");
 			Assert.True(Journey.WaitFor(() => PhotonNetwork.offlineMode && PhotonNetwork.room != null && !Journey.OnScreen("Councils")), "the private council was never joined");
+			Journey.HeroInTown();
 			Journey.Do("click QuestMasterButton");
 			// Co-op with friends leaves the private council for the online lobby; before that lobby
 			// has a room, the council is left.
@@ -74,6 +76,44 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 			Assert.True(Journey.OnScreen("Councils/CreatePublicCouncilButton"));
 			Assert.Null(PhotonNetwork.room);
 			Assert.Equal("Private Council", SettingsHelper.SavedCouncilName);
+		});
+	}
+
+	[Fact]
+	public void TownPlacesTakeNoClickUntilTheHeroIsReadyAndNoSaveLeavesTheLoadingScreenOverTheTown()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.CreateCharacter();
+			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
+			// The town's places clicked in its first frames, while the hero is put together.
+			string log = Logged(() =>
+			{
+				Journey.Do("scene scGreenCloak_Courtyard");
+				for (int frame = 0; frame < 3; frame++)
+				{
+					Journey.Do("click ArmouryButton");
+					Journey.Do("click LairButton");
+					World.Frames(1);
+				}
+				Journey.HeroInTown();
+			});
+			Assert.DoesNotContain("EXCEPTION", log);
+			Assert.Equal("scGreenCloak_Courtyard", Application.loadedLevelName);
+			Assert.False(Journey.OnScreen("UI Root/Armoury"));
+
+			// Then each place opens, and each visit's save leaves no loading screen over the town; the
+			// hero walks.
+			foreach (string place in new[] { "Merchant", "Armoury" })
+			{
+				Journey.Do("click " + place + "Button");
+				Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/" + (place == "Merchant" ? "ShadyMerchant/Merchant" : place)), 60), place + " never opened");
+				Journey.Do("click CourtyardNavManager/BackButton");
+				World.Frames(30);
+				Assert.False(Journey.OnScreen("LoadingScreen/Screen"), "a loading screen over the town after " + place);
+			}
+			Journey.Do("click Ground 5 0 5");
+			Assert.True(World.StepUntil(() => Vector3.Distance(PlayerCombatant.m_Instance.transform.position, new Vector3(5, 0, 5)) < 1, 300), "the hero never walked");
 		});
 	}
 

@@ -20,7 +20,7 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 		Journey.CreateCharacter();
 		Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
 		Journey.Do("scene scGreenCloak_Courtyard");
-		Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+		Journey.HeroInTown();
 		PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
 	}
 
@@ -160,6 +160,7 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			Journey.OpenLogIn();
 			Journey.LogIn(shared["friend"], "secret12");
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
+			PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
 			Journey.Do("scene scGreenCloak_Courtyard");
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendsButton/Badge")), "the request was never counted");
 			Assert.Equal("1", Label("FriendsButton/Badge/Count"));

@@ -43,6 +43,7 @@ public class JobsGearModelsTests : IClassFixture<GameServerFixture>
 			Assert.True(World.StepUntil(swordInHand, 600), "no sword in his hand in the match");
 			Journey.Do("scene scGreenCloak_Courtyard");
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("QuestMasterButton") && !LoadingScreen.IsLoadingScreenActive), "the town never came back");
+			Journey.HeroInTown();
 			Assert.True(World.StepUntil(swordInHand, 300), "no sword in his hand in the town");
 			Journey.Do("click QuestMasterButton");
 			Assert.True(World.StepUntil(() => Journey.OnScreen("QuestSign0"), 30), "the quest board never showed a quest");

@@ -17,7 +17,7 @@ public class JobsLairTests
 		data.m_LoadedFromServer = true;
 		data.m_PlayerCombat.AddGold(gold);
 		Journey.Do("scene scGreenCloak_Courtyard");
-		Assert.True(World.StepUntil(() => Journey.OnScreen("LairButton"), 300), "the town never came: " + Application.loadedLevelName);
+		Journey.HeroInTown();
 	}
 
 	static LairPetManager ToLair()
@@ -76,7 +76,7 @@ public class JobsLairTests
 			// Left and visited again: the chair where it was put, the pet with it, no pet's hint, and
 			// the gold's hint once the room holds gold (as the chair's gold marks it).
 			Journey.Do("click UI Root/ExitButton");
-			Assert.True(World.StepUntil(() => Journey.OnScreen("CourtyardNavManager/LairButton"), 300), "the town never came back");
+			Journey.HeroInTown();
 			PersistentPlayerData.m_PlayerData.m_TutorialData.m_LairHasGold = true;
 			ToLair();
 			SingleFurniture chair = Object.FindObjectOfType<LairCustomiser>().m_Furniture.Single();
@@ -95,6 +95,8 @@ public class JobsLairTests
 		{
 			NewHeroInTown(0);
 			ToLair();
+			// The track is laid at random: its generator seeded, so that the run repeats.
+			Random.InitState(3);
 			Journey.Do("click TrainButton");
 			PlayerController run = null;
 			Assert.True(World.StepUntil(() => (run = PlayerController.instance) != null && run.GameStarted, 600), "the run never started: " + Application.loadedLevelName);

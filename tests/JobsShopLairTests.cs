@@ -13,7 +13,7 @@ public class JobsShopLairTests
 		Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
 		PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex = (int)EPetSpecies.TIGER;
 		Journey.Do("scene scGreenCloak_Courtyard");
-		Assert.True(World.StepUntil(() => Journey.OnScreen("LairButton"), 300), "the town never came: " + Application.loadedLevelName);
+		Journey.HeroInTown();
 	}
 
 	[Fact]

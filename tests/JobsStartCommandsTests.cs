@@ -150,7 +150,7 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			Journey.CreateCharacter();
 			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
 			Journey.Do("scene scGreenCloak_Courtyard");
-			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
+			Journey.HeroInTown();
 			PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddDyeToInventory(DyeColours.BLUE, 1);
 			Journey.Do("click MerchantButton");
 			Assert.True(World.StepUntil(() => Journey.OnScreen("ShadyMerchant/Merchant"), 120), "the merchant never opened");

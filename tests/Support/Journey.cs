@@ -110,7 +110,8 @@ public static class Journey
 
 	/// <summary>A new registered account (through the game-server stand-in at apiUrl) in the courtyard,
 	/// at the list of councils (the courtyard's rooms). The courtyard is loaded with the start's
-	/// "scene" command: the hero's creation is another job's path.</summary>
+	/// "scene" command: the hero's creation is another job's path (he wears a new hero's gear, which
+	/// the town puts him together from).</summary>
 	public static void RegisteredInCourtyard(string apiUrl)
 	{
 		// A new start has no Photon connection: the stand-in's one client is left from an earlier test.
@@ -122,6 +123,7 @@ public static class Journey
 		ToMainMenu(apiUrl);
 		OpenLogIn();
 		Register("secret12");
+		PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
 		Do("scene scGreenCloak_Courtyard");
 		if (!WaitFor(() => OnScreen("CreatePublicCouncilButton")))
 			throw new System.InvalidOperationException("the council list never came: " + Application.loadedLevelName);
@@ -133,6 +135,7 @@ public static class Journey
 		Do("click CreatePublicCouncilButton");
 		if (!WaitFor(() => PhotonNetwork.room != null && PhotonNetwork.room.customProperties.ContainsKey("cy")))
 			throw new System.InvalidOperationException("no council was joined");
+		HeroInTown();
 	}
 
 	/// <summary>A guest's new hero: the customiser's name wheels turned (first name one down) and
@@ -165,8 +168,7 @@ public static class Journey
 			throw new System.InvalidOperationException("the tutorial never finished loading");
 		QuestManager.m_Instance.ResetQuestsAfterTutorial();
 		Do("scene scGreenCloak_Courtyard");
-		if (!World.StepUntil(() => OnScreen("QuestMasterButton"), 120))
-			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
+		HeroInTown();
 		Do("click QuestMasterButton");
 		if (!World.StepUntil(() => OnScreen("QuestSign0"), 30))
 			throw new System.InvalidOperationException("the quest board never showed a quest");
@@ -193,8 +195,7 @@ public static class Journey
 			throw new System.InvalidOperationException("the tutorial never finished loading");
 		PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex = (int)EPetSpecies.TIGER;
 		Do("scene scGreenCloak_Courtyard");
-		if (!World.StepUntil(() => OnScreen("LairButton"), 300))
-			throw new System.InvalidOperationException("the town never came: " + Application.loadedLevelName);
+		HeroInTown();
 		Do("click LairButton");
 		if (!World.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<LairPetManager>(), p => p.m_Manager != null && p.gameObject.activeInHierarchy), 300))
 			throw new System.InvalidOperationException("no pet in the lair: " + Application.loadedLevelName);
@@ -300,6 +301,7 @@ public static class Journey
 		Do("click ContinueButton");
 		if (!World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900))
 			throw new System.InvalidOperationException("the courtyard never came after the tutorial: " + Application.loadedLevelName);
+		HeroInTown();
 		return pet;
 	}
 
@@ -449,5 +451,15 @@ public static class Journey
 			throw new System.InvalidOperationException("the treasure room never came");
 		World.Frames(30);
 		Do("click FirstTreasureRoomOkButton");
+	}
+
+	/// <summary>In the town: the hero put together (his paper doll merged, so the town's loading
+	/// blocker, which takes the clicks meant for the town's places until then, is gone), and the
+	/// camera back on him from the map it shows him on at first.</summary>
+	public static void HeroInTown()
+	{
+		if (!WaitFor(() => PlayerCombatant.m_Instance != null && !OnScreen("PlayerLoadingBlocker") && !CourtyardMapManager.m_InMapMode
+			&& MultiplayerSceneHelper.Instance.m_CameraFollowTransform.target == PlayerCombatant.m_Instance.m_Transform))
+			throw new System.InvalidOperationException("the hero was never put together in the town: " + Application.loadedLevelName);
 	}
 }
