@@ -617,9 +617,9 @@ public static partial class SceneTable
 			O("PersistentAll/MultiplayerPhotonManager", "PhotonView", "MultiplayerPhotonManager").S("PhotonView.viewID=1"),
 			O("PersistentAll/PhotonChatManager", "PhotonChatManager"),
 			O("PersistentAll/MultiplayerInvitesManager", "MultiplayerInvitesManager"),
-			// A friend's invitation to a multiplayer game, in any scene: the mail icon slides in, a click
-			// on it shows who invites, and the invitation is accepted or declined.
-			O("PersistentAll/UI Root/InvitationReceived", "InvitationReceivedPopup").S("InvitationReceivedPopup.m_IncomingInvitationButton=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton",
+			// A friend's invitation to a multiplayer game, in any scene (in front of its covers): the mail icon
+			// slides in, a click on it shows who invites, and the invitation is accepted or declined.
+			O("PersistentAll/UI Root/InvitationReceived", "InvitationReceivedPopup").S("Transform.localPosition=0,0,-1", "InvitationReceivedPopup.m_IncomingInvitationButton=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton",
 				"InvitationReceivedPopup.m_IncomingInvitationIcon=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Icon",
 				"InvitationReceivedPopup.m_InvitationNumberLabel=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Number",
 				"InvitationReceivedPopup.m_InvitationPopup=@PersistentAll/UI Root/InvitationReceived/InvitationPopup", "InvitationReceivedPopup.m_InvitationDetails=@PersistentAll/UI Root/InvitationReceived/InvitationPopup/Details",
