@@ -618,9 +618,9 @@ public static partial class SceneTable
 			O("PersistentAll/MultiplayerPhotonManager", "PhotonView", "MultiplayerPhotonManager").S("PhotonView.viewID=1"),
 			O("PersistentAll/PhotonChatManager", "PhotonChatManager"),
 			O("PersistentAll/MultiplayerInvitesManager", "MultiplayerInvitesManager"),
-			// A friend's invitation to a multiplayer game, in any scene: the mail icon slides in, a click
-			// on it shows who invites, and the invitation is accepted or declined.
-			O("PersistentAll/UI Root/InvitationReceived", "InvitationReceivedPopup").S("InvitationReceivedPopup.m_IncomingInvitationButton=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton",
+			// A friend's invitation to a multiplayer game, in any scene (in front of its covers): the mail icon
+			// slides in, a click on it shows who invites, and the invitation is accepted or declined.
+			O("PersistentAll/UI Root/InvitationReceived", "InvitationReceivedPopup").S("Transform.localPosition=0,0,-1", "InvitationReceivedPopup.m_IncomingInvitationButton=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton",
 				"InvitationReceivedPopup.m_IncomingInvitationIcon=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Icon",
 				"InvitationReceivedPopup.m_InvitationNumberLabel=@PersistentAll/UI Root/InvitationReceived/IncomingInvitationButton/Number",
 				"InvitationReceivedPopup.m_InvitationPopup=@PersistentAll/UI Root/InvitationReceived/InvitationPopup", "InvitationReceivedPopup.m_InvitationDetails=@PersistentAll/UI Root/InvitationReceived/InvitationPopup/Details",
@@ -655,7 +655,7 @@ public static partial class SceneTable
 			O("PersistentAll/TouchInputManager", "TouchInputManager"),
 			O("PersistentAll/UI Root/Cursor", "UICursor").L("NGUI"),
 			// Shown when a save fails, in any scene (over the loading screen).
-			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen/Screen",
+			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen",
 				"GameSaveBrokenPopup.m_PopupParent=@PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
 			// Its buttons: save again, or play on without the save.
 			O("PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
@@ -1069,7 +1069,7 @@ public static partial class SceneTable
 			Button("UI Root/CourtyardNavManager/BackButton", "UI Root/CourtyardNavManager", "LeaveNPC"),
 			Button("UI Root/CourtyardNavManager/MainMenuButton", "UI Root/CourtyardNavManager", "GoToMainMenu"),
 			Merchant("UI Root/ShadyMerchant"), HoverTooltipPanels("UI Root/HoverTooltip"),
-			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc(), MatchLobby()) },
+			Popup("UI Root"), CourtyardPlaces(), CourtyardShops(), CourtyardSocial(), QuestBoard2(), TownMisc(), MatchLobby(), TownLoad()) },
 
 		// The town as a menu window (treated as the courtyard by the code's scene checks).
 		{ "scQuickNavWindow", Scene(
