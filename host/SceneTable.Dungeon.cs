@@ -61,7 +61,8 @@ public static partial class SceneTable
 	// the hero to strike it (PlayerCombatant takes the clicked part's parent as the chest: the part
 	// encloses the chest's own box, which the treasure room puts on the same layer). Opened,
 	// it hands its type to the loot manager, which drops the loot where it stood, and its clickable
-	// part is turned off (the opened chest is no more a thing to strike).
+	// part and the chest itself are turned off (the opened chest is no more a thing to strike, and its own
+	// box, on the clickable layer in the treasure room, no more covers its loot from a click).
 	static SceneObject[] Chests()
 	{
 		string[] types = { "GoldOnly", "XpOnly", "EquipmentOnly", "MegaChest" }, fields = { "GoldOnly", "XPOnly", "Equipment", "Mega" };
@@ -70,7 +71,7 @@ public static partial class SceneTable
 		{
 			string chest = "prefab." + fields[i] + "Chest";
 			objects.Add(O(chest, "BoxCollider", "DestructibleObject", "Rigidbody").S("DestructibleObject.m_ChestType=" + types[i], "DestructibleObject.m_Allegiance=1",
-				"DestructibleObject.m_TurnOffOnDeath=@" + chest + "/Clickable", "BoxCollider.center=0,0.5,0", "BoxCollider.size=1,1,1"));
+				"DestructibleObject.m_TurnOffOnDeath=@" + chest + "/Clickable", "DestructibleObject.m_DeactivateOnDeath=true", "BoxCollider.center=0,0.5,0", "BoxCollider.size=1,1,1"));
 			objects.Add(O(chest + "/Clickable", "BoxCollider").L("EnemyClickable").S("BoxCollider.center=0,0.6,0", "BoxCollider.size=1.2,1.2,1.2"));
 		}
 		return objects.ToArray();

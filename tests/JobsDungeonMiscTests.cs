@@ -1,4 +1,4 @@
-// Job tests: the levels' path manager, the treasure room's "found" text, the quest board's full-bag
+// Job tests: the levels' path manager, the treasure room's "found" text and its chest's drops, the quest board's full-bag
 // popup, and the tutorial's characters' dialogue data.
 using System;
 using System.Linq;
@@ -8,7 +8,7 @@ using Xunit;
 public class JobsDungeonMiscTests
 {
 	[Fact]
-	public void TheMazesEnemiesHaveThePathManagerAndTheTreasureRoomsTextShowsAsItIsEntered()
+	public void TheMazesEnemiesHaveThePathManagerAndTheTreasureRoomsTextShowsAndItsChestsDropsArePickedUpByClicks()
 	{
 		Fresh.Start(() =>
 		{
@@ -29,6 +29,15 @@ public class JobsDungeonMiscTests
 				Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/TreasureRoomFound"), 60), "the treasure room's text never showed");
 				Assert.Equal("Treasure Room Found!", GameObject.Find("UI Root/TreasureRoomFound/Label").GetComponent<UILabel>().text);
 				Assert.True(World.StepUntil(() => !Journey.OnScreen("UI Root/TreasureRoomFound"), 300), "the treasure room's text never went");
+				// The great chest struck open: a click on each of its drops sends the hero to pick it up.
+				DestructibleObject chest = UnityEngine.Object.FindObjectsOfType<DestructibleObject>().Single(c => c.m_ChestType == ChestType.MegaChest);
+				Journey.Do("click MegaChest(Clone)/Clickable");
+				Assert.True(World.StepUntil(() => chest.GetState() == DestructibleObject.State.DEAD, 600), "the great chest never opened");
+				foreach (DroppedItem drop in UnityEngine.Object.FindObjectsOfType<DroppedItem>())
+				{
+					Journey.ClickGround(drop.transform.position);
+					Assert.True(World.StepUntil(() => drop == null || !drop.gameObject.activeInHierarchy, 300), "a drop by the chest was not picked up");
+				}
 				Journey.Do("scene scGreenCloak_Courtyard");
 				Assert.True(World.StepUntil(() => Journey.OnScreen("QuestMasterButton") && !LoadingScreen.IsLoadingScreenActive, 300), "the town never came");
 			}
@@ -37,6 +46,7 @@ public class JobsDungeonMiscTests
 				Console.SetOut(console);
 			}
 			Assert.DoesNotContain("couldn't be started", log.ToString());
+			Assert.DoesNotContain("NullReferenceException", log.ToString());
 		});
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Rigidbody, RigidbodyConstraints, ForceMode): kept as state. There is no
 // solver: each physics step a non-kinematic body is moved by its velocity (frozen axes held still), and gravity pulls it
-// only while there is a static or kinematic collider beneath it to land on, where it stops.
+// only while there is a static or kinematic collider beneath it to land on, where it stops (with none, it does not fall).
 using System;
 using System.Collections.Generic;
 
@@ -181,6 +181,8 @@ namespace UnityEngine
 				else
 					v += Physics.gravity * dt;
 			}
+			else if (useGravity && (c & RigidbodyConstraints.FreezePositionY) == 0 && v.y < 0f)
+				v.y = 0f;
 
 			Vector3 move = v * dt;
 			if (hasGround && bottom + move.y < ground)
