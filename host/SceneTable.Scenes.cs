@@ -77,8 +77,10 @@ public static partial class SceneTable
 			// Each walking at the heroes' speed; the hero swings his melee weapon with his weapon skill,
 			// plays his clips through his animation manager and shows where he is heading to his
 			// chasers (PositionPredictor). His body's capsule stands on his feet (raised by half its height).
+			// His walk ends inside his melee reach of where he goes to strike from (not just short of it).
 			O("Player", "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "PlayerCombatant", "PositionPredictor").T("Player").L("Player")
 				.S("CapsuleCollider.center=0,1,0", "PlayerCombatant.m_MoveSpeed=3.5", "PlayerCombatant.m_WeaponSkills=@Player/MeleeSkill", "PlayerCombatant.m_AnimManager=@Player/Animations",
+					"SteeringAgentComponent.m_arrivalDistance=0.25",
 					// No chat bubble over a hero who plays alone (it names his multiplayer controller).
 					"PlayerCombatant.m_PlayerGesturePopup="),
 			MeleeSkill("Player/MeleeSkill", "MeleeWeaponSkill_2.m_SkillTag=melee"),

@@ -29,8 +29,12 @@ public class JobsDungeonMiscTests
 				Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/TreasureRoomFound"), 60), "the treasure room's text never showed");
 				Assert.Equal("Treasure Room Found!", GameObject.Find("UI Root/TreasureRoomFound/Label").GetComponent<UILabel>().text);
 				Assert.True(World.StepUntil(() => !Journey.OnScreen("UI Root/TreasureRoomFound"), 300), "the treasure room's text never went");
-				// The great chest struck open: a click on each of its drops sends the hero to pick it up.
+				// The great chest struck open (the hero, a hair over half a unit short of where he strikes it
+				// from, steps in and strikes): a click on each of its drops sends the hero to pick it up.
 				DestructibleObject chest = UnityEngine.Object.FindObjectsOfType<DestructibleObject>().Single(c => c.m_ChestType == ChestType.MegaChest);
+				Bounds box = chest.transform.Find("Clickable").GetComponent<Collider>().bounds;
+				PlayerCombatant.m_Instance.transform.position = new Vector3(box.max.x + 1.2503f, 0f, box.center.z);
+				World.Frames(30);
 				Journey.Do("click MegaChest(Clone)/Clickable");
 				Assert.True(World.StepUntil(() => chest.GetState() == DestructibleObject.State.DEAD, 600), "the great chest never opened");
 				foreach (DroppedItem drop in UnityEngine.Object.FindObjectsOfType<DroppedItem>())
