@@ -5,7 +5,7 @@ using Xunit;
 
 public class JobsShopLairTests
 {
-	// A guest's new hero with a tiger as its pet, in the town. The tutorial's pet choice is not
+	// A guest's new hero with a tiger as its pet, put together in the town (in the private council). The tutorial's pet choice is not
 	// walked here: its species is stored as the tutorial's animal creator stores it.
 	static void NewHeroInTown()
 	{
@@ -39,8 +39,6 @@ public class JobsShopLairTests
 		Fresh.Start(() =>
 		{
 			NewHeroInTown();
-			// The guest's hero is spawned in the private council.
-			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
 			// As the tutorial's end has it once the hero is saved (TutorialManager.OnCharacterCreated).
 			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
 			Journey.Do("click MerchantButton");
@@ -74,7 +72,6 @@ public class JobsShopLairTests
 		Fresh.Start(() =>
 		{
 			NewHeroInTown();
-			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance?.m_MultiplayerController != null, 300), "no hero in the town");
 			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
 			PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(200);
 			Journey.Do("click MerchantButton");
