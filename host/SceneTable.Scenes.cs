@@ -197,22 +197,24 @@ public static partial class SceneTable
 	// The merchant's screen (shown by CourtyardNavManager.m_ShadyMerchantCam): the buy and sell tabs
 	// and their filters, the gold, the list of items (a draggable panel whose grid takes a copy of
 	// the item tile for each), and the item popup with its "buy"/"cancel" buttons. The "not enough
-	// coins" panel sits beside the popup, so it stays when the popup closes.
+	// coins" panel sits beside the popup, so it stays when the popup closes. The tabs (with "sell
+	// all", which the code shows and hides itself as it does the sell tab) sit in a group that the
+	// code hides with the list while the popup shows.
 	static SceneObject[] Merchant(string cam)
 	{
-		string m = cam + "/Merchant", popup = cam + "/ItemPopup", poor = cam + "/NotEnoughCoins", tile = "prefab.MerchantItem";
+		string m = cam + "/Merchant", tabs = m + "/Tabs", popup = cam + "/ItemPopup", poor = cam + "/NotEnoughCoins", tile = "prefab.MerchantItem";
 		return new[]
 		{
 			O(cam).Off(),
 			O(m, "MerchantScript").S("MerchantScript.m_ItemStorage=@" + m + "/Items/List", "MerchantScript.m_PopupDisplay=@" + popup,
-				"MerchantScript.m_BuyButton=@" + m + "/BuyButton", "MerchantScript.m_SellButton=@" + m + "/SellButton",
-				"MerchantScript.m_SellAllButton=@" + m + "/SellAllButton", "MerchantScript.m_LairButton=@" + m + "/LairButton",
-				"MerchantScript.m_OthersButton=@" + m + "/OthersButton", "MerchantScript.m_GoldLabel=@" + m + "/GoldLabel",
-				"MerchantScript.m_TokensLabel=@" + m + "/TokensLabel"),
+				"MerchantScript.m_BuyButton=@" + tabs + "/BuyButton", "MerchantScript.m_SellButton=@" + tabs + "/SellButton",
+				"MerchantScript.m_SellAllButton=@" + tabs + "/SellAllButton", "MerchantScript.m_LairButton=@" + tabs + "/LairButton",
+				"MerchantScript.m_OthersButton=@" + tabs + "/OthersButton", "MerchantScript.m_GoldLabel=@" + m + "/GoldLabel",
+				"MerchantScript.m_TokensLabel=@" + m + "/TokensLabel", "MerchantScript.m_GameObjectsToHideWithPopupDisplay=@" + tabs + ",@" + m + "/Items"),
 			O(m + "/GoldLabel", "UILabel"), O(m + "/TokensLabel", "UILabel"),
-			Tab(m + "/BuyButton", m, "ChangeToBuy", "Tab"), Tab(m + "/SellButton", m, "ChangeToSell", "Tab"),
-			Button(m + "/SellAllButton", m, "SellAllItems"),
-			Tab(m + "/LairButton", m, "ShowLairItems", "TabLair"), Tab(m + "/OthersButton", m, "ShowOtherItems", "TabOthers"),
+			Tab(tabs + "/BuyButton", m, "ChangeToBuy", "Tab"), Tab(tabs + "/SellButton", m, "ChangeToSell", "Tab"),
+			Button(tabs + "/SellAllButton", m, "SellAllItems"),
+			Tab(tabs + "/LairButton", m, "ShowLairItems", "TabLair"), Tab(tabs + "/OthersButton", m, "ShowOtherItems", "TabOthers"),
 			Button(m + "/RestockButton", m, "ForceRestock"),
 			O(m + "/Items", "UIPanel", "UIDraggablePanel").S("UIDraggablePanel.verticalScrollBar=@" + m + "/ScrollBar"),
 			O(m + "/ScrollBar", "UIScrollBar"),

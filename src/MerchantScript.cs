@@ -911,6 +911,7 @@ public class MerchantScript : MonoBehaviour
 			StartCoroutine(ShowPopupDelayed("Cannot Buy Item",
 				"[FFFFFF]Your inventory is currently full! Sell items to make space and try purchasing again.[-]", null, "Okay"));
 			Debug.Log("Could not buy item because inventory is full!");
+			SetAllPopupHideObjectsActive(true);
 		}
 		else
 		{
@@ -924,6 +925,7 @@ public class MerchantScript : MonoBehaviour
 					OpenMysteryBox();
 					UpdateGoldLabel(PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold());
 				}
+				SetAllPopupHideObjectsActive(true);
 				QuickNavDialogueManager.instance.PlayMerchantBuySuccessVO(false);
 			}
 			else if (m_SelectedItem.m_Item.m_ItemTag == EXP_MULTIPLIER_ITEM_TAG)

@@ -59,6 +59,9 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 			Assert.True(World.StepUntil(() => Journey.OnScreen("MysteryBox/RewardParent"), 90), "the box never showed its reward");
 			Assert.True(World.StepUntil(() => !Journey.OnScreen("MysteryBox") && Journey.OnScreen("UI Root/Camera"), 150), "the box never closed");
 			Assert.StartsWith("Inside you've found", Label("ItemPopup/m_Description"));
+			// Its message closed, the merchant's tabs and list, hidden with his popup, are back.
+			Journey.Do("click PopupAcceptButton");
+			Assert.True(Journey.OnScreen("Merchant/Tabs") && Journey.OnScreen("Merchant/Items"), "the tabs or the list never came back");
 		});
 	}
 

@@ -43,7 +43,7 @@ public class JobsLairTests
 			NewHeroInTown(100);
 			Journey.Do("click MerchantButton");
 			World.Frames(30);
-			Journey.Do("click Merchant/LairButton");
+			Journey.Do("click Merchant/Tabs/LairButton");
 			World.Frames(5);
 			Journey.Do("click MerchantItem(Clone)");
 			Journey.Do("click PopupAcceptButton");

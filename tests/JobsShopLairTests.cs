@@ -50,8 +50,11 @@ public class JobsShopLairTests
 			// The gold of a quest: enough for the cheapest item only.
 			combat.AddGold(cheap.m_ItemValueBuy - combat.GetGold());
 
+			// While the item's popup shows, the tabs and the list behind it are hidden; they come back with its close.
 			UICamera.SimulateClick(tiles.First().gameObject);
+			Assert.False(Journey.OnScreen("Merchant/Tabs/SellButton") || Journey.OnScreen("Merchant/Items"), "the tabs or the list show behind the popup");
 			Journey.Do("click PopupAcceptButton");
+			Assert.True(Journey.OnScreen("Merchant/Tabs/SellButton") && Journey.OnScreen("Merchant/Items"), "the tabs or the list never came back");
 			Assert.Equal(0, combat.GetGold());
 			Assert.Equal("0", Object.FindObjectOfType<MerchantScript>().m_GoldLabel.text);
 			Assert.True(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem(cheap.m_ItemTag));
@@ -63,6 +66,20 @@ public class JobsShopLairTests
 			World.Frames(3);
 			Assert.False(Journey.OnScreen("PopupAcceptButton"));
 			Assert.False(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem(dear.m_ItemTag));
+
+			// The cheap item sold back from the sell tab, with no exception: its gold paid and the popup closed.
+			int exceptions = 0;
+			Application.RegisterLogCallback((text, stack, type) => exceptions += type == LogType.Exception ? 1 : 0);
+			Journey.Do("click Merchant/Tabs/SellButton");
+			World.Frames(3);
+			UICamera.SimulateClick(Object.FindObjectsOfType<MerchantItemDisplay>().First(t => t.m_Item.m_ItemTag == cheap.m_ItemTag && t.gameObject.activeInHierarchy).gameObject);
+			Assert.False(Journey.OnScreen("Merchant/Tabs/BuyButton"));
+			Journey.Do("click PopupAcceptButton");
+			Application.RegisterLogCallback(null);
+			Assert.Equal(0, exceptions);
+			Assert.Equal(cheap.m_ItemValueSell, combat.GetGold());
+			Assert.False(Journey.OnScreen("PopupAcceptButton"));
+			Assert.True(Journey.OnScreen("Merchant/Tabs/BuyButton"));
 		});
 	}
 
@@ -76,7 +93,7 @@ public class JobsShopLairTests
 			PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(200);
 			Journey.Do("click MerchantButton");
 			World.Frames(30);
-			Journey.Do("click Merchant/LairButton");
+			Journey.Do("click Merchant/Tabs/LairButton");
 			World.Frames(5);
 			// The chair and the tiger's own piece; the other pets' pieces and the food dish are not sold.
 			MerchantItemDisplay[] tiles = Object.FindObjectsOfType<MerchantItemDisplay>().Where(t => t.gameObject.activeInHierarchy).ToArray();
