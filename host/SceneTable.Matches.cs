@@ -18,12 +18,12 @@ public static partial class SceneTable
 				"HoverTooltip.m_GeneralItemsHoverParent=@" + p + "/GeneralItem", "HoverTooltip.m_GeneralItemHover=@" + p + "/GeneralItem/Item",
 				"HoverTooltip.m_SkillHoverParent=@" + p + "/Skill", "HoverTooltip.m_SkillHover=@" + p + "/Skill/Skill"),
 			O(p + "/Weapons").Off(), O(p + "/Weapons/Weapon0", "WeaponGUIStats"), O(p + "/Weapons/Weapon1", "WeaponGUIStats"),
-			O(p + "/Armour").Off(), O(p + "/Armour/Armour0", "ArmourGUIStats"), O(p + "/Armour/Armour1", "ArmourGUIStats"),
+			O(p + "/Armour").Off(),
 			O(p + "/SingleWeapon").Off(), O(p + "/SingleWeapon/Weapon", "WeaponGUIStats"),
-			O(p + "/SingleArmour").Off(), O(p + "/SingleArmour/Armour", "ArmourGUIStats"),
+			O(p + "/SingleArmour").Off(),
 			O(p + "/GeneralItem").Off(), O(p + "/GeneralItem/Item", "ItemGUIStats"),
 			O(p + "/Skill").Off(), O(p + "/Skill/Skill", "SkillGUIStats"),
-		};
+		}.Concat(new[] { "/Armour/Armour0", "/Armour/Armour1", "/SingleArmour/Armour" }.SelectMany(a => ArmourStats(p + a))).ToArray();
 	}
 
 	// The quest board's "not enough coins" panel, beside its quest popup (which closes a frame after

@@ -474,7 +474,7 @@ public class MultiplayerWinMenu : MonoBehaviour
 
 		m_TimeLeftLabel.text = string.Empty;
 
-		HoverTooltip.instance.Hide();
+		HoverTooltip.instance.Hide(false);
 
 		// If the popup is active, cancel it.
 		if (m_SimplePopup.Active)
