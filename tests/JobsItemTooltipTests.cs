@@ -59,6 +59,13 @@ public class JobsItemTooltipTests : IClassFixture<GameServerFixture>
 			World.Frames(15);
 			Assert.DoesNotContain(parents, p => p.activeSelf);
 			Assert.DoesNotContain(item, tip.GetComponentsInChildren<UILabel>().Select(l => l.text));
+
+			// Hovered again, then the menu closes by itself for the next wave: the tooltip stays hidden.
+			Journey.Do("move " + tile);
+			World.Frames(15);
+			Assert.True(World.StepUntil(() => !Journey.OnScreen("InterWaveMenu"), 1500), "the menu between waves never closed");
+			World.Frames(30);
+			Assert.DoesNotContain(parents, p => p.activeSelf);
 		});
 	}
 }
