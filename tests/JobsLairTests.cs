@@ -65,6 +65,16 @@ public class JobsLairTests
 			Assert.True(Journey.OnScreen("FurnitureGold"));
 			World.Frames(60);
 			Assert.Equal("Chair", Label("FurnitureButton(Clone)/Name"));
+			// Let go beyond the rows it may stand on: the hint says where to drop it, and stays long enough to be read.
+			Journey.Do("press 0 0 1");
+			Journey.Do("click FurnitureButton(Clone)");
+			Journey.Do("move 1 0 2");
+			Journey.Do("move 2 0 6");
+			Journey.Do("release");
+			World.Frames(45);
+			Assert.Contains(GameObject.Find("MessageManager").GetComponentsInChildren<UILabel>(), l => l.text.EndsWith("Drag to a green tile to place."));
+			World.Frames(120);
+			Assert.Equal(0, MessageManager.Instance().NumMessagesShowing());
 			Journey.Do("press 0 0 1");
 			Journey.Do("click FurnitureButton(Clone)");
 			Journey.Do("move 1 0 2");
