@@ -46,6 +46,16 @@ public class JobsShopLairTests
 			Assert.True(World.StepUntil(() => (tiles = Object.FindObjectsOfType<MerchantItemDisplay>()
 				.Where(t => t.m_Item is adv_Equipment && !t.m_Item.m_CostsTokens && t.gameObject.activeInHierarchy).OrderBy(t => t.m_Item.m_ItemValueBuy).ToArray()).Length > 1, 120), "the merchant shows no equipment");
 			adv_Item cheap = tiles.First().m_Item, dear = tiles.Last().m_Item;
+			// An armour piece hovered after one of a slot the hero wears: against his empty slot the compared panel
+			// shows only its "none equipped" words.
+			adv_Equipment[] worn = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems;
+			foreach (bool wears in new[] { true, false })
+			{
+				GameObject armour = tiles.First(t => t.m_Item is adv_Armour a && (worn[(int)a.m_Slot] != null) == wears).gameObject;
+				UICamera.SimulateMove(armour, armour.transform.position);
+				World.Frames(15);
+			}
+			Assert.Equal(new[] { "None equipped" }, HoverTooltip.instance.m_ArmourHovers[1].GetComponentsInChildren<UILabel>().Select(l => l.text));
 			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
 			// The gold of a quest: enough for the cheapest item only.
 			combat.AddGold(cheap.m_ItemValueBuy - combat.GetGold());
