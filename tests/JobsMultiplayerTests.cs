@@ -155,10 +155,11 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 		}
 	}
 
-	[Fact]
-	public void FriendInvitedFromTheLobbyGetsTheInvitationAndAcceptsIt()
+	// The host's start: a friend registered (his hero made on the server) and made the host's friend,
+	// then invited from the host's friends lobby. Returns what it leaves for the friend's start
+	// (shared, as the two programs share the server).
+	Dictionary<string, string> FriendInvited()
 	{
-		// What the host's start leaves for the friend's start (shared, as the two programs share the server).
 		var shared = new Dictionary<string, string>();
 		Fresh.Start(() =>
 		{
@@ -170,8 +171,9 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			Server("POST", m_Server.Url + "api/characters.json", friendToken, "{\"character\":{\"name\":\"Meilin\",\"active\":\"true\",\"pet_name\":\"Jhi\"}}");
 			// The host, made the friend's friend on the server.
 			Journey.RegisteredInCourtyard(m_Server.Url);
-			Server("POST", m_Server.Url + "api/friends/invitations.json", CurrentUser.instance.Token, "{\"username\":\"" + friend + "\"}");
-			Server("POST", m_Server.Url + "api/friends/invitations/1/accept.json", friendToken);
+			string asked = Server("POST", m_Server.Url + "api/friends/invitations.json", CurrentUser.instance.Token, "{\"username\":\"" + friend + "\"}");
+			string id = System.Text.RegularExpressions.Regex.Match(asked, "\"id\":(\\d+)").Groups[1].Value;
+			Server("POST", m_Server.Url + "api/friends/invitations/" + id + "/accept.json", friendToken);
 			OpenFriendsLobby("CoopWithFriendsButton");
 
 			Journey.Do("click InviteFriendButton");
@@ -188,24 +190,59 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 			shared["host"] = CorePersistent.Instance.m_WebUsername;
 			shared["room"] = PhotonNetwork.room.name;
 		});
+		return shared;
+	}
+
+	// The friend's own start: logged in (his hero in a new hero's gear), then in the courtyard, where
+	// the invitation comes and is accepted.
+	void AcceptInvitation(Dictionary<string, string> shared)
+	{
+		Journey.ToMainMenu(m_Server.Url);
+		Journey.OpenLogIn();
+		Journey.LogIn(shared["friend"], "secret12");
+		Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
+		PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
+		Journey.Do("scene scGreenCloak_Courtyard");
+		Assert.True(Journey.WaitFor(() => Journey.OnScreen("IncomingInvitationButton")), "no invitation came");
+
+		Journey.Do("click IncomingInvitationButton");
+		Assert.Contains(shared["host"], GameObject.Find("InvitationPopup/Details").GetComponent<UILabel>().text, System.StringComparison.OrdinalIgnoreCase);
+		Journey.Do("click AcceptInvitationButton");
+	}
+
+	[Fact]
+	public void FriendInvitedFromTheLobbyGetsTheInvitationAndAcceptsIt()
+	{
+		Dictionary<string, string> shared = FriendInvited();
 		Fresh.Start(() =>
 		{
-			// The friend's own start: logged in, then in the courtyard, where the invitation comes.
-			Journey.ToMainMenu(m_Server.Url);
-			Journey.OpenLogIn();
-			Journey.LogIn(shared["friend"], "secret12");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
-			Journey.Do("scene scGreenCloak_Courtyard");
-			Assert.True(Journey.WaitFor(() => Journey.OnScreen("IncomingInvitationButton")), "no invitation came");
-
-			Journey.Do("click IncomingInvitationButton");
-			Assert.Contains(shared["host"], GameObject.Find("InvitationPopup/Details").GetComponent<UILabel>().text, System.StringComparison.OrdinalIgnoreCase);
-			Journey.Do("click AcceptInvitationButton");
+			AcceptInvitation(shared);
 
 			// Accepted on the server, and the courtyard comes again to join the host's room.
 			Assert.True(Journey.WaitFor(() => CourtyardNavManager.m_ForceRoomJoinName == shared["room"]), "the host's room was never joined");
 			Assert.Contains("\"status\":\"accepted\"", Server("GET", m_Server.Url + "api/multiplayer/invitations.json", CurrentUser.instance.Token));
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("QuestMasterButton")));
+		});
+	}
+
+	[Fact]
+	public void AnInvitationsFailedJoinEndsWithTheTownTakingClicksAgain()
+	{
+		Dictionary<string, string> shared = FriendInvited();
+		Fresh.Start(() =>
+		{
+			AcceptInvitation(shared);
+			// The host's room is in the other program: "Joining Room" turns to the failure, which closes.
+			string popup = "MultiplayerLobby/m_LoadingPopup";
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen(popup) && GameObject.Find(popup + "/m_Title").GetComponent<UILabel>().text == "Failed to Join Room"), "the join never failed");
+			Assert.True(World.StepUntil(() => !Journey.OnScreen(popup), 300), "the failure's popup never closed");
+
+			// Back: the list of councils, one made and joined, and the town's places open again.
+			Journey.Do("click CourtyardNavManager/BackButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CreatePublicCouncilButton")), "the council list never came");
+			Journey.CreatePublicCouncil();
+			Journey.Do("click ArmouryButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("UI Root/Armoury"), 60), "the armoury never opened");
 		});
 	}
 
