@@ -726,10 +726,11 @@ namespace GameServer
 		#endregion
 
 		#region Medals
+		// Only the medals won: the game takes every medal listed as won (MedalFramework.GotMedalsList).
 		static JsonArray MedalList(User a_User)
 		{
 			JsonArray list = new JsonArray();
-			foreach (KeyValuePair<string, Medal> m in a_User.Medals.OrderBy(m => m.Value.UpdatedAt))
+			foreach (KeyValuePair<string, Medal> m in a_User.Medals.Where(m => m.Value.Completed).OrderBy(m => m.Value.UpdatedAt))
 			{
 				list.Add(MedalJson(m.Key, m.Value));
 			}
@@ -759,8 +760,9 @@ namespace GameServer
 			return user == null ? Web.Fail(404, "No such user.") : Web.Ok(MedalList(user));
 		}
 
-		// A medal the game posts is one it has awarded; a progress sent with it is the player's current count.
-		JsonObject RecordMedal(User a_User, JsonObject a_Fields, Dictionary<string, string> a_Errors)
+		// A medal the game posts alone is one it has awarded (MedalFramework.GetMedal); a series posted at once
+		// is the player's progress towards each (won or not), which wins none. A progress sent is his current count.
+		JsonObject RecordMedal(User a_User, JsonObject a_Fields, bool a_Won, Dictionary<string, string> a_Errors)
 		{
 			string id = Web.Str(a_Fields, "achievable_id");
 			if (string.IsNullOrEmpty(id))
@@ -780,7 +782,7 @@ namespace GameServer
 				medal = new Medal();
 				a_User.Medals[id] = medal;
 			}
-			medal.Completed = true;
+			medal.Completed |= a_Won;
 			if (progress.HasValue)
 			{
 				medal.Progress = progress;
@@ -792,7 +794,7 @@ namespace GameServer
 		Result PostMedal(Request r)
 		{
 			Dictionary<string, string> errors = new Dictionary<string, string>();
-			JsonObject medal = RecordMedal(r.User, Web.Obj(r.Body, "achievement"), errors);
+			JsonObject medal = RecordMedal(r.User, Web.Obj(r.Body, "achievement"), true, errors);
 			if (medal == null)
 			{
 				return Web.Fail(422, errors);
@@ -825,7 +827,7 @@ namespace GameServer
 			JsonArray recorded = new JsonArray();
 			foreach (JsonObject e in entries)
 			{
-				recorded.Add(RecordMedal(r.User, e, errors));
+				recorded.Add(RecordMedal(r.User, e, false, errors));
 			}
 			m_Store.Save();
 			return Web.Created(new JsonObject { ["achievements"] = recorded });
