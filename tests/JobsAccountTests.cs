@@ -1,5 +1,5 @@
-// Jobs: log-in (guest, registered, wrong password), character select, customising, saving and
-// localisation, driven from the program's start through the screens.
+// Jobs: log-in (guest, registered, wrong password), character select, customising, saving,
+// localisation and a registered player's medals, driven from the program's start through the screens.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -51,6 +51,31 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 				|| Application.loadedLevelName == "scCharacterCustomiser"), Application.loadedLevelName);
 			Assert.False(CorePersistent.Instance.IsGuestAccount);
 			Assert.Equal(username.ToLowerInvariant(), CurrentUser.instance.Username);
+		});
+	}
+
+	[Fact]
+	public void ARegisteredPlayersNextStartHoldsOnlyTheMedalsHeWon()
+	{
+		string[] data = new string[1];
+		Fresh.Start(() =>
+		{
+			// A registered hero's first quest won (as the way out ends it): the win posts the medal of a
+			// first win, and his progress towards the series of quests won (its first at ten), at once.
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			Journey.BeginFirstQuest();
+			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
+			World.Frames(2);
+			Assert.True(Journey.WaitFor(() => WWW.InFlight == 0));
+			data[0] = EngineLoop.DataFolder;
+		});
+		Fresh.Start(() =>
+		{
+			Journey.NextStartOnServer(data[0], m_Server.Url);
+			System.Collections.Generic.List<string> medals = MedalFramework.instance.m_AttainedMedals;
+			Assert.True(Journey.WaitFor(() => medals.Contains("SA_GAME_4")));
+			Assert.DoesNotContain("SA_GAME_9", medals);
 		});
 	}
 
