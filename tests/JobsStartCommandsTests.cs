@@ -33,8 +33,10 @@ public class JobsStartCommandsTests : IClassFixture<GameServerFixture>
 			// The server refuses the wrong password; the name and the right password typed again
 			// replace the fields' text, and a mistyped name is reported without ending the run.
 			var screen = new StringWriter();
-			Program.Run(new StringReader("type m_UserNameInput " + account[0] + "\ntype m_PasswordInput wrong123\nclick LogInButton\nwait 60\n"
-				+ "click LogInButon\ntype m_UserNameInput " + account[0] + "\ntype m_PasswordInput secret12\nclick LogInButton\n"), screen, 0);
+			Program.Run(new StringReader("type m_UserNameInput " + account[0] + "\ntype m_PasswordInput wrong123\nclick LogInButton\nwait 60\n"), screen, 0);
+			// The refusal is in before the player types again.
+			Assert.True(Journey.WaitFor(() => WWW.InFlight == 0));
+			Program.Run(new StringReader("click LogInButon\ntype m_UserNameInput " + account[0] + "\ntype m_PasswordInput secret12\nclick LogInButton\n"), screen, 0);
 			Assert.Contains("not found: LogInButon\n", screen.ToString());
 			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection" && Journey.OnScreen("HasChar/DeleteButton")), Application.loadedLevelName);
 
