@@ -194,5 +194,8 @@ public class PreMainCharacterSelection : MonoBehaviour
         m_CharData = charData;
 
 		m_CharacterDataLoaded = true;
+		// A selection screen that opened while this waited found no data: it is handed over now.
+		if (CharacterSelection.instance != null)
+			CharacterSelection.instance.OnGetCharactersSuccessHandler(charData);
 	}
 }
