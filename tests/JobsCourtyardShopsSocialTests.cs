@@ -164,12 +164,7 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			// The friend's start: the badge counts the request, which he accepts; both are then friends.
-			Journey.ToMainMenu(m_Server.Url);
-			Journey.OpenLogIn();
-			Journey.LogIn(shared["friend"], "secret12");
-			Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
-			PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
-			Journey.Do("scene scGreenCloak_Courtyard");
+			Journey.LoggedInToTown(m_Server.Url, shared["friend"]);
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("FriendsButton/Badge")), "the request was never counted");
 			Assert.Equal("1", Label("FriendsButton/Badge/Count"));
 			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CreatePublicCouncilButton")), "the council list never came");

@@ -197,12 +197,7 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	// the invitation comes and is accepted.
 	void AcceptInvitation(Dictionary<string, string> shared)
 	{
-		Journey.ToMainMenu(m_Server.Url);
-		Journey.OpenLogIn();
-		Journey.LogIn(shared["friend"], "secret12");
-		Assert.True(Journey.WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive));
-		PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
-		Journey.Do("scene scGreenCloak_Courtyard");
+		Journey.LoggedInToTown(m_Server.Url, shared["friend"]);
 		Assert.True(Journey.WaitFor(() => Journey.OnScreen("IncomingInvitationButton")), "no invitation came");
 
 		Journey.Do("click IncomingInvitationButton");

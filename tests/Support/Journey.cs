@@ -462,4 +462,17 @@ public static class Journey
 			&& MultiplayerSceneHelper.Instance.m_CameraFollowTransform.target == PlayerCombatant.m_Instance.m_Transform))
 			throw new System.InvalidOperationException("the hero was never put together in the town: " + Application.loadedLevelName);
 	}
+
+	/// <summary>A new start of a registered account with a hero: logged in from the log-in screen, the
+	/// hero in a new hero's gear, then the town loaded.</summary>
+	public static void LoggedInToTown(string apiUrl, string username)
+	{
+		ToMainMenu(apiUrl);
+		OpenLogIn();
+		LogIn(username, "secret12");
+		if (!WaitFor(() => Application.loadedLevelName != "scMainMenu" && !LoadingScreen.IsLoadingScreenActive))
+			throw new System.InvalidOperationException("the log-in never left the main menu");
+		PersistentPlayerData.m_PlayerData.m_PlayerEquipment = PlayerEquipmentData.GetDefault(true);
+		Do("scene scGreenCloak_Courtyard");
+	}
 }
