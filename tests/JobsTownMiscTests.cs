@@ -1,4 +1,4 @@
-// Job tests: the daily reward's message, the town's map left behind when the hero goes to his lair,
+// Job tests: the daily reward's message, the town's map (no leaving by the main menu while it shows; left behind when the hero goes to his lair),
 // and the labels the town's shops, the lair and the runner show, from the start.
 using System;
 using UnityEngine;
@@ -66,6 +66,10 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 			Console.SetOut(log);
 			try
 			{
+				// The main menu button is off while the map shows: the town isn't left in map mode.
+				Journey.Do("click CourtyardNavManager/MainMenuButton");
+				World.Frames(30);
+				Assert.Equal("scGreenCloak_Courtyard", Application.loadedLevelName);
 				// On the map the lair's button walks the hero to the lair's door, which closes the map
 				// before the lair loads.
 				Journey.Do("click CourtyardNavManager/LairButton");
