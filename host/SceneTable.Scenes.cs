@@ -658,8 +658,9 @@ public static partial class SceneTable
 			// The mouse's press, drag and release as the scripts read them (TouchInputManager's statics).
 			O("PersistentAll/TouchInputManager", "TouchInputManager"),
 			O("PersistentAll/UI Root/Cursor", "UICursor").L("NGUI"),
-			// Shown when a save fails, in any scene (over the loading screen).
-			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen",
+			// Shown when a save fails, in any scene (over the loading screen), in front of the scene's
+			// own screens and covers (the town's connecting popup and its list of councils).
+			O("PersistentAll/UI Root/GameSaveBrokenPopup", "GameSaveBrokenPopup").S("Transform.localPosition=0,0,-2", "GameSaveBrokenPopup.m_LoadingScreenParent=@PersistentAll/UI Root/LoadingScreen",
 				"GameSaveBrokenPopup.m_PopupParent=@PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),
 			// Its buttons: save again, or play on without the save.
 			O("PersistentAll/UI Root/GameSaveBrokenPopup/Popup"),

@@ -1,6 +1,6 @@
 // Job tests: the town's list of councils (over the town, and the way back to it from a council),
-// its loading blocker and its saves, its chat button, and a guest's offer to sign up in the town,
-// from the start.
+// its loading blocker and its saves (one failing as it loads), its chat button, and a guest's offer
+// to sign up in the town, from the start.
 using System;
 using UnityEngine;
 using Xunit;
@@ -115,6 +115,39 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 			Journey.Do("click Ground 5 0 5");
 			Assert.True(World.StepUntil(() => Vector3.Distance(PlayerCombatant.m_Instance.transform.position, new Vector3(5, 0, 5)) < 1, 300), "the hero never walked");
 		});
+	}
+
+	[Fact]
+	public void ASaveThatFailsAsTheTownLoadsIsAnsweredInItsFirstFrames()
+	{
+		// A server of its own, stopped at the hero's Play: the save that Play sends fails as the town loads.
+		using (var server = new GameServerFixture())
+		{
+			string url = server.Url;
+			string[] data = new string[1];
+			Fresh.Start(() =>
+			{
+				Journey.RegisteredHeroInCourtyard(url);
+				data[0] = EngineLoop.DataFolder;
+			});
+			Fresh.Start(() =>
+			{
+				Journey.NextStartOnServer(data[0], url);
+				Assert.True(Journey.WaitFor(() => CurrentUser.instance.isLoggedIn()), "the saved account never logged itself in");
+				Journey.Do("click PlayButton");
+				Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection" && Journey.OnScreen("HasChar/PlayButton")), "character selection never showed the hero");
+				server.Stop();
+				Journey.Do("click HasChar/PlayButton");
+				Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && Journey.OnScreen("GameSaveBrokenPopup/Popup")), "the failed save was never shown");
+				// Over the town's connecting popup: answered with a new save, then by playing on.
+				Assert.True(Journey.OnScreen("CourtyardLobbyManager/m_LoadingPopup") || Journey.OnScreen("CourtyardLobbyManager/Councils"));
+				Assert.Contains("Retrying to save the game...", Logged(() => Journey.Do("click RetrySaveButton")));
+				Assert.True(Journey.WaitFor(() => Journey.OnScreen("GameSaveBrokenPopup/Popup") && Time.timeScale == 0), "the retried save's failure was never shown");
+				Journey.Do("click ContinueAnywayButton");
+				Assert.False(Journey.OnScreen("GameSaveBrokenPopup/Popup"));
+				Assert.Equal(1, Time.timeScale);
+			});
+		}
 	}
 
 	[Fact]

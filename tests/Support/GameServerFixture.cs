@@ -65,13 +65,19 @@ public sealed class GameServerFixture : IDisposable
 		}
 	}
 
-	public void Dispose()
+	/// <summary>The server goes down (as one stopped in the middle of a play); Dispose still clears it away.</summary>
+	public void Stop()
 	{
 		if (!m_Process.HasExited)
 		{
 			m_Process.Kill(true);
 			m_Process.WaitForExit(10000);
 		}
+	}
+
+	public void Dispose()
+	{
+		Stop();
 		m_Process.Dispose();
 		try { Directory.Delete(m_DataFolder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 	}
