@@ -186,7 +186,8 @@ public static class Commands
 		}
 	}
 
-	/// <summary>The screen: each active object, indented under its parent, with its label's text, slider's value or checkbox's tick.</summary>
+	/// <summary>The screen: each active object, indented under its parent, with its label's text, slider's value, checkbox's tick or
+	/// a see-through widget's alpha.</summary>
 	public static string Dump()
 	{
 		var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
@@ -219,6 +220,10 @@ public static class Commands
 		UICheckbox checkbox = t.GetComponent<UICheckbox>();
 		if (checkbox != null)
 			text.Append(checkbox.isChecked ? " [x]" : " [ ]");
+		// A widget drawn see-through (a message fading out): its alpha.
+		UIWidget faded = widgets.FirstOrDefault(w => w.enabled && w.alpha < 1f);
+		if (faded != null)
+			text.Append(" alpha ").Append(faded.alpha.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		// The clips a model plays (a fighter's swing, run or idle).
 		Animation animation = t.GetComponent<Animation>();
 		if (animation != null && animation.isPlaying)

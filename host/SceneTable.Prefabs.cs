@@ -29,9 +29,11 @@ public static partial class SceneTable
 		// ScriptReferenceConnector holds): name, value, the bar, and the skulls of its archetype.
 		{ "SceneTable/Combatant/m_HealthBarPrefab", HealthBar() },
 		{ "SceneTable/ScriptReferenceConnector/m_EnemyHealthBarPrefab", HealthBar() },
-		// A message on the screen (MessageManager copies it and gives each copy itself): it stays two
-		// seconds, then fades over one.
-		{ "SceneTable/MessageManager/m_MessagesPrefab", new[] { O("", "Messages").S("Messages.fadeDelay=2", "Messages.fadeSpeed=1", "Messages.m_MessageManager=") } },
+		// A message on the screen (MessageManager copies it and gives each copy itself): its text on
+		// its backing, which stay two seconds, then fade over one.
+		{ "SceneTable/MessageManager/m_MessagesPrefab", new[] { O("", "Messages").S("Messages.fadeDelay=2", "Messages.fadeSpeed=1", "Messages.m_MessageManager=",
+			"Messages.textLabel=@textLabel", "Messages.slicedSprite=@slicedSprite", "Messages.m_ObjectsToFade=@textLabel:UILabel,@slicedSprite:UISlicedSprite"),
+			O("textLabel", "UILabel"), O("slicedSprite", "UISlicedSprite") } },
 		// What a fallen enemy drops (LootManager copies it and DroppedItem loads the item's model
 		// under it): on the loot layer, picked up when the hero walks into it.
 		{ "SceneTable/LootManager/m_DroppedItemPrefab", new[] { O("", "DroppedItem", "SphereCollider").L("Loot").S("SphereCollider.isTrigger=true", "SphereCollider.radius=0.5") } },

@@ -72,7 +72,10 @@ public class JobsLairTests
 			Journey.Do("move 2 0 6");
 			Journey.Do("release");
 			World.Frames(45);
-			Assert.Contains(GameObject.Find("MessageManager").GetComponentsInChildren<UILabel>(), l => l.text.EndsWith("Drag to a green tile to place."));
+			UILabel hint = GameObject.Find("MessageManager").GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.text.EndsWith("Drag to a green tile to place."));
+			Assert.NotNull(hint);
+			// It fades out before it goes.
+			Assert.True(World.StepUntil(() => hint.alpha < 1 || !hint.gameObject.activeInHierarchy, 120) && hint.gameObject.activeInHierarchy, "the hint went without fading");
 			World.Frames(120);
 			Assert.Equal(0, MessageManager.Instance().NumMessagesShowing());
 			Journey.Do("press 0 0 1");
