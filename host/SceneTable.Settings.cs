@@ -120,22 +120,45 @@ public static partial class SceneTable
 	}
 
 	// The persistent cheat menu (CheatManager, which reads the keys typed in any scene) and quality
-	// selector (which swaps the dungeons' shaders when their loading screen hides). The menu and its
-	// windows are hidden; its enable button shows only in a build with the CHEATS define.
+	// selector (which swaps the dungeons' shaders when their loading screen hides). The menu (in front
+	// of the scenes' screens) and its windows are hidden; its enable button shows only in a build with
+	// the CHEATS define. The menu holds its log, a button for each cheat (named after its method), the
+	// god-mode checkbox and Close; its windows: the character override (a button for each model), the
+	// item search (the field, the found item's description, Search, ClearText, Give and Close) and the
+	// skills (a row for each unlockable skill, at most three for a class: the potion and the class's
+	// two animal skills, each with its icon, name, level, up and down, and Close). Its skill cheats
+	// take the database's skills from a SkillRewardsManager of its own, found in any scene (a scene's
+	// own, as the town's on its hidden skills screen, may not be awake).
 	static SceneObject[] PersistentCheatsAndQuality()
 	{
-		const string c = "PersistentAll/UI Root/CheatManager", menu = c + "/CheatMenu";
-		return new[]
-		{
+		const string c = "PersistentAll/UI Root/CheatManager", menu = c + "/CheatMenu", models = menu + "/CharacterOverrideWindow";
+		const string search = menu + "/ItemSearchWindow", skills = menu + "/SkillCheatsWindow";
+		string[] cheats = { "AddMoneyPressed", "AddTokensPressed", "ResetCurrency", "AddLevelPressed", "DropLevelPressed", "AddExpToAlmostLevelUpPressed",
+			"GiveLevelWeapon", "RewardASkill", "SwitchPlayerClass_Up", "SwitchPlayerClass_Down", "SwitchSpiritAnimal_Up", "SwitchSpiritAnimal_Down",
+			"OpenCharacterOverrideWindow", "FinishQuestPressed", "HighLootPressed", "ToggleCombatDebugging", "ResetDailyRewardTimer", "ResetEventAwardData",
+			"EnableTaggingPressed", "DisableTaggingPressed", "ClearPlayerPrefs", "ShowItemSearch", "ShowSkillCheats" };
+		string[] modelCheats = { "SwitchCharacterModelDefault", "SwitchCharacterModelAbeke", "SwitchCharacterModelMeilin", "SwitchCharacterModelConor",
+			"SwitchCharacterModelRolan", "CloseCharacterOverrideWindow" };
+		string[] rows = Enumerable.Range(0, 3).Select(i => skills + "/Skill" + i).ToArray();
+		return Scene(
 			O("PersistentAll/QualitySelector", "scrQualitySelector"),
-			O(c, "CheatManager").S("CheatManager.m_EnableCheatMenu=@" + c + "/EnableCheatMenuButton", "CheatManager.m_CheatMenu=@" + menu,
+			O(c, "CheatManager", "SkillRewardsManager").S("CheatManager.m_EnableCheatMenu=@" + c + "/EnableCheatMenuButton", "CheatManager.m_CheatMenu=@" + menu,
 				"CheatManager.m_LogLabel=@" + menu + "/Log", "CheatManager.m_GodModeButton=@" + menu + "/GodModeCheckbox",
-				"CheatManager.m_ItemSearchWindow=@" + menu + "/ItemSearchWindow", "CheatManager.m_SkillCheatsWindow=@" + menu + "/SkillCheatsWindow",
-				"CheatManager.m_CharacterOverrideWindow=@" + menu + "/CharacterOverrideWindow"),
+				"CheatManager.m_ItemSearchWindow=@" + search, "CheatManager.m_SkillCheatsWindow=@" + skills, "CheatManager.m_CharacterOverrideWindow=@" + models),
 			Button(c + "/EnableCheatMenuButton", c, "EnableCheatMenu"), O(c + "/EnableCheatMenuButton", "UIButton"),
-			O(menu).Off(), O(menu + "/Log", "UILabel"), O(menu + "/GodModeCheckbox", "UICheckbox"),
-			O(menu + "/ItemSearchWindow").Off(), O(menu + "/SkillCheatsWindow").Off(), O(menu + "/CharacterOverrideWindow").Off(),
-			Button(menu + "/CloseButton", c, "CloseCheatMenu"),
-		};
+			O(menu).Off().S("Transform.localPosition=0,0,-1"), O(menu + "/Log", "UILabel"),
+			cheats.Select(m => Button(menu + "/" + m, c, m)).ToArray(),
+			Checkbox(menu + "/GodModeCheckbox"), O(menu + "/GodModeCheckbox").S("UICheckbox.startsChecked=false"), Button(menu + "/GodModeCheckbox", c, "GodModeTriggered"),
+			O(models).Off(), modelCheats.Select(m => Button(models + "/" + m, c, m)).ToArray(),
+			O(search, "CheatManagerItemSearch").Off().S("CheatManagerItemSearch.m_SearchField=@" + search + "/SearchField",
+				"CheatManagerItemSearch.m_ItemDescription=@" + search + "/Description", "CheatManagerItemSearch.m_Manager=@" + c),
+			O(search + "/SearchField", "UIInput").L("NGUI"), O(search + "/Description", "UILabel"),
+			new[] { "Search", "ClearText", "Give", "Close" }.Select(m => Button(search + "/" + m + "Button", search, m)).ToArray(),
+			O(skills, "CheatManagerSkillGiver").Off().S("CheatManagerSkillGiver.m_SkillGUI=" + string.Join(",", rows.Select(r => "@" + r))),
+			rows.SelectMany(r => new[] { O(r, "SingleSkillCheatGUI").S("SingleSkillCheatGUI.m_Icon=@" + r + "/Icon", "SingleSkillCheatGUI.m_NameLabel=@" + r + "/Name",
+				"SingleSkillCheatGUI.m_LevelLabel=@" + r + "/Level"), O(r + "/Icon", "UISprite"), O(r + "/Name", "UILabel"), O(r + "/Level", "UILabel"),
+				Button(r + "/UpButton", r, "ClickedUp"), Button(r + "/DownButton", r, "ClickedDown") }).ToArray(),
+			Button(skills + "/CloseButton", skills, "Close"),
+			Button(menu + "/CloseButton", c, "CloseCheatMenu"));
 	}
 }

@@ -2119,6 +2119,7 @@ public class PlayerCombatant : Combatant {
 	
 	protected void GodModeActivated()
 	{
+		m_GodMode = !m_GodMode;
     }
 	
 	private void Button1Pressed(bool a_Pressed) {

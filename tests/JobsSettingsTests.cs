@@ -1,6 +1,8 @@
 // Job tests: the settings panel (its volume sliders, checkboxes, quality list and close) opened
 // from the main menu, the town's options popup and the dungeon's pause menu; a volume kept at the
-// next start; the dungeon's pause; the cheat menu left shut by a wrong word typed.
+// next start; the dungeon's pause; the cheat menu left shut by a wrong word typed, and opened by
+// its password in the town (gold, an item found and given, a skill levelled) and the dungeon (god mode).
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +100,50 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 			Journey.Do("click CloseButton");
 			Assert.False(Journey.OnScreen("UI Root/SettingsPanel"));
 			Assert.False(scrTimeKeeper.Instance.b_paused);
+		});
+	}
+
+	[Fact]
+	public void CheatMenuOpensWithItsPasswordGivesGoldAnItemASkillLevelAndGodModeInTheDungeon()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			// The password is the code's own constant, read as the game runs.
+			string password = (string)typeof(CheatManager).GetField("CHEAT_PASSWORD",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			Journey.Do("keys " + password);
+			PlayerBaseCombatData data = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			int gold = data.GetGold();
+			Journey.Do("click AddMoneyPressed");
+			Assert.Equal(gold + 10000, data.GetGold());
+			Journey.Do("click ShowItemSearch");
+			Journey.Do("type SearchField Weapon_Sword_02");
+			Journey.Do("click SearchButton");
+			Assert.False(adv_InventoryManager.m_InventManager.HasItem("Weapon_Sword_02"));
+			Journey.Do("click GiveButton");
+			Assert.True(adv_InventoryManager.m_InventManager.HasItem("Weapon_Sword_02"));
+			Journey.Do("click ShowSkillCheats");
+			Assert.Equal("Sap", GameObject.Find("Skill0/Name").GetComponent<UILabel>().text);
+			Journey.Do("click Skill0/UpButton");
+			Assert.Equal(0, data.m_AttainedSkills["stickysap"]);
+			Assert.Equal("1", GameObject.Find("Skill0/Level").GetComponent<UILabel>().text);
+			Journey.Do("click CheatMenu/CloseButton");
+
+			// In the dungeon, god mode on: the enemies come at the hero and he takes no damage.
+			Journey.Do("click QuestSign0");
+			Journey.Do("click BeginQuestButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && !LoadingScreen.IsLoadingScreenActive
+				&& Object.FindObjectsOfType<AIController>().Length > 0, 1500));
+			Journey.Do("click QuestStartOkButton");
+			Journey.Do("keys " + password);
+			Journey.Do("click GodModeCheckbox");
+			Journey.Do("click CheatMenu/CloseButton");
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			Vector3 enemy = Object.FindObjectsOfType<AIController>().OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First().transform.position;
+			Journey.ClickGround(enemy + (hero.transform.position - enemy).normalized * 2.5f);
+			Assert.False(World.StepUntil(() => hero.m_CurrentHealth < hero.m_MaxHealth, 900));
+			Assert.Contains(Object.FindObjectsOfType<AIController>(), e => (e.transform.position - hero.transform.position).magnitude < 2.5f);
 		});
 	}
 }
