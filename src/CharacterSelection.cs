@@ -55,6 +55,7 @@ public class CharacterSelection : MonoBehaviour
     public static bool loggedOutSinceStartingApp = false;
     public static DateTime m_ServerTime;
     public static bool m_DateTimeReady = false;
+    public bool m_WaitingForPreMain = false;
 
 	private static CharacterSelection _instance;
 	
@@ -126,7 +127,8 @@ public class CharacterSelection : MonoBehaviour
         }
 
         // If PreMain has not finished loading, nothing is shown from here; the slots then appear
-        // only once PreMain hands over its data.
+        // only once PreMain hands over its data, which it does only to a screen waiting for it.
+        m_WaitingForPreMain = !PreMainCharacterSelection.m_CharacterDataLoaded;
         if (PreMainCharacterSelection.m_CharacterDataLoaded)
         {
             // A guest with no local save, or an account with no characters at all, goes straight
@@ -679,6 +681,7 @@ public class CharacterSelection : MonoBehaviour
 	
     public void OnGetCharactersSuccessHandler(Dictionary<string,object>[] charData)
     {
+        m_WaitingForPreMain = false;
         StartCoroutine(WaitForServerTimeThenDisplay(charData));
     }
 

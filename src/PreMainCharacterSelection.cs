@@ -194,8 +194,8 @@ public class PreMainCharacterSelection : MonoBehaviour
         m_CharData = charData;
 
 		m_CharacterDataLoaded = true;
-		// A selection screen that opened while this waited found no data: it is handed over now.
-		if (CharacterSelection.instance != null)
+		// A selection screen whose start found no data while this waited gets it now.
+		if (CharacterSelection.instance != null && CharacterSelection.instance.m_WaitingForPreMain)
 			CharacterSelection.instance.OnGetCharactersSuccessHandler(charData);
 	}
 }

@@ -127,6 +127,13 @@ public class JobsCharacterTests
 			Assert.StartsWith(first[2] + " the ", Label("HasChar/PetType"));
 			Assert.False(Journey.OnScreen("HasChar/DeleteButton"));
 
+			// The list is built once: his slot and one locked slot.
+			World.Frames(30);
+			CharacterSlot[] slots = Object.FindObjectsOfType<CharacterSlot>();
+			Assert.Equal(2, slots.Length);
+			Assert.Single(slots, s => s.m_HasCharacterGroup.activeSelf);
+			Assert.Single(slots, s => s.m_LockedSlotGroup.activeSelf);
+
 			// Playing him loads the courtyard with the saved hero and his pet.
 			Journey.Do("click PlayButton");
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && !LoadingScreen.IsLoadingScreenActive, 900), Application.loadedLevelName);
