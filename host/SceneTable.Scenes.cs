@@ -199,10 +199,13 @@ public static partial class SceneTable
 	// the item tile for each), and the item popup with its "buy"/"cancel" buttons. The "not enough
 	// coins" panel sits beside the popup, so it stays when the popup closes. The tabs (with "sell
 	// all", which the code shows and hides itself as it does the sell tab) sit in a group that the
-	// code hides with the list while the popup shows.
+	// code hides with the list while the popup shows. Beside them, the merchant's question (restock,
+	// sell all, a unique item's sale) with its yes and cancel, and the "not enough tokens" panel
+	// whose button the code points at the merchant to close it.
 	static SceneObject[] Merchant(string cam)
 	{
 		string m = cam + "/Merchant", tabs = m + "/Tabs", popup = cam + "/ItemPopup", poor = cam + "/NotEnoughCoins", tile = "prefab.MerchantItem";
+		string question = cam + "/MerchantQuestion", noTokens = cam + "/NotEnoughTokens";
 		return new[]
 		{
 			O(cam).Off(),
@@ -210,7 +213,8 @@ public static partial class SceneTable
 				"MerchantScript.m_BuyButton=@" + tabs + "/BuyButton", "MerchantScript.m_SellButton=@" + tabs + "/SellButton",
 				"MerchantScript.m_SellAllButton=@" + tabs + "/SellAllButton", "MerchantScript.m_LairButton=@" + tabs + "/LairButton",
 				"MerchantScript.m_OthersButton=@" + tabs + "/OthersButton", "MerchantScript.m_GoldLabel=@" + m + "/GoldLabel",
-				"MerchantScript.m_TokensLabel=@" + m + "/TokensLabel", "MerchantScript.m_GameObjectsToHideWithPopupDisplay=@" + tabs + ",@" + m + "/Items"),
+				"MerchantScript.m_TokensLabel=@" + m + "/TokensLabel", "MerchantScript.m_GameObjectsToHideWithPopupDisplay=@" + tabs + ",@" + m + "/Items",
+				"MerchantScript.m_SimplePopup=@" + question, "MerchantScript.m_NotEnoughTokensPopup=@" + noTokens),
 			O(m + "/GoldLabel", "UILabel"), O(m + "/TokensLabel", "UILabel"),
 			Tab(tabs + "/BuyButton", m, "ChangeToBuy", "Tab"), Tab(tabs + "/SellButton", m, "ChangeToSell", "Tab"),
 			Button(tabs + "/SellAllButton", m, "SellAllItems"),
@@ -228,7 +232,8 @@ public static partial class SceneTable
 			Button(popup + "/PopupAcceptButton", popup, "OnAcceptButtonClick"), O(popup + "/PopupAcceptButton/Text", "UILabel"),
 			Button(popup + "/PopupCancelButton", popup, "OnCancelButtonClick"),
 			O(poor, "UIPanel").Off(), O(poor + "/Gold"), O(poor + "/Tokens"),
-		};
+			O(noTokens).Off(), O(noTokens + "/NotEnoughTokensOkayButton", "UIButtonMessage").L("NGUI"),
+		}.Concat(QuestionPopup(question, "QuestionYesButton", "QuestionCancelButton")).ToArray();
 	}
 
 	// A tab button: its sprite changes as it is hovered, pressed or chosen.

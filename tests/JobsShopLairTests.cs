@@ -94,6 +94,73 @@ public class JobsShopLairTests
 	}
 
 	[Fact]
+	public void MerchantAsksBeforeRestockingAndSellingAndTakesEitherAnswer()
+	{
+		Fresh.Start(() =>
+		{
+			NewHeroInTown();
+			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+			// What quests and the mystery box give: a sword to sell, and unique gloves.
+			adv_InventoryManager.m_InventManager.AddItem("Weapon_Sword_02");
+			adv_InventoryManager.m_InventManager.AddItem("Gloves_Unique_01");
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			MerchantSaveData stock = PersistentPlayerData.m_PlayerData.m_MerchData;
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			MerchantScript merchant = Object.FindObjectOfType<MerchantScript>();
+			// The button's question, its title checked, answered yes or cancel: it closes, and the tabs show.
+			System.Action<string, string, bool> ask = (button, title, yes) =>
+			{
+				Journey.Do("click " + button);
+				Assert.Equal(title, Journey.OnScreen("MerchantQuestion") ? GameObject.Find("MerchantQuestion/Title").GetComponent<UILabel>().text : null);
+				Journey.Do(yes ? "click QuestionYesButton" : "click QuestionCancelButton");
+				Assert.False(Journey.OnScreen("MerchantQuestion"));
+				Assert.True(Journey.OnScreen("Merchant/Tabs/SellButton") && Journey.OnScreen("Merchant/Items"), "the tabs or the list never came back");
+			};
+
+			// No restock left and no token: the "not enough tokens" panel, closed by its button.
+			Journey.Do("click RestockButton");
+			Assert.True(Journey.OnScreen("NotEnoughTokens/NotEnoughTokensOkayButton"), "no \"not enough tokens\" panel");
+			Journey.Do("click NotEnoughTokensOkayButton");
+			Assert.False(Journey.OnScreen("NotEnoughTokens"));
+
+			// A token (as the lair's daily bonus pays it) buys three restocks; each restock asks too.
+			combat.AddGreenheartTokens(1);
+			ask("RestockButton", "Quick Restock", false);
+			Assert.Equal((1, 0), (combat.GetGreenheartTokens(), stock.m_RemainingRestocks));
+			ask("RestockButton", "Quick Restock", true);
+			Assert.Equal((0, 3, "0"), (combat.GetGreenheartTokens(), stock.m_RemainingRestocks, merchant.m_TokensLabel.text));
+			ask("RestockButton", "Restock?", false);
+			Assert.Equal(3, stock.m_RemainingRestocks);
+			ask("RestockButton", "Restock?", true);
+			Assert.Equal(2, stock.m_RemainingRestocks);
+
+			// Sell all, refused then accepted: all but the unique gloves sold, for the gold it said.
+			World.Frames(30);
+			Journey.Do("click Merchant/Tabs/SellButton");
+			World.Frames(3);
+			int gold = combat.GetGold(), sale = Object.FindObjectsOfType<MerchantItemDisplay>()
+				.Where(t => t.gameObject.activeInHierarchy && t.m_Item.m_Rarity != adv_ItemStructs.Rarity.UNIQUE).Sum(t => t.m_Item.m_ItemValueSell);
+			ask("SellAllButton", "Sell All Items?", false);
+			Assert.Equal(gold, combat.GetGold());
+			ask("SellAllButton", "Sell All Items?", true);
+			Assert.Equal(gold += sale, combat.GetGold());
+			Assert.False(PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem("Weapon_Sword_02"));
+
+			// The gloves' sale, asked again after the item's popup: kept, then sold.
+			foreach (bool yes in new[] { false, true })
+			{
+				World.Frames(3);
+				Journey.Do("click MerchantItem(Clone)");
+				ask("PopupAcceptButton", "Sell Unique Item", yes);
+				Assert.Equal(!yes, PersistentPlayerData.m_PlayerData.m_FullInventory.HasItem("Gloves_Unique_01"));
+			}
+			gold += DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseItem("Gloves_Unique_01").ToItem().m_ItemValueSell;
+			Assert.Equal((gold, gold.ToString()), (combat.GetGold(), merchant.m_GoldLabel.text));
+		});
+	}
+
+	[Fact]
 	public void LairTabSellsTheChairAndThePetsPieceThenSaysAllIsBoughtAndThePieceIsPlaced()
 	{
 		Fresh.Start(() =>
