@@ -247,6 +247,9 @@ public class WinMenu : MonoBehaviour
             } else {
                 JALVIBEXLocalSaveManager.UpdateProfileDungeon(_DungeonStateManager.GetTotalPlayTime(), _DungeonStateManager.GetTotalEnemiesDefeated(), OnUpdateProfileDungeonResponse);
             }
+            // The totals posted are the ones the next quest of the session adds to.
+            DungeonStateManager.m_TotalPlayTime = _DungeonStateManager.GetTotalPlayTime();
+            DungeonStateManager.m_TotalEnemiesDefeated = _DungeonStateManager.GetTotalEnemiesDefeated();
 
             //record local times played before the save happens
             PersistentPlayerData.m_PlayerData.m_CharacterStatTrackingData.m_TimePlayedInMinutes += _DungeonStateManager.GetTotalDungeonTimeMinutes();

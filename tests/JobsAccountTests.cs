@@ -1,5 +1,5 @@
 // Jobs: log-in (guest, registered, wrong password), character select, customising, saving,
-// localisation and a registered player's medals, driven from the program's start through the screens.
+// localisation and a registered player's medals and totals, driven from the program's start through the screens.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -58,13 +58,33 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 	public void ARegisteredPlayersNextStartHoldsOnlyTheMedalsHeWon()
 	{
 		string[] data = new string[1];
+		int[] kills = new int[1];
 		Fresh.Start(() =>
 		{
-			// A registered hero's first quest won (as the way out ends it): the win posts the medal of a
-			// first win, and his progress towards the series of quests won (its first at ten), at once.
+			// A registered hero's first quest won (as the way out ends it) once he has struck down a foe: the
+			// win posts the medal of a first win, his progress towards the series of quests won (its first at
+			// ten), at once, and his foes defeated.
+			EnemyManager.EnemyStartedDeath += (tag, foe) => kills[0]++;
 			Journey.RegisteredHeroInCourtyard(m_Server.Url);
 			Journey.CreatePublicCouncil();
 			Journey.BeginFirstQuest();
+			Assert.True(World.StepUntil(() =>
+			{
+				if (Journey.OnScreen("FirstDamageOkButton"))
+					Journey.Do("click FirstDamageOkButton");
+				AIController foe = UnityEngine.Object.FindObjectsOfType<AIController>().Where(e => !e.GetCombatant().IsDead())
+					.OrderBy(e => (e.transform.position - PlayerCombatant.m_Instance.transform.position).sqrMagnitude).First();
+				Journey.Do("click " + foe.name + "/util_selectionRing_prefab/Cylinder");
+				return kills[0] > 0;
+			}, 3000));
+			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
+			Journey.Do("click CloseWinScreenButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard", 900));
+			// The second quest of the session, won as a Heroic one (the quests' database holds none): his first,
+			// far below the 38 of its medal. Its win posts the foes of both quests.
+			Journey.HeroInTown();
+			Journey.BeginFirstQuest();
+			QuestManager.m_Instance.GetMainQuest().SetActiveTier(QuestTier.Tier5);
 			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
 			World.Frames(2);
 			Assert.True(Journey.WaitFor(() => WWW.InFlight == 0));
@@ -76,6 +96,10 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 			System.Collections.Generic.List<string> medals = MedalFramework.instance.m_AttainedMedals;
 			Assert.True(Journey.WaitFor(() => medals.Contains("SA_GAME_4")));
 			Assert.DoesNotContain("SA_GAME_9", medals);
+			Assert.DoesNotContain("SA_GAME_18", medals);
+			// "Play": the account's totals read from the server hold the foes of both quests.
+			Journey.Do("click PlayButton");
+			Assert.True(Journey.WaitFor(() => DungeonStateManager.m_TotalEnemiesDefeated == kills[0]), DungeonStateManager.m_TotalEnemiesDefeated + " of " + kills[0]);
 		});
 	}
 

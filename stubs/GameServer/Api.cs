@@ -760,8 +760,25 @@ namespace GameServer
 			return user == null ? Web.Fail(404, "No such user.") : Web.Ok(MedalList(user));
 		}
 
-		// A medal the game posts alone is one it has awarded (MedalFramework.GetMedal); a series posted at once
-		// is the player's progress towards each (won or not), which wins none. A progress sent is his current count.
+		// The count each counted medal is won at, in the progress the game posts for it (src/DungeonStateManager.cs,
+		// src/PlayerBaseCombatData.cs, src/MerchantScript.cs; src/WinMenu.cs awards the Heroic one at its count 38,
+		// which it posts less two).
+		static readonly Dictionary<string, int> MedalGoals = new Dictionary<string, int>
+		{
+			{ "SA_GAME_13", 100 }, { "SA_GAME_14", 1000 }, { "SA_GAME_15", 2500 }, { "SA_GAME_16", 5000 }, { "SA_GAME_17", 10000 },
+			{ "SA_GAME_9", 10 }, { "SA_GAME_10", 100 }, { "SA_GAME_11", 500 }, { "SA_GAME_12", 1000 }, { "SA_GAME_18", 36 },
+			{ "SA_GAME_41", 1000 }, { "SA_GAME_42", 10000 }, { "SA_GAME_43", 100000 }, { "SA_GAME_44", 1000000 }, { "SA_GAME_45", 10000000 },
+			{ "SA_GAME_46", 10 }, { "SA_GAME_47", 250 }, { "SA_GAME_48", 500 }, { "SA_GAME_49", 1000 }, { "SA_GAME_50", 2000 },
+			{ "SA_GAME_51", 5 }, { "SA_GAME_52", 10 }, { "SA_GAME_53", 20 }, { "SA_GAME_54", 30 }, { "SA_GAME_55", 40 },
+			{ "SA_GAME_56", 5 }, { "SA_GAME_57", 10 }, { "SA_GAME_58", 20 }, { "SA_GAME_59", 30 }, { "SA_GAME_60", 40 },
+			{ "SA_GAME_61", 5 }, { "SA_GAME_62", 10 }, { "SA_GAME_63", 20 }, { "SA_GAME_64", 30 }, { "SA_GAME_65", 40 },
+			{ "SA_GAME_66", 5 }, { "SA_GAME_67", 10 }, { "SA_GAME_68", 20 }, { "SA_GAME_69", 30 }, { "SA_GAME_70", 40 },
+			{ "SA_GAME_86", 5 }, { "SA_GAME_87", 15 }, { "SA_GAME_88", 30 },
+		};
+
+		// A medal the game posts alone is one it has awarded (MedalFramework.GetMedal), unless the progress posted
+		// with it is below its goal; a series posted at once is the player's progress towards each (won or not),
+		// which wins none. A progress sent is his current count.
 		JsonObject RecordMedal(User a_User, JsonObject a_Fields, bool a_Won, Dictionary<string, string> a_Errors)
 		{
 			string id = Web.Str(a_Fields, "achievable_id");
@@ -781,6 +798,11 @@ namespace GameServer
 			{
 				medal = new Medal();
 				a_User.Medals[id] = medal;
+			}
+			int goal;
+			if (progress.HasValue && MedalGoals.TryGetValue(id, out goal))
+			{
+				a_Won &= progress.Value >= goal;
 			}
 			medal.Completed |= a_Won;
 			if (progress.HasValue)
