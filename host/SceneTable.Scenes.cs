@@ -200,7 +200,8 @@ public static partial class SceneTable
 	// coins" panel sits beside the popup, so it stays when the popup closes. The tabs (with "sell
 	// all", which the code shows and hides itself as it does the sell tab) sit in a group that the
 	// code hides with the list while the popup shows. Beside them, the merchant's question (restock,
-	// sell all, a unique item's sale) with its yes and cancel, and the "not enough tokens" panel
+	// sell all, a unique item's sale) with its yes and cancel, in front of the screen (its collider
+	// takes the clicks meant for what is behind it while it shows), and the "not enough tokens" panel
 	// whose button the code points at the merchant to close it.
 	static SceneObject[] Merchant(string cam)
 	{
@@ -233,6 +234,7 @@ public static partial class SceneTable
 			Button(popup + "/PopupCancelButton", popup, "OnCancelButtonClick"),
 			O(poor, "UIPanel").Off(), O(poor + "/Gold"), O(poor + "/Tokens"),
 			O(noTokens).Off(), O(noTokens + "/NotEnoughTokensOkayButton", "UIButtonMessage").L("NGUI"),
+			O(question, "BoxCollider").L("NGUI").S("Transform.localPosition=0,0,-1", "BoxCollider.size=4000,4000,1"),
 		}.Concat(QuestionPopup(question, "QuestionYesButton", "QuestionCancelButton")).ToArray();
 	}
 

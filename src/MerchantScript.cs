@@ -1407,6 +1407,7 @@ public class MerchantScript : MonoBehaviour
 		UpdateRestockButtonText();
 		UpdateTokensLabel(PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGreenheartTokens());
 		AppMeasurementBinding.SpiritAnimals_Merchant_ItemPurchased("Restocking", 0, _Cost);
+		IHaveSomethingToSave();
 	}
 
 	void DoForceRestock()

@@ -1,10 +1,18 @@
-// Job tests: the shop, the pet's lair and its runner mini-game, from the start as a guest.
+// Job tests: the shop, the pet's lair and its runner mini-game, from the start as a guest (the quick restocks' save
+// as a registered account, through the game-server stand-in).
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobsShopLairTests
+public class JobsShopLairTests : IClassFixture<GameServerFixture>
 {
+	readonly GameServerFixture m_Server;
+
+	public JobsShopLairTests(GameServerFixture server)
+	{
+		m_Server = server;
+	}
+
 	// A guest's new hero with a tiger as its pet, put together in the town (in the private council). The tutorial's pet choice is not
 	// walked here: its species is stored as the tutorial's animal creator stores it.
 	static void NewHeroInTown()
@@ -157,6 +165,46 @@ public class JobsShopLairTests
 			}
 			gold += DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseItem("Gloves_Unique_01").ToItem().m_ItemValueSell;
 			Assert.Equal((gold, gold.ToString()), (combat.GetGold(), merchant.m_GoldLabel.text));
+		});
+	}
+
+	[Fact]
+	public void QuickRestocksAskedTwiceCostOneTokenAndAreThereAtTheNextStart()
+	{
+		string[] data = new string[1];
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.Do("click PrivateCouncilButton");
+			Journey.HeroInTown();
+			// A token, as the lair's daily bonus pays it.
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			combat.AddGreenheartTokens(1);
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			// Restock clicked again behind its question: the question takes that click, and one yes buys once.
+			Journey.Do("click RestockButton");
+			Journey.Do("click RestockButton");
+			Journey.Do("click QuestionYesButton");
+			Assert.Equal((0, 3), (combat.GetGreenheartTokens(), PersistentPlayerData.m_PlayerData.m_MerchData.m_RemainingRestocks));
+			// Back to the town, and the game closed once its requests are answered.
+			Journey.Do("click CourtyardNavManager/BackButton");
+			Assert.True(Journey.WaitFor(() => WWW.InFlight == 0));
+			data[0] = EngineLoop.DataFolder;
+		});
+		Fresh.Start(() =>
+		{
+			Journey.NextStartOnServer(data[0], m_Server.Url);
+			Assert.True(Journey.WaitFor(() => CurrentUser.instance.isLoggedIn()), "the saved account never logged itself in");
+			Journey.Do("click PlayButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("HasChar/PlayButton")), "character selection never showed the hero");
+			Journey.Do("click HasChar/PlayButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("PrivateCouncilButton")), "the council list never came");
+			Journey.Do("click PrivateCouncilButton");
+			Journey.HeroInTown();
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			Assert.Equal("Restock (3 left)", Object.FindObjectOfType<MerchantScript>().m_RestockButtonLabel.text);
 		});
 	}
 
