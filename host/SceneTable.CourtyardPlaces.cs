@@ -6,7 +6,8 @@ public static partial class SceneTable
 {
 	static SceneObject[] CourtyardPlaces()
 	{
-		const string p = "prefab.NetworkPlayer", map = "CourtyardMapManager", mainMenu = "UI Root/CourtyardNavManager/MainMenuButton";
+		const string p = "prefab.NetworkPlayer", map = "CourtyardMapManager", mainMenu = "UI Root/CourtyardNavManager/MainMenuButton",
+			leave = "UI Root/CourtyardNavManager/LeaveCouncilButton";
 		// Where each place stands in the town: the map walks the hero to it.
 		string[] places = { "Armoury=12,0,10", "Merchant=-12,0,10", "TopLair=-14,0,16", "Quests=0,0,16", "Quests2=6,0,16", "Skills=12,0,-10", "Lair=-12,0,-10" };
 		return new[]
@@ -27,14 +28,15 @@ public static partial class SceneTable
 			O(map).S(new[] { "CourtyardMapManager.m_MainCamera=@Main Camera", "CourtyardMapManager.m_PlayerFollow=@Main Camera",
 				"CourtyardMapManager.m_TransformTween=@Main Camera", "CourtyardMapManager.m_MapButtonLabel=@UI Root/MapButton/Label",
 				"CourtyardMapManager.m_MapPosition=@" + map + "/Overview", "CourtyardMapManager.m_iPhone4MapPosition=@" + map + "/Overview",
-				"CourtyardMapManager.m_iPadMapPosition=@" + map + "/Overview", "CourtyardMapManager.m_ButtonsToDisable=@" + mainMenu }
+				"CourtyardMapManager.m_iPadMapPosition=@" + map + "/Overview", "CourtyardMapManager.m_ButtonsToDisable=@" + mainMenu + ",@" + leave }
 				.Concat(places.Select(l => "CourtyardMapManager.m_" + l.Split('=')[0] + "Location=@" + map + "/" + l.Split('=')[0])).ToArray()),
 			// The overview: high above the town, looking down on it.
 			O(map + "/Overview").S("Transform.position=0,40,-12", "Transform.eulerAngles=75,0,0"),
 			Button("UI Root/MapButton", map, "ToggleMap"), O("UI Root/MapButton/Label", "UILabel").S("UILabel.text=MAP"),
-			// While the map shows (and during the town's opening pan) the main menu button is greyed and its
-			// collider off, so the town can't be left in map mode.
+			// While the map shows (and during the town's opening pan) the main menu button and the council's
+			// leave are greyed and their colliders off, so the town can't be left in map mode.
 			O(mainMenu, "UISprite", "UIImageButton", "BoxCollider").S("UIImageButton.target=@" + mainMenu),
+			O(leave, "UISprite", "UIImageButton", "BoxCollider").S("UIImageButton.target=@" + leave),
 			O("UI Root/CourtyardNavManager").S("CourtyardNavManager.m_ArmouryCam=@UI Root/Armoury", "CourtyardNavManager.m_SkillsCam=@UI Root/Skills"),
 		}.Concat(places.Select(l => O(map + "/" + l.Split('=')[0]).S("Transform.position=" + l.Split('=')[1]))).Concat(Armoury("UI Root/Armoury")).Concat(Skills("UI Root/Skills")).ToArray();
 	}

@@ -198,6 +198,13 @@ public class CourtyardMapManager : MonoBehaviour
         }
     }
 
+    // A town left with the map open leaves neither map mode nor this handler to the next one.
+    void OnDestroy()
+    {
+        m_InMapMode = false;
+        PaperDollMaker.OnMerged -= OnNewPlayerMerged;
+    }
+
     public void ExitMapMode() // Slides the camera down and zooms the map in returning us to the courtyard
 	{
         // Blocks mouse moves during the zoom back in; DoneTweenBack re-enables them.

@@ -1,4 +1,5 @@
-// Job tests: the daily reward's message, the town's map (no leaving by the main menu while it shows; left behind when the hero goes to his lair),
+// Job tests: the daily reward's message, the town's map (no leaving by the main menu while it shows; left behind when the hero goes to his lair;
+// the town left by the settings' main menu while it shows starts the next out of it),
 // and the labels the town's shops, the lair and the runner show, from the start.
 using System;
 using UnityEngine;
@@ -77,6 +78,42 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 				Assert.False(CourtyardMapManager.m_InMapMode);
 				Journey.Do("click TrainButton");
 				Assert.True(World.StepUntil(() => PlayerController.instance != null && PlayerController.instance.GameStarted, 600), "the run never started");
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.DoesNotContain("EXCEPTION", log.ToString());
+		});
+	}
+
+	[Fact]
+	public void TheTownLeftByTheSettingsMainMenuWithTheMapOpenGivesTheNextTownsHeroHisBar()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			Journey.HeroInTown();
+			Journey.Do("click MapButton");
+			World.Frames(45);
+			var log = new System.IO.StringWriter();
+			System.IO.TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				// The options button, Settings, the panel's Main Menu, then Play: the next town is out of map mode.
+				Journey.Do("click OptionsButtonPopup");
+				Journey.Do("click OptionsButtonPopup/Popup/SettingsButton");
+				Journey.Do("click SettingsPanel/MainMenuButton");
+				Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scMainMenu" && Journey.OnScreen("PlayButton")), "the main menu never came");
+				World.Frames(60);
+				Journey.Do("click PlayButton");
+				Assert.True(Journey.WaitFor(() => Journey.OnScreen("HasChar/PlayButton")), "character selection never showed the hero");
+				Journey.Do("click HasChar/PlayButton");
+				Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && PlayerCombatant.m_Instance != null
+					&& PlayerCombatant.m_Instance.healthBar != null && PlayerCombatant.m_Instance.healthBar.gameObject.activeInHierarchy, 30), "the next town's hero has no bar");
+				Assert.False(CourtyardMapManager.m_InMapMode);
 			}
 			finally
 			{
