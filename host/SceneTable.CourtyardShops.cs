@@ -40,7 +40,7 @@ public static partial class SceneTable
 				"PaperDollMaker.m_LegPieces=@" + d + "/LeftLeg,@" + d + "/RightLeg", "PaperDollMaker.m_HandPieceL=@" + d + "/LeftHand", "PaperDollMaker.m_HandPieceR=@" + d + "/RightHand",
 				"PaperDollMaker.m_Combiner=@" + d + "/Combiner", "PaperDollMaker.m_WeaponHolders=@" + d + "/WeaponHolder",
 				"PaperDollMaker.m_WeaponHolderLEFT=@" + d + "/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle", "PaperDollMaker.m_Combatant=",
-				"PaperDollMaker.m_DyeShopScript=@UI Root/DyeShop"),
+				"PaperDollMaker.m_DyeShopScript=@UI Root/DyeShop", CharacterModelOverrides),
 			// The bare body's pieces (skinned meshes the skin texture colours).
 			O(d + "/LeftArm", "SkinnedMeshRenderer"), O(d + "/LeftForearm", "SkinnedMeshRenderer"), O(d + "/RightArm", "SkinnedMeshRenderer"),
 			O(d + "/RightForearm", "SkinnedMeshRenderer"), O(d + "/LeftLeg", "SkinnedMeshRenderer"), O(d + "/RightLeg", "SkinnedMeshRenderer"),

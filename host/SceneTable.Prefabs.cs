@@ -75,7 +75,27 @@ public static partial class SceneTable
 		"BearKermode", "BearGrizzly", "BearMoon", "BearBlue", "BirdHawk", "BirdOsprey", "BirdRaven", "Tiger", "FelinePanther", "FelineCheetah",
 		"Fox", "CanineHusky", "CanineRedWolf", "HorseFell", "HorseZebra", "HorseMutstang", "HorseSabino", "Civet", "Racoon", "RedPanda",
 		"Komodo", "BeardedDragon", "FireSalamander", "Gecko", "PenguinEmperor", "PenguinRoyal", "PenguinBlue",
-	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).Concat(GearModels()).ToDictionary(p => p.Key, p => p.Value);
+	}.Select(pet => new KeyValuePair<string, SceneObject[]>("3D-Assets/Pets/" + pet + "_Prefab", Pet()))).Concat(GearModels())
+		.Concat(CharacterModels.Select(name => new KeyValuePair<string, SceneObject[]>(CharacterModelPath + name, CharacterModel(name))))
+		.ToDictionary(p => p.Key, p => p.Value);
+
+	// The character models every paper doll lists (m_CharacterModelOverrides), one for each of the
+	// cheat menu's overrides but None, built in place of the hero's own body when chosen.
+	static IEnumerable<string> CharacterModels => System.Enum.GetNames(typeof(PlayerAppearanceData.CharacterModelOverride)).Skip(1);
+	const string CharacterModelPath = "SceneTable/PaperDollMaker/m_CharacterModelOverrides/";
+	static string CharacterModelOverrides => "PaperDollMaker.m_CharacterModelOverrides=" + string.Join(",", CharacterModels.Select(n => "@" + CharacterModelPath + n));
+
+	// A character model: its character, the Animation holding the hero's clips, and the hands its
+	// weapons follow.
+	static SceneObject[] CharacterModel(string name)
+	{
+		return new[]
+		{
+			O("", "CharacterModelOverride", "Animation", "SkinnedMeshRenderer").S("CharacterModelOverride.m_Character=" + name, "CharacterModelOverride.m_Animation=@",
+				"CharacterModelOverride.m_RightHandWeaponHolder=@RightHandEnd", "CharacterModelOverride.m_LeftHandWeaponHolder=@LeftHandEnd", "Animation.clips=" + HeroClips),
+			O("RightHandEnd"), O("LeftHandEnd"),
+		};
+	}
 
 	// A fighting pet: its body (collider, walker, fighter, AI) with the unit trigger sphere it sees
 	// its foes through (AIDetection scales it to its range), and what it fights with and its model with

@@ -128,7 +128,7 @@ public static partial class SceneTable
 				"PaperDollMaker.m_LegPieces=@" + doll + "/LeftLeg,@" + doll + "/RightLeg", "PaperDollMaker.m_DyeShopScript=@" + doll + "/NoDyeShop",
 				"PaperDollMaker.m_HandPieceL=@" + doll + "/LeftHand", "PaperDollMaker.m_HandPieceR=@" + doll + "/RightHand",
 				"PaperDollMaker.m_Combiner=@" + doll + "/Combiner", "PaperDollMaker.m_WeaponHolders=@" + doll + "/WeaponHolder",
-				"PaperDollMaker.m_WeaponHolderLEFT=@" + doll + "/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
+				"PaperDollMaker.m_WeaponHolderLEFT=@" + doll + "/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle", CharacterModelOverrides),
 			// The dye shop is the merchant's: the doll's reference to it is an unused, hidden one.
 			O(doll + "/NoDyeShop", "DyeShopScript").Off(),
 			// The bare body's pieces (skinned meshes the skin texture colours), the hands, the mesh combiner
@@ -808,7 +808,7 @@ public static partial class SceneTable
 				"PaperDollMaker.m_Combiner=@CharacterPetGroup/Stage/PaperDoll/Combiner",
 				"PaperDollMaker.m_WeaponHolders=@CharacterPetGroup/Stage/PaperDoll/WeaponHolder",
 				"PaperDollMaker.m_WeaponHolderLEFT=@CharacterPetGroup/Stage/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle",
-				"PaperDollMaker.m_DyeShopScript=@CharacterPetGroup/Stage/PaperDoll/NoDyeShop"),
+				"PaperDollMaker.m_DyeShopScript=@CharacterPetGroup/Stage/PaperDoll/NoDyeShop", CharacterModelOverrides),
 			// The dye shop is the town's: here the doll's reference to it is an unused, hidden one.
 			O("CharacterPetGroup/Stage/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
 			// The bare body's pieces (skinned meshes the skin texture colours).
@@ -896,7 +896,7 @@ public static partial class SceneTable
 				"PaperDollMaker.m_LegPieces=@Player/PaperDoll/LeftLeg,@Player/PaperDoll/RightLeg", "PaperDollMaker.m_DyeShopScript=@Player/PaperDoll/NoDyeShop",
 				"PaperDollMaker.m_HandPieceL=@Player/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@Player/PaperDoll/RightHand",
 				"PaperDollMaker.m_Combiner=@Player/PaperDoll/Combiner", "PaperDollMaker.m_WeaponHolders=@Player/PaperDoll/WeaponHolder",
-				"PaperDollMaker.m_WeaponHolderLEFT=@Player/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
+				"PaperDollMaker.m_WeaponHolderLEFT=@Player/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle", CharacterModelOverrides),
 			O("Player/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
 			O("Player/PaperDoll/LeftArm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightArm", "SkinnedMeshRenderer"),
 			O("Player/PaperDoll/RightForearm", "SkinnedMeshRenderer"), O("Player/PaperDoll/LeftLeg", "SkinnedMeshRenderer"), O("Player/PaperDoll/RightLeg", "SkinnedMeshRenderer"),
@@ -1215,7 +1215,8 @@ public static partial class SceneTable
 				"PaperDollMaker.m_Parent=@Runner/Hero/PaperDoll", "PaperDollMaker.m_Combiner=@Runner/Hero/PaperDoll/Combiner",
 				"PaperDollMaker.m_HandPieceL=@Runner/Hero/PaperDoll/LeftHand", "PaperDollMaker.m_HandPieceR=@Runner/Hero/PaperDoll/RightHand",
 				"PaperDollMaker.m_WeaponHolders=@Runner/Hero/PaperDoll/WeaponHolder",
-				"PaperDollMaker.m_WeaponHolderLEFT=@Runner/Hero/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle"),
+				"PaperDollMaker.m_WeaponHolderLEFT=@Runner/Hero/PaperDoll/WeaponHolderLeft", "PaperDollMaker.m_IdleAnimationForArmourRepair=Idle",
+				CharacterModelOverrides),
 			// The dye shop is the town's: here the doll's reference to it is an unused, hidden one.
 			O("Runner/Hero/PaperDoll/NoDyeShop", "DyeShopScript").Off(),
 			// The bare body's pieces (skinned meshes the skin texture colours).

@@ -1,7 +1,8 @@
 // Job tests: the settings panel (its volume sliders, checkboxes, quality list and close) opened
 // from the main menu, the town's options popup and the dungeon's pause menu; a volume kept at the
 // next start; the dungeon's pause; the cheat menu left shut by a wrong word typed, and opened by
-// its password in the town (gold, an item found and given, a skill levelled) and the dungeon (god mode).
+// its password in the town (gold, an item found and given, a skill levelled) and the dungeon (god mode);
+// its character override builds the chosen model on the hero in the town, and None his own body.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -144,6 +145,28 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 			Journey.ClickGround(enemy + (hero.transform.position - enemy).normalized * 2.5f);
 			Assert.False(World.StepUntil(() => hero.m_CurrentHealth < hero.m_MaxHealth, 900));
 			Assert.Contains(Object.FindObjectsOfType<AIController>(), e => (e.transform.position - hero.transform.position).magnitude < 2.5f);
+		});
+	}
+
+	[Fact]
+	public void CheatMenuCharacterOverrideBuildsItsModelOnTheHeroAndNoneBringsHimBack()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			string password = (string)typeof(CheatManager).GetField("CHEAT_PASSWORD",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			Journey.Do("keys " + password);
+			Journey.Do("click OpenCharacterOverrideWindow");
+			System.Func<string, bool> wears = model => PlayerCombatant.m_Instance != null && PlayerCombatant.m_Instance.m_Transform.Find(model) != null;
+			Journey.Do("click SwitchCharacterModelAbeke");
+			Assert.True(World.StepUntil(() => wears("Abeke(Clone)") && !wears("BoyHead_prefab(Clone)"), 300));
+			// Back from the quest master, the hero shows in the town as Abeke.
+			Journey.Do("click CourtyardNavManager/BackButton");
+			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance.gameObject.activeInHierarchy, 60));
+			Assert.True(wears("Abeke(Clone)"));
+			Journey.Do("click SwitchCharacterModelDefault");
+			Assert.True(World.StepUntil(() => wears("BoyHead_prefab(Clone)") && !wears("Abeke(Clone)"), 300));
 		});
 	}
 }
