@@ -958,6 +958,8 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
     private IEnumerator RespawnPlayerSequence()
     {
         MultiplayerSceneHelper.Instance.m_CameraFollowTransform.enabled = false;
+        // Shown again only where it was shown (the cheat menu's town), not behind a shop's screen.
+        bool shown = PlayerCombatant.m_Instance.gameObject.activeSelf;
         yield return null;
         CourtyardRoomManager.Instance.m_PlayerMerged = false;
         MultiplayerPhotonManager.Instance.RespawnPlayer(PhotonNetwork.player, PlayerCombatant.m_Instance.m_Transform.position);
@@ -967,7 +969,7 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
             yield return null;
         }
 
-        PlayerCombatant.m_Instance.ShowPlayer(false);
+        PlayerCombatant.m_Instance.ShowPlayer(shown);
         MultiplayerSceneHelper.Instance.m_CameraFollowTransform.enabled = true;
     }
 

@@ -165,8 +165,11 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 			Journey.Do("click CourtyardNavManager/BackButton");
 			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance.gameObject.activeInHierarchy, 60));
 			Assert.True(wears("Abeke(Clone)"));
+			// Switched in the town, he is built again and stays shown.
 			Journey.Do("click SwitchCharacterModelDefault");
 			Assert.True(World.StepUntil(() => wears("BoyHead_prefab(Clone)") && !wears("Abeke(Clone)"), 300));
+			World.Frames(30);
+			Assert.True(PlayerCombatant.m_Instance.gameObject.activeInHierarchy);
 		});
 	}
 }
