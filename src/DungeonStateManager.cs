@@ -19,7 +19,7 @@ public class DungeonStateManager : MonoBehaviour
 	private int 				lvlAtStartDungeon = 1;
 	private float 				m_DungeonStartTime = 0.0f;
 	private float 				m_DungeonEndTime = 0.0f;
-	private int 				m_DungeonEnemiesDefeated = 0;
+	public int 					m_DungeonEnemiesDefeated = 0;
 	public static int 			m_ThisQuestCost = 0;
 	// --- get from DungeonExpBars.cs
 	public DungeonExpBars 		m_ExpBars = null;
@@ -366,11 +366,15 @@ public class DungeonStateManager : MonoBehaviour
 	/// <summary>
 	/// Each call is one defeat in this dungeon. The running total adds the count carried from
 	/// earlier runs, so the medal thresholds test lifetime defeats. For example, 4990 earlier plus
-	/// 10 here gives 5000, which reaches the 5000, 2500, 1000 and 100 thresholds.
+	/// 10 here gives 5000, which reaches the 5000, 2500, 1000 and 100 thresholds. Once the dungeon
+	/// is finished (a win hands its count to the carried one), a defeat adds to the carried count.
 	/// </summary>
 	private void OnEnemyDefeated(string a_Something, AIController a_AnotherSomething)
 	{
-		m_DungeonEnemiesDefeated += 1;
+		if (m_DungeonFinished)
+			m_TotalEnemiesDefeated += 1;
+		else
+			m_DungeonEnemiesDefeated += 1;
 		int totalEnemiesDefeated = GetTotalEnemiesDefeated();
 
 		// Each medal id is added to this list whether or not its threshold was met. The post below

@@ -247,9 +247,11 @@ public class WinMenu : MonoBehaviour
             } else {
                 JALVIBEXLocalSaveManager.UpdateProfileDungeon(_DungeonStateManager.GetTotalPlayTime(), _DungeonStateManager.GetTotalEnemiesDefeated(), OnUpdateProfileDungeonResponse);
             }
-            // The totals posted are the ones the next quest of the session adds to.
+            // The totals posted are the ones the next quest of the session adds to; this quest's count
+            // is handed to them, so a foe falling after the win counts once.
             DungeonStateManager.m_TotalPlayTime = _DungeonStateManager.GetTotalPlayTime();
             DungeonStateManager.m_TotalEnemiesDefeated = _DungeonStateManager.GetTotalEnemiesDefeated();
+            _DungeonStateManager.m_DungeonEnemiesDefeated = 0;
 
             //record local times played before the save happens
             PersistentPlayerData.m_PlayerData.m_CharacterStatTrackingData.m_TimePlayedInMinutes += _DungeonStateManager.GetTotalDungeonTimeMinutes();

@@ -78,6 +78,13 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 				return kills[0] > 0;
 			}, 3000));
 			QuestManager.m_Instance.ShowWinScreenForEndOfQuest();
+			// A foe hit as the quest is won falls behind the win screen: the progress posted towards the
+			// foes' medals counts each foe once, and the session's next quest adds to it.
+			string progress = null;
+			Application.RegisterLogCallback((text, stack, type) => progress = text.StartsWith("[API] - Sending off a Multimedal") ? text : progress);
+			UnityEngine.Object.FindObjectsOfType<AIController>().First(e => !e.GetCombatant().IsDead()).GetCombatant().ApplyHit(0, 0, PlayerCombatant.m_Instance);
+			Application.RegisterLogCallback(null);
+			Assert.EndsWith("Progress: " + kills[0], progress);
 			Journey.Do("click CloseWinScreenButton");
 			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard", 900));
 			// The second quest of the session, won as a Heroic one (the quests' database holds none): his first,
