@@ -71,11 +71,8 @@ public class PreMainCharacterSelection : MonoBehaviour
             {
                 Dictionary<string, object>[] _responseDicts = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
                 
-                // When the selection screen exists, it handles the result instead of this object.
-                if (CharacterSelection.instance != null)
-                    CharacterSelection.instance.OnGetCharactersSuccessHandler(_responseDicts);
-                else
-                    OnGetCharactersSuccessHandler(_responseDicts);
+                // A selection screen gets the result only if it waits for it (see WaitForServerTimeThenDisplay).
+                OnGetCharactersSuccessHandler(_responseDicts);
 
                 Debug.Log("Get Characters Successful!");
             }
@@ -101,10 +98,7 @@ public class PreMainCharacterSelection : MonoBehaviour
             {
                 Dictionary<string, object>[] _responseDicts = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_ResponseDict);
                 
-                if (CharacterSelection.instance != null)
-                    CharacterSelection.instance.OnGetCharactersSuccessHandler(_responseDicts);
-                else
-                    OnGetCharactersSuccessHandler(_responseDicts);
+                OnGetCharactersSuccessHandler(_responseDicts);
 
                 Debug.Log("Get Characters Successful!");
             }

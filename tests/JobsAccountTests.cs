@@ -1,7 +1,12 @@
 // Jobs: log-in (guest, registered, wrong password), character select, customising, saving,
 // localisation and a registered player's medals and totals, driven from the program's start through the screens.
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +148,119 @@ public class JobsAccountTests : IClassFixture<GameServerFixture>
 			// that language's own files.
 			I18nManager.LoadKeysAndTagsForLanguage(I18nManager.StaticLanguage);
 			Assert.Equal("Main Menu", I18nManager.GetTranslatedString("MainMenu"));
+		});
+	}
+
+	// A slow network before the server: each request is passed on, but the first list of heroes
+	// (api/characters.json) since `held` was reset only once `release` is set.
+	static HttpListener SlowHeroes(string server, ManualResetEventSlim held, ManualResetEventSlim release)
+	{
+		var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		var listener = new HttpListener();
+		listener.Prefixes.Add("http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/");
+		free.Stop();
+		listener.Start();
+		var client = new HttpClient();
+		Task.Run(async () =>
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext c = await listener.GetContextAsync();
+				_ = Task.Run(async () =>
+				{
+					if (c.Request.RawUrl.Contains("characters.json") && !held.IsSet)
+					{
+						held.Set();
+						release.Wait();
+					}
+					var body = new MemoryStream();
+					c.Request.InputStream.CopyTo(body);
+					var request = new HttpRequestMessage(new HttpMethod(c.Request.HttpMethod), server + c.Request.RawUrl.TrimStart('/')) { Content = new ByteArrayContent(body.ToArray()) };
+					foreach (string key in c.Request.Headers.AllKeys.Where(k => k != "Host" && k != "Content-Length"))
+						if (!request.Headers.TryAddWithoutValidation(key, c.Request.Headers[key]))
+							request.Content.Headers.TryAddWithoutValidation(key, c.Request.Headers[key]);
+					HttpResponseMessage answer = await client.SendAsync(request);
+					c.Response.StatusCode = (int)answer.StatusCode;
+					c.Response.ContentType = answer.Content.Headers.ContentType?.ToString();
+					foreach (var header in answer.Headers.Where(h => h.Key.StartsWith("X-")))
+						c.Response.Headers[header.Key] = string.Join(", ", header.Value);
+					byte[] bytes = await answer.Content.ReadAsByteArrayAsync();
+					c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					c.Response.Close();
+				});
+			}
+		});
+		return listener;
+	}
+
+	// The ids of the heroes character selection lists.
+	static int[] Heroes()
+	{
+		return UnityEngine.Object.FindObjectsOfType<CharacterSlot>().Where(s => s.m_HasCharacterGroup.activeSelf).Select(s => s.CharId).ToArray();
+	}
+
+	[Fact]
+	public void ALogInAsAnotherAccountDuringASlowHeroesAnswerShowsOnlyItsOwnHero()
+	{
+		// Two accounts with a hero each; the second stays logged in on its device.
+		string[] account = new string[2];
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			account[0] = CorePersistent.Instance.m_WebUsername;
+		});
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			account[1] = EngineLoop.DataFolder;
+		});
+		var held = new ManualResetEventSlim();
+		var release = new ManualResetEventSlim();
+		using HttpListener slow = SlowHeroes(m_Server.Url, held, release);
+		string url = slow.Prefixes.First();
+		// Its next start logs it in, its heroes held: the screen that opens before the answer gets it, once.
+		Fresh.Start(() =>
+		{
+			Journey.NextStartOnServer(account[1], url);
+			Assert.True(Journey.WaitFor(() => held.IsSet));
+			Journey.Do("click PlayButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection"));
+			World.Frames(30);
+			Assert.Empty(Heroes());
+			release.Set();
+			Assert.True(Journey.WaitFor(() => Heroes().Length > 0 && WWW.InFlight == 0));
+			World.Frames(30);
+			Assert.Single(Heroes());
+		});
+		held.Reset();
+		release.Reset();
+		// Again, but left at once: logged out, the other account logs in and its screen shows its
+		// hero; the held answer coming then changes nothing, and Play takes its hero.
+		Fresh.Start(() =>
+		{
+			Journey.NextStartOnServer(account[1], url);
+			Assert.True(Journey.WaitFor(() => held.IsSet));
+			Journey.Do("click PlayButton");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection"));
+			Journey.Do("click MainMenuButton");
+			// The menu logs the saved account in again first.
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("LogOutButton") && !Journey.OnScreen("VersionCheckPopup") && !Journey.OnScreen("m_LoadingPopup")));
+			Journey.Do("click LogOutButton");
+			Journey.OpenLogIn();
+			Journey.LogIn(account[0], "secret12");
+			Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scCharacterSelection" && Heroes().Length > 0));
+			World.Frames(30);
+			int[] own = Heroes();
+			Assert.Single(own);
+			release.Set();
+			Assert.True(Journey.WaitFor(() => WWW.InFlight == 0));
+			World.Frames(30);
+			Assert.Equal(own, Heroes());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<CharacterSlot>(), s => s.m_LockedSlotGroup.activeSelf);
+			Journey.Do("click PlayButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGreenCloak_Courtyard", 900), Application.loadedLevelName);
+			Assert.Equal(own[0], PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_CharacterId);
 		});
 	}
 }
