@@ -104,15 +104,20 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 		});
 	}
 
+	// The cheat menu's password: the code's own constant, read as the game runs.
+	static string CheatPassword()
+	{
+		return (string)typeof(CheatManager).GetField("CHEAT_PASSWORD",
+			System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+	}
+
 	[Fact]
 	public void CheatMenuOpensWithItsPasswordGivesGoldAnItemASkillLevelAndGodModeInTheDungeon()
 	{
 		Fresh.Start(() =>
 		{
 			Journey.ToQuestBoard();
-			// The password is the code's own constant, read as the game runs.
-			string password = (string)typeof(CheatManager).GetField("CHEAT_PASSWORD",
-				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			string password = CheatPassword();
 			Journey.Do("keys " + password);
 			PlayerBaseCombatData data = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
 			int gold = data.GetGold();
@@ -154,9 +159,7 @@ public class JobsSettingsTests : IClassFixture<GameServerFixture>
 		Fresh.Start(() =>
 		{
 			Journey.ToQuestBoard();
-			string password = (string)typeof(CheatManager).GetField("CHEAT_PASSWORD",
-				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-			Journey.Do("keys " + password);
+			Journey.Do("keys " + CheatPassword());
 			Journey.Do("click OpenCharacterOverrideWindow");
 			System.Func<string, bool> wears = model => PlayerCombatant.m_Instance != null && PlayerCombatant.m_Instance.m_Transform.Find(model) != null;
 			Journey.Do("click SwitchCharacterModelAbeke");

@@ -19,6 +19,23 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
+	// The steps run with the game's log caught: none of its lines tells of an exception.
+	static void NoExceptionWhile(Action steps)
+	{
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			steps();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("EXCEPTION", log.ToString());
+	}
+
 	// A guest's new hero in the town with the tutorial's blue penguin (the tutorial's pet and end
 	// stored as it stores them), his paper doll merged and the camera's first pan over the map done.
 	static void GuestInTown()
@@ -62,10 +79,7 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 			GuestInTown();
 			Journey.Do("click MapButton");
 			World.Frames(45);
-			var log = new System.IO.StringWriter();
-			System.IO.TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
+			NoExceptionWhile(() =>
 			{
 				// The main menu button is off while the map shows: the town isn't left in map mode.
 				Journey.Do("click CourtyardNavManager/MainMenuButton");
@@ -78,12 +92,7 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 				Assert.False(CourtyardMapManager.m_InMapMode);
 				Journey.Do("click TrainButton");
 				Assert.True(World.StepUntil(() => PlayerController.instance != null && PlayerController.instance.GameStarted, 600), "the run never started");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.DoesNotContain("EXCEPTION", log.ToString());
+			});
 		});
 	}
 
@@ -97,10 +106,7 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 			Journey.HeroInTown();
 			Journey.Do("click MapButton");
 			World.Frames(45);
-			var log = new System.IO.StringWriter();
-			System.IO.TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
+			NoExceptionWhile(() =>
 			{
 				// The options button, Settings, the panel's Main Menu, then Play: the next town is out of map mode.
 				Journey.Do("click OptionsButtonPopup");
@@ -114,12 +120,7 @@ public class JobsTownMiscTests : IClassFixture<GameServerFixture>
 				Assert.True(Journey.WaitFor(() => Application.loadedLevelName == "scGreenCloak_Courtyard" && PlayerCombatant.m_Instance != null
 					&& PlayerCombatant.m_Instance.healthBar != null && PlayerCombatant.m_Instance.healthBar.gameObject.activeInHierarchy, 30), "the next town's hero has no bar");
 				Assert.False(CourtyardMapManager.m_InMapMode);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.DoesNotContain("EXCEPTION", log.ToString());
+			});
 		});
 	}
 
