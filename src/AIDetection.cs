@@ -168,9 +168,9 @@ public class AIDetection : MonoBehaviour
 		
 		m_InMPScene1 = Helper.InMultiplayerScene (1); 
 
-		// Outside multiplayer the pet blocking check starts here; in multiplayer OnEnable starts
-		// it, so it is not started twice.
-		if ( !m_InMPScene )
+		// The pet blocking check starts here on the first enable, because OnEnable runs before
+		// m_IsMob is set; in multiplayer OnEnable starts it again on later enables.
+		if ( !m_InMPScene || m_IsMob )
 		{
 			StartPetBlockingCheck();
 		}
