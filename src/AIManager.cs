@@ -481,7 +481,7 @@ public class AIManager : MonoBehaviour
             // m_LastAttackedBy once detection has chosen that attacker as its enemy.
             if (!(this is PetManager) && m_ActiveBehaviour is WanderBehaviour)
             {
-                if (m_LastAttackedBy != m_Detection.CurrentEnemy)
+                if (lastAttackedBy != m_Detection.CurrentEnemy)
                 {
                     m_LastAttackedBy = lastAttackedBy;
                 }
