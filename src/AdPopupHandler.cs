@@ -18,9 +18,8 @@ public class AdPopupHandler : MonoBehaviour
 	private void	OnEnable()
 	{
 		m_Texture.mainTexture = m_Book1Ad;
-		// Each enable adds the handler again, so it stacks up if the popup closes without Visit
-		// clearing it.
-		m_ToCall += m_DestinationHandler.ClickedBook1;
+		// Each enable sets the handler afresh, so it never stacks up across showings.
+		m_ToCall = m_DestinationHandler.ClickedBook1;
 		AppMeasurementBinding.SpiritAnimals_Mobile_GlobalPopup_Impression("Popup_Book1_v04");
 	}
 	
