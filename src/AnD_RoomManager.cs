@@ -584,7 +584,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
                               // Conqueror units use spawn indices from 4 upward, which selects
                               // their paths. With 2 units per wave that means indices 4 and 5, so
                               // m_UnitSpawnPoints must hold at least 6 entries.
-                              SpawnUnit(m_BlackConquerorDB,_UnitToSpawn +4 , 0); //Passing in 4 as part of the index to define which paths the conqueror units should take
+                              SpawnUnit(m_BlackConquerorDB,_UnitToSpawn +4 , 1); //Passing in 4 as part of the index to define which paths the conqueror units should take
                             }
                         }
                         else if (m_CurrentAttacker == AttackerTurn.NONE)
