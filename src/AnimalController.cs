@@ -260,10 +260,10 @@ public class AnimalController : MonoBehaviour {
 		if(m_Rigidbody != null) {
 			m_Rigidbody.isKinematic = false;
 		}
-		// Always returns to idle, but m_eState is left as it was, so an Animate_ call for that
-		// state returns early.
+		// Always returns to idle and records the idle state, so a later Animate_ call blends again.
 		m_strCurrentAnim = animalManager.m_AttackIdleAnimation;
 		animalAnimation.Play(m_strCurrentAnim);
+		m_eState = EInternalState.eIdle;
 	}
 
 }
