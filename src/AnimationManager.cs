@@ -510,7 +510,7 @@ public class AnimationManager : MonoBehaviour
         //first, if animation is already playing, stop it
         if (Animations_IsPlaying(a_Animation))
         {
-            Animations_Stop();
+            Animations_Stop(a_Animation);
         }
 
         //then, if skill duration is set, 
