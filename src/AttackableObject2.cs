@@ -134,11 +134,6 @@ public class AttackableObject2 : MonoBehaviour
 					{
 						AddCondition(condition.m_ConditionID, condition);
 					}
-					else if(atk.m_Allegiance == m_Allegiance || 
-							(atk.m_Allegiance != m_Allegiance && !condition.m_IsBuff) )
-					{
-						AddCondition(condition.m_ConditionID, condition);
-					}
 				}
 			}
 		}
