@@ -247,13 +247,13 @@ public class AutoSaveSystem : MonoBehaviour
 	
 	public void RestartGame()
 	{
-		if(!CurrentUser.instance.isLoggedIn())
+		if(CurrentUser.instance == null || !CurrentUser.instance.isLoggedIn())
 		{
 			PlayerPrefs.SetInt("PPREFS_GUEST_JUST_FINISHED_GAME", 1);
 		}
 		// The file is overwritten with "null" rather than deleted, so HasSavedGame reports no save
 		// afterwards.
-		SetSaveGame(CurrentUser.instance.FormattedUsername, "null");
+		SetSaveGame(GetFormattedUsername(), "null");
 		
 		Time.timeScale = 1f;
 		DeletePersistent();
