@@ -73,7 +73,7 @@ public class BananaSkillInstance : SkillInstance
 	/// </summary>
 	public bool ArrowTrigger( float a_fDelay)
 	{
-		if (m_OnArrowCollide == EArrowEffect.eNone)
+		if (m_OnArrowCollide == EArrowEffect.eNone || m_eState != EInternalState.eActive)
 		{
 			return false;
 		}
@@ -165,7 +165,10 @@ public class BananaSkillInstance : SkillInstance
 		{
 			yield return new WaitForSeconds(a_fDelay);
 		}
-		ActivateSnare(a_bSnareAll);
+		if (m_eState == EInternalState.eActive)
+		{
+			ActivateSnare(a_bSnareAll);
+		}
 	}
 
 	void ActivateSnare(bool a_bSnareAll = false)
