@@ -166,10 +166,9 @@ public abstract class BaseBehaviour : MonoBehaviour
 	            _CurrentTimer += scrTimeKeeper.Instance.f_deltaTime;
 	            // This bit just lerps the two colours over the duration
 	            Color _newCol = new Color();
-	            // Divides then multiplies, so the blend only reaches about 0.5 by the end of a
-	            // half, e.g. 0.15 / 0.3 * 0.5 = 0.25 at the end; the colour never fully becomes
-	            // m_BlinkCol.
-	            float _CurrPerc = _CurrentTimer / m_TransitionTime * 0.5f;
+	            // The blend runs from 0 to 1 over the half, so the colour fully becomes
+	            // m_BlinkCol at the end of the first half and the normal colour at the end of the second.
+	            float _CurrPerc = Mathf.Clamp01(_CurrentTimer / (m_TransitionTime * 0.5f));
 	            float _OneMinusCurrPerc = 1.0f - _CurrPerc;
 				float _RimPow = 0.5f;
 				
