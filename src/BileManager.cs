@@ -142,9 +142,9 @@ public class BileManager : MonoBehaviour
         //one iteration now allows for numerous "fade" iterations between the min & max alpha levels
         //from either direction in both the "active" (Fade Out) and "targeting" (Fade In) states
 		m_fCurrentAlpha = m_fBileAlphaMin;
-		// The fade step is added once per frame, so fade speed depends on the frame rate. Example:
-		// min 0, max 1, lifespan 0.75 gives a step of about 1.33, which reaches full alpha in a
-		// single frame.
+		// The fade step is a rate per second, scaled by the frame time in Update. Example:
+		// min 0, max 1, lifespan 0.75 gives about 1.33 per second, which reaches full alpha in
+		// 0.75 seconds.
 		m_fFadeScale = ( m_fBileAlphaMax - m_fBileAlphaMin ) / m_fFadeLifespan;
 		// Clamped to zero or more, so a max below the min gives a step of zero and the fade never
 		// finishes.
@@ -220,17 +220,18 @@ public class BileManager : MonoBehaviour
 		{
 			case EBileState.eActive:
 			{
+				doUpdate = true;
 				break;
 			}
 				
 			case EBileState.eFadingIn:
 			{
-				m_fCurrentAlpha += m_fFadeScale;
+				m_fCurrentAlpha += m_fFadeScale * Time.deltaTime;
 				
 				if( m_fCurrentAlpha >= m_fBileAlphaMax )
 				{
-					// Activate and Deactivate reset alpha but do not write it to the material, so
-					// the last value written in the fade stays on the material.
+					// Activate and Deactivate reset alpha but do not write it to the material; the
+					// eActive case writes it on the next frame.
 					Activate();
 				}
                 else
@@ -243,11 +244,12 @@ public class BileManager : MonoBehaviour
 			       
 			case EBileState.eFadingOut:
 			{
-				m_fCurrentAlpha -= m_fFadeScale;
+				m_fCurrentAlpha -= m_fFadeScale * Time.deltaTime;
 				
 				if( m_fCurrentAlpha <= m_fBileAlphaMin )
 				{
 					Deactivate();
+					doUpdate = true;
 				}
                 else
                 {
