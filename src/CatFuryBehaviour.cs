@@ -91,7 +91,7 @@ public class CatFuryBehaviour : BaseBehaviour
         TurnOnBlinking();
 
         // I did end up putting this a few different places because of different coroutines and not knowing how to handle all of them
-        CatFurySkill_g _PE = m_AIManager.GetCombatant().GetSkill("#catfury") as CatFurySkill_g;
+        CatFurySkill_g _PE = m_AIManager.GetCombatant().GetSkill(m_SkillTag) as CatFurySkill_g;
 
         if (_PE.m_EnemyTellTransformToScale != null)
         {
@@ -125,7 +125,7 @@ public class CatFuryBehaviour : BaseBehaviour
     {
         if (m_AIManager != null)
         {
-            CatFurySkill_g _PE = m_AIManager.GetCombatant().GetSkill("#catfury") as CatFurySkill_g;
+            CatFurySkill_g _PE = m_AIManager.GetCombatant().GetSkill(m_SkillTag) as CatFurySkill_g;
 
             if (_PE != null && _PE.m_EnemyTellGO != null)
             {
