@@ -126,9 +126,9 @@ public class CharacterNameSelector : MonoBehaviour
 		{
 			childrenObjects.Add(child.gameObject);
 		}
-		// Destroy takes effect at the end of the frame, so the old labels are still children when
+		// The old labels are destroyed immediately, so they are no longer children when
 		// Reposition runs below.
-		childrenObjects.ForEach(child => Destroy(child));
+		childrenObjects.ForEach(child => DestroyImmediate(child));
 		
 		//then bring in the names from the textfile and do a bit more initialisation on them
 		for (int i = 0; i < a_NamesList.Length; i++)
