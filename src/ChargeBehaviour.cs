@@ -117,7 +117,7 @@ public class ChargeBehaviour : BaseBehaviour
 	   if (m_IsEnabled)
 	       return 1.0f;
 	   
-        if (m_AIManager != null && m_AIManager.m_Detection.GetEnemyDetected() && a_Combatant.GetSkill(m_SkillTag).GetCooldownStatus() >= 1.0f)
+        if (m_AIManager != null && m_AIManager.m_Detection.GetEnemyDetected() && a_Combatant.GetSkill(m_SkillTag) != null && a_Combatant.GetSkill(m_SkillTag).GetCooldownStatus() >= 1.0f)
         {
 	        return 0.33f;
         }
@@ -140,7 +140,8 @@ public class ChargeBehaviour : BaseBehaviour
 	    
 		// Resetting out ChargeSkill's CE Tell to be inactive
 		ChargeSkill_2 _ChargeSkill = m_AIManager.GetCombatant().GetSkill("charge") as ChargeSkill_2;
-		_ChargeSkill.m_EnemyTellGO.SetActive(false);
+		if (_ChargeSkill != null)
+			_ChargeSkill.m_EnemyTellGO.SetActive(false);
 
         // Requires a CapsuleCollider; the original sizes are kept so OnChargeEnded can restore
         // them.
@@ -353,7 +354,7 @@ public class ChargeBehaviour : BaseBehaviour
 		// Any hit not on layer 12 (the floor) means the path is blocked.
 		foreach(RaycastHit info in _RayHitInfo)
 		{	
-			if (info.transform.gameObject.layer != 12)
+			if (info.transform.gameObject.layer != 12 && !info.transform.IsChildOf(m_Target.transform))
 			{
 				_Hit = false;
 		        break;

@@ -206,6 +206,13 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.m_Parent)
+				if (ReferenceEquals(t, parent)) return true;
+			return false;
+		}
+
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform parent, bool worldPositionStays)
