@@ -44,9 +44,10 @@ public class ChatButtonHelper : MonoBehaviour
 
     private void OnEnable()
     {
-        // Subscribed only while enabled, so a disabled button misses chat changes; Start applies
-        // the setting current at startup once.
+        // Subscribed only while enabled, so a disabled button misses chat changes; the current
+        // setting is applied again each time the button is enabled.
         SettingsPanel.OnChatChange += this.ChangeBtnStatus;
+        this.ChangeBtnStatus(SettingsHelper.EnableChat);
     }
 
     private void OnDisable()
