@@ -574,15 +574,21 @@ public class Combatant : AttackableObject2
 
         // The crit value is reset before it is recalculated. The stored value is the weapon's crit
         // plus the equipment crit.
-        m_Weapon.m_CritChance = -1;
-        float l_WeaponCritChance = m_Weapon.CalculateCriticalValue();
-        l_WeaponCritChance += m_CritChance;
-        m_Weapon.m_CritChance = l_WeaponCritChance;
+        if (m_Weapon != null)
+        {
+            m_Weapon.m_CritChance = -1;
+            float l_WeaponCritChance = m_Weapon.CalculateCriticalValue();
+            l_WeaponCritChance += m_CritChance;
+            m_Weapon.m_CritChance = l_WeaponCritChance;
+        }
 
-        m_RangedWeapon.m_CritChance = -1;
-        float l_RangedWeaponCritChance = m_RangedWeapon.CalculateCriticalValue();
-        l_RangedWeaponCritChance += m_CritChance;
-        m_RangedWeapon.m_CritChance = l_RangedWeaponCritChance;
+        if (m_RangedWeapon != null)
+        {
+            m_RangedWeapon.m_CritChance = -1;
+            float l_RangedWeaponCritChance = m_RangedWeapon.CalculateCriticalValue();
+            l_RangedWeaponCritChance += m_CritChance;
+            m_RangedWeapon.m_CritChance = l_RangedWeaponCritChance;
+        }
 
         // Health is refilled only after all max-health mods have been applied.
         m_CurrentHealth = m_MaxHealth;
@@ -1123,11 +1129,11 @@ public class Combatant : AttackableObject2
 					}
 				}
 				
-                m_CurrentHealth = value;
                 // Local health keeps the same fraction: 500 of 1000 with local max 400 gives 200.
                 float l_CurrentHealthPercentage = value / this.MaxHealth;
 				m_LocalCurrentHealth = l_CurrentHealthPercentage * m_LocalMaxHealth;
             }
+            m_CurrentHealth = value;
             
             if (CurrentHealthChanged != null)
             {
@@ -2575,15 +2581,15 @@ public class Combatant : AttackableObject2
                 l_Skill_2.m_SkillLevel = m_SkillLevel;
                 l_Skill_2.ReceiveOverrideDictionary(m_Overrides);
 
-                // WeaponSkill_2 is tested first, so any skill that is also a WeaponSkill_2 goes to
-                // the melee list.
-                if (l_Skill_2 is WeaponSkill_2)
-                {
-                    m_Combatant.m_WeaponSkills.Add(l_Skill_2 as WeaponSkill_2);
-                }
-                else if (l_Skill_2 is RangedWeaponSkill_2)
+                // RangedWeaponSkill_2 is tested first, so ranged skills go to the ranged list and
+                // other weapon skills to the melee list.
+                if (l_Skill_2 is RangedWeaponSkill_2)
                 {
                     m_Combatant.m_RangedWeaponSkills.Add(l_Skill_2 as RangedWeaponSkill_2);
+                }
+                else if (l_Skill_2 is WeaponSkill_2)
+                {
+                    m_Combatant.m_WeaponSkills.Add(l_Skill_2 as WeaponSkill_2);
                 }
                 else
                 {
