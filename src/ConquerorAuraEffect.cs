@@ -62,9 +62,9 @@ public class ConquerorAuraEffect : MonoBehaviour
 
         quadsParent = new GameObject("ConquerorAuras").transform;
 
-		// This coroutine is not stored in the property, so Initialise can start a second loop
-		// alongside it.
-		StartCoroutine(DisplayImages());
+		// This coroutine is stored in the property, so Initialise replaces it rather than starting
+		// a second loop alongside it.
+		DisplayImagesCoroutine = StartCoroutine(DisplayImages());
 		if(m_TargetList.Length > 0)
 		{
 		}
