@@ -311,7 +311,7 @@ public class CorePersistent : MonoBehaviour
         {
             if (JALVIBEXApplication.CanStreamedLevelBeLoaded("scBlank"))
             {
-                JALVIBEXApplication.LoadLevel("scBlank");
+                JALVIBEXApplication.LoadLevelThroughBlank(a_LevelToLoad);
                 m_IsInBlankScene = true;
             }
             else
