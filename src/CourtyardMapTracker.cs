@@ -29,7 +29,7 @@ public class CourtyardMapTracker : MonoBehaviour
 		// twice.
 		for(int i = 0; i < m_PlayersInGame.Count; ++i)
 		{
-			if(m_PlayersInGame[i].m_CourtyardMinimapArrow == null)
+			if(m_PlayersInGame[i] != null && m_PlayersInGame[i].m_CourtyardMinimapArrow == null)
 			{
 				// Each arrow is a copy of the template sprite with the template's parent and
 				// scale, starting at the map centre.
