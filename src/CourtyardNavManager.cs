@@ -416,8 +416,9 @@ public class CourtyardNavManager : MonoBehaviour
 		MultiplayerLobbyManager.ConnectedToPhoton -= JoinRoom;
 		MultiplayerLobbyManager.FailedToConnectToPhoton -= FailedToConnect;
 
-		// Only the invite flag is cleared here; m_ForceRoomJoin stays true after a failed connect.
+		// Both the invite flag and m_ForceRoomJoin are cleared after a failed connect.
 		MultiplayerLobbyManager.m_JoiningRoomFromInvite = false;
+		m_ForceRoomJoin = false;
 	}
 	public void QuickSwitchToQuestMaster()
 	{
