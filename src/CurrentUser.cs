@@ -573,7 +573,15 @@ public class CurrentUser : MonoBehaviour
 		// Write to server unless we are in guest mode
 		else if (!CorePersistent.Instance.IsGuestAccount)
 		{
-            JALVIBEXServerManager.AddCurrency( amountToAddGold, amountToAddTokens, OnUpdateCurrencyResponse );
+            JALVIBEXServerManager.AddCurrency( amountToAddGold, amountToAddTokens, ( a_Success, a_Response ) =>
+            {
+                if (!a_Success)
+                {
+                    m_GoldBalance -= amountToAddGold;
+                    m_TokensBalance -= amountToAddTokens;
+                }
+                OnUpdateCurrencyResponse( a_Success, a_Response );
+            } );
 		}
 
 		// If we are in guest mode, save to local file
@@ -582,8 +590,8 @@ public class CurrentUser : MonoBehaviour
             JALVIBEXLocalSaveManager.AddCurrency( amountToAddGold, amountToAddTokens, OnUpdateCurrencyResponse );
 		}
 
-		// The cache is updated right away, without waiting for the response, so a failed request
-		// is not retried on the next call.
+		// The cache is updated right away; a failed server request rolls its delta back so it is
+		// sent again on the next call.
 		m_GoldBalance = PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold();
 		m_TokensBalance = PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGreenheartTokens();
 	}
