@@ -57,8 +57,7 @@ public class Database3DAsset : DatabaseBaseObject
 	}
 	
 	/// <summary>
-	/// Worked out once and then cached, so a later Set3DAssetPath does not change the path that
-	/// gets loaded.
+	/// Worked out once and then cached; the cache is cleared whenever the asset path changes.
 	/// </summary>
 	private string AssetPathToLoad
 	{
@@ -108,6 +107,7 @@ public class Database3DAsset : DatabaseBaseObject
 		try
 		{
 			base.LoadFromDictionary(jsonDict, mainThread);
+			m_AssetPathToLoad = null;
 			m_3DAssetTag = GetValueFromDict<string>(jsonDict, "asset3DTag", string.Empty);		
 			m_3DAssetPath = GetValueFromDict<string>(jsonDict, "asset3DPath", string.Empty);		
 			m_BelongsToAssetBundleTag = GetValueFromDict<string>(jsonDict, "assetBundleTag", string.Empty);		
@@ -138,6 +138,7 @@ public class Database3DAsset : DatabaseBaseObject
 	public void Set3DAssetPath(string a_Path)
 	{
 		m_3DAssetPath = a_Path;
+		m_AssetPathToLoad = null;
 	}
 	public void SetBelongsToAssetBundleTag(string a_AssetBundleTag)
 	{
