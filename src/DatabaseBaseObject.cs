@@ -43,6 +43,7 @@ public class DatabaseBaseObject : IComparable
 	{
 		try
 		{
+			m_FirstAddedVersion = GetFloatValueFromDict(jsonDict, "firstAddedVersion", m_FirstAddedVersion, false);
 		}
 		catch(Exception e)
 		{
