@@ -575,9 +575,9 @@ public class DatabaseEnemySubSpecies : DatabaseBaseObject
             m_2DAsset.FullyPopulateData(a_Database);
         }
 
-        // Only the first tag fills m_3DAsset, so m_3DAssetTags must hold at least one entry here.
+        // Only the first tag fills m_3DAsset, and an empty m_3DAssetTags leaves it null.
         // Loading defaults it to an empty array when "asset3DTags" is absent.
-        m_3DAsset = a_Database.GetDatabase3DAsset(m_3DAssetTags[0]);
+        m_3DAsset = m_3DAssetTags.Length > 0 ? a_Database.GetDatabase3DAsset(m_3DAssetTags[0]) : null;
         if (m_3DAsset != null)
         {
             m_3DAsset.FullyPopulateData(a_Database);
