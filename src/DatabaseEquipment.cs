@@ -76,8 +76,7 @@ public class DatabaseEquipment : DatabaseItem
     }
 
 	/// <summary>
-	/// The copy takes level, slot, perk and both stat mod lists. m_EqEnchantment is not copied and
-	/// stays 0.
+	/// The copy takes level, slot, enchantment, perk and both stat mod lists.
 	/// </summary>
 	public DatabaseEquipment(DatabaseEquipment other) 
 		: base(other)
@@ -85,6 +84,8 @@ public class DatabaseEquipment : DatabaseItem
 		this.m_EqLevel = other.m_EqLevel;
 		
 		this.m_EqSlot = other.m_EqSlot;
+		
+		this.m_EqEnchantment = other.m_EqEnchantment;
 		
 		// A new list is built, but it holds the same DatabaseStatMod references as the source, so
 		// changing a mod in place affects both copies.
@@ -115,7 +116,7 @@ public class DatabaseEquipment : DatabaseItem
     }
 
     /// <summary>
-    /// eqEnchantment is not written here, so the enchantment is lost on a save and load round trip.
+    /// eqEnchantment is written with the other equipment fields.
     /// </summary>
     public override Dictionary<string, System.Object> SaveToDictionary()
     {
@@ -123,6 +124,7 @@ public class DatabaseEquipment : DatabaseItem
 
         jsonDict["eqLevel"] = m_EqLevel;
         jsonDict["eqSlot"] = m_EqSlot;
+        jsonDict["eqEnchantment"] = m_EqEnchantment;
         jsonDict["eqPerk"] = m_EqPerk;
 
         Dictionary<string, System.Object>[] baseMods;
@@ -176,6 +178,8 @@ public class DatabaseEquipment : DatabaseItem
 	        m_EqLevel = (int)GetValueFromDict(jsonDict, "eqLevel", 0);
 
 	        m_EqSlot = (int)GetValueFromDict(jsonDict, "eqSlot", 0);
+
+	        m_EqEnchantment = (int)GetValueFromDict(jsonDict, "eqEnchantment", 0, false);
 
             m_EqPerk = (int)GetValueFromDict(jsonDict, "eqPerk", 0);
 
@@ -388,7 +392,7 @@ public class DatabaseEquipment : DatabaseItem
         if (other == null)
             return false;
 
-        // IsSameAs compares enchantment even though saving and copying leave it out.
+        // IsSameAs compares enchantment along with the other equipment fields.
         if (this.m_EqLevel != other.m_EqLevel)
             return false;
         if (this.m_EqSlot != other.m_EqSlot)
