@@ -76,6 +76,7 @@ public class DatabaseMultiplayerWaveComposition : DatabaseBaseObject
 
             m_MultiplayerWaveTag = GetValueFromDict<string>(jsonDict, "mpWaveTag", string.Empty, true);
             m_WaveCompositionString = GetValueFromDict<string>(jsonDict, "composition", string.Empty, true);
+            m_SubWaves = null;
             m_WaveNumber = (int)GetLongValueFromDict(jsonDict, "waveNumber", -1, true);
         }
         catch (Exception e)
@@ -105,12 +106,12 @@ public class DatabaseMultiplayerWaveComposition : DatabaseBaseObject
     }
 
     /// <summary>
-    /// Does not reset m_SubWaves, so a cache that was already built keeps the old string's
-    /// sub-waves.
+    /// Resets m_SubWaves, so the next read parses the new string's sub-waves.
     /// </summary>
     public void SetWaveCompositionString(string a_Composition)
     {
         m_WaveCompositionString = a_Composition;
+        m_SubWaves = null;
     }
 
     public void SetWaveNumber(int a_WaveNumber)
