@@ -125,9 +125,8 @@ public class DatabaseQuestObjectiveCollect : DatabaseQuestObjective
 			base.LoadFromDictionary(jsonDict, mainThread);
 
 			m_ItemTag			= GetValueFromDict<string>(jsonDict, "itemTag", "");
-			// A missing quota loads as 0, which makes the objective count as complete before
-			// anything is collected.
-			m_QuotaRequired		= GetValueFromDict<int>(jsonDict, "quota", 0, true);
+			// A missing quota loads as 1, the same as a newly created objective.
+			m_QuotaRequired		= GetValueFromDict<int>(jsonDict, "quota", 1, true);
 			m_Spawner3DAssetTag	= GetValueFromDict<string>(jsonDict, "spawnerTag", "");
 		}
 		catch (Exception exception)
@@ -282,21 +281,20 @@ public class DatabaseQuestObjectiveCollect : DatabaseQuestObjective
 	//--COLLECT-EVENT-HANDLING------------------
 	public void ItemCollected(string a_Tag, int a_Quantity)
 	{
-		// The quantity picked up is ignored, so one pickup event of several items still counts as
-		// one.
+		// Each pickup event adds the full quantity picked up to the count.
 		if ( !m_IsObjectiveCompleted && m_ItemTag == a_Tag )
 		{
-			IncrementQuantityCollected();
+			m_QuantityCollected += a_Quantity;
 
 			Texture2D assetTexture = null;
-			// m_Item is read without a null check; a tag that never resolved in FullyPopulateData
-			// fails here.
-			if ( m_Item.Get2DAsset() != null )
+			// m_Item can be null when its tag never resolved in FullyPopulateData; the tag is
+			// shown instead.
+			if ( m_Item != null && m_Item.Get2DAsset() != null )
 			{
 				assetTexture = m_Item.Get2DAsset().Asset2DTexture;
 			}
 
-			string notificationMessage = "Collected " + m_Item.GetSingularName() + "!" + "\n" + "Collected " + m_QuantityCollected + "/" + m_QuotaRequired;
+			string notificationMessage = "Collected " + (m_Item != null ? m_Item.GetSingularName() : m_ItemTag) + "!" + "\n" + "Collected " + m_QuantityCollected + "/" + m_QuotaRequired;
 			if ( assetTexture != null)
 			{
 				NotificationSystem.instance.SubmitSprite(notificationMessage, assetTexture);

@@ -166,8 +166,8 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 		{
 			base.LoadFromDictionary(jsonDict, mainThread);
 
-			// A missing quota loads as 0, which completes the objective on the first check.
-			m_QuotaRequired 		= GetValueFromDict<int>(jsonDict, "quota", 0, true);
+			// A missing quota loads as 1, the same as a newly created objective.
+			m_QuotaRequired 		= GetValueFromDict<int>(jsonDict, "quota", 1, true);
 
 			// Tag lists come back as object arrays from the dictionary and are turned into
 			// strings; a missing key leaves an empty list.
