@@ -60,10 +60,10 @@ public class DatabaseQuestStep : DatabaseBaseObject
 		
 		m_QuestObjectiveTags = new List<string>();
 		
-		// Region and tileset lists are shared with the source, not copied, so changing one step's
-		// list changes the other's.
-		m_StepRegionTags = other.m_StepRegionTags;
-		m_StepTilesetTags = other.m_StepTilesetTags;
+		// Region and tileset lists are copied from the source, so changing one step's
+		// list does not change the other's.
+		m_StepRegionTags = (other.m_StepRegionTags != null) ? new List<string>(other.m_StepRegionTags) : null;
+		m_StepTilesetTags = (other.m_StepTilesetTags != null) ? new List<string>(other.m_StepTilesetTags) : null;
 		
 		if( other.m_QuestObjectiveTags != null )
 		{
