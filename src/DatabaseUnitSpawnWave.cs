@@ -27,9 +27,8 @@ public class DatabaseUnitSpawnWave : DatabaseBaseObject
     : base( (DatabaseBaseObject)other)
     {
         m_DifficultyRange = other.m_DifficultyRange;
-        // Shares the same array rather than copying it, so changing quantities on either wave also
-        // changes the other.
-        m_ArchetypesToSpawn = other.m_ArchetypesToSpawn;
+        // Copies the array, so each wave keeps its own quantities.
+        m_ArchetypesToSpawn = (int[])other.m_ArchetypesToSpawn.Clone();
     }
 
     #endregion // Class constructors
