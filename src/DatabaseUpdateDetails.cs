@@ -163,11 +163,13 @@ public class DatabaseUpdateDetails
         {
             merged_database.m_DatabaseVersion = first.m_DatabaseVersion;
             merged_database.m_DatabaseDownloadURL = first.m_DatabaseDownloadURL;
+            merged_database.m_DatabaseABIndex = first.m_DatabaseABIndex;
         }
         else
         {
             merged_database.m_DatabaseVersion = second.m_DatabaseVersion;
             merged_database.m_DatabaseDownloadURL = second.m_DatabaseDownloadURL;
+            merged_database.m_DatabaseABIndex = second.m_DatabaseABIndex;
         }
 
         foreach (DatabaseUpdateAssetBundleInfo firstDatabaseInfo in first.m_DatabaseUpdateAssetBundles)
