@@ -179,9 +179,9 @@ public class DatabaseWeaponComponent : DatabaseBaseObject
 
             // Some duplicate models also contain the "asset3DTag" data, some use "componentTag" instead.
             m_Asset3DTag = GetValueFromDict(jsonDict, "asset3DTag", string.Empty, false);
-            // The "componentTag" value, when present, replaces "asset3DTag". If it is absent, the
-            // earlier value is kept as the default.
-            m_Asset3DTag = GetValueFromDict(jsonDict, "componentTag", m_Asset3DTag, true);
+            // The "componentTag" value is used only when "asset3DTag" is absent or empty.
+            if (string.IsNullOrEmpty(m_Asset3DTag))
+                m_Asset3DTag = m_ComponentTag;
         }
         catch (Exception kException)
         {
