@@ -183,7 +183,7 @@ public class DrinaPhaseController : MonoBehaviour
             // down both bosses and the climber.
             if (m_Drina == null || m_Drina.m_GameObject.activeSelf == false || m_Drina.CurrentHealth <= 0)
             {   m_Ended = true;
-                if (m_Drina.m_GameObject != null)
+                if (m_Drina != null && m_Drina.m_GameObject != null)
                 {   Destroy(m_Drina.m_GameObject);  }
                 if (m_PetSpiderC.m_GameObject != null)
                 {   Destroy(m_PetSpiderC.m_GameObject);     }
@@ -616,14 +616,14 @@ public class DrinaPhaseController : MonoBehaviour
 			yield return null;
             
             if (cocoonTargetedTimer <= 0)
-            {   cocoonTargetedTimer = 5.0f - (4.5f * (m_PhaseTimer / m_PhaseOneMaxTime));
+            {   cocoonTargetedTimer = 5.0f - (4.5f * Mathf.Clamp01(m_PhaseTimer / m_PhaseOneMaxTime));
                 
                 Vector3 cocoonPoint = PlayerCombatant.m_Instance.m_Transform.position;
                 cocoonPoint.y = 0.1f;
                 trapsList.Add(Instantiate(m_Prefab_CocoonTrapInstance, cocoonPoint, Quaternion.identity) as GameObject);
             }
             if (cocoonRandomTimer <= 0)
-            {   cocoonRandomTimer = 1.0f - (0.75f * (m_PhaseTimer / m_PhaseOneMaxTime));
+            {   cocoonRandomTimer = 1.0f - (0.75f * Mathf.Clamp01(m_PhaseTimer / m_PhaseOneMaxTime));
                 
                 // The arguments are (max, min), so the random traps use a range between 2 and
                 // m_RandomTrapsAppearRadius around the player.
