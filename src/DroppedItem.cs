@@ -33,35 +33,38 @@ public class DroppedItem : MonoBehaviour
 					t = bfsResources.Load(i.GetFormatted2DString()) as Texture;
 				}
 
-				if(t != null)
+				if(i != null)
 				{
-					NotificationSystem.instance.SubmitSprite("Item found! (" + i.m_Name + ")", t);
-				}
-				else
-				{
-					NotificationSystem.instance.Submit("Item found! (" + i.m_Name + ")");
-					Debug.LogError("Couldn't find icon for item: " + m_ItemTag);
-				}
+					if(t != null)
+					{
+						NotificationSystem.instance.SubmitSprite("Item found! (" + i.m_Name + ")", t);
+					}
+					else
+					{
+						NotificationSystem.instance.Submit("Item found! (" + i.m_Name + ")");
+						Debug.LogError("Couldn't find icon for item: " + m_ItemTag);
+					}
 
-				Color c = Color.white;
-				// Any rarity not listed keeps white.
-				switch(i.m_Rarity)
-				{
-					case adv_ItemStructs.Rarity.COMMON:
-						c = Color.white;
-						break;
-					case adv_ItemStructs.Rarity.RARE:
-						c = Color.cyan;
-						break;
-					case adv_ItemStructs.Rarity.UNIQUE:
-						c = Color.yellow;
-						break;
-					case adv_ItemStructs.Rarity.LEGENDARY:
-						c = Color.magenta;
-						break;
-				}
+					Color c = Color.white;
+					// Any rarity not listed keeps white.
+					switch(i.m_Rarity)
+					{
+						case adv_ItemStructs.Rarity.COMMON:
+							c = Color.white;
+							break;
+						case adv_ItemStructs.Rarity.RARE:
+							c = Color.cyan;
+							break;
+						case adv_ItemStructs.Rarity.UNIQUE:
+							c = Color.yellow;
+							break;
+						case adv_ItemStructs.Rarity.LEGENDARY:
+							c = Color.magenta;
+							break;
+					}
 
-				PopupTextManager.ShowMessage("Found " + i.m_Name + "!", c, PopupTextType.FLOATUP, PlayerCombatant.m_Instance.m_Transform.position, 0.8f);
+					PopupTextManager.ShowMessage("Found " + i.m_Name + "!", c, PopupTextType.FLOATUP, PlayerCombatant.m_Instance.m_Transform.position, 0.8f);
+				}
 			}
 
 	        adv_InventoryManager.m_InventManager.AddItem(m_ItemTag, m_ItemCount, false);
