@@ -203,6 +203,7 @@ public class DungeonLevelGenerator_2 : MonoBehaviour
                 if (Time.realtimeSinceStartup > m_StartTime + m_TimeOut)
                 {
                     Debug.LogWarning("You have angered the God of Luck. Please sacrifice a goat and try again");
+                    m_IsGenerating = false;
                     a_XSize = -1;
                     a_YSize = -1;
                     a_DungeonLength = -1;
@@ -243,6 +244,7 @@ public class DungeonLevelGenerator_2 : MonoBehaviour
                     if (Time.realtimeSinceStartup > m_StartTime + m_TimeOut)
                     {
                         Debug.LogWarning("You have angered the God of Luck. Please sacrifice a goat and try again");
+                        m_IsGenerating = false;
                         a_XSize = -1;
                         a_YSize = -1;
                         a_DungeonLength = -1;
@@ -363,8 +365,8 @@ public class DungeonLevelGenerator_2 : MonoBehaviour
             m_Tiles[i].CalculateIndex();
         }
 
-        // Cleared only on success; the early null returns leave it set, so the next call reuses
-        // the old start time.
+        // Cleared on success here and on the timed-out null returns above, so the next call
+        // takes a fresh start time.
         m_IsGenerating = false;
 
         return m_Tiles.ToArray();
