@@ -76,6 +76,7 @@ public class DungeonManager : MonoBehaviour
                     case DungeonState.IN_DIALOGUE:
                         break;
                     case DungeonState.SYSTEMS_UNPAUSE:
+                        UnpauseDungeon();
                         break;
                     case DungeonState.IN_MAZE:
                         // Time is resumed only when leaving a state that paused it. Reaching
