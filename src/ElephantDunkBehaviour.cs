@@ -146,6 +146,12 @@ public class ElephantDunkBehaviour : BaseBehaviour
 			{
 				StopAI();
 			}
+			else
+			{
+				m_AIManager.m_NavigationAgent.CancelActiveRequest();
+				m_AIManager.m_NavRequestCompleted = true;
+				StopAI();
+			}
 		}
 	}
 	
