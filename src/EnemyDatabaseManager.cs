@@ -104,14 +104,17 @@ public class EnemyDatabaseManager : MonoBehaviour
         foreach ( BehaviourOverrideClass _Behaviour in _Behaviours)
         {
             // this is the count
-            m_NumSkills += DatabaseManagerSpiritAnimals.m_DatabaseData.GetBehaviourByClass(_Behaviour.m_ClassName).GetSkillTags().Count;
+            if ( !string.IsNullOrEmpty(DatabaseBehaviour.GetComponentNameString(_Behaviour.m_ClassName)))
+            {
+                m_NumSkills += DatabaseManagerSpiritAnimals.m_DatabaseData.GetBehaviourByClass(_Behaviour.m_ClassName).GetSkillTags().Count;
+            }
         }
         // add behaviors to GO:
         for( int i =0; i< _Behaviours.Count; i++)
         {
             BehaviourOverrideClass _Behaviour = _Behaviours[i];
 
-            // Behaviours with no component name are skipped, but their skills were still counted
+            // Behaviours with no component name are skipped, and their skills were not counted
             // above.
             string _scriptName = DatabaseBehaviour.GetComponentNameString(_Behaviour.m_ClassName);
             
