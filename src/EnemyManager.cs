@@ -297,6 +297,8 @@ public class EnemyManager : MonoBehaviour
 		}
 		m_EnemyPrefabPools.Remove( a_OldIdentifier);
 		m_EnemyPrefabPools.Add( a_NewIdentifier, a_Pool);
+		m_EnemyAIControllers[a_NewIdentifier] = GetEnemiesOfType( a_OldIdentifier);
+		m_EnemyAIControllers.Remove( a_OldIdentifier);
 		return true;	
 	}
 	
