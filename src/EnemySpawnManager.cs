@@ -463,12 +463,17 @@ public class EnemySpawnManager : MonoBehaviour
 
                     unitsSpawned = true;
                 }
-                // The boss is spawned even if the normal wave failed. Because the tile data is
-                // then not added to the dictionary, the boss's unit record is kept only in this
-                // local object.
+                // The boss is spawned even if the normal wave failed. In that case the tile data
+                // is added to the dictionary here, so the boss's unit record is still tracked.
                 if (spawnedBossEnemy)
                 {
                     SpawnBoss(tileSpawnPoints[randomSpawnPointIndex], unitSpawnData, defeatObjective);
+                    if (!m_TileUnitSpawnData.ContainsKey(a_TileIndex) && unitSpawnData.GetUnitSpawnData().Count > 0)
+                    {
+                        unitSpawnData.SetTileUnitsActive(true);
+                        unitSpawnData.ResetSpawnTimer();
+                        m_TileUnitSpawnData.Add(a_TileIndex, unitSpawnData);
+                    }
                 }
             }
             else 
