@@ -86,9 +86,12 @@ public class FoxTailSkill_g : Skill_2
         {
             for (int i = 0; i < 5; i++)//try 5 times to get a valid neighbour
             {
-                _point = this.m_Owner.m_Transform.position + new Vector3(this.GetRandomJumpOrd(), 0f, this.GetRandomJumpOrd());
-                if (CheckTeleportPointValidity(_point))
+                Vector3 _candidate = this.m_Owner.m_Transform.position + new Vector3(this.GetRandomJumpOrd(), 0f, this.GetRandomJumpOrd());
+                if (CheckTeleportPointValidity(_candidate))
+                {
+                    _point = _candidate;
                     break;
+                }
             }
         }
         if (_point != Vector3.zero)
