@@ -99,6 +99,8 @@ public class FriendsListGUI : MonoBehaviour
 
     void OnGotFriendListResponse(bool a_Success, ServerResponse a_Response)
     {
+        if (!enabled || !gameObject.activeInHierarchy)
+            return;
 
         if (a_Success)
         {
