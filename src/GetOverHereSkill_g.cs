@@ -233,10 +233,13 @@ public class GetOverHereSkill_g : Skill_2
         _tchifx.GetComponent<TrailRenderer>().autodestruct = true; 
         Destroy(_tchi);
 
-        // This needs ShowChargeEffectOnPet to have returned an object. It returns null when no
+        // This is skipped when ShowChargeEffectOnPet has not returned an object. It returns null when no
         // effect manager or clone exists.
-        _petChargeParticles.transform.parent = m_Owner.m_Transform.root;
-        _petChargeParticles.SetActive(false);
+        if (_petChargeParticles != null)
+        {
+            _petChargeParticles.transform.parent = m_Owner.m_Transform.root;
+            _petChargeParticles.SetActive(false);
+        }
 
         m_PetGameObject.GetComponent<Collider>().enabled = true;
         SeriouslyEnablePet();
