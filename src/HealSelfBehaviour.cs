@@ -18,6 +18,11 @@ public class HealSelfBehaviour : BaseBehaviour
         m_SkillLevel = Mathf.RoundToInt(DatabaseBaseObject.GetFloatValueFromDict(a_Overrides, SKILL_LEVEL_TAG, m_SkillLevel));
         
         //Support for multiple skills
+        if (a_SkillTags == null)
+        {
+            return;
+        }
+
         m_SkillTag = a_SkillTags[0];
 
         foreach (string skill in a_SkillTags)
@@ -103,7 +108,7 @@ public class HealSelfBehaviour : BaseBehaviour
             m_BlinkCol = Color.green;
             TurnOnBlinking();
 
-            m_AIManager.GetCombatant().DoSkill("heal");
+            m_AIManager.GetCombatant().DoSkill(m_SkillTag);
             StopAI();
         }
     }
