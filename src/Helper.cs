@@ -547,9 +547,9 @@ public partial class Helper
 	{
 		// we can create a new date format string if you need...
 		System.DateTime _Time = System.DateTime.Now;
-		// No zero padding. Example: 9:05:07 on 3 Jan gives "Year:1:3_9-5-7". The ':' characters
-		// can make the name invalid on some file systems.
-		string _DateString = _Time.Year + ":" + _Time.Month + ":" + _Time.Day + "_" + _Time.Hour + "-" + _Time.Minute + "-" + _Time.Second;
+		// No zero padding. Example: 9:05:07 on 3 Jan gives "Year-1-3_9-5-7". Only '-' and '_'
+		// separate the parts.
+		string _DateString = _Time.Year + "-" + _Time.Month + "-" + _Time.Day + "_" + _Time.Hour + "-" + _Time.Minute + "-" + _Time.Second;
 		
 		string _MoveToPath = Application.persistentDataPath + "/Backups/" + "Guest_Save_" + _DateString + ".txt";
 		
