@@ -335,9 +335,9 @@ public class HoverTooltip : MonoBehaviour
             case TooltipTypes.GeneralItem:
                 return m_GeneralItemAnchors;
             case TooltipTypes.WeaponSingle:
-                return m_SingleArmourAnchors;
-            default:
                 return m_SingleWeaponAnchors;
+            default:
+                return m_SingleArmourAnchors;
         }
     }
 
@@ -433,7 +433,7 @@ public class HoverTooltip : MonoBehaviour
 
     /// <summary>
     /// Compares against whatever is equipped in the same slot. The same item tag counts as the
-    /// equipped item and uses the single panel.
+    /// equipped item and uses the single panel, as does a weapon whose slot is empty.
     /// </summary>
     public void InitEqItem(adv_Equipment a_Equip, Texture a_Icon)
     {
@@ -448,9 +448,10 @@ public class HoverTooltip : MonoBehaviour
                 adv_Weapon tempWeap = a_Equip as adv_Weapon;
                 adv_Weapon tempWeap2 = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)a_Equip.m_Slot] as adv_Weapon;
 
-                if (tempWeap.m_ItemTag == tempWeap2.m_ItemTag)
+                if (tempWeap2 == null
+                    || tempWeap.m_ItemTag == tempWeap2.m_ItemTag)
                 {
-                    m_SingleWeaponHover.PopulateGUI(tempWeap, a_Icon, true);
+                    m_SingleWeaponHover.PopulateGUI(tempWeap, a_Icon, tempWeap2 != null);
                     m_LastType = TooltipTypes.WeaponSingle;
                 }
                 else
