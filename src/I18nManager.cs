@@ -848,6 +848,7 @@ public class I18nManager
 						allKeys[i].m_TagName = m_AllTags[0].m_TagName;
 					}
 				}
+				I18nManager.SaveKeysTagReferenceOnly(language, allKeys, allKeys, true);
 			}
 			else
 			{
