@@ -124,7 +124,7 @@ public class I18nUILabelPrefixSuffix : I18nBaseText
 
     /// <summary>
     /// A null key is logged but not returned from; the ordering switch below reads
-    /// m_I18nKey.m_PrefixSuffixOrdering.
+    /// m_I18nKey.m_PrefixSuffixOrdering only when the key is set.
     /// </summary>
     public override void UpdateText()
     {
@@ -189,7 +189,10 @@ public class I18nUILabelPrefixSuffix : I18nBaseText
         // The names say where the translated prefix, suffix and m_Text go. prefixText always comes
         // second and suffixText fourth, whatever the order. For example, with CentreSuffixPrefix,
         // m_Text "A", prefixText "b", suffix "S", suffixText "c" and prefix "P" give "AbScP".
-        if (m_I18nKey.m_PrefixSuffixOrdering == PrefixSuffixOrder.CentrePrefixSuffix)
+        if (m_I18nKey == null)
+        {
+        }
+        else if (m_I18nKey.m_PrefixSuffixOrdering == PrefixSuffixOrder.CentrePrefixSuffix)
         {
             translatedString = m_Text + prefixText + prefix + suffixText + suffix;
         }
@@ -214,7 +217,7 @@ public class I18nUILabelPrefixSuffix : I18nBaseText
             translatedString = suffix + prefixText + prefix + suffixText + m_Text;
         }
 
-        // If no ordering matches, the label is set to empty text.
+        // If the key is missing or no ordering matches, the label is set to empty text.
         SetText(translatedString);
 
         if (GetText() != translatedString)
