@@ -33,9 +33,10 @@ public class IcebergSkill_g : Skill_2
         m_Owner.m_AnimManager.PlaySkillAnimation("Heal", 1f);
         Vector3 _posToSpawn; 
         Combatant _taTarg = null;
-        // Searches at radii 0.25, 1.25 and 2.25. The break only leaves the inner loop, so later
-        // radii can overwrite _taTarg, and the last collider checked decides the target.
-        for (int j = 0; j < 3; j++)
+        bool _found = false;
+        // Searches at radii 0.25, 1.25 and 2.25. The search stops at the smallest radius that
+        // holds a candidate, so a nearer foe is preferred over farther ones.
+        for (int j = 0; j < 3 && !_found; j++)
         {
             Collider[] _cols = Physics.OverlapSphere(this.m_TargetPosition, (float)j + 0.25f, 2101248);
             for (int i = 0; i < _cols.Length; i++)
@@ -48,6 +49,7 @@ public class IcebergSkill_g : Skill_2
                     continue;
                 if (_taTarg != null && !(_taTarg is PetCombatant))
                 {
+                    _found = true;
                     break;
                 }
             }
