@@ -256,6 +256,7 @@ public class IngameCursor : MonoBehaviour
 
 	private void OnEnable()
 	{
+		m_CanStartCoroutine = true;
 		if(m_HasInitialised)
 		{
 			SetState(State.STANDARD);
