@@ -55,30 +55,21 @@ public class InternetConnection : MonoBehaviour
     {
         m_IsBlockingInternet = true;
         SetHasInternet(false);
+        InternetBlockedEvent();
     }
 
     public static void UnblockInternet()
     {
         m_IsBlockingInternet = false;
+        InternetUnblockedEvent();
     }
 
     private void CheckInternet()
     {
         m_CheckTimer = 0.0f;
 
-        // Assumes online, then lets a failed DNS lookup flip the flag back to false.
-        SetHasInternet(true);
-
-        // Try to connect using DSN.
-        try
-        {
-            // Blocks the calling frame until the DNS lookup returns or throws.
-            System.Net.Dns.GetHostEntry(m_DNSCheck);
-        }
-        catch
-        {
-            SetHasInternet(false);
-        }
+        // Pings over several frames; the coroutine sets the flag from the outcome.
+        StartCoroutine(PingInternet(m_IPCheck));
     }
 
     /// <summary>
@@ -124,17 +115,19 @@ public class InternetConnection : MonoBehaviour
                 if (!m_IsBlockingInternet)
                 {
                     m_HasInternet = a_HasInternet;
+                    InternetGainedEvent();
                 }
             }
             else
             {
                 m_HasInternet = a_HasInternet;
+                InternetLostEvent();
             }
         }
     }
 
 
-    private void InternetLostEvent()
+    private static void InternetLostEvent()
     {
         if (InternetLostDelegate != null)
         {
@@ -142,7 +135,7 @@ public class InternetConnection : MonoBehaviour
         }
     }
 
-    private void InternetGainedEvent()
+    private static void InternetGainedEvent()
     {
         if (InternetGainedDelegate != null)
         {
@@ -150,7 +143,7 @@ public class InternetConnection : MonoBehaviour
         }
     }
 
-    private void InternetBlockedEvent()
+    private static void InternetBlockedEvent()
     {
         if (InternetBlockedDelegate != null)
         {
@@ -159,7 +152,7 @@ public class InternetConnection : MonoBehaviour
     }
 
 
-    private void InternetUnblockedEvent()
+    private static void InternetUnblockedEvent()
     {
         if (InternetUnblockedDelegate != null)
         {
