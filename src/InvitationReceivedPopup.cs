@@ -37,7 +37,7 @@ public class InvitationReceivedPopup : MonoBehaviour
         MultiplayerInvitesManager.OnInvitationReceived += OnInvitationReceived;
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         MultiplayerInvitesManager.OnInvitationReceived -= OnInvitationReceived;
     }
