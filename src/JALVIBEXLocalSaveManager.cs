@@ -422,6 +422,7 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
             // The cast boxes the value as a float. bond_level is already a float, so the boxed
             // type does not change.
             m_Dictionary.Add("bond_level", (float)this.Character.BondLevel);
+            m_Dictionary.Add("max_bond_level", this.Character.MaxBondLevel);
             m_Dictionary.Add("level", this.Character.Level);
             m_Dictionary.Add("savegame", this.Character.SaveGame);
             m_Dictionary.Add("appearance", this.Character.Appearance);
@@ -433,6 +434,9 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
             m_Dictionary.Add("unique_event_data", this.Character.CharacterUniqueEventData);
             m_Dictionary.Add("fortitude", this.Character.Fortitude);
             m_Dictionary.Add("weapon_damage", this.Character.WeaponDamage);
+            m_Dictionary.Add("weapon_speed", this.Character.WeaponSpeed);
+            m_Dictionary.Add("ranged_damage", this.Character.RangedDamage);
+            m_Dictionary.Add("ranged_speed", this.Character.RangedSpeed);
             m_Dictionary.Add("critical_hit", this.Character.CriticalHit);
             m_Dictionary.Add("movement", this.Character.Movement);
             m_Dictionary.Add("armor", this.Character.Armor);
