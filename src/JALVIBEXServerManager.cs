@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Security.Cryptography;
 using System.Collections.Generic;
+using System.Globalization;
 using JsonFx.Json;
 using UnityEngine;
 
@@ -382,11 +383,11 @@ public class JALVIBEXServerManager : MonoBehaviourSingletonPersistent<JALVIBEXSe
 				// Build the request again.
 				if(a_Request.m_WWWForm != null)
 				{
-					a_Request = BuildRequest(a_Request.m_URL, a_Request.m_Token, a_Request.m_PostData, a_Request.m_BinaryPostData, a_Request.m_Method);
+					a_Request.m_WWW = BuildRequest(a_Request.m_URL, a_Request.m_Token, a_Request.m_PostData, a_Request.m_BinaryPostData, a_Request.m_Method).m_WWW;
 				}
 				else
 				{
-					a_Request = BuildRequest(a_Request.m_URL, a_Request.m_Token, a_Request.m_JsonData, a_Request.m_Method);
+					a_Request.m_WWW = BuildRequest(a_Request.m_URL, a_Request.m_Token, a_Request.m_JsonData, a_Request.m_Method).m_WWW;
 				}
 					
 				// Reapply the specific custom data.
@@ -759,7 +760,7 @@ public class JALVIBEXServerManager : MonoBehaviourSingletonPersistent<JALVIBEXSe
         charDict.Add("primary", a_IsPrimary.ToString());
         charDict.Add("pet_name", a_PetName);
         charDict.Add("pet_type", a_PetType);
-        charDict.Add("bond_level", a_BondLevel.ToString());
+        charDict.Add("bond_level", a_BondLevel.ToString(CultureInfo.InvariantCulture));
         charDict.Add("level", a_Level.ToString());
         charDict.Add("savegame", a_SaveGame);
         charDict.Add("appearance", a_Appearance);
@@ -822,16 +823,16 @@ public class JALVIBEXServerManager : MonoBehaviourSingletonPersistent<JALVIBEXSe
         Dictionary<string, string> charDict = new Dictionary<string, string>();
 
         charDict.Add("level", a_Level.ToString());
-        charDict.Add("bond_level", a_BondLevel.ToString());
-        charDict.Add("max_bond_level", a_MaxBondLevel.ToString());
+        charDict.Add("bond_level", a_BondLevel.ToString(CultureInfo.InvariantCulture));
+        charDict.Add("max_bond_level", a_MaxBondLevel.ToString(CultureInfo.InvariantCulture));
         charDict.Add("fortitude", a_Fortitude.ToString());
-        charDict.Add("weapon_damage", a_WeaponDamage.ToString());
-        charDict.Add("weapon_speed", a_WeaponSpeed.ToString());
-        charDict.Add("ranged_damage", a_RangedDamage.ToString());
-        charDict.Add("ranged_speed", a_RangedSpeed.ToString());
+        charDict.Add("weapon_damage", a_WeaponDamage.ToString(CultureInfo.InvariantCulture));
+        charDict.Add("weapon_speed", a_WeaponSpeed.ToString(CultureInfo.InvariantCulture));
+        charDict.Add("ranged_damage", a_RangedDamage.ToString(CultureInfo.InvariantCulture));
+        charDict.Add("ranged_speed", a_RangedSpeed.ToString(CultureInfo.InvariantCulture));
         charDict.Add("critical_hit", a_CriticalHit.ToString());
-        charDict.Add("movement", a_Movement.ToString());
-        charDict.Add("armor", a_Armour.ToString());
+        charDict.Add("movement", a_Movement.ToString(CultureInfo.InvariantCulture));
+        charDict.Add("armor", a_Armour.ToString(CultureInfo.InvariantCulture));
         charDict.Add("savegame", a_SaveGame);
         charDict.Add("appearance", a_Appearance);
         charDict.Add("equipment_slots", a_EquipmentSlots);
@@ -2155,7 +2156,7 @@ public class JALVIBEXServerManager : MonoBehaviourSingletonPersistent<JALVIBEXSe
             return null;
         }
 
-        string url = urlPrefix + "Rmf/AbuseReport?APIKey=" + a_ApiKey + "&Sender=" + a_ThisUserID + "&HandleReported=" + a_Offender + "&Reason=" + a_Message;
+        string url = urlPrefix + "Rmf/AbuseReport?APIKey=" + a_ApiKey + "&Sender=" + a_ThisUserID + "&HandleReported=" + a_Offender + "&Reason=" + WWW.EscapeURL(a_Message);
 
         ServerRequest request = BuildGETRequest(url, currentUser.Token);
 
