@@ -96,7 +96,7 @@ public class Joystick : MonoBehaviour
 
     private void OnEnable()
     {
-        if (!this.m_ShowJoystick)
+        if (!this.m_ShowJoystick || this.m_JoystickActive)
         {
             this.m_JoystickActive = false;
             this.m_JoystickMotion = UnityEngine.Vector3.zero;
@@ -138,7 +138,14 @@ public class Joystick : MonoBehaviour
             this.m_JoystickMotion = point - this.m_OriginalPressedPosition;
             // Motion is normalised before the limit check, so the stick reports only direction and
             // never partial tilt.
-            this.m_JoystickMotion.Normalize();
+            if (this.m_JoystickMotion.magnitude > this.m_JoystickDeadzoneLimit)
+            {
+                this.m_JoystickMotion.Normalize();
+            }
+            else
+            {
+                this.m_JoystickMotion = UnityEngine.Vector3.zero;
+            }
             // Only the sprite is held to the drag radius; the motion vector is unaffected.
             if (UnityEngine.Vector3.Distance(point, this.m_OriginalPressedPosition) > this.m_JoystickDragLimit)
             {
