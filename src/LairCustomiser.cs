@@ -574,7 +574,7 @@ public class LairCustomiser : MonoBehaviour
 				m_CameraMoving = true;
 			}
 			
-			if(m_3DCamera.transform.localEulerAngles.x < m_CamLookDownAngle)
+			if(Mathf.DeltaAngle(0f, m_3DCamera.transform.localEulerAngles.x) < m_CamLookDownAngle)
 			{
 				m_3DCamera.transform.Rotate(m_RotateSpeed*Time.deltaTime, 0, 0);
 				m_CameraMoving = true;
@@ -588,7 +588,7 @@ public class LairCustomiser : MonoBehaviour
 				m_CameraMoving = true;
 			}
 			
-			if(m_3DCamera.transform.localEulerAngles.x > m_CamLookUpAngle)
+			if(Mathf.DeltaAngle(0f, m_3DCamera.transform.localEulerAngles.x) > m_CamLookUpAngle)
 			{
 				m_3DCamera.transform.Rotate(-m_RotateSpeed*Time.deltaTime, 0, 0);
 				m_CameraMoving = true;
@@ -1200,8 +1200,7 @@ public class LairCustomiser : MonoBehaviour
 	public void DeselectFurniture()
 	{
 		// A valid final spot re-occupies the squares. On an invalid one, the piece rotates and
-		// moves back to its original pose. Its old squares are not re-marked in that case, so they
-		// stay free.
+		// moves back to its original pose, and its original squares are marked occupied again.
 		if(m_LastFurnitureValid == true)//If set down in valid position
 		{
 			if(m_SelectedFurniture.m_FurnitureType == FurnitureType.WallMount)
@@ -1235,6 +1234,24 @@ public class LairCustomiser : MonoBehaviour
 				m_SelectedFurniture.RotateCounterClockwise();
 			}
 			m_SelectedFurniture.SetGridPosition(m_OriginalPosition.x, m_OriginalPosition.y);
+			m_LastFurniturePositions = m_SelectedFurniture.GetGridPositions();
+			for(int i = 0; i < m_LastFurniturePositions.Length; i++)
+			{
+				if(m_SelectedFurniture.m_FurnitureType == FurnitureType.WallMount)
+				{
+					foreach (LairSquare square in m_WallGrid)
+					{
+						if (square.m_XValue == m_LastFurniturePositions[i].x && square.m_YValue == m_LastFurniturePositions[i].y)
+						{
+							square.SetOccupiedFurniture(m_SelectedFurniture);
+						}
+					}
+				}
+				else
+				{
+					m_Grid[GetXIndex(m_LastFurniturePositions[i].x), GetYIndex(m_LastFurniturePositions[i].y)].SetOccupiedFurniture(m_SelectedFurniture);
+				}
+			}
 		}
 
 		SetRendererColour(m_SelectedFurniture, Color.white);

@@ -223,6 +223,12 @@ namespace UnityEngine
 			return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 		}
 
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = Repeat(target - current, 360f);
+			return delta > 180f ? delta - 360f : delta;
+		}
+
 		public static float PingPong(float t, float length)
 		{
 			t = Repeat(t, length * 2f);
