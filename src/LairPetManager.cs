@@ -438,6 +438,7 @@ public class LairPetManager : MonoBehaviour
 
 	private IEnumerator SleepToStandTransitionCoroutine()
 	{
+		bool _PrevHijacked = m_WasHijacked;
 		m_WasHijacked = true;
 		
 		// The indexer yields null for a missing clip, so this checks the clip exists.
@@ -469,7 +470,7 @@ public class LairPetManager : MonoBehaviour
 		// transition.
 		m_RefreshTimer = m_BehaviourRefreshRate;
 		
-		m_WasHijacked = false;
+		m_WasHijacked = _PrevHijacked;
 	}
 
 	
