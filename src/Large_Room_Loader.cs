@@ -39,6 +39,10 @@ public class Large_Room_Loader : MonoBehaviour
         {
             StartCoroutine(StartLoadTileScene(goToRoom));
         }
+        else
+        {
+            m_HasFinishedLoading = true;
+        }
 
 	}
 
