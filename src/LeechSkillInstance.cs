@@ -18,6 +18,7 @@ public class LeechSkillInstance : SkillInstance
     private float m_TickTimer = 0f;
     private float m_TickInterval = 0f;
     private float m_DamagePerTick = 0f;
+    private Condition[] m_TickConditions;
 
     public SphereCollider m_SphereTrigger;
     public string m_TargetHitSFX;
@@ -60,6 +61,7 @@ public class LeechSkillInstance : SkillInstance
         }
 
         m_SoundManager = a_SoundManager;
+        m_TickConditions = a_AtkInstance.m_Conditions ?? new Condition[0];
 
         m_SphereTrigger.enabled = true;
 
@@ -146,11 +148,11 @@ public class LeechSkillInstance : SkillInstance
 
         if (m_EnemiesInAOE.Count > 0)
         {
-            // Every enemy is hit with the same flat per-tick damage and no conditions. The
-            // reported total assumes full damage landed on each one.
+            // Every enemy is hit with the same flat per-tick damage and the conditions given at
+            // Init(). The reported total assumes full damage landed on each one.
             m_AttackInstance.m_PureDamage = m_DamagePerTick;
             m_AttackInstance.m_FinalDamage = m_DamagePerTick;
-            m_AttackInstance.m_Conditions = new Condition[0];
+            m_AttackInstance.m_Conditions = m_TickConditions;
 
             // Dead enemies are collected and removed after the loop, because a HashSet cannot be
             // changed while it is being enumerated.
