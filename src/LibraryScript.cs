@@ -51,8 +51,17 @@ public class LibraryScript : MonoBehaviour {
 			{
 				m_Books[i].m_Unlocked = true;
 				
-				GameObject temp = Instantiate(m_ButtonPrefab.gameObject) as GameObject;
-				temp.transform.parent = transform;
+				if(!m_DictionaryOfBooks.ContainsKey(m_Books[i].m_BookTitle))
+				{
+					BookButton temp = Instantiate(m_ButtonPrefab) as BookButton;
+					temp.transform.parent = m_BookList.transform;
+					temp.transform.localPosition = Vector3.zero;
+					temp.transform.localScale = Vector3.one;
+					
+					temp.InitBookButton(m_Books[i]);
+					m_DictionaryOfBooks.Add(m_Books[i].m_BookTitle, m_Books[i].m_Book);
+					m_BookList.Reposition();
+				}
 				break;
 			}
 		}
