@@ -384,12 +384,17 @@ public class LoadingScreen : MonoBehaviour
                 Debug.LogError("Loading is fully complete. Firing of OnLoadingStageCompleteCallbackEvent callback");
             }
 
-            OnLoadingStageCompleteCallbackEvent(m_CurrentLoadingStage);
+            LoadingStage completedStage = m_CurrentLoadingStage;
+            System.Action<LoadingStage> stageCompleteCallback = OnLoadingStageCompleteCallback;
             OnLoadingStageCompleteCallback = null;
             LoadingProgress = null;
+            if (stageCompleteCallback != null)
+            {
+                stageCompleteCallback(completedStage);
+            }
 
             // If we are at the last stage, our loading is complete.
-            if (m_CurrentLoadingStage == LoadingStage.LoadingGameSetup)
+            if (completedStage == LoadingStage.LoadingGameSetup)
             {
                 Debug.Log("All loading is complete - hiding the loading screen now!");
 
