@@ -98,8 +98,9 @@ public class EditorStorage
 	}
 
 	/// <summary>
-	/// Splits only on '/', drops empty pieces and rebuilds the path with a leading '/'. The last
-	/// piece is left out only when it contains '.', as a file name would.
+	/// Splits only on '/', drops empty pieces and rebuilds the path, with a leading '/' only where
+	/// the path began with one. The last piece is left out only when it contains '.', as a file
+	/// name would.
 	/// </summary>
 	public static void CreateFolder(string newFolder)
 	{
@@ -112,7 +113,7 @@ public class EditorStorage
 			{
 				if(i != pieces.Length - 1 || !pieces[i].Contains("."))
 				{
-					folder += "/" + pieces[i];
+					folder = (i == 0) ? pieces[i] : folder + "/" + pieces[i];
 				}
 			}
 		}

@@ -17,7 +17,7 @@ public class LocalStorage
 		// Save bytes to given path.
 		public static void SaveBytes (string path, byte[] bytes)
 		{
-				CreateFolder (path);
+				CreateFolder (Path.GetDirectoryName (path) + "/");
 				File.WriteAllBytes (path, bytes);
 		}
 		
@@ -37,7 +37,7 @@ public class LocalStorage
 		// Save string to path.
 		public static void SaveString (string path, string text)
 		{
-				CreateFolder (path);
+				CreateFolder (Path.GetDirectoryName (path) + "/");
 				File.WriteAllText (path, text);
 		}
 		
@@ -88,7 +88,7 @@ public class LocalStorage
 								// Make sure we don't count the last section if a file extension is included (such as project.txt).
 								if (i != folderDir.Length - 1 || !folderDir[i].Contains(".")) {
 										// Add a forward slash to the end of the current saved folder.
-										dirName = dirName + "/" + folderDir [i];
+										dirName = (i == 0) ? folderDir [i] : dirName + "/" + folderDir [i];
 								}
 						}
 				}
