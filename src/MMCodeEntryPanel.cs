@@ -145,9 +145,9 @@ public class MMCodeEntryPanel : MonoBehaviour
     {
         this.m_DoingServerCall = false;
 
-        // a_Response is dereferenced here, so the null checks in the else branch come too late for
-        // a null response.
-        if (a_Response.m_ResponseDict.ContainsKey("signature") == true)
+        // A failed request can leave no response dictionary; it falls through to the else branch,
+        // which reports the error.
+        if (a_Response.m_ResponseDict != null && a_Response.m_ResponseDict.ContainsKey("signature") == true)
         {
             try
             {
@@ -169,7 +169,7 @@ public class MMCodeEntryPanel : MonoBehaviour
                 ShowCodeEntryErrorLabel("An exception occured. Please try again later.");
             }
         }
-        else if (a_Response.m_ResponseDict.ContainsKey("granted_giveaways") == true)
+        else if (a_Response.m_ResponseDict != null && a_Response.m_ResponseDict.ContainsKey("granted_giveaways") == true)
         {
             this.SetupSuccessScreen(a_Response.m_ResponseDict);
             AppMeasurementBinding.SpiritAnimals_Mobile_MarketingCodeSuccess(m_CodeEntered);
@@ -237,7 +237,7 @@ public class MMCodeEntryPanel : MonoBehaviour
         this.m_DoingServerCall = false;
 
         // Another signature means the words were not accepted and a new pair is asked for.
-        if (a_Response.m_ResponseDict.ContainsKey("signature") == true)
+        if (a_Response.m_ResponseDict != null && a_Response.m_ResponseDict.ContainsKey("signature") == true)
         {
             try
             {
@@ -258,7 +258,7 @@ public class MMCodeEntryPanel : MonoBehaviour
             }
         }
 
-        else if (a_Response.m_ResponseDict.ContainsKey("granted_giveaways") == true)
+        else if (a_Response.m_ResponseDict != null && a_Response.m_ResponseDict.ContainsKey("granted_giveaways") == true)
         {
             this.SetupSuccessScreen(a_Response.m_ResponseDict);
             int book = 0;
