@@ -119,6 +119,10 @@ public class MMForgotPasswordScreen : MonoBehaviour {
 				ShowSucessScreen("Your username and password have been emailed to you.");
 			}
 			else if (a_Response.m_ResponseDict.ContainsKey("question")) {
+				if (string.IsNullOrEmpty(m_EnteredUsername)) {
+					ShowErrorLabel("Please enter your username to answer your secret question.");
+					return;
+				}
 				// we have the question back, yo.
 				string _Question = (string)a_Response.m_ResponseDict["question"];
 				m_QuestionLabel.text = _Question;
