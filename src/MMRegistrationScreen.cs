@@ -589,7 +589,8 @@ public class MMRegistrationScreen : MonoBehaviour {
         CorePersistent.Instance.SetGuestAccountStatus(false);
         
         // Gold and tokens from the local player data are added to the new account. Character
-        // selection loads only after this succeeds.
+        // selection loads after this succeeds or its attempts run out.
+        m_NumMigrationAttempts = 0;
         JALVIBEXServerManager.AddCurrency( PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold(), PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGreenheartTokens(), Migration_OnCurrencyUpdated );
     }
 
@@ -603,8 +604,18 @@ public class MMRegistrationScreen : MonoBehaviour {
         }
         else
         {
-            // Retries with the same amounts on every failure, with no attempt limit.
-            JALVIBEXServerManager.AddCurrency( PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold(), PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGreenheartTokens(), Migration_OnCurrencyUpdated );
+            // Retries with the same amounts on failure, up to five attempts in total.
+            m_NumMigrationAttempts++;
+            if(m_NumMigrationAttempts < 5)
+            {
+                JALVIBEXServerManager.AddCurrency( PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGold(), PersistentPlayerData.m_PlayerData.m_PlayerCombat.GetGreenheartTokens(), Migration_OnCurrencyUpdated );
+            }
+            else
+            {
+                Debug.LogError ( "Failed adding currency for guest migration. Giving up. Error: " + a_Response.m_Error + "].");
+                Migration_OnGuestAccountMigrationFailure();
+                JALVIBEXApplication.LoadLevelThroughBlank("scCharacterSelection");
+            }
         }
     }
     
