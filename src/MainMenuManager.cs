@@ -144,8 +144,8 @@ public class MainMenuManager : MonoBehaviour
         {
             yield return www;
 
-            // The try block only logs exceptions; neither callback runs if deserialising or a
-            // callback throws, so the version popup can stay open.
+            // The try block logs exceptions and then passes them to the error callback, so the
+            // caller can still proceed.
             try
             {
                 if (!string.IsNullOrEmpty(www.error))
@@ -168,6 +168,8 @@ public class MainMenuManager : MonoBehaviour
             catch (System.Exception ex)
             {
                 Debug.LogError("Exception getting dict from file at path [" + a_FilePath + "], exception [" + ex + "].");
+                if (a_ErrorCallback != null)
+                    a_ErrorCallback(ex.Message);
             }
         }
     }
