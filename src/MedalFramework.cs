@@ -78,10 +78,14 @@ public class MedalFramework : MonoBehaviour
 	{
 		if (a_Result)
 		{
-			// An empty or null local result raises no FinishedLoadingMedals either.
+			// An empty or null local result still raises FinishedLoadingMedals.
 			if (a_MedalsDict != null && a_MedalsDict.Count > 0)
 			{
 				GotMedalsList(a_MedalsDict);
+			}
+			else if (FinishedLoadingMedals != null)
+			{
+				FinishedLoadingMedals();
 			}
 		}
 		else
