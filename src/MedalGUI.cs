@@ -62,8 +62,8 @@ public class MedalGUI : MonoBehaviour
 			
 			m_State = State.LERP_IN;
 			m_Timer = 0;
-			// The medal leaves the queue only if its data was found. A medal with no data stays
-			// queued and is retried every frame while idle.
+			// The medal leaves the queue once its data is found. A medal with no data is
+			// dropped from the queue.
 			if(m_Queue.Contains(a_MedalGained))
 			{
 				m_Queue.Remove(a_MedalGained);
@@ -72,6 +72,7 @@ public class MedalGUI : MonoBehaviour
 		else
 		{
 			Debug.Log("Data for medal: " + a_MedalGained + "was null??");
+			m_Queue.Remove(a_MedalGained);
 		}
 	}
 
@@ -83,8 +84,8 @@ public class MedalGUI : MonoBehaviour
 		if(m_State == State.LERP_IN)
 		{
 			m_Timer = m_Timer + deltaTime;
-			// The y and z values come from the world position but are written as local values.
-			m_MovementTransform.localPosition = Vector3.Lerp(new Vector3(m_OriginalX, m_MovementTransform.position.y, m_MovementTransform.position.z), new Vector3(m_DesiredX, m_MovementTransform.position.y, m_MovementTransform.position.z), m_Timer/m_TransTime);
+			// The y and z values come from the local position and are written back as local values.
+			m_MovementTransform.localPosition = Vector3.Lerp(new Vector3(m_OriginalX, m_MovementTransform.localPosition.y, m_MovementTransform.localPosition.z), new Vector3(m_DesiredX, m_MovementTransform.localPosition.y, m_MovementTransform.localPosition.z), m_Timer/m_TransTime);
 			if(m_Timer >= m_TransTime)
 			{
 				m_State = State.HOLD;
@@ -104,7 +105,7 @@ public class MedalGUI : MonoBehaviour
 			m_Timer = m_Timer + deltaTime;
 			// The lerp parameter is the time since the hold ended divided by m_TransTime, so it
 			// runs from 0 to 1.
-			m_MovementTransform.localPosition = Vector3.Lerp(new Vector3(m_DesiredX, m_MovementTransform.position.y, m_MovementTransform.position.z), new Vector3(m_OriginalX, m_MovementTransform.position.y, m_MovementTransform.position.z), (m_Timer - (m_TransTime + m_WaitForLerpOut))/m_TransTime);
+			m_MovementTransform.localPosition = Vector3.Lerp(new Vector3(m_DesiredX, m_MovementTransform.localPosition.y, m_MovementTransform.localPosition.z), new Vector3(m_OriginalX, m_MovementTransform.localPosition.y, m_MovementTransform.localPosition.z), (m_Timer - (m_TransTime + m_WaitForLerpOut))/m_TransTime);
 			if(m_Timer >= m_TransTime + m_WaitForLerpOut + m_TransTime)
 			{
 				if(FinishedLerpingOne != null)
