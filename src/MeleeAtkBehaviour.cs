@@ -473,10 +473,21 @@ public class MeleeAtkBehaviour : BaseBehaviour
 
         m_MeleeRange = DatabaseBaseObject.GetFloatValueFromDict(a_Overrides, "m_MeleeRange", m_MeleeRange);
 
+        m_RotationSpeed = DatabaseBaseObject.GetFloatValueFromDict(a_Overrides, "m_RotationSpeed", m_RotationSpeed);
+
+        m_ReplanInterval = DatabaseBaseObject.GetFloatValueFromDict(a_Overrides, "m_ReplanInterval", m_ReplanInterval);
+
+        m_MeleeTime = DatabaseBaseObject.GetFloatValueFromDict(a_Overrides, "m_MeleeTime", m_MeleeTime);
+
         var combatant = GetComponent<Combatant>();
 
-        // The first skill tag becomes this behaviour's skill. Because of this, a_SkillTags must be
-        // non-null and non-empty even though its default is null.
+        // The first skill tag becomes this behaviour's skill. When a_SkillTags is null, no skill
+        // is set.
+        if (a_SkillTags == null)
+        {
+            return;
+        }
+
         m_SkillTag = a_SkillTags[0];
 
         foreach (string skillTag in a_SkillTags)
@@ -487,7 +498,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
     }
     public override string[] GetOverrideStrings()
     {
-        return new string[] { "m_AttackSpeed", "m_AttackCooldown", "m_RotationSpeed", "m_MovementSpeed", "m_MeleeRange", "m_ReplanInterval", "m_MeleeTime" };
+        return new string[] { "m_AttackSpeed", "m_AttackCooldown", "m_RotationSpeed", "m_MovementSpeed", "m_MeleeRange", "m_ReplanInterval", "m_MeleeTime", "m_TimeBetweenAttacks" };
     }
     public override void ReceiveSkills(string[] a_SkillTags)
     {
