@@ -72,6 +72,7 @@ public class MerchantScript : MonoBehaviour
 	float							m_TimeSinceLastTransaction;
 
 	bool							m_IsOpening;
+	bool							m_OpenedDBWhileOpening;
 
 	float							lastScrollVal;
 
@@ -129,6 +130,7 @@ public class MerchantScript : MonoBehaviour
 		if(!DatabaseManagerSpiritAnimals.IsDatabaseOpen())
 		{
 			_OpenedDB = true;
+			m_OpenedDBWhileOpening = true;
 			DatabaseManagerSpiritAnimals.OpenDatabase();
 		}
 
@@ -190,7 +192,7 @@ public class MerchantScript : MonoBehaviour
 		int _PlayerLevelCappedByMaxEquipmentLevelInDatabase = Mathf.Min(_PlayerLevel, 40);
 		if (PersistentPlayerData.m_PlayerData.m_MerchData.GetLastRestockedTime() == DateTime.MinValue || 
 				(DateTime.Now - PersistentPlayerData.m_PlayerData.m_MerchData.GetLastRestockedTime()).TotalHours >= _db.GetDatabaseConstant("RestockInterval_Merchant").GetFloatValue() ||
-				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level != PersistentPlayerData.m_PlayerData.m_MerchData.m_StoredLevel)
+				_PlayerLevelCappedByMaxEquipmentLevelInDatabase != PersistentPlayerData.m_PlayerData.m_MerchData.m_StoredLevel)
 		{
 			m_RestockLoading.SetActive(true);
 			yield return null;
@@ -440,6 +442,10 @@ public class MerchantScript : MonoBehaviour
 								_AnimalArmoursPicked++;
 							}
 						}
+						else
+						{
+							_CommonItemPoolA.RemoveAt(rand);
+						}
 					}
 					else
 					{
@@ -533,6 +539,7 @@ public class MerchantScript : MonoBehaviour
 		{
 			DatabaseManagerSpiritAnimals.CloseDatabase();
 			_OpenedDB = false;
+			m_OpenedDBWhileOpening = false;
 		}
 		
 		DoTimeCheck();
@@ -545,6 +552,15 @@ public class MerchantScript : MonoBehaviour
 
 	void OnDisable()
 	{
+		if (m_IsOpening)
+		{
+			m_IsOpening = false;
+			if (m_OpenedDBWhileOpening)
+			{
+				DatabaseManagerSpiritAnimals.CloseDatabase();
+				m_OpenedDBWhileOpening = false;
+			}
+		}
 		if (m_SomethingToSave)
 		{
 			SaveGame();
@@ -933,6 +949,7 @@ public class MerchantScript : MonoBehaviour
 				if(PersistentPlayerData.m_PlayerData.m_ExperienceMultiplierItemTrackingData.HasExperienceDoublerActive())
 				{
 					Debug.LogError("Cannot buy experience doubler while it is already active!");
+					SetAllPopupHideObjectsActive(true);
 				}
 				else 
 				{
@@ -1559,7 +1576,14 @@ public class MerchantScript : MonoBehaviour
 					}
 				}
 			}
-			_DatabaseEquipment = _CommonRewards[UnityEngine.Random.Range(0, _CommonRewards.Count)];
+			if (_CommonRewards.Count == 0)
+			{
+				_GHTPrize = ConstantsHolder.instance.GetByTag("MYSTERY_BOX_GHT_PRIZE").m_Integer;
+			}
+			else
+			{
+				_DatabaseEquipment = _CommonRewards[UnityEngine.Random.Range(0, _CommonRewards.Count)];
+			}
 		}
 		else if (_Rand <= CommonChance + RareChance)
 		{
@@ -1579,15 +1603,22 @@ public class MerchantScript : MonoBehaviour
 					}
 				}
 			}
-			_DatabaseEquipment = _RareRewards[UnityEngine.Random.Range(0, _RareRewards.Count)];
-			_DatabaseEquipment.FixRangedWeaponSlot();
-			if (_DatabaseEquipment.GetEQSlot() == (int)EquipmentSlot.MELEE_WEAPON)
+			if (_RareRewards.Count == 0)
 			{
-				MedalFramework.instance.GetMedal("SA_GAME_30", -1);
+				_GHTPrize = ConstantsHolder.instance.GetByTag("MYSTERY_BOX_GHT_PRIZE").m_Integer;
 			}
-			else if (_DatabaseEquipment.GetEQSlot() == (int)EquipmentSlot.RANGED_WEAPON)
+			else
 			{
-				MedalFramework.instance.GetMedal("SA_GAME_31", -1);
+				_DatabaseEquipment = _RareRewards[UnityEngine.Random.Range(0, _RareRewards.Count)];
+				_DatabaseEquipment.FixRangedWeaponSlot();
+				if (_DatabaseEquipment.GetEQSlot() == (int)EquipmentSlot.MELEE_WEAPON)
+				{
+					MedalFramework.instance.GetMedal("SA_GAME_30", -1);
+				}
+				else if (_DatabaseEquipment.GetEQSlot() == (int)EquipmentSlot.RANGED_WEAPON)
+				{
+					MedalFramework.instance.GetMedal("SA_GAME_31", -1);
+				}
 			}
 		}
 		else if (_Rand <= CommonChance + RareChance + LegendaryChance)
@@ -1877,6 +1908,7 @@ public class MerchantScript : MonoBehaviour
 		else
 		{
 			Debug.LogError("Error getting server time. Can't proceed. Trying again... Error: " + a_Response.m_Error);
+			SetAllPopupHideObjectsActive(true);
 		}
 	}
 
@@ -1890,6 +1922,7 @@ public class MerchantScript : MonoBehaviour
 		else
 		{
 			Debug.LogError("Error getting server time. Can't proceed. Trying again... Error: Unknown");
+			SetAllPopupHideObjectsActive(true);
 		}
 	}
 
