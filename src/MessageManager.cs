@@ -242,7 +242,7 @@ public class MessageManager : MonoBehaviour
 			
 			if(m_ActiveMessages.Count > 0 && m_ActiveMessages.Count < m_MaxNumMessages) 
 			{
-				Messages oldMessage = m_ActiveMessages.Peek();
+				Messages oldMessage = m_ActiveMessages.Dequeue();
 				oldMessage.Clear();
 				
 				oldMessage.gameObject.SetActiveRecursively(true);
