@@ -150,6 +150,10 @@ public class MonkeyCallOfTheWildBehaviour : BaseBehaviour
                     StopAI();
                 }
             }
+            else
+            {
+                StopAI();
+            }
 
             // The player's rigidbody is looked up lazily, because the player instance may not
             // exist yet when this behaviour starts.
