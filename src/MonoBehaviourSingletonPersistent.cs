@@ -30,7 +30,7 @@ public class MonoBehaviourSingletonPersistent<T> : MonoBehaviourSingleton<T> whe
 
     protected override void Awake()
     {
-        // Called before the duplicate check, so duplicates persist too.
+        // Called before the duplicate check; duplicates are destroyed below.
         DontDestroyOnLoad(gameObject);
 
         //if this is the first instance make this static object the static instance otherwise destroy the child-object
@@ -42,9 +42,10 @@ public class MonoBehaviourSingletonPersistent<T> : MonoBehaviourSingleton<T> whe
             }
             else
             {
-                // The duplicate is only logged, not destroyed, and m_Instance keeps the first
+                // The duplicate is logged and destroyed, and m_Instance keeps the first
                 // object.
                 Debug.LogError("An instance of type [" + typeof(T) + "] already exists, and you are trying to create another one on Object [" + name + "].", m_Instance);
+                Destroy(gameObject);
             }
         }
         else
