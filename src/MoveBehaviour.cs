@@ -72,14 +72,17 @@ public class MoveBehaviour : BaseBehaviour
         // Because of this, the world origin cannot be used as a start point.
         if (m_StartPos != Vector3.zero)
         {
-            // The character is teleported to the start before the path request, so the path is
-            // planned from m_StartPos.
-            transform.position = m_StartPos;
-
-            // Continue to move to GameObject, or start a move action
-            if (m_NavRequestCompleted && m_NavigationAgent.MoveToPosition(m_EndPos, m_ReplanInterval))
+            if (m_NavRequestCompleted)
             {
-                m_NavRequestCompleted = false;
+                // The character is teleported to the start before the path request, so the path is
+                // planned from m_StartPos.
+                transform.position = m_StartPos;
+
+                // Continue to move to GameObject, or start a move action
+                if (m_NavigationAgent.MoveToPosition(m_EndPos, m_ReplanInterval))
+                {
+                    m_NavRequestCompleted = false;
+                }
             }
         }
     }
