@@ -295,6 +295,9 @@ public class MultiplayerInvitesManager : MonoBehaviour
             else
             {
                 Debug.LogError("Failed to get your friends ["+m_NumFailedAttempts+"] times, giving up.");
+                m_HasFriends = false;
+                m_TimeTillNextCheck = m_TimeBetweenFriendsCheck;
+                m_InitialFriendsChecked = true;
             }
            
         }
