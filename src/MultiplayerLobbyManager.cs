@@ -194,7 +194,7 @@ public class MultiplayerLobbyManager : MonoBehaviour
 
 	void Update()
 	{
-		bool debugButtons = true;
+		bool debugButtons = CorePersistent.Instance.IsDev5Build() == true && PhotonNetwork.room != null;
 
 		if (debugButtons)
 		{
@@ -1558,9 +1558,9 @@ public class MultiplayerLobbyManager : MonoBehaviour
         {
             UpdatePublicLobbyDetails();
 
-            // A full public room asks every client to start, but TryStartGame proceeds only on the
-            // host.
-            if (PhotonNetwork.room.playerCount == PhotonNetwork.room.maxPlayers)
+            // Only the host sends the start request for a full public room, and TryStartGame
+            // proceeds only on the host.
+            if (PhotonNetwork.room.playerCount == PhotonNetwork.room.maxPlayers && MultiplayerPhotonManager.IsHost == true)
             {
 				m_PhotonView.RPC("TryStartGame", PhotonTargets.All);
             }
