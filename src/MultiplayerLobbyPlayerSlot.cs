@@ -1,5 +1,6 @@
 using System.Collections;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -25,7 +26,7 @@ public class RoomInvitationData
 		// inviter name shifts the field count and FromString rejects the whole string.
 		string result = m_UserId.ToString() + "," + m_UserName + "," + m_CharName;
 		result += "," + ((int)m_Status).ToString() 
-				+ "," + m_InvitationValidUntil.ToString() 
+				+ "," + m_InvitationValidUntil.ToString(CultureInfo.InvariantCulture) 
 				+ "," + (m_SlotIsEmpty ? "t" : "f")
 				+ "," + m_InviterName;
 		Debug.Log("Room Invitation data string: " + result);		
@@ -46,7 +47,7 @@ public class RoomInvitationData
 			m_CharName = values[2];
 			int statusInt = int.Parse(values[3]);
 			m_Status = (MultiplayerLobbyPlayerSlot.InvitationStatus)statusInt;
-			m_InvitationValidUntil = DateTime.Parse(values[4]);
+			m_InvitationValidUntil = DateTime.Parse(values[4], CultureInfo.InvariantCulture);
 			if(values[5] == "t")
 			{
 				m_SlotIsEmpty = true;
