@@ -2119,6 +2119,7 @@ public class MultiplayerPhotonManager : MonoBehaviour
 			if (MultiplayerRoomManager2.Instance.m_FollowerOwnerInfo == null)
 			{
 				Debug.LogError("Error want to spawn a follower, but didn't get info of follower owners?");
+				return;
 			}
 			
 			// Call event
