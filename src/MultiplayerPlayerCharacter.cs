@@ -143,29 +143,6 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
         m_TargetRotation = Quaternion.identity;
         m_TargetPetRotation = Quaternion.identity;
 
-        if(IsLocalPlayer)
-        {
-            PlayerCombatant.m_Instance = m_PlayerCombatant;
-            Helper.RefreshLocalPlayerPhotonID();
-
-            if(Helper.InCourtyardScene())
-            {
-                m_ScreenshotTaker.gameObject.SetActive(true);
-            }
-        }
-		else
-		{
-            // ensure that all input disabled for network player
-            m_PlayerCombatant.m_CanMoveWithMouse = false;
-            m_PlayerCombatant.m_CanDoMeleeAttack = false;
-            m_PlayerCombatant.m_CanDoRangedAttack = false;
-            m_PlayerCombatant.m_CanDoSkill = false;
-            if(Helper.InCourtyardScene())
-            {
-                m_ScreenshotTaker.gameObject.SetActive(false);
-            }
-		}
-
         m_LastHealth = m_PlayerCombatant.CurrentHealth;
 
         m_InMultiplayerScene = Helper.InMultiplayerScene(0);
@@ -208,6 +185,29 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
         {
             m_PhotonView.viewID = a_PhotonViewID;
         }
+
+        if(IsLocalPlayer)
+        {
+            PlayerCombatant.m_Instance = m_PlayerCombatant;
+            Helper.RefreshLocalPlayerPhotonID();
+
+            if(Helper.InCourtyardScene())
+            {
+                m_ScreenshotTaker.gameObject.SetActive(true);
+            }
+        }
+		else
+		{
+            // ensure that all input disabled for network player
+            m_PlayerCombatant.m_CanMoveWithMouse = false;
+            m_PlayerCombatant.m_CanDoMeleeAttack = false;
+            m_PlayerCombatant.m_CanDoRangedAttack = false;
+            m_PlayerCombatant.m_CanDoSkill = false;
+            if(Helper.InCourtyardScene())
+            {
+                m_ScreenshotTaker.gameObject.SetActive(false);
+            }
+		}
 
         m_TargetPosition = a_SpawnPosition;
         m_CurrentTargetPos = a_SpawnPosition;
@@ -809,7 +809,8 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
     {
         for(int i = 0; i < m_PlayerCombatant.m_Skills.Count; i++)
         {
-            m_PlayerCombatant.m_Skills[i].InterruptSkill(true);
+            if(m_PlayerCombatant.m_Skills[i] != null)
+                m_PlayerCombatant.m_Skills[i].InterruptSkill(true);
         }
         for(int i = 0; i < m_PlayerCombatant.m_RangedWeaponSkills.Count; i++)
         {
