@@ -1056,10 +1056,10 @@ public class MultiplayerRoomManager2 : MultiplayerRoomManager_Base
         {
             string followers = PhotonNetwork.room.customProperties["gcFollow"].ToString();
             m_FollowerOwnerInfo = new Dictionary<int, int>();
-            string[] followerSplits = followers.Split(',');
+            string[] followerSplits = followers.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-            // Entries are read two at a time, so the string must keep the id,owner pairing; an
-            // empty property splits into one empty entry, which int.Parse cannot read.
+            // Entries are read two at a time, so the string must keep the id,owner pairing; empty
+            // entries are dropped, so an empty property yields no pairs.
             for (int i = 0; i < followerSplits.Length; i += 2)
             {
                 m_FollowerOwnerInfo.Add(int.Parse(followerSplits[i]), int.Parse(followerSplits[i + 1]));
