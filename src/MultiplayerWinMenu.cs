@@ -62,6 +62,8 @@ public class MultiplayerWinMenu : MonoBehaviour
 
 	private bool m_IsMaxLevel = false;
 
+	private bool m_ReadySent = false;
+
 	public float m_MinPitch = 1.0f; // These are just kind of nice to have in the inspector.
 	public float m_MaxPitch = 3.0f;
 	public float m_PitchSpeedGainTime = 2.0f;
@@ -331,6 +333,7 @@ public class MultiplayerWinMenu : MonoBehaviour
 
 		m_AcceptButtonParent.SetActive(true);
 		m_ReadyParent.SetActive(false);
+		m_ReadySent = false;
 
 		// The menu is activated before the grid is laid out, because NGUI repositions only active
 		// children.
@@ -392,6 +395,7 @@ public class MultiplayerWinMenu : MonoBehaviour
 	{
 		m_AcceptButtonParent.SetActive(false);
 		m_ReadyParent.SetActive(true);
+		m_ReadySent = true;
 
 		MultiplayerPhotonManager.Instance.PlayerClickedReadyForNextWave();
 	}
@@ -455,8 +459,8 @@ public class MultiplayerWinMenu : MonoBehaviour
 		m_SimplePopup.OnCancelButtonClicked -= CancelExitMultiplayer;
 
 		// Popup has hidden itself, we don't need to really cancel.
-		m_AcceptButtonParent.SetActive(false);
-		m_ReadyParent.SetActive(true);
+		m_AcceptButtonParent.SetActive(!m_ReadySent);
+		m_ReadyParent.SetActive(m_ReadySent);
 	}
 
 	public void HideWinMenu()
