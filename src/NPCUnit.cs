@@ -317,8 +317,8 @@ public class NPCUnit : UnitAgent
     #region Choosing Target
 
     /// <summary>
-    /// Runs on every change to the target list, on hits and after swings. It always ends in either
-    /// StartAttacking or StartWandering.
+    /// Runs on every change to the target list, on hits and after swings. It ends in either
+    /// StartAttacking or StartWandering, except while fleeing with time left.
     /// </summary>
     private void ChooseCurrentTarget()
     {
@@ -366,17 +366,13 @@ public class NPCUnit : UnitAgent
         if (m_CurrentTarget != null)
         {
             // While fleeing with time left, a found target is ignored and the unit keeps
-            // wandering.
+            // fleeing.
             if (m_State != NPCState.FleeingFromTarget || (m_State == NPCState.FleeingFromTarget && m_FleeTimer < 0f))
             {
                 StartAttacking();
             }
-            else
-            {
-                StartWandering();
-            }
         }
-        else
+        else if (m_State != NPCState.FleeingFromTarget || m_FleeTimer < 0f)
         {
             StartWandering();
         }
