@@ -151,6 +151,8 @@ public class OldTileManager : MonoBehaviour
 		{
 			m_AllTileColliderObjects = new GameObject[(int)(m_TileGridSize.x * m_TileGridSize.y)];
 			m_AllTileObjectPositions = new Vector3[(int)(m_TileGridSize.x * m_TileGridSize.y)];
+			// collider data is gathered per tile set scene, not per window slot
+			m_CurrTileColliderObjects = new GameObject[m_TileSet.Length];
 		}
 				
 		// default start/end to middle
@@ -357,13 +359,14 @@ public class OldTileManager : MonoBehaviour
 				TileSpawnPointData tempSpData = (TileSpawnPointData)Instantiate(spData);
 				Destroy(spData.gameObject);
 			
-				int index = GetTileIndexFromCurrent(a_Index, m_CurrTileIndex);
+				int index = System.Array.FindIndex(m_TileLayout, t => t != null && t.TileSetIndex == a_Index);
 			
 				tempSpData.TileID = index;
 				tempSpData.transform.parent = colliderObject.transform;
 			
 				// link the spawn data up with the dungeon level structure (tiles)
-				m_TileLayout[index].SpawnPointData = tempSpData;
+				if(index >= 0)
+					m_TileLayout[index].SpawnPointData = tempSpData;
 			}
 			
 			m_CurrTileColliderObjects[a_Index] = colliderObject;
@@ -419,6 +422,7 @@ public class OldTileManager : MonoBehaviour
 								TileSpawnPointData test = m_AllTileColliderObjects[i].GetComponentInChildren<TileSpawnPointData>();
 								if(test != null)
 								{
+									test.TileID = j;
 									m_TileLayout[j].SpawnPointData = test;
 									if(m_TileLayout[j].SpawnPointData != null && 
 										m_TileLayout[j].SpawnPointData.GetSpawnPointList() != null)
