@@ -43,6 +43,9 @@ public class OnEventCondition : Condition
 
 	protected void OnEvent()
 	{
+		if(UnityEngine.Random.value > m_ChanceToOccur)
+			return;
+
 		// A proc limit of zero or less means unlimited procs.
 		if(m_ProcLimit > 0)
 		{
