@@ -52,7 +52,7 @@ public class OnTickCondition : Condition
 			{
 				RemoveSelf();
 			}
-			else if(scrTimeKeeper.Instance.f_time >= m_StartTime + (m_TickNumber - m_RemainingTicks) * m_TickInterval)
+			else if(scrTimeKeeper.Instance.f_time >= m_StartTime + (m_TickNumber - m_RemainingTicks + (m_TickAtTimeZero ? 0 : 1)) * m_TickInterval)
 			{
 				m_RemainingTicks--;
 				if(UnityEngine.Random.value <= m_ChanceToOccur)
@@ -81,6 +81,7 @@ public class OnTickCondition : Condition
 			{
 				// Extra ticks continue on the same interval after the existing ones.
 				m_RemainingTicks += ((OnTickCondition)a_NewCondition).m_TickNumber;
+				m_StartTime += ((OnTickCondition)a_NewCondition).m_TickNumber * m_TickInterval;
 			}
 		}
 	}
