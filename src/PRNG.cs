@@ -65,9 +65,9 @@ public class PRNG
         {
             float angle = Mathf.PI * 2 * (float)random.NextDouble();
 
-            // The product of two uniform values lies in [0, 1), so the 2 - x branch never runs;
-            // radii cluster toward the centre.
-            float randomPoint = (float)random.NextDouble() * (float)random.NextDouble();
+            // The sum of two uniform values lies in [0, 2); folding values above 1 gives a radius
+            // density proportional to r, so points are uniform over the circle.
+            float randomPoint = (float)random.NextDouble() + (float)random.NextDouble();
             float radius = randomPoint > 1 ? 2 - randomPoint : randomPoint;
 
             return new Vector2(radius * Mathf.Cos(angle), radius * Mathf.Sin(angle));
@@ -86,8 +86,13 @@ public class PRNG
     {
         get
         {
-            // Components are not normalised.
-            return new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(0f, 1f));
+            // Uniformly distributed unit quaternion built from three uniform values.
+            float u1 = value;
+            float u2 = Mathf.PI * 2 * value;
+            float u3 = Mathf.PI * 2 * value;
+            float a = Mathf.Sqrt(1f - u1);
+            float b = Mathf.Sqrt(u1);
+            return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
         }
     }
 }

@@ -122,11 +122,10 @@ public class JobsAdventureTests
 			AIController enemy = enemies.OrderBy(e => (e.transform.position - hero.transform.position).sqrMagnitude).First();
 			Combatant foe = enemy.GetCombatant();
 
-			// A click on its ring: the hero walks up to it and swings his weapon until it falls.
+			// A click on its ring: the hero walks up to it and swings his weapon until it falls. The
+			// first blow the hero takes (the foes may reach him first) pauses the game on its hint
+			// until it is closed; then the player points the hero at the foe again.
 			Journey.Do("click " + enemy.name + "/util_selectionRing_prefab/Cylinder");
-			Assert.True(World.StepUntil(() => foe.m_CurrentHealth < foe.m_MaxHealth, 900));
-			// The first blow the hero takes pauses the game on its hint until it is closed; then the
-			// player points the hero at the foe again.
 			Assert.True(World.StepUntil(() =>
 			{
 				if (Journey.OnScreen("FirstDamageOkButton"))

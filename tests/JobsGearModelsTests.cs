@@ -82,8 +82,13 @@ public class JobsGearModelsTests : IClassFixture<GameServerFixture>
 				Journey.Do("click FirstDamageOkButton");
 			Assert.InRange(enemy.transform.position.y, -0.01f, 0.01f);
 			Assert.InRange(hero.transform.position.y, -0.01f, 0.01f);
-			Vector3 from = hero.transform.position, tile = Object.FindObjectOfType<TileManager_2>().m_PlayerTile.Position;
-			Journey.ClickGround(from + ((tile - from).magnitude > 2 ? (tile - from).normalized : Vector3.right) * 3);
+			// Sent away from the enemies round him (they spread over their spawn circle), so no body
+			// stands in his way.
+			Vector3 from = hero.transform.position, foes = Vector3.zero;
+			AIController[] enemies = Object.FindObjectsOfType<AIController>();
+			foreach (AIController e in enemies)
+				foes += e.transform.position / enemies.Length;
+			Journey.ClickGround(from + (from - foes).normalized * 3);
 			Assert.True(World.StepUntil(() =>
 			{
 				if (Journey.OnScreen("FirstDamageOkButton"))
