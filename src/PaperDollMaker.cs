@@ -186,6 +186,12 @@ public class PaperDollMaker : MonoBehaviour
 
         if (!m_IsNetworkPlayer)
         {
+            // With no data yet it is made first, so the reads below find it.
+            if (PersistentPlayerData.m_PlayerData == null)
+            {
+                PersistentPlayerData.Initialise();
+            }
+
             if (PersistentPlayerData.m_PlayerData != null)
             {
                 if (m_CurrentAppearance == null)
@@ -329,11 +335,16 @@ public class PaperDollMaker : MonoBehaviour
         // Any exception thrown during this callback is caught and discarded.
         try
         {
-            // The bundle callback can arrive after this object is destroyed. In that case only an
-            // error is logged and nothing is touched.
+            // The bundle callback can arrive after this object is destroyed. In that case an
+            // error is logged and only the held loading-screen entry is released.
             if (m_IsDestroyed)
             {
                 Debug.LogError("Retrieved asset bundles with success = [" + a_Success + "], but the paper doll maker has been destroyed!!!");
+                if (m_LoadingScreenLoadID >= 0)
+                {
+                    LoadingScreen.NotifyLoadingComplete(m_LoadingScreenLoadID);
+                    m_LoadingScreenLoadID = -1;
+                }
             }
             else
             {
@@ -442,6 +453,7 @@ public class PaperDollMaker : MonoBehaviour
 			Destroy(m_CreatedAssets[0]);
 			m_CreatedAssets.RemoveAt(0);
 		}
+		m_ExtraMeshes.Clear();
 
         // Textures and meshes no longer used by the destroyed parts are released.
         Resources.UnloadUnusedAssets();
@@ -1290,6 +1302,8 @@ public class PaperDollMaker : MonoBehaviour
                 yield return null;
             }
 
+            if (m_PlayerEquipment.m_EquippedItems[0] is adv_Weapon)
+            {
             GameObject _Weapon;
             // Equipped slot 0 is used as the melee weapon here and slot 9 as the ranged one.
             if ((m_PlayerEquipment.m_EquippedItems[0] as adv_Weapon).m_WeaponModularAsset != null)
@@ -1342,6 +1356,7 @@ public class PaperDollMaker : MonoBehaviour
             }
                       
             m_CreatedAssets.Add(_Weapon);
+            }
 
             if(m_Skin != null)
             {
@@ -1372,6 +1387,8 @@ public class PaperDollMaker : MonoBehaviour
             bool _UseBowOffsets = false;
             bool _UseCrossBowOffsets = false;
 
+            if (m_PlayerEquipment.m_EquippedItems[9] is adv_Weapon)
+            {
             GameObject _WeaponRanged = null;
 
             if ((m_PlayerEquipment.m_EquippedItems[9] as adv_Weapon).m_WeaponModularAsset != null)
@@ -1445,6 +1462,7 @@ public class PaperDollMaker : MonoBehaviour
             }
             
             m_CreatedAssets.Add(_WeaponRanged);
+            }
 
            
             if(m_AnimationManager != null)
@@ -1512,6 +1530,7 @@ public class PaperDollMaker : MonoBehaviour
             _Handin = Instantiate((GameObject)bfsResources.Load(_HandsString, typeof(GameObject))) as GameObject;
             UpdateArmourEffects(_Handin, m_PlayerEquipment.m_EquippedItems[2] as adv_Armour, m_PlayerCombat);
         }
+        m_GlovesArmour = _Handin;
 
         if(_Handin != null)
         {
@@ -1542,7 +1561,7 @@ public class PaperDollMaker : MonoBehaviour
 			ArmourLength _HandsArmourLengthType = null;			
 
             // The gloves are only parented and merged when a chest piece exists. Otherwise the
-            // glove object is neither parented nor added to m_CreatedAssets.
+            // glove object is only parented and added to m_CreatedAssets, below.
             if (_Handin != null)
             {
                 m_CreatedAssets.Add(_Handin);
@@ -1608,6 +1627,13 @@ public class PaperDollMaker : MonoBehaviour
                 m_LeftArmPieces[0].SetActive(false);
                 m_RightArmPieces[0].SetActive(false);
 			}
+		}
+		else if (_Handin != null)
+		{
+			m_CreatedAssets.Add(_Handin);
+			_Handin.transform.parent = m_Parent;
+			_Handin.transform.localPosition = Vector3.zero;
+			_Handin.transform.localScale = Vector3.one;
 		}
 	}
 
@@ -2641,9 +2667,13 @@ public class PaperDollMaker : MonoBehaviour
             {
                 _C = DyeShopScript.GetColour((DyeColours)a_PlayerCombat.m_DyeChoices[a_Weapon.m_ItemTag], true);
             }
-            else
+            else if (a_Weapon.m_StatMods.Length > 0)
             {
                 _C = GetEnchantmentColour(a_Weapon.m_StatMods[0].m_StatID);
+            }
+            else
+            {
+                _C = GetPerkColour(a_Weapon.m_Perk);
             }
 
             foreach (ParticleSystem particleSystem in _ChildParticleSystems)
