@@ -211,8 +211,9 @@ public class PauseQuestPanel : MonoBehaviour
 		// Removes all display objects so we are clean before we start filling in the displays with new ones
 		for(int i = 0; i < m_QuestObjectives.Count; i++)
 		{
-			// Destroy takes effect at end of frame, so the Reposition below can still see the old
-			// rows.
+			// Destroy takes effect at end of frame, so rows are detached first to keep them out
+			// of the Reposition below.
+			m_QuestObjectives[i].transform.parent = null;
 			Destroy(m_QuestObjectives[i].gameObject);
 		}
 
