@@ -88,11 +88,15 @@ public class PersistentPlayerData : MonoBehaviour
     public static void Reset()
     {
         // Destroy unhooks the appearance delegate first, so the old instance stops receiving
-        // updates. The new instance gets none of the event forwarding or level-up wiring that
+        // updates. The new instance gets the same event forwarding and level-up wiring that
         // Initialise sets up.
         m_PlayerData.Destroy();
         m_PlayerData = new PlayerData();
+        m_PlayerData.OnAboutToSave += OnPlayerAboutToSave;
+        m_PlayerData.OnJustLoadedSaveGame += OnPlayerJustLoadedSaveGame;
+        m_PlayerData.OnPlayerDataLoaded += OnPlayerDataWasLoaded;
         m_PlayerData.Start();
+        m_PlayerData.m_PlayerCombat.OnLevelUp += OnLevelUpEvent;
     }
 
     private static void OnPlayerAboutToSave(PlayerData a_PlayerData)
