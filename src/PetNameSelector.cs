@@ -29,7 +29,7 @@ public class PetNameSelector : MonoBehaviour
         m_NamesTextFile = Resources.Load("InitialDatabase/PetNames", typeof(TextAsset)) as TextAsset;
 		
 		//remove line breaks our else the parser will go insane
-		string _NamesText = m_NamesTextFile.text.Replace(System.Environment.NewLine, string.Empty);
+		string _NamesText = m_NamesTextFile.text.Replace("\r", string.Empty).Replace("\n", string.Empty);
 		
 		//split the file at ':'s to make it an array of values
 		string[] _NamesList = _NamesText.Split(char.Parse(":"));
