@@ -288,6 +288,7 @@ public class PlayerBaseCombatData
 
 		//Register the Handler
 		RegisterCombatVariablesAsStatic();
+		theInstance.OnLevelUp -= theInstance.CheckLevelUpMedals;
 		theInstance.OnLevelUp += theInstance.CheckLevelUpMedals;
 		theInstance.OnLevelUp += theInstance.ApplyReward_LevelUpDuringQuest;
 		return theInstance;
@@ -413,6 +414,7 @@ public class PlayerBaseCombatData
 
 		//Register the Handler
 		RegisterCombatVariablesAsStatic();
+		theInstance.OnLevelUp -= theInstance.CheckLevelUpMedals;
 		theInstance.OnLevelUp += theInstance.CheckLevelUpMedals;
 		theInstance.OnLevelUp += theInstance.ApplyReward_LevelUpDuringQuest;
 		return theInstance;
@@ -700,7 +702,7 @@ public class PlayerBaseCombatData
 				}
 			}
 
-			if (!bEquipped)
+			if (!bEquipped && !m_NotYetEquippedUnlockedSkills.Contains(a_SkillTag))
 			{
 				m_NotYetEquippedUnlockedSkills.Add(a_SkillTag);
 			}
@@ -1169,6 +1171,7 @@ public class PlayerBaseCombatData
 		
 		// Gold is taken from CurrentUser whether or not the server is in use.
 		defaultInstance.m_CurrentGold = CurrentUser.m_GoldBalance;
+		defaultInstance.OnLevelUp -= defaultInstance.CheckLevelUpMedals;
 		defaultInstance.OnLevelUp += defaultInstance.CheckLevelUpMedals; // These events need to be re-added here!
 		defaultInstance.OnLevelUp += defaultInstance.ApplyReward_LevelUpDuringQuest;
 
