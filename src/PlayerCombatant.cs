@@ -2277,15 +2277,17 @@ public class PlayerCombatant : Combatant {
 
             m_CSoundManager.PlayOnDefeatedSound();
 
-            // Both events are guarded together, but only one is invoked per branch, so a branch
-            // whose own event has no listeners still invokes it.
-            if (PlayerDeath != null || MultiplayerPlayerDeath != null)
+            // Each event is invoked only when it has listeners; the death handling below always
+            // runs.
             {
                 if (m_InMultiplayer == true)
                 {
                     m_MultiplayerController.NotifyOthersIDied();
 
-                    MultiplayerPlayerDeath(this);
+                    if (MultiplayerPlayerDeath != null)
+                    {
+                        MultiplayerPlayerDeath(this);
+                    }
 
                     if (m_InMultiplayer1 == true)
                     {
@@ -2306,7 +2308,10 @@ public class PlayerCombatant : Combatant {
                 else
                 {
                     QuestManager.m_Instance.m_PlayerDied = true;
-                    PlayerDeath();
+                    if (PlayerDeath != null)
+                    {
+                        PlayerDeath();
+                    }
                 }
 
 				CancelMouseInputOrders();
@@ -2460,11 +2465,12 @@ public class PlayerCombatant : Combatant {
                     }
                 }
 
-				if(this.PlayerEquipmentData.m_EquippedItems[(int) EquipmentSlot.Chest].m_Perk == DatabaseEquipment.UniquePerks.ARMOUR_ReflectProjectiles)
+				var chestItem = this.PlayerEquipmentData.m_EquippedItems[(int) EquipmentSlot.Chest];
+				if(chestItem != null && chestItem.m_Perk == DatabaseEquipment.UniquePerks.ARMOUR_ReflectProjectiles)
 				{
 					m_Perk_canReflectProjectiles = true;
 				}
-				else if(this.PlayerEquipmentData.m_EquippedItems[(int) EquipmentSlot.Chest].m_Perk == DatabaseEquipment.UniquePerks.ARMOUR_DamageAttackers &&
+				else if(chestItem != null && chestItem.m_Perk == DatabaseEquipment.UniquePerks.ARMOUR_DamageAttackers &&
 						atk.m_SkillType is MeleeWeaponSkill_2)
 				{
 					int enemyLevel = Mathf.Min(m_Level, 40);
@@ -3365,8 +3371,8 @@ public class PlayerCombatant : Combatant {
 
     public void DoubleDamageBoost()
     {
-        // StopCoroutine with a fresh enumerator does not stop the running one, so overlapping
-        // boosts each end on their own 10s timer.
+        // StopCoroutine with a fresh enumerator does not stop the running one, so only the
+        // latest boost's routine clears the flag and overlay when its 10s timer ends.
         StopCoroutine(DoubleDamageRoutine());
         StartCoroutine(DoubleDamageRoutine());
         
@@ -3376,8 +3382,11 @@ public class PlayerCombatant : Combatant {
         }
     }
 
+    private int m_DoubleDamageRoutineCount;
+
     private IEnumerator DoubleDamageRoutine()
     {
+        int routineID = ++m_DoubleDamageRoutineCount;
         m_DoubleDamage = true;
 
         if (MultiplayerRoomManager_Base.Instance != null && MultiplayerRoomManager_Base.Instance.m_DoubleDamageOverlay != null)
@@ -3400,6 +3409,11 @@ public class PlayerCombatant : Combatant {
         }
 
         yield return new WaitForSeconds(10f);
+
+        if (routineID != m_DoubleDamageRoutineCount)
+        {
+            yield break;
+        }
 
         if (MultiplayerRoomManager_Base.Instance != null && MultiplayerRoomManager_Base.Instance.m_DoubleDamageOverlay != null)
         {
