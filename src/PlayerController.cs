@@ -1022,7 +1022,7 @@ public class PlayerController : MonoBehaviour {
         }
         else
         {
-            int difference = (PlayerBaseCombatData.GetTotalExpToLevel(iStartingAnimalLevel + 1) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP);
+            int difference = (PlayerBaseCombatData.GetTotalExpToLevel(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level + 1) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP);
             GenericDlgBox.m_GenericDialogueBox.m_ExpToNextLvlLabel.text = difference.ToString("N0") + " exp. until the next level";
             // If AddExp pushed the level to 300 or higher, experience is pinned to the level-300
             // total. The label then shows the maximum instead of a negative difference.
