@@ -86,8 +86,8 @@ public class LairData
 
         // This runs inside the constructor, so with the database already open it sets
         // m_MaxBondAmount and m_BondAmount straight away. GetFromJSON then overwrites both from
-        // the save data. With the database not yet open, the deferred handler may later overwrite
-        // the loaded bond with the default.
+        // the save data. With the database not yet open, the deferred handler later registers the
+        // constants but keeps the loaded cap and bond.
         RegisterLairVariablesAsStatic();
 
         m_LastFedTime = System.DateTime.MinValue;
@@ -103,6 +103,8 @@ public class LairData
     /// Bond with Drina. Higher bond results in Drina doing better during combat.
     /// </summary>
     protected float _BondAmount = 0;
+    [System.NonSerialized]
+    private bool m_LoadedFromSave = false;
     public float m_BondAmount		
     {
         get
@@ -184,6 +186,7 @@ public class LairData
         // bond against the old cap.
         l_LairData.m_MaxBondAmount = DatabaseBaseObject.GetFloatValueFromDict(l_JSONDict, "maxBondAmount", 100f);
         l_LairData.m_BondAmount	= DatabaseBaseObject.GetFloatValueFromDict(l_JSONDict, "bondAmount", 0f);
+        l_LairData.m_LoadedFromSave = true;
 
         string fromValue = DatabaseBaseObject.GetValueFromDict<string>(l_JSONDict, "lastFedTime", string.Empty);
         DateTime tester;
@@ -249,6 +252,11 @@ public class LairData
             StaticVarAccessor.SetVariable("TIER_1_BOND_MAX", DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseConstant("TIER_1_BOND_MAX").GetIntValue());
             StaticVarAccessor.SetVariable("TIER_FINAL_BOND_MAX", DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseConstant("TIER_FINAL_BOND_MAX").GetIntValue());
             StaticVarAccessor.SetVariable("FEED_COOLDOWN", DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseConstant("FEED_COOLDOWN").GetFloatValue());
+
+            if (m_LoadedFromSave)
+            {
+                return;
+            }
 
             object l_TheValue = StaticVarAccessor.GetVariable("TIER_1_BOND_MAX");
             // The cap is taken back from StaticVarAccessor and unboxed as int, so it only holds
