@@ -102,6 +102,8 @@ public class PoisonChainSkillInstance : SkillInstance
 				// The lingering poison particle follows the hit target from here on.
 				poisonEffect.transform.parent = target.m_Transform;
 			}
+			else
+				DestroyMe();
 		}
 		else
 			DestroyMe();
