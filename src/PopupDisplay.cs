@@ -439,7 +439,7 @@ public class PopupDisplay : MonoBehaviour
 
 		gameObject.SetActive( true );
 
-		if( a_ButtonText == string.Empty )
+		if( a_ButtonText == string.Empty || a_Identical )
 		{
 			m_ButtonText.transform.parent.gameObject.SetActive( false );
 		}
