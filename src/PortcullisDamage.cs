@@ -22,9 +22,12 @@ public class PortcullisDamage : MonoBehaviour
 
 	public void Update ()
     {	
-        // Strictly below zero: exactly 0 health does not break it. Health is never restored, so
+        // Strictly below zero: exactly 0 health does not break it. Health is only clamped to 0, so
         // after a repair the next hit breaks the gate again.
         if(this.m_health < 0)
+        {
             this.m_PortcullisBehaviour.DestroyPortcullis();
+            this.m_health = 0.0f;
+        }
 	}
 }
