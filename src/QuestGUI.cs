@@ -348,7 +348,7 @@ public class QuestGUI : MonoBehaviour
 		// from the full-inventory popup.
 		DungeonStateManager.m_ThisQuestCost = m_CostMonies;
 
-		if (adv_InventoryManager.m_InventManager.IsFull(string.Empty)) //Isfull looks across all inventory to determine this
+		if (m_AffordGold && adv_InventoryManager.m_InventManager.IsFull(string.Empty)) //Isfull looks across all inventory to determine this
 		{
 			m_FullInventPopup.gameObject.SetActive(true);
 			m_FullInventPopup.OnAcceptButtonClicked += DoQuest;
@@ -385,7 +385,7 @@ public class QuestGUI : MonoBehaviour
 
 		DungeonStateManager.m_ThisQuestCost = m_CostTokens;
 
-		if (adv_InventoryManager.m_InventManager.IsFull(string.Empty)) //Isfull looks across all inventory to determine this
+		if (m_AffordTokens && adv_InventoryManager.m_InventManager.IsFull(string.Empty)) //Isfull looks across all inventory to determine this
 		{
 			m_FullInventPopup.gameObject.SetActive(true);
 			m_FullInventPopup.OnAcceptButtonClicked += DoQuest;
