@@ -48,8 +48,8 @@ public class QuestItemCheckmark : MonoBehaviour
 			m_CheckmarkBox.SetActive(!a_Hide);
 		}
 
-		// Showing the box also shows the checkmark regardless of m_Checked.
-		m_CheckmarkObject.SetActive(!a_Hide);
+		// Showing the box shows the checkmark only when m_Checked.
+		m_CheckmarkObject.SetActive(!a_Hide && m_Checked);
 	}
 
 }
