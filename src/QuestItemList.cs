@@ -125,9 +125,9 @@ public class QuestItemList : MonoBehaviour {
                 InstantiateQuestItem(m_QuestStepPrefab, itemsCount, l_questStep.GetIsStepCompleted(), l_questStep.GetObjectiveDescrCombined());
             }
 
-			// Rewards and gold and exp are granted once per quest in the list. With two quests the
-			// dungeon gold and exp would be added twice.
-			if (a_DisplayRewards == true && a_IsDead == false) {
+			// Rewards and gold and exp are granted once per call, while handling the last quest in
+			// the list.
+			if (a_DisplayRewards == true && a_IsDead == false && i == a_quests.Count - 1) {
 				m_PlayerCombatant.PlayQuestCompleteSound();
 				// Quest rewards, items, gold and exp.
 				bool l_WasDatabaseOpen = false;
@@ -149,7 +149,11 @@ public class QuestItemList : MonoBehaviour {
 				}
                 PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(DungeonStateManager.instance.goldGainedInDungeon, true);
 				PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddExp(DungeonStateManager.instance.expGainedInDungeon, true);
-				List<DatabaseQuestReward> l_questRewards = l_quest.GetQuestRewards();
+				// Each quest's own rewards are still granted, here for every quest in the list.
+				List<DatabaseQuestReward> l_questRewards = new List<DatabaseQuestReward>();
+				foreach (DatabaseQuest l_EachQuest in a_quests) {
+					l_questRewards.AddRange(l_EachQuest.GetQuestRewards());
+				}
 
                 for (int j = 0; j < l_questRewards.Count; j++) {
                     DatabaseQuestReward l_questRewardItem = l_questRewards[j];
@@ -328,7 +332,7 @@ public class QuestItemList : MonoBehaviour {
 				m_ExpText.text = DungeonStateManager.instance.expGainedInDungeon.ToString("N0");
 
 			}
-			else if (a_DisplayRewards == true) {
+			else if (a_DisplayRewards == true && a_IsDead == true) {
 				m_CurrentLevelLabel.text = PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level.ToString();
 				m_CoinsText.text = "0";
 			    m_ExpText.text = "0";
