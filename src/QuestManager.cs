@@ -699,6 +699,7 @@ public class QuestManager : MonoBehaviour
 			DrinaWrapper drina = FindObjectOfType(typeof(DrinaWrapper)) as DrinaWrapper;
 			if(drina != null && drina.UseDrinaScene() && drina.DisplayDrinaBeforeEndDlg() && !drina.HasPlayedAlready())
 			{
+				m_StoredNextLevel = a_LevelToLoad;
 				drina.Activate(m_StoredNextLevel);
 				PlayerCombatant m_Player = PlayerCombatant.m_Instance;
 				if(m_Player != null) {
