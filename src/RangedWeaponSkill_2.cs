@@ -238,7 +238,7 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 				}
 				else if (Physics.SphereCast(new Ray(
 					sphere,
-					sphere + m_Owner.m_Transform.forward), 0.25f, out hit, 8, m_LayerMask))
+					m_Owner.m_Transform.forward), 0.25f, out hit, 8, m_LayerMask))
 				{
 					Combatant combatant = hit.transform.GetComponent<Combatant>();
 					if (combatant != null)
