@@ -121,7 +121,7 @@ public class RhinoChargeSkill : Skill_2
 				// Velocity ramps up linearly over m_AccelerateTime and is held flat until the last
 				// m_SlowdownTime. With the defaults, it reaches full speed at 0.15 s and holds
 				// until 0.6 s.
-				Vector3 baseVelocity = m_ChargeDirection * (m_ChargeSpeedBase * 5.0f);
+				Vector3 baseVelocity = m_ChargeDirection * (m_ChargeSpeedBase * m_ChargeSpeedModifier);
 			
 				if(timePlayed < m_AccelerateTime) {
 					m_Owner.GetComponent<Rigidbody>().velocity = baseVelocity * (timePlayed / m_AccelerateTime);
