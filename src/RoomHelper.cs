@@ -306,6 +306,7 @@ public class RoomHelper : MonoBehaviour
             if (a_Dbess == null)
             {
                 Debug.LogError("Unknown BOSS DBESS for Room! Cannot spawn the boss!");
+                return;
             }
             else
             {
@@ -319,7 +320,6 @@ public class RoomHelper : MonoBehaviour
             AIController cont = a_Combatant.GetComponent<AIController>();
             if (cont != null)
             {
-                // a_Dbess can be null here after the error above, and this line dereferences it.
                 cont.SetUnitTag(a_Dbess.m_SubSpeciesName);
             }
 
@@ -355,7 +355,7 @@ public class RoomHelper : MonoBehaviour
 
     private void SpawnCombatant(Combatant a_Combatant, DatabaseEnemySubSpecies a_Dbess, SpawnArchetype a_Archetype = SpawnArchetype.BOSS)
     {
-        if (a_Combatant != null)
+        if (a_Combatant != null && a_Dbess != null)
         {
             // Called once per spawned combatant, so in a two-combatant fight the same sounds are
             // queued twice.
