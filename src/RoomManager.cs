@@ -18,6 +18,9 @@ public class RoomManager : MonoBehaviour
     public float m_FadeDelay = 2.0f;
     public float m_FadeDuration = 3.0f;
 
+    // Coroutines
+    private Coroutine m_DelayedDeathRoutine = null;
+
     // Private functions
     private void OnEnable()
     {
@@ -40,7 +43,7 @@ public class RoomManager : MonoBehaviour
 
         m_FadeScreen.InitFadeScreen(m_FadeDelay, m_FadeDuration, "[CD0000]" + m_LoseString, gameObject, "FadeFinished");
 
-        StartCoroutine(DelayedPlayerDeath());
+        m_DelayedDeathRoutine = StartCoroutine(DelayedPlayerDeath());
     }
 
     private IEnumerator DelayedPlayerDeath()
@@ -52,6 +55,12 @@ public class RoomManager : MonoBehaviour
 
     private void PlayerRevival()
     {
+        if (m_DelayedDeathRoutine != null)
+        {
+            StopCoroutine(m_DelayedDeathRoutine);
+            m_DelayedDeathRoutine = null;
+        }
+
         // The fade back runs at half the death fade's length.
         m_FadeScreen.InitFadeback(0f, m_FadeDuration / 2f, string.Empty, gameObject, string.Empty);
 
