@@ -178,7 +178,7 @@ public class Room_Rasterise_Manager : MonoBehaviour
 			retVal[6] = -1;
 		}
 
-		if ( ( indexZ + 1 ) >= m_GridSizeX ) 
+		if ( ( indexZ + 1 ) >= m_GridSizeY ) 
 		{
 			retVal[2] = -1;
 			retVal[5] = -1;
@@ -192,7 +192,7 @@ public class Room_Rasterise_Manager : MonoBehaviour
 			retVal[2] = -1;
 		}
 
-		if ( ( indexX + 1 ) >= m_GridSizeY ) 
+		if ( ( indexX + 1 ) >= m_GridSizeX ) 
 		{
 			retVal[6] = -1;
 			retVal[7] = -1;
