@@ -107,8 +107,8 @@ public class RunnerSoundManager : MonoBehaviour {
 				break;
 			case SoundType.FootSteps :
 				source = footStepsSource;
-				// Footsteps are looked up in the ambient clips, but NameToIndex searches the SFX
-				// clips for this type.
+				// Footsteps are looked up in the ambient clips, and NameToIndex searches the
+				// ambient clips for this type.
 				sounds = ambientSounds;
 				break;
 			default :
@@ -208,6 +208,7 @@ public class RunnerSoundManager : MonoBehaviour {
 		AudioClip[] sources = new AudioClip[]{};
 		switch(type) {
 			case SoundType.Ambient :
+			case SoundType.FootSteps :
 				sources = ambientSounds;
 				break;
 			case SoundType.Music :
