@@ -76,12 +76,12 @@ public class SalaFireTrailSkillInstance1 : SkillInstance
 			Combatant combatant = other.GetComponentInChildren<Combatant>();
 			if( combatant != null )
 			{
-                // After the first player hit, the shared template's damage is divided by 5 on
-                // every later hit, so it keeps shrinking: 20, 4, 0.8.
-                if ( m_AlreadyHitPlayer )
-                    m_AttackInstance.m_PureDamage /= 5.0f;
-
+                // After the first player hit, every later hit deals a fifth of the shared
+                // template's damage.
 				AttackInstance atk = m_AttackInstance.Clone();
+                if ( m_AlreadyHitPlayer )
+                    atk.m_PureDamage /= 5.0f;
+
 				atk.m_Target = combatant;
 				combatant.GetAttacked( atk );
 
