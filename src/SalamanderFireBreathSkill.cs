@@ -90,7 +90,7 @@ public class SalamanderFireBreathSkill : Skill_2
 			m_Particle2 = SalamanderBossHelper.m_Instance.m_Particle2;
 		}
 
-		if(m_Particle3 == null){
+		if(m_Particle3 == null && SalamanderBossHelper.m_Instance != null){
 			// The third particle is optional and only played when present.
 			if(SalamanderBossHelper.m_Instance.m_Particle3 != null){
 				m_Particle3 = SalamanderBossHelper.m_Instance.m_Particle3;
