@@ -33,6 +33,7 @@ public class SceneLighting : MonoBehaviour
 
 	void OnDestroy()
 	{
-		ms_Instance = null;
+		if( ms_Instance != null && ms_Instance.gameObject == gameObject )
+			ms_Instance = null;
 	}
 }
