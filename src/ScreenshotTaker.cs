@@ -64,14 +64,11 @@ public class ScreenshotTaker : MonoBehaviour
         RenderTexture _ssRenderTexture = new RenderTexture( m_ImageWidth, m_ImageHeight, 16, m_RenderTextureFormat );
 
         m_SSCamera.targetTexture = _ssRenderTexture;
-        m_SSCamera.Render();
-
-        RenderTexture.active = _ssRenderTexture;
 
         int _cameraOriginalCullingMask = m_SSCamera.cullingMask;
 
         int _ssLayer = LayerMask.NameToLayer( "Screenshot" );
-        m_SSCamera.cullingMask = _ssLayer;
+        m_SSCamera.cullingMask = 1 << _ssLayer;
 
         Dictionary<Renderer, int> _toRevert = null;
 
@@ -94,6 +91,10 @@ public class ScreenshotTaker : MonoBehaviour
                 _rends[ i ].gameObject.layer = _ssLayer;
             }
         }
+
+        m_SSCamera.Render();
+
+        RenderTexture.active = _ssRenderTexture;
 
         if( m_InputTexture == null )
         {
@@ -134,6 +135,8 @@ public class ScreenshotTaker : MonoBehaviour
 
         RenderTexture.active = null;
         m_SSCamera.targetTexture = null;
+        _ssRenderTexture.Release();
+        Destroy( _ssRenderTexture );
 
         if( _smr != null )
         {

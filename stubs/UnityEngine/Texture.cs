@@ -358,5 +358,8 @@ namespace UnityEngine
 
 		// The render target that ReadPixels reads from (null is the screen).
 		public static RenderTexture active { get; set; }
+
+		// Nothing is held on a device, so there is nothing to free.
+		public void Release() { }
 	}
 }
