@@ -68,6 +68,7 @@ public class SimpleDialogueManager : MonoBehaviour {
 		}
 
 		ClearCompletionCallback();
+		m_goMouseBlocker.SetActive(false);
 
 		return false;
 	}
@@ -109,6 +110,10 @@ public class SimpleDialogueManager : MonoBehaviour {
 	private bool Iterate() {
 		if (m_bWaitingForNextDialogue) {
 			return true;
+		}
+
+		if (m_iCurrentIndex < 0 || m_iCurrentIndex >= m_arrDialogueWindowSequence.Length) {
+			return false;
 		}
 
 		// The target message for a panel is sent as the player leaves it, before the next one
