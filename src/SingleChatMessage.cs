@@ -191,6 +191,7 @@ public class SingleChatMessage : MonoBehaviour
             m_BoxManager.StartChatHiding(t_Action);
         }
         m_BoxManager.m_Draggable.m_AllowMouseScroll_ = true;
+        m_BoxManager.m_Draggable.m_AllowDrag_ = true;
 
         m_BoxManager.m_Grid.Reposition();
         // Only messages above the last four get centred; the last ones are already in view at the
