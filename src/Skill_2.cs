@@ -130,6 +130,7 @@ public class Skill_2 : MonoBehaviour
 
 	protected bool									m_WasInterrupted;
 	protected bool									m_ReachedUse;
+	int												m_UseCount;
 
 	public SkillVisualData							m_SkillVisualData;
 	public bool										m_IsVisualising;	
@@ -443,6 +444,7 @@ public class Skill_2 : MonoBehaviour
 		m_WasInterrupted										= false;	
 		
 		m_CurrentPhases.Clear();
+		m_UseCount++;
 
 		foreach( SkillPhase phase in m_SkillPhases )
 		{
@@ -684,6 +686,7 @@ public class Skill_2 : MonoBehaviour
 	{
 		#region // Wait for the duration
 		float _Timer											= a_Phase.m_Duration;
+		int useCount											= m_UseCount;
 
 		while (_Timer > 0)
 		{
@@ -697,7 +700,7 @@ public class Skill_2 : MonoBehaviour
 		#region // End the stuff and verify it's not interrupted
 		// After an interrupt the reset has already been done, so a late coroutine must not fire
 		// SkillEnded or reset a second time.
-		if (!m_WasInterrupted)
+		if (!m_WasInterrupted && useCount == m_UseCount)
 		{
 			
 			if( m_CurrentPhases.Contains( a_Phase ) )
