@@ -94,11 +94,18 @@ public class SkinnedMeshCombiner : MonoBehaviour
 				bones.Add(t);
 			}
                                 
-            // A renderer without a texture adds no atlas rect, so the rects after it shift
-            // relative to meshIndex.
+            // A renderer without a texture gets a 1x1 placeholder, so every renderer adds one
+            // atlas rect in meshIndex order.
             if (smr.material.mainTexture != null)
 			{
 				textures.Add(smr.GetComponent<Renderer>().material.mainTexture as Texture2D);
+			}
+			else
+			{
+				Texture2D blank = new Texture2D(1, 1);
+				blank.SetPixel(0, 0, Color.white);
+				blank.Apply();
+				textures.Add(blank);
 			}
 				
             CombineInstance ci = new CombineInstance();
@@ -140,10 +147,8 @@ public class SkinnedMeshCombiner : MonoBehaviour
 			
 			Matrix4x4 inverterMatrix = transform.worldToLocalMatrix.inverse;
 			Vector3 temp = m_InheritScaleFrom.transform.localScale;
-			Vector4 temp2 = new Vector4(temp.x, temp.y, temp.z, 1.0f);
-			// Row 3 is replaced with (scale.x, scale.y, scale.z, 1), but MultiplyPoint3x4 ignores
-			// row 3, so the result comes only from the inverse's upper three rows.
-			inverterMatrix.SetRow(3, temp2);
+			// The transformed vertices are then scaled by the inherited object's local scale.
+			inverterMatrix = Matrix4x4.Scale(temp) * inverterMatrix;
 			
 			for (int i = 0; i < vertices.Length; i++ )
 			{
