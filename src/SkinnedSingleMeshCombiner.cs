@@ -66,7 +66,8 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
 	
     public IEnumerator CombineMeshes(PlayerCombatant a_Player, bool a_mergeAsClone = false, bool a_deleteExtras = false, bool a_Stagger = false)
     {
-    Vector3 _Position = Vector3.zero;
+    Vector3 _Position = transform.parent.position;
+    transform.parent.position = Vector3.zero;
 		// True only while a staggered combine runs, so callers can wait on it.
 		m_MeshCombining = a_Stagger;
 		
@@ -114,12 +115,11 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
 		        // Combine bones with indexes
         for (int i = 0; i < smRenderers.Length; i++)
         {	
-			// Splits the work across frames at the midpoint. The parent's position is saved here
-			// and restored at the end.
+			// Splits the work across frames at the midpoint. The parent's position is saved at the
+			// start and restored at the end.
 			if (a_Stagger && i == smRenderers.Length/2)
 			{
 				yield return null;
-				_Position = transform.parent.position;
 				transform.parent.position = Vector3.zero;
 			}
 			
@@ -142,6 +142,13 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
             if (smr.material.mainTexture != null)
 			{
 				textures.Add(smr.GetComponent<Renderer>().material.mainTexture as Texture2D);
+			}
+			else
+			{
+				Texture2D blank = new Texture2D(1, 1);
+				blank.SetPixel(0, 0, Color.white);
+				blank.Apply();
+				textures.Add(blank);
 			}
 				
             CombineInstance ci = new CombineInstance();
@@ -295,8 +302,7 @@ List<Transform> oBones = new List<Transform>();
 		
 		m_MeshCombining = false;
 
-		// Restores the position saved at the stagger point; without staggering this is
-		// Vector3.zero.
+		// Restores the parent's position saved at the start.
 		transform.parent.position = _Position;
 	}
 	
