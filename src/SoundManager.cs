@@ -11,6 +11,8 @@ public class SoundManager : MonoBehaviour
 	private SoundClip[] m_TempSounds;
 	// A list of sounds that will be played once this sound manager has been initialsied
 	private List<KeyValuePair<string, float>> m_SoundBacklog = new List<KeyValuePair<string, float>>();
+	// Positioned or attached sounds that will be played once this sound manager has been initialised
+	private List<Action> m_PlacedSoundBacklog = new List<Action>();
 	// The prefab used to create the audio sources
 	public GameObject m_AudioSourcePrefab;
 	// The pool of audio sources
@@ -175,11 +177,16 @@ public class SoundManager : MonoBehaviour
 		// Play any outstanding sounds that have been asked to be played (AKA Wakeup calls)
 		foreach(KeyValuePair<string, float> wakeupCall in m_SoundBacklog)
 		{
-			// Only the ID and delay were queued, so a queued positioned or attached request
-			// replays here as a flat 2D sound.
+			// Only the ID and delay were queued for flat requests; positioned or attached
+			// requests are replayed separately below.
 			PlaySound(wakeupCall.Key, wakeupCall.Value);
 		}
 		m_SoundBacklog.Clear();
+		foreach(Action placedCall in m_PlacedSoundBacklog)
+		{
+			placedCall();
+		}
+		m_PlacedSoundBacklog.Clear();
 	}
 
 
@@ -266,7 +273,7 @@ public class SoundManager : MonoBehaviour
 		// If the sound manager has not been initialised yet, add the sound to a queue to be played later
 		if(m_InitialisedInScene == false)
 		{
-			m_SoundBacklog.Add(new KeyValuePair<string, float>(a_SoundID, a_Delay));
+			m_PlacedSoundBacklog.Add(() => PlaySound(a_SoundID, a_SoundPosition, a_Delay, a_Force));
 			return;
 		}
 
@@ -323,7 +330,7 @@ public class SoundManager : MonoBehaviour
 		// If the sound manager has not been initialised yet, add the sound to a queue to be played later
 		if(m_InitialisedInScene == false)
 		{
-			m_SoundBacklog.Add(new KeyValuePair<string, float>(a_SoundID, a_Delay));
+			m_PlacedSoundBacklog.Add(() => PlaySound(a_SoundID, a_SoundParent, a_Delay, a_Force));
 			return;
 		}
 
