@@ -124,9 +124,12 @@ public class SpawnManager : MonoBehaviour
 				AddSpawnPoints(i, tilesSpawnPoints);
 			}
 		}
-		// This indexer throws KeyNotFoundException if no spawn points were added, because the None
-		// layer only exists once one point has been added.
-		m_EnemySpawnManager.ReferenceEnemySpawnPoints(m_SpawnPoints[ SpawnLayer.None ]);
+		// The None layer only exists once one point has been added, so it is only referenced
+		// when present.
+		if (m_SpawnPoints.ContainsKey(SpawnLayer.None))
+		{
+			m_EnemySpawnManager.ReferenceEnemySpawnPoints(m_SpawnPoints[ SpawnLayer.None ]);
+		}
 	}
 
 	/// <summary>
