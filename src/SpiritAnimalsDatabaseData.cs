@@ -92,6 +92,7 @@ public class SpiritAnimalsDatabaseData {
 	/// InitialiseDictionaries has to run afterwards.
 	/// </summary>
 	public void CopyDataPart2( SpiritAnimalsDatabaseData other ) {
+		m_ActionsDatabase = other.m_ActionsDatabase;
 		m_ItemStatMods = other.m_ItemStatMods;
 		m_EnemySpeciesDatabase = other.m_EnemySpeciesDatabase;
 		m_LootTableDatabase = other.m_LootTableDatabase;
@@ -128,6 +129,7 @@ public class SpiritAnimalsDatabaseData {
 	/// </summary>
 	public void CopyData( SpiritAnimalsDatabaseData other ) {
 		m_ItemsDatabase = other.m_ItemsDatabase;
+		m_ActionsDatabase = other.m_ActionsDatabase;
 		m_ItemStatMods = other.m_ItemStatMods;
 		m_EnemySpeciesDatabase = other.m_EnemySpeciesDatabase;
 		m_LootTableDatabase = other.m_LootTableDatabase;
@@ -1815,10 +1817,13 @@ public class SpiritAnimalsDatabaseData {
 
 	// gets the appropriate region from the tileset tag
 	public DatabaseRegion GetRegionForTileset( string a_TilesetTag ) {
+		DatabaseTileSet _TileSet = GetDatabaseTileSet( a_TilesetTag );
+		if( _TileSet == null ) {
+			return null;
+		}
 		foreach( DatabaseRegion _Region in m_Regions ) {
-			// The region tag is compared with the tileset tag, so a match only happens when they
-			// are equal strings.
-			if( _Region.GetRegionTag() == a_TilesetTag ) {
+			// The region tag is compared with the region tag stored on the tileset.
+			if( _Region.GetRegionTag() == _TileSet.GetRegionTag() ) {
 				return _Region;
 			}
 		}
@@ -2785,7 +2790,7 @@ public class SpiritAnimalsDatabaseData {
 		catch (Exception _Exc)
 		{
 			Debug.LogError("Error deserializing SA Database Data from json split files. Error: " + _Exc );
-			return databaseData;
+			throw;
 		}
 	}
 
@@ -2936,6 +2941,7 @@ public class SpiritAnimalsDatabaseData {
 		DebugTimeStamp("Finished sorting Database files! Now doing GC...");
 		System.GC.Collect( System.GC.MaxGeneration, System.GCCollectionMode.Forced );
 		DebugTimeStamp("Finished GC!");
+		yield return _Data;
 	}
 
 	// returns true if the callback will be
