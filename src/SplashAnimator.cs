@@ -110,6 +110,11 @@ public class SplashAnimator : MonoBehaviour
 
     public void VideoFinished()
     {
+        if (m_VideoSplash != null)
+        {
+            m_VideoSplash.videoEnded -= VideoFinished;
+        }
+
         if (secondSplash != null)
         {
             secondSplash.SetActiveRecursively(true);
