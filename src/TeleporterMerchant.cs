@@ -39,7 +39,7 @@ public class TeleporterMerchant : MonoBehaviour
         if(other.gameObject.layer == 12 && m_TeleporterUnlocked && !m_BuyButton.activeSelf)
         {
             PlayerCombatant combatant = other.GetComponent<PlayerCombatant>();
-            if (combatant != null && combatant == PlayerCombatant.m_Instance && !combatant.m_InDeadZone)
+            if (combatant != null && combatant == PlayerCombatant.m_Instance && !combatant.m_InDeadZone && combatant.m_Allegiance == m_MyAllegiance)
             {
                 m_BuyButtonLabel.text = "Click to Teleport!";
                 TurnOnBuyButton(true);
