@@ -197,6 +197,7 @@ public class TigerClawSkill_g : Skill_2
 					thisAttack.m_Allegiance = m_Owner.m_Allegiance;
 							
 					thisAttack.m_Target = targetCombatant;
+					MakeNewCondition(thisAttack);
 					
 					thisAttack.m_PureDamage+=thisAttack.m_PureDamage*(Random.Range(-m_DamageRandomFactor, m_DamageRandomFactor));
 					if (m_Owner != null && m_Owner is PlayerCombatant && (m_Owner as PlayerCombatant).m_DoubleDamage)
