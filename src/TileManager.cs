@@ -147,7 +147,7 @@ public class TileManager : MonoBehaviour
 
 	private Tile[] m_Maze;
 
-	private int m_StartingTileIndex;
+	private int m_StartingTileIndex = -1;
 	private int m_EndTileIndex;
 	private int m_CurrentTileIndex;
 	private int m_TilePosCount;
@@ -171,6 +171,11 @@ public class TileManager : MonoBehaviour
 	private void Start()
 	{
 		InitTileManager();
+	}
+
+	private void OnDestroy()
+	{
+		LoadingScreen.LoadingProgress -= CurrentTileLoadingProgress;
 	}
 
 	/// <summary>
@@ -418,8 +423,8 @@ public class TileManager : MonoBehaviour
 
 	private void Update()
 	{
-		// Stops checking once the player has been placed and the current cell has a scene.
-		if (m_PlayerPositioned && m_AllTileScenes[m_CurrentTileIndex] != null)
+		// Stops checking once the player has been placed.
+		if (m_PlayerPositioned)
 		{
 			return;
 		}
@@ -580,15 +585,14 @@ public class TileManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Counts only the tile-set templates, not the per-cell copies, so progress can finish while
-	/// maze copies are still loading.
+	/// Counts the per-cell copies when the full maze is drawn, otherwise the tile-set templates.
 	/// </summary>
 	private void CurrentTileLoadingProgress(ref float progressComplete, ref float totalAmount)
 	{
 		float loadedNumber = 0;
 		totalAmount = 0;
 
-		foreach (TileScene tilescene in m_TileSet)
+		foreach (TileScene tilescene in (m_DrawEntireMaze ? m_AllTileScenes : m_TileSet))
 		{
 			if (tilescene != null && tilescene.m_IsLoaded)
 				loadedNumber++;
