@@ -366,6 +366,7 @@ public class TouchInputManager : MonoBehaviour
 
                     a_InputState.RayHitData = hitData;
                     a_InputState.Hit = hitData.collider;
+                    a_InputState.RayDirection = ray.direction;
                 }
                 else
                 {
@@ -394,6 +395,7 @@ public class TouchInputManager : MonoBehaviour
 
             a_InputState.RayHitData = hitData;
             a_InputState.Hit = hitData.collider;
+            a_InputState.RayDirection = ray.direction;
         }
 
         return false;
