@@ -81,6 +81,7 @@ public class FollowerMerchant : MonoBehaviour
         if (player == PlayerCombatant.m_Instance && m_IAmActive)
         {
             TurnOnBuyButton(false);
+            m_IAmActive = false;
         }
     }
 

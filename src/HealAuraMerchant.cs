@@ -58,6 +58,7 @@ public class HealAuraMerchant : MonoBehaviour
         if (player == PlayerCombatant.m_Instance && m_IAmActive)
         {
             TurnOnBuyButton(false);
+            m_IAmActive = false;
         }
     }
 

@@ -61,6 +61,7 @@ public class MarcherMerchant : MonoBehaviour {
 		if(player == PlayerCombatant.m_Instance && m_IAmActive)
 		{
 			TurnOnBuyButton(false);
+			m_IAmActive = false;
 		}
 	}
 

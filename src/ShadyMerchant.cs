@@ -92,8 +92,8 @@ public class ShadyMerchant : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the buttons only when the local player dies while standing here; m_IAmActive itself
-    /// stays set.
+    /// Hides the buttons and clears m_IAmActive only when the local player dies while standing
+    /// here.
     /// </summary>
     void OnPlayerDeath(PlayerCombatant player)
     {
@@ -102,6 +102,7 @@ public class ShadyMerchant : MonoBehaviour
         {
             TurnOnStrengthBuyButton(false);
             TurnOnHealBuyButton(false);
+            m_IAmActive = false;
         }
     }
 

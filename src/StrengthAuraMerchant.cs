@@ -59,6 +59,7 @@ public class StrengthAuraMerchant : MonoBehaviour
         if ( player == PlayerCombatant.m_Instance && m_IAmActive)
         {
             TurnOnBuyButton(false);
+            m_IAmActive = false;
         }
     }
 

@@ -98,6 +98,7 @@ public class TeleporterMerchant : MonoBehaviour
         if (player == PlayerCombatant.m_Instance && m_IAmActive)
         {
             TurnOnBuyButton(false);
+            m_IAmActive = false;
         }
     }
 

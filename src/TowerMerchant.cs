@@ -70,6 +70,7 @@ public class TowerMerchant : MonoBehaviour
         if (player == PlayerCombatant.m_Instance && m_IAmActive)
         {
             TurnOnBuyButton(false);
+            m_IAmActive = false;
         }
     }
 
