@@ -59,6 +59,11 @@ public class TriggerSphere : MonoBehaviour
                 i--;
             }
         }
+
+        if (m_EnemiesDetected.Count <= 0)
+        {
+            m_EnemyDetected = false;
+        }
     }
 
     /// <summary>
