@@ -65,9 +65,8 @@ public class UISkillListGUI : MonoBehaviour
 				{
 					GameObject go = NGUITools.AddChild(gameObject, template);
 					Transform t = go.transform;
-                    // X is always 0, so every skill is stacked in one column whatever maxColumns
-                    // is.
-                    t.localPosition = new Vector3(0f, -padding - (rt + 0.5f) * spacing, 0f);
+                    // Each skill is placed by its column and row in the grid.
+                    t.localPosition = new Vector3(padding + (cl + 0.5f) * spacing, -padding - (rt + 0.5f) * spacing, 0f);
 
                     UISkillSlotGUI item = go.GetComponent<UISkillSlotGUI>();
 
