@@ -201,8 +201,11 @@ public class UnitAgent : MonoBehaviour
 		float velocity = CurrentVelocityMagnitude;
 		// The walk and run clips always play at a rate proportional to speed, so feet match ground
 		// movement even under an attack layer.
-		m_Animation[ m_WalkAnimationName ].speed = velocity * m_WalkAnimSpeedModifier;
-		m_Animation[ m_RunAnimationName ].speed = velocity * m_RunAnimSpeedModifier;
+		if( m_Animation != null )
+		{
+			m_Animation[ m_WalkAnimationName ].speed = velocity * m_WalkAnimSpeedModifier;
+			m_Animation[ m_RunAnimationName ].speed = velocity * m_RunAnimSpeedModifier;
+		}
 
 		// Update our animation if we're not busy doing something else!
 		if( m_AnimationType != AnimationType.Attacking )
@@ -273,6 +276,11 @@ public class UnitAgent : MonoBehaviour
 
 	public virtual void PlayAttackAnimation()
 	{
+		if( m_Animation == null )
+		{
+			return;
+		}
+
 		m_AnimationType = AnimationType.Attacking;
 
 		m_Animation.CrossFade(m_AttackAnimationName, m_CrossfadeAmount);
@@ -285,21 +293,30 @@ public class UnitAgent : MonoBehaviour
 	{
 		m_AnimationType = AnimationType.Idle;
 
-		m_Animation.CrossFade(m_IdleAnimationName, m_CrossfadeAmount);
+		if( m_Animation != null )
+		{
+			m_Animation.CrossFade(m_IdleAnimationName, m_CrossfadeAmount);
+		}
 	}
 
 	public virtual void PlayWalkAnimation()
 	{
 		m_AnimationType = AnimationType.Walking;
 
-		m_Animation.CrossFade(m_WalkAnimationName, m_CrossfadeAmount);
+		if( m_Animation != null )
+		{
+			m_Animation.CrossFade(m_WalkAnimationName, m_CrossfadeAmount);
+		}
 	}
 
 	public virtual void PlayRunAnimation()
 	{
 		m_AnimationType = AnimationType.Running;
 
-		m_Animation.CrossFade(m_RunAnimationName, m_CrossfadeAmount);
+		if( m_Animation != null )
+		{
+			m_Animation.CrossFade(m_RunAnimationName, m_CrossfadeAmount);
+		}
 	}
 
 	public void CancelNavigation()
