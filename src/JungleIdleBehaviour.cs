@@ -182,11 +182,8 @@ public class JungleIdleBehaviour : BaseBehaviour
 
         if (m_IsHijacked == false)
         {
-            if (m_WanderIndefinitely == false)
-            {
-                MoveToRandomInRange();
-                m_IsEnabled = true;
-            }
+            MoveToRandomInRange();
+            m_IsEnabled = true;
         }
         else
         {
@@ -356,9 +353,8 @@ public class JungleIdleBehaviour : BaseBehaviour
 
         if (m_AIManager == null)
         {
-            // Allows hijacking before Initialise has run. Only the base setup happens here, so the
-            // navigation events are not subscribed.
-            base.Initialise(GetComponent<AIManager>());
+            // Allows hijacking before Initialise has run, with the full setup.
+            Initialise(GetComponent<AIManager>());
         }
 
         m_AIManager.m_NavigationAgent.CancelActiveRequest(true);

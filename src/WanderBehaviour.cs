@@ -86,14 +86,14 @@ public class WanderBehaviour : BaseBehaviour
 	}
 	
 	/// <summary>
-	/// Anchors wandering at the current position unless wandering indefinitely or heading to a
-	/// hijack destination, whose anchor must survive.
+	/// Anchors wandering at the current position unless heading to a hijack destination, whose
+	/// anchor must survive; wandering indefinitely keeps the first anchor (zero means none yet).
 	/// </summary>
 	public override void Reset()
 	{
 		m_LastMoveTime = 0f;
 
-		if (!m_WanderIndefinitely && m_Transform != null && ! m_IsHijacked)
+		if ((!m_WanderIndefinitely || m_StartingPoint == Vector3.zero) && m_Transform != null && ! m_IsHijacked)
 		{
 			m_StartingPoint = m_Transform.position;
         }
@@ -202,11 +202,8 @@ public class WanderBehaviour : BaseBehaviour
 
         if (!m_IsHijacked)
         {
-            if (!m_WanderIndefinitely)
-            {
-                MoveToRandomInRange();
-                m_IsEnabled = true;
-            }
+            MoveToRandomInRange();
+            m_IsEnabled = true;
         }
         else
         {
@@ -357,7 +354,8 @@ public class WanderBehaviour : BaseBehaviour
 
         if (m_AIManager == null)
         {
-            base.Initialise(GetComponent<AIManager>());
+            Initialise(GetComponent<AIManager>());
+            m_StartingPoint = a_Destination;
         }
 
         m_AIManager.m_NavigationAgent.CancelActiveRequest(true);
