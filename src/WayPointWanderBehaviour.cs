@@ -133,9 +133,9 @@ public class WayPointWanderBehaviour : BaseBehaviour
 
 	void FindClosestWayPoint()
 	{
-	    // Despite the names, this keeps the waypoint with the greatest squared distance, not the
-	    // smallest. An empty or null array leaves m_CurrentWaypoint null.
-	    float LongestDistance = 0;
+	    // Keeps the waypoint with the smallest squared distance and moves the index to it. An empty
+	    // or null array leaves m_CurrentWaypoint null.
+	    float LongestDistance = float.MaxValue;
 	    Transform ClosestWayPoint = null;
 
 	    if (m_WayPoints != null)
@@ -143,12 +143,17 @@ public class WayPointWanderBehaviour : BaseBehaviour
 	        foreach (Transform way in m_WayPoints)
 	        {
 	            float Distance = (way.position - m_Transform.position).sqrMagnitude;
-	            if (Distance > LongestDistance)
+	            if (Distance < LongestDistance)
 	            {
 	                ClosestWayPoint = way;
 	                LongestDistance = Distance;
 	            }
             }
+
+	        if (ClosestWayPoint != null)
+	        {
+	            m_CurrentWaypointNum = Array.IndexOf(m_WayPoints, ClosestWayPoint);
+	        }
 	    }
 
 	    m_CurrentWaypoint = ClosestWayPoint;
