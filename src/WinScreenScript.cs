@@ -31,6 +31,8 @@ public class WinScreenScript : MonoBehaviour
 		Debug.Log("WinScreenScript::InitWinScreen() - top");
 		
 		m_DungeonManager = a_DungeonManager;
+		m_Quests.Clear();
+		m_CurrentSelectedQuest = -1;
 		if (!gameObject.active)
 			gameObject.SetActiveRecursively(true);
 		
