@@ -65,11 +65,11 @@ public class a_FalseGridComponent : MonoBehaviour
         PathGridComponent pathGridComp = GetComponentInChildren<PathGridComponent>();
         if (pathGridComp != null)
         {
-            // Bounds span half the grid each side of the origin. Rows give the X extent and
-            // columns the Y extent; 10 rows of size 2 give −10 to 10.
-            maxXCenter = ((float)pathGridComp.m_numberOfRows * pathGridComp.m_cellSize) / 2.0f;
+            // Bounds span half the grid each side of the origin. Columns give the X extent and
+            // rows the Y extent; 10 columns of size 2 give −10 to 10.
+            maxXCenter = ((float)pathGridComp.m_numberOfColumns * pathGridComp.m_cellSize) / 2.0f;
             minXCenter = -maxXCenter;
-            maxYCenter = ((float)pathGridComp.m_numberOfColumns * pathGridComp.m_cellSize) / 2.0f;
+            maxYCenter = ((float)pathGridComp.m_numberOfRows * pathGridComp.m_cellSize) / 2.0f;
             minYCenter = -maxYCenter;
         }
 
