@@ -36,6 +36,7 @@ public class a_PreRasterSystem : MonoBehaviour
         if (m_NumRows == 0 && m_NumColumns == 0 && pathGridComp.m_numberOfColumns <= ROOM_SIZE && pathGridComp.m_numberOfRows <= ROOM_SIZE)
         {
             m_RasterRooms = null;
+            m_IsSingleGrid = true;
             m_RasterCells = m_ObstacleGridComp.Rasterize();
             return m_RasterCells.Count > 0;
         }
@@ -45,6 +46,7 @@ public class a_PreRasterSystem : MonoBehaviour
         if (m_NumRows != 0 && m_NumColumns != 0 && pathGridComp.m_numberOfColumns <= m_NumColumns && pathGridComp.m_numberOfRows <= m_NumRows)
         {
             m_RasterRooms = null;
+            m_IsSingleGrid = true;
             m_RasterCells =  m_ObstacleGridComp.Rasterize();
             return m_RasterCells.Count > 0;
         }
@@ -68,6 +70,8 @@ public class a_PreRasterSystem : MonoBehaviour
             // Cell index is row-major by column count: with 88 columns, cell 100 is at x 12, y 1.
             int indexIntoGrid = temp[obs] % pathGridComp.m_numberOfColumns;
             int indexIntoGridY = temp[obs] / pathGridComp.m_numberOfColumns;
+            if (indexIntoGrid / ROOM_SIZE >= m_GridX || indexIntoGridY / ROOM_SIZE >= m_GridY)
+                continue;
 
             // Room index is row-major over rooms; on an 88 by 88 grid, cell (50, 45) is in room 1
             // + 2 × 1 = 3.
