@@ -31,11 +31,11 @@ public class adv_CharacterData
 	{
 		string ouput = string.Empty;
 		
-		// Fields are written without escaping.
+		// Fields are escaped for XML text content.
 		ouput += "\t<CharData>\n";
-		ouput += "\t\t<id>" + m_CharacterID + "</id>\n";
-		ouput += "\t\t<name>" + m_CharacterName + "</name>\n";
-		ouput += "\t\t<material>" + m_CharacterTexture + "</material>\n";
+		ouput += "\t\t<id>" + System.Security.SecurityElement.Escape(m_CharacterID) + "</id>\n";
+		ouput += "\t\t<name>" + System.Security.SecurityElement.Escape(m_CharacterName) + "</name>\n";
+		ouput += "\t\t<material>" + System.Security.SecurityElement.Escape(m_CharacterTexture) + "</material>\n";
 		ouput += "\t</CharData>\n";
 		
 		return ouput;
