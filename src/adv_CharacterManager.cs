@@ -145,13 +145,12 @@ public class adv_CharacterManager : MonoBehaviour
                 }
 
                 // Skip to end of CharData element.
-                do
+                while (xRead.Depth > startingDepth)
                 {
                     // Skips until the reader is back at the depth of CharData or shallower, so
                     // that ReadToNextSibling starts from the right level.
                     xRead.Skip();
                 }
-                while (xRead.Depth < startingDepth);
             }
             while (xRead.ReadToNextSibling("CharData"));
         }
