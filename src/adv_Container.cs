@@ -139,9 +139,9 @@ public class adv_Container : adv_Item
 	{
 		if (a_SlotNumber < m_SlotNumber)
 		{
-			// Removal starts at a_SlotNumber - 1, one before the new capacity. It throws if the
-			// list has fewer entries than the range.
-			m_ItemSlots.RemoveRange(a_SlotNumber - 1, m_SlotNumber - a_SlotNumber);
+			// Removal starts at the new capacity and drops the entries beyond it.
+			if (a_SlotNumber < m_ItemSlots.Count)
+				m_ItemSlots.RemoveRange(a_SlotNumber, m_ItemSlots.Count - a_SlotNumber);
 		}
 		
 		m_SlotNumber = a_SlotNumber;
@@ -319,13 +319,14 @@ public class adv_Container : adv_Item
 			{
 				// Get the free slot/add the new item (at the end).
 				int Index = AddItemInstanceToSlots(a_ItemID);
+				m_ItemSlots[Index].m_CurrentStack = 0;
 				int canFill = 0;
 				
 				// We have somewhere to put items now... do so.
 				if (m_ItemSlots[Index].m_StacksIn > 0)
 				{
-					// New stacks are copied from the database item and keep its stored current
-					// stack. AddToStack then adds on top of that count.
+					// New stacks are copied from the database item and start from an empty
+					// stack. AddToStack then adds the filled count.
 					canFill = Mathf.Min(a_Count, m_ItemSlots[Index].m_StacksIn);
 				}
 				else // Stack count means infinite
