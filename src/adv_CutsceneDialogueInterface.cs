@@ -23,8 +23,8 @@ public class adv_CutsceneDialogueInterface : adv_DialogueNodeInterface
         m_AvailableMethods = _AvailableMethods;
         m_MethodReturnTypes = _MethodReturnTypes;
         m_ActionList = _Actions;
-        // Set before PopulateFunctions, which checks this static to decide whether population
-        // succeeds.
+        // Set before PopulateFunctions, so the static is already available while population
+        // runs.
         m_CutsceneInterface = this;
 
         if (Application.isPlaying)
@@ -38,7 +38,7 @@ public class adv_CutsceneDialogueInterface : adv_DialogueNodeInterface
     protected override void PopulateFunctions()
     {
         base.PopulateFunctions();
-        if (m_CutsceneInterface != null)
+        if (m_InterfaceObject != null)
         {
             // Load the CutsceneManager singleton.
             adv_CutsceneManager cutsceneManager = (adv_CutsceneManager)m_InterfaceObject;

@@ -79,7 +79,7 @@ public class adv_DialogueDialogueInterface : adv_DialogueNodeInterface
     {
         base.PopulateFunctions();
 
-        if (m_DlgInterface != null)
+        if (m_InterfaceObject != null)
         {
             adv_DialogueManager dlgManager = (m_InterfaceObject as adv_DialogueManager);
 

@@ -52,8 +52,8 @@ public class adv_InventoryDialogueInterface : adv_DialogueNodeInterface
 		m_OpenCustomWindowM = _OpenCustomWindowM;
 		m_OpenCustomWindowA = _OpenCustomWindowA;
 		
-		// Set before PopulateFunctions runs, since that method checks m_InventInterface and would
-		// fail without it.
+		// Set before PopulateFunctions runs, so the static is already available while population
+		// runs.
 		m_InventInterface = this;
 		
 		if( Application.isPlaying )
@@ -74,7 +74,7 @@ public class adv_InventoryDialogueInterface : adv_DialogueNodeInterface
 		
 		// Keys below are the display strings from the arrays, so renaming an array entry also
 		// renames the key dialogue scripts look up.
-		if( m_InventInterface != null )
+		if( m_InterfaceObject != null )
 		{
 			adv_InventoryManager tmp = (adv_InventoryManager)m_InterfaceObject;
 			

@@ -50,7 +50,7 @@ public class adv_QuestDialogueInterface : adv_DialogueNodeInterface {
 	{
 		base.PopulateFunctions();
 		//Check for sanity.
-		if (m_QuestInterface != null) {
+		if (m_InterfaceObject != null) {
 			adv_QuestManager t_Manager = (adv_QuestManager)m_InterfaceObject;
 			
 			//Actions
