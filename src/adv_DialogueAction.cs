@@ -41,19 +41,18 @@ public class adv_DialogueAction : adv_DialogueNode
 	}
 	
 	/// <summary>
-	/// Values are written unescaped, so text holding XML special characters yields a file that may
-	/// not parse back.
+	/// The function and action strings are escaped for XML text content.
 	/// </summary>
 	public override string ToXML ()
 	{
 		string XMLString = string.Empty;
 		XMLString += "\t<node type = \"action\">\n";
 		XMLString += "\t\t<interface>" + m_Interface.ToString("f") + "</interface>\n";
-		XMLString += "\t\t<function>" + m_MethodToInvoke + "</function>\n";
+		XMLString += "\t\t<function>" + System.Security.SecurityElement.Escape(m_MethodToInvoke) + "</function>\n";
 		XMLString += "\t\t<actions count = \"" + m_ActionString.Length.ToString() + "\">\n";
 		for(int count = 0; count < m_ActionString.Length; count++)
 		{
-			XMLString += "\t\t\t<action>" + m_ActionString[count] + "</action>\n";
+			XMLString += "\t\t\t<action>" + System.Security.SecurityElement.Escape(m_ActionString[count]) + "</action>\n";
 		}
 		XMLString += "\t\t</actions>\n";
 		XMLString += "\t\t<next>" + m_Sibling.ToString() + "</next>\n";

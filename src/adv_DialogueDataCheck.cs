@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using UnityEngine;
 
 public class adv_DialogueDataCheck : adv_DialogueNode 
@@ -185,8 +186,8 @@ public class adv_DialogueDataCheck : adv_DialogueNode
 		XMLString += "\t<node type = \"datacheck\">\n";
 		XMLString += "\t\t<interface>" + m_Interface.ToString("f") + "</interface>\n";
 		XMLString += "\t\t<isVariableCheck>" + m_IsVariableCheck.ToString().ToLower() + "</isVariableCheck>\n";
-		XMLString += "\t\t<function>" + m_MethodToInvoke + "</function>\n";
-		XMLString += "\t\t<parameters>" + m_Parameters + "</parameters>\n";
+		XMLString += "\t\t<function>" + SecurityElement.Escape(m_MethodToInvoke) + "</function>\n";
+		XMLString += "\t\t<parameters>" + SecurityElement.Escape(m_Parameters) + "</parameters>\n";
 		XMLString += "\t\t<operator>" + m_Operator.ToString("f") + "</operator>\n";
 		XMLString += "\t\t<valuetype>" + m_ValueType.ToString("f") + "</valuetype>\n";
 		string temp = string.Empty;
@@ -209,7 +210,7 @@ public class adv_DialogueDataCheck : adv_DialogueNode
 			temp = m_ValueIfString;
 			break;
 		}
-		XMLString += "\t\t<value>" + temp + "</value>\n";
+		XMLString += "\t\t<value>" + SecurityElement.Escape(temp) + "</value>\n";
 		XMLString += "\t\t<truechild>" + m_TrueChild.ToString() + "</truechild>\n";
 		XMLString += "\t\t<falsechild>" + m_FalseChild.ToString() + "</falsechild>\n";
 		XMLString += "\t</node>\n";

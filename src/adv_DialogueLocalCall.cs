@@ -49,8 +49,8 @@ public class adv_DialogueLocalCall : adv_DialogueNode
 		XMLString += "\t<node type = \"localcall\">\n";
 		XMLString += "\t\t<objectIn>" + m_ObjectInScene.ToString().ToLower() + "</objectIn>\n";
 		XMLString += "\t\t<gameobject>" + m_GameObjectName + "</gameobject>\n";
-		XMLString += "\t\t<function>" + m_MethodToInvoke + "</function>\n";
-		XMLString += "\t\t<parameters>" + m_Parameters + "</parameters>\n";
+		XMLString += "\t\t<function>" + System.Security.SecurityElement.Escape(m_MethodToInvoke) + "</function>\n";
+		XMLString += "\t\t<parameters>" + System.Security.SecurityElement.Escape(m_Parameters) + "</parameters>\n";
 		XMLString += "\t\t<next>" + m_Sibling.ToString() + "</next>\n";
 		XMLString += "\t</node>\n";
 		return XMLString;
