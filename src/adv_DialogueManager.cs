@@ -385,7 +385,10 @@ public class adv_DialogueManager : adv_DialogueInterfaceType
             }
 
             m_NoBg = false;
-            m_SubtitlesTextField.gameObject.SetActive(false);
+            if (m_SubtitlesTextField != null)
+            {
+                m_SubtitlesTextField.gameObject.SetActive(false);
+            }
 
             // The tree is kept in a local because m_CurrentTree is cleared before the completion
             // event fires.
@@ -601,7 +604,7 @@ public class adv_DialogueManager : adv_DialogueInterfaceType
             targetPath = "VoiceOvers/" + JALVIBEXApplication.loadedLevelName + "/" + a_Character.m_CharacterID + "/" + a_AudioToPlay;
             clip = (bfsResources.Load(targetPath, typeof(AudioClip)) as AudioClip);
         }
-        if (clip != null)
+        if (clip != null && m_AudioSource != null)
         {
             // The final volume is the player preference times the master voice volume times the
             // dialogue volume. For example 0.8 × 1.0 × 0.5 = 0.4.
