@@ -21,10 +21,14 @@ public class adv_DialogueWait : adv_DialogueNode
 	
 	private IEnumerator WaitBeforeContinuing(float a_TimeToWait, bool a_WaitRealtime)
 	{
-		// Both branches use WaitForSeconds, so either way the wait is in scaled time.
+		// The realtime branch measures unscaled time; the other branch waits in scaled time.
 		if(a_WaitRealtime)
 		{
-			yield return new WaitForSeconds(a_TimeToWait);
+			float endTime = Time.realtimeSinceStartup + a_TimeToWait;
+			while(Time.realtimeSinceStartup < endTime)
+			{
+				yield return null;
+			}
 		}
 		else
 		{
@@ -45,7 +49,7 @@ public class adv_DialogueWait : adv_DialogueNode
 	{
 		String s = String.Empty;
 		s+= "\t<node type = \"wait\">\n";
-		s+= "\t\t<timeToWait>" + m_TimeToWait.ToString() + "</timeToWait>\n";
+		s+= "\t\t<timeToWait>" + m_TimeToWait.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</timeToWait>\n";
 		// Lowercased so ReadElementContentAsBoolean can parse it back, as it accepts "true" but
 		// not "True".
 		s+= "\t\t<realtime>" + (m_Realtime.ToString().ToLower()) + "</realtime>\n";
