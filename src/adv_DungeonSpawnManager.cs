@@ -64,11 +64,11 @@ public class adv_DungeonSpawnManager : MonoBehaviour
                 switch (obj.m_Type)
                 {
                     case adv_QuestStructs.ObjectiveTypes.INTERACT_OBJECT:
-                        // Dictionary.Add throws if two active objectives share a subject tag.
-                        m_InteractiveObjectsToSpawn.Add(obj.m_SubjectTag, obj.m_TargetNumber);
+                        // Active objectives sharing a subject tag add their target numbers together.
+                        m_InteractiveObjectsToSpawn[obj.m_SubjectTag] = (m_InteractiveObjectsToSpawn.ContainsKey(obj.m_SubjectTag) ? m_InteractiveObjectsToSpawn[obj.m_SubjectTag] : 0) + obj.m_TargetNumber;
                         break;
                     case adv_QuestStructs.ObjectiveTypes.KILL_ENEMY:
-                        m_EnemiesToSpawn.Add(obj.m_SubjectTag, obj.m_TargetNumber);
+                        m_EnemiesToSpawn[obj.m_SubjectTag] = (m_EnemiesToSpawn.ContainsKey(obj.m_SubjectTag) ? m_EnemiesToSpawn[obj.m_SubjectTag] : 0) + obj.m_TargetNumber;
                         break;
                 }
             }
