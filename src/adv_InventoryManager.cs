@@ -187,7 +187,7 @@ public class adv_InventoryManager : adv_DialogueInterfaceType
         if (a_ItemID.Contains(GOLD_COIN))
         {
             MoneyReceivedEvent(a_Count);
-            if(!a_GameEnd)
+            if(!a_GameEnd && m_Player != null)
                 PopupTextManager.ShowMessage("+" + a_Count + " Gold!", Color.yellow, PopupTextType.FLOATUP, m_Player.m_Transform.position + Vector3.up, 1.0f);
             if (m_Player != null)
             {
@@ -198,7 +198,7 @@ public class adv_InventoryManager : adv_DialogueInterfaceType
         else if (a_ItemID.Contains(EXP))
         {
             ExpGainedEvent(a_Count);
-            if (!a_GameEnd)
+            if (!a_GameEnd && m_Player != null)
                 PopupTextManager.ShowMessage("+" + a_Count + " Exp!", Color.cyan, PopupTextType.FLOATUP, m_Player.m_Transform.position + Vector3.up, 1.0f);
             if (m_Player != null)
             {
@@ -214,7 +214,7 @@ public class adv_InventoryManager : adv_DialogueInterfaceType
 
             for (int i = 0; i < m_Containers.Count; ++i)
             {
-                remainder = m_Containers[i].AddItem(a_ItemID, a_Count, a_Force); // put the item as a reward
+                remainder = m_Containers[i].AddItem(a_ItemID, remainder, a_Force); // put the item as a reward
 
                 if (remainder == 0)
                     break;
@@ -252,7 +252,7 @@ public class adv_InventoryManager : adv_DialogueInterfaceType
 
         for(int i = 0; i < m_Containers.Count; ++i)
         {
-            remainder = m_Containers[i].RemoveItem(a_ItemID, a_Count);
+            remainder = m_Containers[i].RemoveItem(a_ItemID, remainder);
 
             if(remainder == 0)
                 break;
