@@ -170,7 +170,7 @@ public class adv_Item
 					}
 					else if (this.m_Type == adv_ItemStructs.ItemType.WEAPON)
 					{
-						newCost = (float) m_ItemVal * ARMOR_MULTIPLIER;
+						newCost = (float) m_ItemVal * WEAPON_MULTIPLIER;
 					}
 					else if (this.m_Type == adv_ItemStructs.ItemType.FURNITURE)
 					{
