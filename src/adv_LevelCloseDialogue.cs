@@ -24,4 +24,9 @@ public class adv_LevelCloseDialogue : adv_NonPlayerCharacter
 			QuestManager.TransitionReachedEvent += Talk;
 		}
 	}
+
+	private void OnDestroy()
+	{
+		QuestManager.TransitionReachedEvent -= Talk;
+	}
 }
