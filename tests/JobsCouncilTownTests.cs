@@ -146,6 +146,8 @@ public class JobsCouncilTownTests : IClassFixture<GameServerFixture>
 				Journey.Do("click ContinueAnywayButton");
 				Assert.False(Journey.OnScreen("GameSaveBrokenPopup/Popup"));
 				Assert.Equal(1, Time.timeScale);
+				// The retried saves are done with: at most the town's own server-time request is pending.
+				Assert.True(Journey.WaitFor(() => JALVIBEXServerManager.GetNumberOfPendingServerRequests() <= 1), "a retried save stayed pending");
 			});
 		}
 	}
