@@ -102,6 +102,25 @@ public class JobsShopLairTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void MerchantLeftWhileOpeningShowsHisStockWhenOpenedAgain()
+	{
+		Fresh.Start(() =>
+		{
+			NewHeroInTown();
+			PersistentPlayerData.m_PlayerData.m_LoadedFromServer = true;
+			// Left at once, before his list is made.
+			Journey.Do("click MerchantButton");
+			Assert.True(World.StepUntil(() => Journey.OnScreen("ShadyMerchant/Merchant"), 120), "the merchant never opened");
+			Journey.Do("click CourtyardNavManager/BackButton");
+			Assert.False(Journey.OnScreen("ShadyMerchant/Merchant"));
+			World.Frames(30);
+			Journey.Do("click MerchantButton");
+			Assert.True(World.StepUntil(() => Object.FindObjectsOfType<MerchantItemDisplay>()
+				.Any(t => t.m_Item is adv_Equipment && t.gameObject.activeInHierarchy), 120), "the merchant shows no equipment");
+		});
+	}
+
+	[Fact]
 	public void MerchantAsksBeforeRestockingAndSellingAndTakesEitherAnswer()
 	{
 		Fresh.Start(() =>
