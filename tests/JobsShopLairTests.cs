@@ -121,6 +121,31 @@ public class JobsShopLairTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void MerchantAboveLevelFortyKeepsHisStockWhenOpenedAgain()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.Do("click PrivateCouncilButton");
+			Journey.HeroInTown();
+			// The experience of a hero above level 40, as his quests give it.
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			combat.AddExp(PlayerBaseCombatData.GetTotalExpToLevel(45) - combat.m_CurrentEXP);
+			Assert.True(combat.m_Level > 40);
+			MerchantSaveData stock = PersistentPlayerData.m_PlayerData.m_MerchData;
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			System.DateTime restocked = stock.GetLastRestockedTime();
+			Assert.NotEqual(System.DateTime.MinValue, restocked);
+			Journey.Do("click CourtyardNavManager/BackButton");
+			World.Frames(30);
+			Journey.Do("click MerchantButton");
+			World.Frames(30);
+			Assert.Equal(restocked, stock.GetLastRestockedTime());
+		});
+	}
+
+	[Fact]
 	public void MerchantAsksBeforeRestockingAndSellingAndTakesEitherAnswer()
 	{
 		Fresh.Start(() =>
