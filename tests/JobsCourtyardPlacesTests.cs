@@ -94,4 +94,27 @@ public class JobsCourtyardPlacesTests
 			Assert.Equal("heal", combat.m_EquippedSkills[(int)DatabaseSkill.SkillType.DEFENSIVE]);
 		});
 	}
+
+	[Fact]
+	public void TheSkillsScreenListsTwoSkillsOfOneKindSideBySide()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.CreateCharacter();
+			Assert.True(World.StepUntil(() => !LoadingScreen.IsLoadingScreenActive, 300), "the tutorial never finished loading");
+			Journey.Do("scene scGreenCloak_Courtyard");
+			Assert.True(World.StepUntil(() => PlayerCombatant.m_Instance != null && !LoadingScreen.IsLoadingScreenActive, 300), "the courtyard never loaded");
+			World.Frames(90);
+			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
+			combat.SetAttainedSkill("charge", 1);
+			combat.SetAttainedSkill("ranged", 1);
+
+			Journey.Do("click SkillsButton");
+			Journey.Do("click Slots/OFFENSIVE");
+			// Both skills are listed, in one row, neither hidden under the other.
+			UISkillSlotGUI[] listed = UnityEngine.Object.FindObjectsOfType<UISkillSlotGUI>();
+			Assert.Equal(2, listed.Length);
+			Assert.NotEqual(listed[0].transform.position, listed[1].transform.position);
+		});
+	}
 }
