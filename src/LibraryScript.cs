@@ -22,18 +22,23 @@ public class LibraryScript : MonoBehaviour {
 			// button and is skipped.
 			if(m_Books[i].m_Unlocked && !m_DictionaryOfBooks.ContainsKey(m_Books[i].m_BookTitle))
 			{
-				BookButton temp = Instantiate(m_ButtonPrefab) as BookButton;
-				temp.transform.parent = m_BookList.transform;
-				temp.transform.localPosition = Vector3.zero;
-				temp.transform.localScale = Vector3.one;
-				
-				temp.InitBookButton(m_Books[i]);
-				m_DictionaryOfBooks.Add(m_Books[i].m_BookTitle, m_Books[i].m_Book);
+				AddBookButton(m_Books[i]);
 			}
 		}
 		
 		// Reposition runs once after all buttons are parented so the grid lays them out together.
 		m_BookList.Reposition();
+	}
+	
+	private void	AddBookButton(Book a_Book)
+	{
+		BookButton temp = Instantiate(m_ButtonPrefab) as BookButton;
+		temp.transform.parent = m_BookList.transform;
+		temp.transform.localPosition = Vector3.zero;
+		temp.transform.localScale = Vector3.one;
+		
+		temp.InitBookButton(a_Book);
+		m_DictionaryOfBooks.Add(a_Book.m_BookTitle, a_Book.m_Book);
 	}
 	
 	private void	InitLibrary(List<Book> a_BookList)
@@ -53,13 +58,7 @@ public class LibraryScript : MonoBehaviour {
 				
 				if(!m_DictionaryOfBooks.ContainsKey(m_Books[i].m_BookTitle))
 				{
-					BookButton temp = Instantiate(m_ButtonPrefab) as BookButton;
-					temp.transform.parent = m_BookList.transform;
-					temp.transform.localPosition = Vector3.zero;
-					temp.transform.localScale = Vector3.one;
-					
-					temp.InitBookButton(m_Books[i]);
-					m_DictionaryOfBooks.Add(m_Books[i].m_BookTitle, m_Books[i].m_Book);
+					AddBookButton(m_Books[i]);
 					m_BookList.Reposition();
 				}
 				break;
