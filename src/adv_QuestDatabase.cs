@@ -32,13 +32,17 @@ public class adv_QuestDatabase : MonoBehaviour
 	
     void Start()
     {
-    	// Filled in Start, so GetQuest called before this runs hits a null dictionary.
+    	// Filled in Start, or earlier by GetQuest if it is called before this runs.
+    	if (m_QuestDB != null)
+    		return;
     	m_QuestDB = new Dictionary<string, adv_Quest>();
         LoadQuestData();
     }
 
     public adv_Quest GetQuest(string a_ID)
     {
+        if (m_QuestDB == null)
+            Start();
         if (m_QuestDB.ContainsKey(a_ID) == false)
         {
             Debug.LogError("Could not find Quest: " + a_ID);
