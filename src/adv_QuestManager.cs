@@ -314,9 +314,9 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 		{
 			string l_NewWatch = m_NewWatchChecks[0];
 			m_NewWatchChecks.RemoveAt(0);
-			// Indexes the dictionary directly, so a quest removed after being queued would throw
-			// here.
-			AddObjectiveWatches(m_ActiveQuests[l_NewWatch]);
+			// A quest removed after being queued is skipped.
+			if(m_ActiveQuests.ContainsKey(l_NewWatch))
+				AddObjectiveWatches(m_ActiveQuests[l_NewWatch]);
 		}
 	}
 	
@@ -449,8 +449,7 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 	
 	public void LoadFromSaveJSON(string a_JSON)
 	{
-		// Loading adds to the existing dictionaries without clearing them, so a duplicate quest
-		// tag throws on Add.
+		// Loading replaces the existing active and inactive quests.
 		Dictionary<string,object> SaveData = JsonHelper.Deserialize<Dictionary<string,object>>(a_JSON);
 		string[] ActiveQuests = new string[0];
 		string[] InactiveQuests = new string[0];
@@ -469,6 +468,10 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 		}
 		
 		
+		foreach(adv_Quest t_OldQuest in m_ActiveQuests.Values)
+			RemoveObjectiveWatches(t_OldQuest);
+		m_ActiveQuests.Clear();
+		m_InactiveQuests.Clear();
 		for(int i = 0; i < ActiveQuests.Length; i++)
 		{
 			adv_Quest t_Quest = new adv_Quest(ActiveQuests[i]);
@@ -479,6 +482,8 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 		{
 			m_InactiveQuests.Add(InactiveQuests[i], string.Empty);
 		}
+		if(m_TrackingQuest && !m_ActiveQuests.ContainsKey(m_TrackedQuest))
+			StopTrackingQuest(m_TrackedQuest);
 	}
 		
 	public string ReturnSaveXML()
@@ -522,6 +527,8 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 				}
 			}
 		}
+		if(m_TrackingQuest && !m_ActiveQuests.ContainsKey(m_TrackedQuest))
+			StopTrackingQuest(m_TrackedQuest);
 		for(int i = 0; i < a_InactiveQuests.Length; i++)
 		{
 			// Inactive IDs are checked against the quest database; unknown IDs are logged and
