@@ -171,10 +171,10 @@ public class adv_QuestStep
 		string returns = string.Empty;
 
 		returns += "\t\t\t<queststep>\n";
-		// Text is put in as it is, without escaping, so characters such as < or & in the display
-		// text end up in the output unchanged.
-		returns += "\t\t\t\t<disptext>" + m_DisplayText + "</disptext>\n";
-		returns += "\t\t\t\t<comptext>" + m_CompletedText + "</comptext>\n";
+		// Text is escaped, so characters such as < or & in the display text are written as XML
+		// entities.
+		returns += "\t\t\t\t<disptext>" + System.Security.SecurityElement.Escape(m_DisplayText) + "</disptext>\n";
+		returns += "\t\t\t\t<comptext>" + System.Security.SecurityElement.Escape(m_CompletedText) + "</comptext>\n";
 		returns += "\t\t\t\t<hide>" + (m_IsHidden ? "y" : "n") + "</hide>\n";
 		// The count attribute records the array length, which includes any trailing objectives
 		// added by SetObjectivesLength.
