@@ -85,9 +85,9 @@ public class adv_Weapon : adv_Equipment
             if(m_AttackSpeed == -1.0f)
             {
                 adv_WeaponBaseStat baseStat = BaseStatsManager.instance.GetWeaponBaseStat(m_WeaponType);
-                // m_SpeedFactor 0 gives the minimum duration and 1 the maximum; Mathf.Lerp clamps
+                // m_SpeedFactor 0 gives the maximum duration and 1 the minimum; Mathf.Lerp clamps
                 // the factor to 0..1.
-                m_AttackSpeed =  Mathf.Lerp(baseStat.m_MinDuration, baseStat.m_MaxDuration, m_SpeedFactor);
+                m_AttackSpeed =  Mathf.Lerp(baseStat.m_MaxDuration, baseStat.m_MinDuration, m_SpeedFactor);
             }
 
             return m_AttackSpeed;
@@ -130,7 +130,7 @@ public class adv_Weapon : adv_Equipment
     public static float CalculateDPS(float a_Damage, float a_DurationMin, float a_DurationMax, float a_SpeedScalar)
     {
         // The lerp runs from max to min, so a higher scalar means a shorter duration and higher
-        // DPS. This is the reverse of the direction used in SwingDuration.
+        // DPS. This is the same direction used in SwingDuration.
         return a_Damage / Mathf.Lerp(a_DurationMax, a_DurationMin, a_SpeedScalar);
     }
 
