@@ -639,9 +639,10 @@ public class jalvibexAssetBundleManager : MonoBehaviour
 				if(_ABTextAsset == null)
 				{
 						Debug.LogError("Asset bundle [" + assetBundleDetails.m_BundleName + "] does not exist at location [Resources/" + assetBundleDetails.m_BundlePath + assetBundleDetails.m_BundleName + "].");
-						// Only the error flag is set here; AssetBundleLoaded is not called for a
-						// missing resource.
+						// The error flag is set and the bundle is reported as loaded with no content,
+						// so pending callbacks still complete.
 						assetBundleDetails.m_BundleDownloadedWithError = true;
+						AssetBundleLoaded(assetBundleDetails, null);
 						yield break;
 				}
 
