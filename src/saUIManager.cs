@@ -44,7 +44,7 @@ public class saUIManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only the web panel is toggled; the phone and tablet panels are left as they are.
+	/// Activates the panel for the target device and deactivates the others.
 	/// </summary>
 	private void ChangeUIPanel()
 	{
@@ -52,13 +52,19 @@ public class saUIManager : MonoBehaviour
 		{
 		case TargetDevice.Phone:
 	        m_WebPanel.gameObject.SetActiveRecursively(false);
+	        m_iPadPanel.gameObject.SetActiveRecursively(false);
+	        m_iPhonePanel.gameObject.SetActiveRecursively(true);
 			break;
 			
 		case TargetDevice.Tablet:
 	        m_WebPanel.gameObject.SetActiveRecursively(false);
+	        m_iPhonePanel.gameObject.SetActiveRecursively(false);
+	        m_iPadPanel.gameObject.SetActiveRecursively(true);
 			break;
 
 		case TargetDevice.Web:
+	        m_iPhonePanel.gameObject.SetActiveRecursively(false);
+	        m_iPadPanel.gameObject.SetActiveRecursively(false);
 	        m_WebPanel.gameObject.SetActiveRecursively(true);
 			break;
 		}
