@@ -125,6 +125,7 @@ public class scrFollower_TransformOffset : MonoBehaviour
     {
         m_OriginalRotation = transform.rotation;
         m_FollowTarget = true;
+        m_CameraReachedTarget = false;
         m_InitialTarget = target;
         target = a_CurrentTarget;
         m_ZoomedFieldOfView = a_ZoomFieldOfView;
@@ -208,7 +209,7 @@ public class scrFollower_TransformOffset : MonoBehaviour
         if (m_CameraBackToPlayer)
         {
             // Return is judged on the z axis alone, within 0.5 units.
-            if (Mathf.Abs(m_Transform.position.z - target.position.z) < 0.5f)
+            if (Mathf.Abs(m_Transform.position.z - (target.position.z + offset.z)) < 0.5f)
             {
                 CameraInPlayer();
             }
