@@ -69,6 +69,8 @@ public class scrGroundSplatter : MonoBehaviour {
 		if(!ready){
 			Start();
 		}
+		mat1.color = color1;
+		mat2.color = color2;
 		if(tex1.Length > 0){
 			splat1.active = true;
 			// Subtracting a tiny amount keeps the index below Length even if Random.value returns
