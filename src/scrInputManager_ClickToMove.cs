@@ -126,8 +126,8 @@ public class scrInputManager_ClickToMove : MonoBehaviour
 	
 	Vector3 FindGround(Vector2 touch)
 	{
-		// Casts against layer 8 only; a miss returns Vector3.zero, which is then recorded as a
-		// real point.
+		// Casts against layer 8 only; a miss returns Vector3.zero, which AddPathPoint then
+		// discards.
 		int layermask = 1 << 8;
 		Ray ray = mainCamera.GetComponent<Camera>().ScreenPointToRay(new Vector3(touch.x,touch.y));
 		
@@ -150,6 +150,8 @@ public class scrInputManager_ClickToMove : MonoBehaviour
 		PdmRecordedTouch record = new PdmRecordedTouch();
 		
 		record.pos = FindGround(touch);
+		if (record.pos == Vector3.zero)
+			return;
 		// A point is kept only if it is the first one or more than about 1.22 units from the last
 		// one kept, since the squared distance is compared with 1.5.
 		if ((recordedTouches[finger].Count == 0) || ((record.pos - lastPathPoint).sqrMagnitude > 1.5))
@@ -477,7 +479,7 @@ public class scrInputManager_ClickToMove : MonoBehaviour
 			tapTimeWindow -= sTK.f_deltaTime;
 		}
 		// Read on the next frame to tell a new press from a held button.
-		mouseWasDown = (phase == TouchPhase.Began || phase == TouchPhase.Moved);
+		mouseWasDown = Input.GetMouseButton(0);
 	}
 	
 	void Update()
