@@ -112,8 +112,7 @@ public class scrInputReceiver_Clickable : MonoBehaviour
 	}
 	
 	Vector3 FindGround(Vector2 touch) {
-		// Only layer 8 is hit; a miss returns Vector3.zero, which is then stored as a path point
-		// like any other.
+		// Only layer 8 is hit; a miss returns Vector3.zero, which AddPathPoint then discards.
 		int layerMask = 1 << 8;
 		Ray mRay = mainCamera.GetComponent<Camera>().ScreenPointToRay(new Vector3(touch.x, touch.y));
 		RaycastHit hit = new RaycastHit();
@@ -147,7 +146,9 @@ public class scrInputReceiver_Clickable : MonoBehaviour
 	{
 		RecordedTouch rTouch = new RecordedTouch();
 		rTouch.pos = FindGround(touch);
-		
+		if(rTouch.pos == Vector3.zero) {
+			return;
+		}
 		
 		// Skip points within sqrt(1.5), about 1.22 units, of the last kept point so small finger
 		// jitter adds no vertices.
@@ -202,7 +203,9 @@ public class scrInputReceiver_Clickable : MonoBehaviour
 		} else {
 			// With no usable path the unit keeps going in its last direction.
 			GetComponent<Rigidbody>().MovePosition(GetComponent<Rigidbody>().position + targetDir * speed * sTK.f_deltaTime);
-			transform.rotation = Quaternion.Slerp (transform.rotation, Quaternion.LookRotation(targetDir), sTK.f_deltaTime * smooth);
+			if (targetDir != Vector3.zero) {
+				transform.rotation = Quaternion.Slerp (transform.rotation, Quaternion.LookRotation(targetDir), sTK.f_deltaTime * smooth);
+			}
 		}
 	}
 	
