@@ -133,7 +133,7 @@ public class scrOrbitCameraController : MonoBehaviour {
 		currPos = gameCameras[index].transform.position;
 		currForward = gameCameras[index].transform.forward;
 		currUp = gameCameras[index].transform.up;
-		if(index < pauseTargets.Length) {
+		if(pauseTargets != null && index < pauseTargets.Length) {
 			target = pauseTargets[index];
 			oldTarget = target.position;
 		}
@@ -278,10 +278,10 @@ public class scrOrbitCameraController : MonoBehaviour {
 			camClips[currClip].gameObject.active = true;
 			camClips[currClip].Play();
 			currFadeStart = Time.time + camClips[currClip].clip.length;
+			camera1 = gameCamera;
+			camera2 = camClips[currClip].GetComponent<Camera>();
+			DoFade(false);
 		}
-		camera1 = gameCamera;
-		camera2 = camClips[currClip].GetComponent<Camera>();
-		DoFade(false);
 	}
 	
 	// Update is called once per frame
