@@ -179,8 +179,9 @@ public class scrParticleEffect : MonoBehaviour {
 					if (ticker > emittersOneShotDelay[i]) {
 						// Sign flip marks this entry as fired; a negative delay is skipped until
 						// the arrays are reset, so each entry fires once per run. A delay of 0
-						// fires on the first tick because the ticker starts above 0.
-						emittersOneShotDelay[i] *= -1;
+						// fires on the first tick because the ticker starts above 0, and is marked
+						// with the smallest negative float since a negated 0 still reads as pending.
+						emittersOneShotDelay[i] = emittersOneShotDelay[i] == 0 ? -float.Epsilon : -emittersOneShotDelay[i];
 						emittersOneShot[i].gameObject.SetActiveRecursively(true);
 						emittersOneShot[i].Emit();
 					}
@@ -191,7 +192,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < particlesOneShotDelay.Length; i++) {
 				if (particlesOneShotDelay[i] >= 0) {
 					if (ticker > particlesOneShotDelay[i]) {
-						particlesOneShotDelay[i] *= -1;
+						particlesOneShotDelay[i] = particlesOneShotDelay[i] == 0 ? -float.Epsilon : -particlesOneShotDelay[i];
 						particlesOneShot[i].gameObject.SetActiveRecursively(true);
 						particlesOneShot[i].Emit(1);
 					}
@@ -203,7 +204,7 @@ public class scrParticleEffect : MonoBehaviour {
 				for (int i = 0; i < sfxDelay.Length; i++) {
 					if (sfxDelay[i] >= 0) {
 						if (ticker > sfxDelay[i]) {
-							sfxDelay[i] *= -1;
+							sfxDelay[i] = sfxDelay[i] == 0 ? -float.Epsilon : -sfxDelay[i];
 							sfx.PlaySFX(sfxIndex[i]);
 						}
 						unInitialised = false;
@@ -215,7 +216,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < emittersTimedDelay.Length; i++) {
 				if (emittersTimedDelay[i] >= 0) {
 					if (ticker > emittersTimedDelay[i]) {
-						emittersTimedDelay[i] *= -1;
+						emittersTimedDelay[i] = emittersTimedDelay[i] == 0 ? -float.Epsilon : -emittersTimedDelay[i];
 						emittersTimed[i].gameObject.SetActiveRecursively(true);
 						emittersTimed[i].emit = true;
 					}
@@ -264,7 +265,7 @@ public class scrParticleEffect : MonoBehaviour {
 						// layers.
 						if (Physics.Raycast (transform.position + new Vector3(0, 2, 0), -Vector3.up, out gHit, 5, 133120))
 						{				
-							groundSplattersDelay[i] *= -1;
+							groundSplattersDelay[i] = groundSplattersDelay[i] == 0 ? -float.Epsilon : -groundSplattersDelay[i];
 
 							// Persistent splats are cloned and parented to the hit object so they
 							// stay after the template is reset; the template is reinitialised at
@@ -284,7 +285,7 @@ public class scrParticleEffect : MonoBehaviour {
 						} else {
 							// A miss still marks the entry as handled, so a splat with no ground
 							// beneath is skipped instead of retried every frame.
-							groundSplattersDelay[i] *= -1;
+							groundSplattersDelay[i] = groundSplattersDelay[i] == 0 ? -float.Epsilon : -groundSplattersDelay[i];
 							groundSplatters[i].Init();
 						}
 					}
@@ -295,7 +296,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < propObjectsDelay.Length; i++) {
 				if (propObjectsDelay[i] >= 0) {
 					if (ticker > propObjectsDelay[i]) {
-						propObjectsDelay[i] *= -1;
+						propObjectsDelay[i] = propObjectsDelay[i] == 0 ? -float.Epsilon : -propObjectsDelay[i];
 						propObjects[i].gameObject.SetActiveRecursively(true);
 					}
 					unInitialised = false;
@@ -314,7 +315,8 @@ public class scrParticleEffect : MonoBehaviour {
 			if (unInitialised) { 
 				// Reached only on a tick where every entry was already negative, so the run ends
 				// one frame after the last step fires. Flipping every sign back restores the
-				// positive configured values for the next trigger.
+				// positive configured values for the next trigger (a 0 comes back as float.Epsilon,
+				// which still fires on the first tick).
 				ticker = 0;
 
 				// Reset all delayed effects
