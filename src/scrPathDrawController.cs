@@ -127,6 +127,8 @@ public class scrPathDrawController : MonoBehaviour {
 	private void AddPathPoint(Vector2 touch, TouchPhase phase, int finger, Transform t) {
 		RecordedTouch rT = new RecordedTouch();
 		rT.pos = FindGround(touch);
+		if (rT.pos == Vector3.zero)
+			return;
 
 		// Skips points within about 1.22 units (squared 1.5) of the last kept point to thin out
 		// the path. lastPathPoint is shared by all fingers.
@@ -294,7 +296,7 @@ public class scrPathDrawController : MonoBehaviour {
 		}
 		
 		// Reset the last mouse state
-		mouseWasDown = (myPhase == TouchPhase.Began || myPhase == TouchPhase.Moved);
+		mouseWasDown = Input.GetMouseButton(0);
 	}
 
 	// Move player along selected path
@@ -340,7 +342,8 @@ public class scrPathDrawController : MonoBehaviour {
 		else
 		{
 			GetComponent<Rigidbody>().MovePosition(GetComponent<Rigidbody>().position + targetDir * speed * Time.deltaTime);
-			transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targetDir), Time.deltaTime * smooth);
+			if (targetDir != Vector3.zero)
+				transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targetDir), Time.deltaTime * smooth);
 		}
 	}
 	
