@@ -174,6 +174,8 @@ public class scrPathDrawReceiver : MonoBehaviour
 	{
 		RecordedTouch rt = new RecordedTouch();
 		rt.pos = FindGround(touch);
+		if (rt.pos == Vector3.zero)
+			return;
 		
 		
 		// Same spacing rule as the manager: keep a point only when its squared distance from the
@@ -257,7 +259,10 @@ public class scrPathDrawReceiver : MonoBehaviour
 			// Move forward as constant speed
 			
 			GetComponent<Rigidbody>().MovePosition(GetComponent<Rigidbody>().position + targetDir * speed * sTK.f_deltaTime);
-			transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targetDir), sTK.f_deltaTime * smooth);
+			if (targetDir != Vector3.zero)
+			{
+				transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(targetDir), sTK.f_deltaTime * smooth);
+			}
 		}
 	}
 	
