@@ -33,8 +33,8 @@ using System.Text;
     public static string DecompressString(string compressedText) {
         byte[] gzBuffer = System.Convert.FromBase64String(compressedText);
         using (MemoryStream ms = new MemoryStream()) {
-            // The stored length sizes the buffer; a single Read may return fewer bytes, leaving
-            // trailing zeros.
+            // The stored length sizes the buffer; reads repeat until it is filled or the
+            // stream ends.
             int msgLength = System.BitConverter.ToInt32(gzBuffer, 0);
             ms.Write(gzBuffer, 4, gzBuffer.Length - 4);
 
@@ -42,7 +42,11 @@ using System.Text;
 
             ms.Position = 0;
             using (GZipStream zip = new GZipStream(ms, CompressionMode.Decompress)) {
-                zip.Read(buffer, 0, buffer.Length);
+                int offset = 0;
+                int read;
+                while (offset < buffer.Length && (read = zip.Read(buffer, offset, buffer.Length - offset)) > 0) {
+                    offset += read;
+                }
             }
 
             return Encoding.UTF8.GetString(buffer);
