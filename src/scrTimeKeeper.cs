@@ -108,6 +108,7 @@ public class scrTimeKeeper : MonoBehaviour {
 		// A nonzero delta lets scripts run a frame before the next Update.
 		f_deltaTime = 0.001f;
 		b_paused = false;
+		Time.timeScale = 1.0f;
 	}
 	
 	public void EndGame() {
