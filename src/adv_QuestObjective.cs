@@ -100,8 +100,8 @@ public class adv_QuestObjective {
 		l_XMLString += "\t\t\t\t\t\t<type>" + m_Type.ToString("f") + "</type>\n";
 		l_XMLString += "\t\t\t\t\t\t<count>" + m_TargetNumber.ToString() + "</count>\n";
 		l_XMLString += "\t\t\t\t\t\t<subjectTag>" + m_SubjectTag + "</subjectTag>\n";
-		l_XMLString += "\t\t\t\t\t\t<context>" + m_LogContext + "</context>\n";
-		l_XMLString += "\t\t\t\t\t\t<comptext>" + m_CompletedText + "</comptext>\n";
+		l_XMLString += "\t\t\t\t\t\t<context>" + System.Security.SecurityElement.Escape(m_LogContext) + "</context>\n";
+		l_XMLString += "\t\t\t\t\t\t<comptext>" + System.Security.SecurityElement.Escape(m_CompletedText) + "</comptext>\n";
 		
 		l_XMLString += "\t\t\t\t\t</objective>\n";
 		return l_XMLString;
