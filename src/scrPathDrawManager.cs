@@ -134,8 +134,8 @@ public class scrPathDrawManager : MonoBehaviour
 		{
 			Vector3 v;
 			v = hit.point;
-			// Raised one unit above the hit point. A miss returns Vector3.zero, which gets
-			// recorded like a real point.
+			// Raised one unit above the hit point. A miss returns Vector3.zero, which
+			// AddPathPoint then discards.
 			v.y += 1.0f;
 			
 			return v;
@@ -151,6 +151,8 @@ public class scrPathDrawManager : MonoBehaviour
 	{
 		PdmRecordedTouch rt = new PdmRecordedTouch();
 		rt.pos = FindGround(touch);
+		if (rt.pos == Vector3.zero)
+			return;
 		
 		// A point is kept only when it lies more than sqrt(1.5), about 1.22 units, from the
 		// previous one. The first point of a path is always kept.
