@@ -64,6 +64,14 @@ public class JobsShopLairTests : IClassFixture<GameServerFixture>
 				World.Frames(15);
 			}
 			Assert.Equal(new[] { "None equipped" }, HoverTooltip.instance.m_ArmourHovers[1].GetComponentsInChildren<UILabel>().Select(l => l.text));
+			// A weapon hovered beside the one the hero wears: its attack speed is the one it has once worn (equipping
+			// loads its base stats).
+			MerchantItemDisplay weapon = tiles.First(t => t.m_Item is adv_Weapon w && worn[(int)w.m_Slot].m_ItemTag != w.m_ItemTag);
+			adv_Weapon equipped = new adv_Weapon((adv_Weapon)weapon.m_Item);
+			BaseStatsManager.instance.LoadInWeaponBaseStat(equipped);
+			UICamera.SimulateMove(weapon.gameObject, weapon.transform.position);
+			World.Frames(15);
+			Assert.Equal("Attack Spd: [FFFFFF]" + (100f / equipped.m_AttackSpeed).ToString("N0") + "[-]", HoverTooltip.instance.m_WeaponHovers[0].m_AttackSpeed.text);
 			PlayerBaseCombatData combat = PersistentPlayerData.m_PlayerData.m_PlayerCombat;
 			// The gold of a quest: enough for the cheapest item only.
 			combat.AddGold(cheap.m_ItemValueBuy - combat.GetGold());
