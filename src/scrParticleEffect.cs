@@ -160,6 +160,12 @@ public class scrParticleEffect : MonoBehaviour {
 		}
 	}
 	
+	// Flips a delay's sign to mark it fired; a 0 becomes the smallest negative float, since a
+	// negated 0 still reads as pending.
+	static void MarkFired(ref float a_Delay) {
+		a_Delay = a_Delay == 0 ? -float.Epsilon : -a_Delay;
+	}
+
 	void Update() {
 		if (ticker > 0) {
 			bool unInitialised = true;
@@ -179,9 +185,8 @@ public class scrParticleEffect : MonoBehaviour {
 					if (ticker > emittersOneShotDelay[i]) {
 						// Sign flip marks this entry as fired; a negative delay is skipped until
 						// the arrays are reset, so each entry fires once per run. A delay of 0
-						// fires on the first tick because the ticker starts above 0, and is marked
-						// with the smallest negative float since a negated 0 still reads as pending.
-						emittersOneShotDelay[i] = emittersOneShotDelay[i] == 0 ? -float.Epsilon : -emittersOneShotDelay[i];
+						// fires on the first tick because the ticker starts above 0 (see MarkFired).
+						MarkFired(ref emittersOneShotDelay[i]);
 						emittersOneShot[i].gameObject.SetActiveRecursively(true);
 						emittersOneShot[i].Emit();
 					}
@@ -192,7 +197,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < particlesOneShotDelay.Length; i++) {
 				if (particlesOneShotDelay[i] >= 0) {
 					if (ticker > particlesOneShotDelay[i]) {
-						particlesOneShotDelay[i] = particlesOneShotDelay[i] == 0 ? -float.Epsilon : -particlesOneShotDelay[i];
+						MarkFired(ref particlesOneShotDelay[i]);
 						particlesOneShot[i].gameObject.SetActiveRecursively(true);
 						particlesOneShot[i].Emit(1);
 					}
@@ -204,7 +209,7 @@ public class scrParticleEffect : MonoBehaviour {
 				for (int i = 0; i < sfxDelay.Length; i++) {
 					if (sfxDelay[i] >= 0) {
 						if (ticker > sfxDelay[i]) {
-							sfxDelay[i] = sfxDelay[i] == 0 ? -float.Epsilon : -sfxDelay[i];
+							MarkFired(ref sfxDelay[i]);
 							sfx.PlaySFX(sfxIndex[i]);
 						}
 						unInitialised = false;
@@ -216,7 +221,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < emittersTimedDelay.Length; i++) {
 				if (emittersTimedDelay[i] >= 0) {
 					if (ticker > emittersTimedDelay[i]) {
-						emittersTimedDelay[i] = emittersTimedDelay[i] == 0 ? -float.Epsilon : -emittersTimedDelay[i];
+						MarkFired(ref emittersTimedDelay[i]);
 						emittersTimed[i].gameObject.SetActiveRecursively(true);
 						emittersTimed[i].emit = true;
 					}
@@ -265,7 +270,7 @@ public class scrParticleEffect : MonoBehaviour {
 						// layers.
 						if (Physics.Raycast (transform.position + new Vector3(0, 2, 0), -Vector3.up, out gHit, 5, 133120))
 						{				
-							groundSplattersDelay[i] = groundSplattersDelay[i] == 0 ? -float.Epsilon : -groundSplattersDelay[i];
+							MarkFired(ref groundSplattersDelay[i]);
 
 							// Persistent splats are cloned and parented to the hit object so they
 							// stay after the template is reset; the template is reinitialised at
@@ -285,7 +290,7 @@ public class scrParticleEffect : MonoBehaviour {
 						} else {
 							// A miss still marks the entry as handled, so a splat with no ground
 							// beneath is skipped instead of retried every frame.
-							groundSplattersDelay[i] = groundSplattersDelay[i] == 0 ? -float.Epsilon : -groundSplattersDelay[i];
+							MarkFired(ref groundSplattersDelay[i]);
 							groundSplatters[i].Init();
 						}
 					}
@@ -296,7 +301,7 @@ public class scrParticleEffect : MonoBehaviour {
 			for (int i = 0; i < propObjectsDelay.Length; i++) {
 				if (propObjectsDelay[i] >= 0) {
 					if (ticker > propObjectsDelay[i]) {
-						propObjectsDelay[i] = propObjectsDelay[i] == 0 ? -float.Epsilon : -propObjectsDelay[i];
+						MarkFired(ref propObjectsDelay[i]);
 						propObjects[i].gameObject.SetActiveRecursively(true);
 					}
 					unInitialised = false;
