@@ -37,7 +37,7 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 
 			if( MultiplayerPhotonManager.IsHost )
 			{
-				bool flag = true;
+				bool allPlayersReady = true;
 
 				PhotonPlayer[] playerList = MultiplayerPhotonManager.GetPhotonPlayerArrayFromString ( MultiplayerPhotonManager.RoomIndexString );
 				foreach( PhotonPlayer photonPlayer in playerList )
@@ -49,47 +49,47 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 						// the array are skipped and do not block it.
 						if( !photonPlayer.customProperties.ContainsKey( "replay" ) || photonPlayer.customProperties[ "replay" ].ToString() == "f" )
 						{
-							flag = false;
+							allPlayersReady = false;
 						}
 					}
 				}
 
-				if( flag )
+				if( allPlayersReady )
 				{
 					// Reset the game
 					Debug.LogWarning ( "Going to reset the freaking game!!!" );
 					// Votes are cleared and players are marked alive before the reload, so the
 					// next match does not start with everyone already voting to replay and restart
 					// again at once.
-					ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable ();
-					hashtable["replay"] = "f";
-					hashtable[ "playerState" ] = "ALIVE";
+					ExitGames.Client.Photon.Hashtable playerResetProps = new ExitGames.Client.Photon.Hashtable ();
+					playerResetProps["replay"] = "f";
+					playerResetProps[ "playerState" ] = "ALIVE";
 					
-					foreach( PhotonPlayer player2 in MultiplayerPhotonManager.GetPhotonPlayerArrayFromString ( MultiplayerPhotonManager.RoomIndexString ) )
+					foreach( PhotonPlayer player in MultiplayerPhotonManager.GetPhotonPlayerArrayFromString ( MultiplayerPhotonManager.RoomIndexString ) )
 					{
-						if( player2 != null )
+						if( player != null )
 						{
-							player2.SetCustomProperties( hashtable );
+							player.SetCustomProperties( playerResetProps );
 						}
 					}
 					
 					// Reset the wave count and room properties
 					
-					ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
+					ExitGames.Client.Photon.Hashtable roomResetProps = new ExitGames.Client.Photon.Hashtable();
 					// Wave counters and wave data on the room go back to their starting values, so
 					// the reloaded level starts from the first wave rather than resuming the old
 					// one.
-					hashtable2["cwN"] = 0;
-					hashtable2["csN"] = 0;
-					hashtable2["swT"] = 0.0;
-					hashtable2["swI"] = -1;
-					hashtable2["currWave"] = null;
-					hashtable2["nextWave"] = null;
-					hashtable2["currComp"] = null;
-					hashtable2["nextComp"] = null;
-					hashtable2["rReady"] = "f";
+					roomResetProps["cwN"] = 0;
+					roomResetProps["csN"] = 0;
+					roomResetProps["swT"] = 0.0;
+					roomResetProps["swI"] = -1;
+					roomResetProps["currWave"] = null;
+					roomResetProps["nextWave"] = null;
+					roomResetProps["currComp"] = null;
+					roomResetProps["nextComp"] = null;
+					roomResetProps["rReady"] = "f";
 					
-					PhotonNetwork.room.SetCustomProperties(hashtable2);
+					PhotonNetwork.room.SetCustomProperties(roomResetProps);
 					
 					// Other clients are told to reload first, then the host loads the same level
 					// through the blank scene.
@@ -104,53 +104,53 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 			// that was filled in is then shown with the quit tick.
 			List<PlayerAwardBox> activeAwardBoxes = new List<PlayerAwardBox> ();
 
-			PhotonPlayer[] array = MultiplayerPhotonManager.GetPhotonPlayerArrayFromString ( MultiplayerPhotonManager.RoomIndexString );
-			foreach( PhotonPlayer a in array )
+			PhotonPlayer[] photonPlayers = MultiplayerPhotonManager.GetPhotonPlayerArrayFromString ( MultiplayerPhotonManager.RoomIndexString );
+			foreach( PhotonPlayer photonPlayer in photonPlayers )
 			{
-				if (a != null)
+				if (photonPlayer != null)
 				{
-					PlayerAwardBox playerAwardBox = null;
-					foreach( PlayerAwardBox playerAwardBox2 in this.m_PlayerAwardBoxes )
+					PlayerAwardBox matchingBox = null;
+					foreach( PlayerAwardBox box in this.m_PlayerAwardBoxes )
 					{
-						if( playerAwardBox2.m_PhotonId == a.ID )
+						if( box.m_PhotonId == photonPlayer.ID )
 						{
-							playerAwardBox = playerAwardBox2;
-							activeAwardBoxes.Add ( playerAwardBox2 );
+							matchingBox = box;
+							activeAwardBoxes.Add ( box );
 							break;
 						}
 					}
 
-					if( playerAwardBox != null && a.customProperties.ContainsKey( "replay" ) && a.customProperties[ "replay" ].ToString () == "t" )
+					if( matchingBox != null && photonPlayer.customProperties.ContainsKey( "replay" ) && photonPlayer.customProperties[ "replay" ].ToString () == "t" )
 					{
-						playerAwardBox.m_ReplayTick.gameObject.SetActive( true );
-						playerAwardBox.m_QuitTick.gameObject.SetActive( false );
+						matchingBox.m_ReplayTick.gameObject.SetActive( true );
+						matchingBox.m_QuitTick.gameObject.SetActive( false );
 					}
 				}
 			}
 
-			foreach( PlayerAwardBox q in m_PlayerAwardBoxes )
+			foreach( PlayerAwardBox awardBox in m_PlayerAwardBoxes )
 			{
 				// The local player's own box is never marked as having quit.
-				if( q.m_PhotonId == PlayerCombatant.m_Instance.m_MultiplayerController.m_PhotonPlayerOwner.ID )
+				if( awardBox.m_PhotonId == PlayerCombatant.m_Instance.m_MultiplayerController.m_PhotonPlayerOwner.ID )
 				{
 					continue;
 				}
 
-				bool flag2 = false;
-				foreach( PlayerAwardBox playerAwardBox3 in activeAwardBoxes )
+				bool stillInRoom = false;
+				foreach( PlayerAwardBox activeBox in activeAwardBoxes )
 				{
-					if( playerAwardBox3.m_PhotonId == q.m_PhotonId )
+					if( activeBox.m_PhotonId == awardBox.m_PhotonId )
 					{
-						flag2 = true;
+						stillInRoom = true;
 						break;
 					}
 				}
 				
 				// The activeInHierarchy check keeps the tick off empty slots that ShowWinMenu hid.
-				if( !flag2 && q.m_Parent.activeInHierarchy )
+				if( !stillInRoom && awardBox.m_Parent.activeInHierarchy )
 				{
-					q.m_ReplayTick.gameObject.SetActive( false );
-					q.m_QuitTick.gameObject.SetActive( true );
+					awardBox.m_ReplayTick.gameObject.SetActive( false );
+					awardBox.m_QuitTick.gameObject.SetActive( true );
 				}
 			}
 		}
@@ -214,7 +214,7 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 		// not grant rewards or experience a second time.
 		if( !gameObject.activeInHierarchy )
 		{
-			bool flag = m_Victoly;
+			bool victory = m_Victoly;
 			System.TimeSpan ts = m_Ts;
 
 			m_PlayerUserNameList = new List<string>();
@@ -232,14 +232,14 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 
 			MultiplayerPhotonManager.Instance.ResetSpawnPlayerData();
 			
-			foreach( GameObject gameObject in this.m_ToHideWhenShown )
+			foreach( GameObject toHide in this.m_ToHideWhenShown )
 			{
-				gameObject.SetActive( false );
+				toHide.SetActive( false );
 			}
 			
-			this.m_MainHeading.text = ( ( !flag ) ? "DEFEAT" : "VICTORY!" );
-			string text = ( ts.Minutes != 1 ) ? " minutes " : " minute ";
-			string text2 = ( ts.Seconds != 1 ) ? " seconds" : " second";
+			this.m_MainHeading.text = ( ( !victory ) ? "DEFEAT" : "VICTORY!" );
+			string minutesUnit = ( ts.Minutes != 1 ) ? " minutes " : " minute ";
+			string secondsUnit = ( ts.Seconds != 1 ) ? " seconds" : " second";
 			// Past one hour, the hours are rounded up from TotalHours. For example, 1h30m gives "2
 			// hour(s), 30 minutes 0 seconds".
 			if( ts >= new System.TimeSpan( 1, 0, 0 ) )
@@ -249,9 +249,9 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 					Mathf.CeilToInt ( ( float )ts.TotalHours ),
 					" hour(s), ",
 					ts.Minutes,
-					text,
+					minutesUnit,
 					ts.Seconds,
-					text2
+					secondsUnit
 				} );
 			}
 			else
@@ -259,9 +259,9 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 				this.m_TimeElapsed.text = string.Concat( new object[]
 				{
 					ts.Minutes,
-					text,
+					minutesUnit,
 					ts.Seconds,
-					text2
+					secondsUnit
 				} );
 			}
 
@@ -271,19 +271,19 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 				{
 					PlayerCombatant playerCombatant = MultiplayerPhotonManager.Instance.m_PlayerCombatants[ i ];
 					string accountName = playerCombatant.PlayerProfile.m_AccountName;
-					string text3 = "Loading...";
+					string award = "Loading...";
 					// Only the host rolls each award and sends it to everyone. Other clients show
 					// "Loading..." until SetReward arrives.
 					if( MultiplayerPhotonManager.IsHost )
 					{
-						text3 = DungeonStateManager.instance.GetRandomPlayerAward ( accountName );
-						MultiplayerPhotonManager.Instance.NotifyOthersOfPlayerReward( text3, playerCombatant.m_MultiplayerController.m_PhotonPlayerOwner.ID );
+						award = DungeonStateManager.instance.GetRandomPlayerAward ( accountName );
+						MultiplayerPhotonManager.Instance.NotifyOthersOfPlayerReward( award, playerCombatant.m_MultiplayerController.m_PhotonPlayerOwner.ID );
 					}
 					this.m_PlayerAwardBoxes[ i ].m_Parent.SetActive( true );
 					this.m_PlayerAwardBoxes[ i ].m_PlayerName.text = playerCombatant.AccountNameModelOverride;
 					this.m_PlayerAwardBoxes[ i ].m_UserId = playerCombatant.PlayerProfile.m_UserId;
 					this.m_PlayerAwardBoxes[ i ].m_PhotonId = playerCombatant.m_MultiplayerController.m_PhotonPlayerOwner.ID;
-					this.m_PlayerAwardBoxes[ i ].m_Award.text = text3;
+					this.m_PlayerAwardBoxes[ i ].m_Award.text = award;
 					if( playerCombatant != PlayerCombatant.m_Instance )
 					{
 						this.m_PlayerAwardBoxes[ i ].m_FriendAddText.gameObject.SetActive( true );
@@ -333,9 +333,9 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 			// Old reward entries are cleared before new ones are added. Destroy takes effect at
 			// the end of the frame, which is one reason the grid is repositioned again a frame
 			// later.
-			foreach( Transform transform in this.m_Grid.transform )
+			foreach( Transform child in this.m_Grid.transform )
 			{
-				Destroy( transform.gameObject );
+				Destroy( child.gameObject );
 			}
 			// Without a goal clock, rewards are worked out for the GOLD goal.
 			MpGoal.GoalType goalType = MpGoal.GoalType.GOLD;
@@ -380,7 +380,7 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 			}
 			
 			gameObject.SetActive( true );
-			int num = 0;
+			int expGained = 0;
 
 			// At level 300 or above, experience is clamped to the total needed for level 300. The
 			// cap popup appears only when the dungeon was started at level 299.
@@ -398,24 +398,24 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 			{
 				if (MultiplayerRoomManager2.Instance != null)
 				{
-					num = MultiplayerRoomManager2.Instance.GetCurrentWaveExpReward( flag );
+					expGained = MultiplayerRoomManager2.Instance.GetCurrentWaveExpReward( victory );
 				}
 				else if (AnD_RoomManager.Instance != null)
 				{
-					num = AnD_RoomManager.Instance.GetCurrentWaveExpReward( flag );
+					expGained = AnD_RoomManager.Instance.GetCurrentWaveExpReward( victory );
 				}
 
                 PlayerCombatant.m_Instance.ReInit_Perk_AllyBonusXP();
                 // The global multiplier is applied after the base wave reward and floored. For
                 // example, 105 at 1.5 gives 157.
-                num = Mathf.FloorToInt(num * GlobalExperienceMultiplier.GetGlobalExperienceMultiplier());
+                expGained = Mathf.FloorToInt(expGained * GlobalExperienceMultiplier.GetGlobalExperienceMultiplier());
 
-                this.m_ExpGainedLabel.text = num.ToString( "N0" );
-				adv_InventoryManager.m_InventManager.AddItem( "XP_TOKEN", num, true, false );
-                PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddExp( num, true );
+                this.m_ExpGainedLabel.text = expGained.ToString( "N0" );
+				adv_InventoryManager.m_InventManager.AddItem( "XP_TOKEN", expGained, true, false );
+                PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddExp( expGained, true );
 
-                int num2 = PlayerBaseCombatData.GetTotalExpToLevel( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level + 1 ) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP;
-				this.m_ExpTillNextLvlLabel.text = num2.ToString( "N0" ) + " Experience until the next level";
+                int expTillNextLevel = PlayerBaseCombatData.GetTotalExpToLevel( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level + 1 ) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP;
+				this.m_ExpTillNextLvlLabel.text = expTillNextLevel.ToString( "N0" ) + " Experience until the next level";
 			}
 			else
 			{
@@ -426,8 +426,8 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 			// Progress is saved before the bar animation starts, so the rewards persist even if
 			// the screen is left mid-animation.
 			PersistentPlayerData.m_PlayerData.SaveToFile( false );
-			int num3 = PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP;
-			StartCoroutine( this.ShowExperienceGainCoroutine( 5f, num, num3 ) );
+			int currentExp = PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP;
+			StartCoroutine( this.ShowExperienceGainCoroutine( 5f, expGained, currentExp ) );
 			this.m_Grid.Reposition();
 			this.m_Draggable.ResetPosition();
 			// The grid is laid out again one frame later, after the destroyed children are
@@ -482,7 +482,7 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 				return;
 			}
 
-			Dictionary<string,object>[] array = JALVIBEXServerManager.ParseGetFriendsListResponseDict( a_Response.m_ResponseDict );
+			Dictionary<string,object>[] friends = JALVIBEXServerManager.ParseGetFriendsListResponseDict( a_Response.m_ResponseDict );
 			for( int i = 0; i < this.m_PlayerAwardBoxes.Length; i++ )
 			{
 				if( i == this.m_LocalPlayerIndex )
@@ -490,23 +490,23 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 					continue;
 				}
 
-				bool flag = false;
-				if( this.m_PlayerAwardBoxes[ i ].m_Parent.activeInHierarchy && array != null )
+				bool alreadyFriend = false;
+				if( this.m_PlayerAwardBoxes[ i ].m_Parent.activeInHierarchy && friends != null )
 				{
-					foreach( Dictionary<string,object> dictionary in array )
+					foreach( Dictionary<string,object> dictionary in friends )
 					{
 						// A match on either user id or username is enough to count as already a
 						// friend. Entries are expected to always carry "user_id".
 						if( dictionary["user_id"].ToString() == this.m_PlayerAwardBoxes[ i ].m_UserId.ToString() ||
 							( dictionary.ContainsKey( "username" ) && dictionary[ "username" ].ToString() == this.m_PlayerAwardBoxes[ i ].m_PlayerName.text ) )
 						{
-							flag = true;
+							alreadyFriend = true;
 							this.m_PlayerAwardBoxes[ i ].m_FriendAddText.text = "Already a Friend";
 							break;
 						}
 					}
 				}
-				if( this.m_PlayerAwardBoxes[ i ].m_Parent.activeInHierarchy && !flag )
+				if( this.m_PlayerAwardBoxes[ i ].m_Parent.activeInHierarchy && !alreadyFriend )
 				{
 					// Friend buttons exist only for the three remote slots, so box i maps to
 					// button i - 1; box 0 is assumed to be the local player, since any other local
