@@ -935,7 +935,7 @@ public class MultiplayerLobbyManager : MonoBehaviour
 		if(PhotonNetwork.room != null)
         {
 			Hashtable _hashTable = new Hashtable();
-			_hashTable["loadProgress"] = (float)0.0f;
+			_hashTable["loadProgress"] = 0.0f;
 			PhotonNetwork.player.SetCustomProperties(_hashTable);
 
 			while(PhotonNetwork.room != null
