@@ -1748,8 +1748,8 @@ public class MultiplayerRoomManager : MultiplayerRoomManager_Base
         Debug.LogError("Calculating loot drops for wave ["+CurrentWaveNum+"]");
 
         // Random.Range with ints excludes the upper bound, so between 2 and 4 rewards are rolled.
-        int num = Random.Range(2, 5);
-        adv_ItemStructs.Rarity[] rarties = new adv_ItemStructs.Rarity[num];
+        int rewardCount = Random.Range(2, 5);
+        adv_ItemStructs.Rarity[] rarties = new adv_ItemStructs.Rarity[rewardCount];
 
         bool tryUnique = false;
 
