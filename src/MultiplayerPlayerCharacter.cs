@@ -481,8 +481,8 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
     {
         if(Helper.InCourtyardScene())
         {
-            bool b = PhotonNetwork.networkingPeer.GetReceivingEnabled(a_SourceGroup);
-            PositionUpdateReceived(a_TargetPosition, true, b);
+            bool isInMyGroupGlobal = PhotonNetwork.networkingPeer.GetReceivingEnabled(a_SourceGroup);
+            PositionUpdateReceived(a_TargetPosition, true, isInMyGroupGlobal);
         }
     }
 
