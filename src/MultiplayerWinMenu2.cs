@@ -384,17 +384,17 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 
 			// At level 300 or above, experience is clamped to the total needed for level 300. The
 			// cap popup appears only when the dungeon was started at level 299.
-			if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300 &&  DungeonStateManager.instance.LvlStartDungeon == 299  )
+			if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL &&  DungeonStateManager.instance.LvlStartDungeon == 299  )
 			{
-				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel ( 300 );
+				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel ( Constants.MAX_LEVEL );
 				m_LevelCapPopup.SetActive ( true );
 			}
-			else if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300 )
+			else if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL )
 			{
-				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel ( 300 );
+				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel ( Constants.MAX_LEVEL );
 				m_ExperienceBar.valueLabel.text = "Maximum Level";
 			}
-			if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300 )
+			if( PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL )
 			{
 				if (MultiplayerRoomManager2.Instance != null)
 				{
@@ -601,7 +601,7 @@ public class MultiplayerWinMenu2 : MonoBehaviour
 		float maxXPBefore = ( float ) PlayerBaseCombatData.GetAdditionalExpToLevel( levelBefore );
 		float minXPAfter = ( float ) PlayerBaseCombatData.GetAdditionalExpToLevel( levelBefore );
 		float minXPBefore = 0f;
-		this.m_IsMaxLevel = ( levelAfter == 300 );
+		this.m_IsMaxLevel = ( levelAfter == Constants.MAX_LEVEL );
 		Vector3 localPos = default ( Vector3 );
 		localPos.x = m_ProgressBarTransform.localScale.x;
 		this.m_CurrentLevelLabel.text = levelBefore.ToString();
