@@ -267,25 +267,25 @@ public class MultiplayerWinMenu : MonoBehaviour
 		// If the player started this dungeon at 299 and is now at 300 or above, experience is
 		// clamped to the level 300 total and the level cap popup is shown once; anyone already at
 		// 300 just gets the clamp and the "Maximum Level" text.
-		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300
+		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL
 				&& DungeonStateManager.instance.LvlStartDungeon == 299)
 		{
 			// Uncapped experience progress, after 300, so we level them back down to 300.
 
-			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
 			
 			// Show Level Cap Popup!
 			m_LevelCapPopup.SetActive(true);
 		}
-		else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300)
+		else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL)
 		{
-			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
 			
 			m_ExperienceBar.valueLabel.text = "Maximum Level";
 		}
 		// We are below the level cap, our current exp should be concurrent with this.
 
-		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300)
+		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL)
 		{
 
 			// Do exp awarding.
@@ -550,7 +550,7 @@ public class MultiplayerWinMenu : MonoBehaviour
 		float minXPAfter = PlayerBaseCombatData.GetAdditionalExpToLevel(levelBefore);
 		float minXPBefore = 0f;
 
-		m_IsMaxLevel = (levelAfter == 300);
+		m_IsMaxLevel = (levelAfter == Constants.MAX_LEVEL);
 
 		Vector3 localPos = Vector3.zero;        // cache for speedup
 		localPos.x = m_ProgressBarTransform.localScale.x;             // set the scale value of the experience bar
