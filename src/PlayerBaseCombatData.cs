@@ -542,7 +542,7 @@ public class PlayerBaseCombatData
         List<string> medalsToSend = new List<string>();
 		// Reads the level of the global player data and not of this instance. The value posted is
 		// capped at 300.
-		int level = Mathf.Min(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level, 300);
+		int level = Mathf.Min(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level, Constants.MAX_LEVEL);
 		// Each pet index (2, 1, 0, 4) has its own five medal IDs at levels 5, 10, 20, 30 and 40.
 		// Any other index posts nothing.
 		if(PersistentPlayerData.m_PlayerData.m_CurrentPet.m_PetIndex == 2) {
@@ -897,7 +897,7 @@ public class PlayerBaseCombatData
 	public static float GetExpModifierForPlayerLevel(int a_Level)
 	{
 		// At 300 or above, no EXP is granted.
-		if (a_Level >= 300)
+		if (a_Level >= Constants.MAX_LEVEL)
 		{
 			return 0;
 		}
@@ -948,7 +948,7 @@ public class PlayerBaseCombatData
 		float additionalModifier = Mathf.Max(a_Modifier, 0);
 
 		// Uses a_PlayerLevel instead of current player level
-		int actualPlayerLevel = Mathf.Clamp(a_PlayerLevel, 1, 300);
+		int actualPlayerLevel = Mathf.Clamp(a_PlayerLevel, 1, Constants.MAX_LEVEL);
 		float expModifier = GetExpModifierForPlayerLevel(actualPlayerLevel);
 
 		// Apply additional modifier
@@ -1068,7 +1068,7 @@ public class PlayerBaseCombatData
 		}
 
 		// Levels above 300 are never reported, even if the table goes further.
-		return Mathf.Min(level, 300);
+		return Mathf.Min(level, Constants.MAX_LEVEL);
 	}
 
 	/// <summary>
@@ -1112,7 +1112,7 @@ public class PlayerBaseCombatData
 		if(a_Level > 40)
 		{
 			//Return level cap
-			if(a_Level >= 300)
+			if(a_Level >= Constants.MAX_LEVEL)
 			{
                 // Rounds the bonus up, so any positive fraction adds at least 1. Levels of 40 and
                 // below return a_Value unchanged.
@@ -1137,7 +1137,7 @@ public class PlayerBaseCombatData
 		if(a_Level > 40)
 		{
 			//Return level cap
-			if(a_Level >= 300)
+			if(a_Level >= Constants.MAX_LEVEL)
 			{
                 newAttributeVal += (Mathf.Ceil(a_Value * a_ModifierAtCap));
 			}
