@@ -1252,8 +1252,8 @@ public class MultiplayerRoomManager2 : MultiplayerRoomManager_Base
         // Tower deaths award no gold (their tags match no case above) but still refresh the shared
         // tower string; only a tower of the opposing side drops the barriers, and the dead-tower
         // prop is scaled 0.6 for an enemy tower and 0.7 for an own tower.
-        if ((a_EnemyTag == "Conqueror Tower" && PlayerCombatant.m_Instance.m_Allegiance == 0) ||
-            (a_EnemyTag == "Greencloak Tower" && PlayerCombatant.m_Instance.m_Allegiance == 1))
+        if ((a_EnemyTag == "Conqueror Tower" && PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak) ||
+            (a_EnemyTag == "Greencloak Tower" && PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Conqueror))
         {
             RecheckConquerorBarriers();
             UpdateTowersState();
@@ -1261,8 +1261,8 @@ public class MultiplayerRoomManager2 : MultiplayerRoomManager_Base
             deadTower.transform.position = a_KilledCombatant.m_Transform.position;
             deadTower.transform.localScale = new Vector3(0.6f,0.6f,0.6f);
         }
-        else if((a_EnemyTag == "Conqueror Tower" && PlayerCombatant.m_Instance.m_Allegiance == 1) ||
-            (a_EnemyTag == "Greencloak Tower" && PlayerCombatant.m_Instance.m_Allegiance == 0))
+        else if((a_EnemyTag == "Conqueror Tower" && PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Conqueror) ||
+            (a_EnemyTag == "Greencloak Tower" && PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak))
         {
             UpdateTowersState();
             GameObject deadTower = GameObject.Instantiate(m_DeadTowerPrefab) as GameObject;
