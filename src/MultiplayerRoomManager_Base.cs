@@ -1232,7 +1232,7 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
     {
 		if(m_Instance is AnD_RoomManager)
 		{
-			if (PlayerCombatant.m_Instance.m_Allegiance == 0)
+			if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
 			{
 				// The wait grows by 2.5 seconds per death after the first, scaled by the
 				// Greencloak modifier and capped at 15. With a modifier of 1 and 3 deaths: 5 + 2.5
