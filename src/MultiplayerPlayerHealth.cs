@@ -368,7 +368,7 @@ public class MultiplayerPlayerHealth : MonoBehaviour
 			
             // Slots with m_ID 0 and 1 are team 0 and the rest team 1, so m_ID must match the slot
             // order in the scene.
-            m_Player.m_Allegiance = m_ID < 2 ? 0 : 1;
+            m_Player.m_Allegiance = m_ID < 2 ? Allegiance.Greencloak : Allegiance.Conqueror;
 
             // Only the owning client writes "tm", because Photon lets each client set its own
             // player's custom properties.
