@@ -206,7 +206,7 @@ public class TigerClawSkill_g : Skill_2
 					}
 					// Rounded up to a whole number once the spread and double damage have been
 					// applied.
-					thisAttack.m_FinalDamage = thisAttack.m_PureDamage = (int)Mathf.CeilToInt(thisAttack.m_PureDamage); 
+					thisAttack.m_FinalDamage = thisAttack.m_PureDamage = Mathf.CeilToInt(thisAttack.m_PureDamage); 
 					
 					targetCombatant.GetAttacked(thisAttack);
 				}

@@ -110,17 +110,17 @@ public class Tile_2 {
 			m_ColliderData.transform.position = m_Position;
 			// RotateAround(axis, angle) takes radians here, so the degree table entry is converted
 			// first. The turn is added to whatever rotation the piece already has.
-			m_ColliderData.transform.RotateAround( Vector3.up, (float)Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
+			m_ColliderData.transform.RotateAround( Vector3.up, Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
 		}
 
 		if( m_SpawnPointData != null ) {
 			m_SpawnPointData.transform.position = m_Position;
-			m_SpawnPointData.transform.RotateAround( Vector3.up, (float)Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
+			m_SpawnPointData.transform.RotateAround( Vector3.up, Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
 		}
 		
 		if( m_Barrier != null ) {
 			m_Barrier.transform.position = m_Position;
-			m_Barrier.transform.RotateAround( Vector3.up, (float)Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
+			m_Barrier.transform.RotateAround( Vector3.up, Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
 		}
 	}
 
@@ -133,7 +133,7 @@ public class Tile_2 {
 
 		if( t_Scene != null ) {
 			t_Scene.transform.position = m_Position;
-			t_Scene.transform.RotateAround( Vector3.up, (float)Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
+			t_Scene.transform.RotateAround( Vector3.up, Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation] );
 		}
 
 		if( m_Barrier != null ) {
@@ -158,7 +158,7 @@ public class Tile_2 {
 			// angle. A pooled scene root reused by another tile would otherwise carry that tile's
 			// turn.
 			m_LoadedScene.transform.eulerAngles = Vector3.zero;
-			m_LoadedScene.transform.RotateAround( Vector3.up, (float)Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation]);
+			m_LoadedScene.transform.RotateAround( Vector3.up, Mathf.Deg2Rad * TileManager_2.m_Rotations[(int)m_Rotation]);
 
 			m_LoadedScene.SetActiveRecursively( true );
 
