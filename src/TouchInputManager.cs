@@ -304,8 +304,8 @@ public class TouchInputManager : MonoBehaviour
                 a_InputState.CurrTime = Time.time;
 
                 // On a 1920x1080 screen, Position (960, 270) gives Position_Relative (0.5, 0.25).
-                a_InputState.Position_Relative = new Vector2((float)a_InputState.Position.x / Screen.width, (float)a_InputState.Position.y / Screen.height);
-                a_InputState.PosDelta_Relative = new Vector2((float)a_InputState.PositionDelta.x / Screen.width, (float)a_InputState.PositionDelta.y / Screen.height);
+                a_InputState.Position_Relative = new Vector2(a_InputState.Position.x / Screen.width, a_InputState.Position.y / Screen.height);
+                a_InputState.PosDelta_Relative = new Vector2(a_InputState.PositionDelta.x / Screen.width, a_InputState.PositionDelta.y / Screen.height);
 
                 if (a_Raycast)
                 {
@@ -344,8 +344,8 @@ public class TouchInputManager : MonoBehaviour
             m_LastTime = Time.timeSinceLevelLoad;
             a_InputState.CurrTime = Time.time;
 
-            a_InputState.Position_Relative = new Vector2((float)a_InputState.Position.x / Screen.width, (float)a_InputState.Position.y / Screen.height);
-            a_InputState.PosDelta_Relative = new Vector2((float)a_InputState.PositionDelta.x / Screen.width, (float)a_InputState.PositionDelta.y / Screen.height);
+            a_InputState.Position_Relative = new Vector2(a_InputState.Position.x / Screen.width, a_InputState.Position.y / Screen.height);
+            a_InputState.PosDelta_Relative = new Vector2(a_InputState.PositionDelta.x / Screen.width, a_InputState.PositionDelta.y / Screen.height);
 
             if (Input.GetMouseButton(0))
             {
@@ -416,8 +416,8 @@ public class TouchInputManager : MonoBehaviour
         m_LastTime = Time.timeSinceLevelLoad;
         a_InputState.CurrTime = Time.time;
 
-        a_InputState.Position_Relative = new Vector2((float)a_InputState.Position.x / Screen.width, (float)a_InputState.Position.y / Screen.height);
-        a_InputState.PosDelta_Relative = new Vector2((float)a_InputState.PositionDelta.x / Screen.width, (float)a_InputState.PositionDelta.y / Screen.height);
+        a_InputState.Position_Relative = new Vector2(a_InputState.Position.x / Screen.width, a_InputState.Position.y / Screen.height);
+        a_InputState.PosDelta_Relative = new Vector2(a_InputState.PositionDelta.x / Screen.width, a_InputState.PositionDelta.y / Screen.height);
 
         if (Input.GetMouseButton(1))
         {
@@ -487,8 +487,8 @@ public class TouchInputManager : MonoBehaviour
         m_LastTime = Time.timeSinceLevelLoad;
         a_HitData.CurrTime = Time.time;
 
-        a_HitData.Position_Relative = new Vector2((float)a_HitData.Position.x / Screen.width, (float)a_HitData.Position.y / Screen.height);
-        a_HitData.PosDelta_Relative = new Vector2((float)a_HitData.PositionDelta.x / Screen.width, (float)a_HitData.PositionDelta.y / Screen.height);
+        a_HitData.Position_Relative = new Vector2(a_HitData.Position.x / Screen.width, a_HitData.Position.y / Screen.height);
+        a_HitData.PosDelta_Relative = new Vector2(a_HitData.PositionDelta.x / Screen.width, a_HitData.PositionDelta.y / Screen.height);
 
         // Only way to default to main camera in given scene is to pass in null, screwing up ability to pass in own camera and use default camera - so annoying. :[
         Camera camToUse = Camera.main;
