@@ -31,7 +31,7 @@ public class WeaponSkill_2 : Skill_2
     {
         // Rolls uniformly in [DamageAdd - DamageRange, DamageAdd + DamageRange]; e.g. add 10,
         // range 3 gives 7..13.
-        float flDamage = UnityEngine.Random.Range((float)m_Owner.m_DamageAdd - m_Owner.m_DamageRange, (float)m_Owner.m_DamageAdd + m_Owner.m_DamageRange);
+        float flDamage = UnityEngine.Random.Range(m_Owner.m_DamageAdd - m_Owner.m_DamageRange, m_Owner.m_DamageAdd + m_Owner.m_DamageRange);
 
         flDamage += (float)m_SumModifier;
 
