@@ -361,14 +361,14 @@ public class adv_QuestManager : adv_DialogueInterfaceType
 	public int GetQuestCount(string a_Null)
 	{
 		Debug.Log("Quest Count: " + m_ActiveQuests.Count);
-		string a = string.Empty;
+		string questTags = string.Empty;
 		foreach(adv_Quest t_Value in m_ActiveQuests.Values)
-			a += t_Value.m_QuestTag + ", ";
-		Debug.Log("Active Quests: " + a);
-		a = string.Empty;
+			questTags += t_Value.m_QuestTag + ", ";
+		Debug.Log("Active Quests: " + questTags);
+		questTags = string.Empty;
 		foreach(string t_Value in m_InactiveQuests.Keys)
-			a += t_Value + ", ";
-		Debug.Log("Inactive Quests: " + a);
+			questTags += t_Value + ", ";
+		Debug.Log("Inactive Quests: " + questTags);
 		return m_ActiveQuests.Count;
 	}
 	
