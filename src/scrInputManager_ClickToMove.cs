@@ -306,13 +306,12 @@ public class scrInputManager_ClickToMove : MonoBehaviour
 					if (pickReceiver2 != null)
 					{
 						UnitAgent charAgent = pickReceiver2.gameObject.GetComponent<UnitAgent>();
-						UnitAgent charAgent2 = charAgent;
 						// Picking the selected unit itself changes neither the targets nor the
 						// marker.
-						if (charAgent != null && charAgent2 != currSelectedCharacterAgent)
+						if (charAgent != null && charAgent != currSelectedCharacterAgent)
 						{
 							currCharacterAgentTargets.Clear();
-							currCharacterAgentTargets.Add (charAgent2);
+							currCharacterAgentTargets.Add (charAgent);
 							pickReceiver2.Select();
 							
 							currMoveMarker.SetActiveRecursively(false);
