@@ -69,8 +69,8 @@ public class scrOrbitCameraController : MonoBehaviour {
 	protected float slerp = 0.0f;
 	protected float lerpPauseFactor = 0.0f;
 	
-	private Camera camera1;
-	private Camera camera2;
+	private Camera fadeFromCamera;
+	private Camera fadeToCamera;
 	private bool inProgress = false;
 	private bool swap = false;
 
@@ -246,8 +246,8 @@ public class scrOrbitCameraController : MonoBehaviour {
 	public void PreGameStart() {
 		progressNext = false;
 		gameCamera.gameObject.SetActiveRecursively(true);
-		camera1 = camClips[currClip].GetComponent<Camera>();
-		camera2 = gameCamera;
+		fadeFromCamera = camClips[currClip].GetComponent<Camera>();
+		fadeToCamera = gameCamera;
 		currFadeStart = Time.time + camClips[currClip].clip.length;
 		DoFade(false);
 		foreach(GameObject G in myGameObjects) {
@@ -278,8 +278,8 @@ public class scrOrbitCameraController : MonoBehaviour {
 			camClips[currClip].gameObject.active = true;
 			camClips[currClip].Play();
 			currFadeStart = Time.time + camClips[currClip].clip.length;
-			camera1 = gameCamera;
-			camera2 = camClips[currClip].GetComponent<Camera>();
+			fadeFromCamera = gameCamera;
+			fadeToCamera = camClips[currClip].GetComponent<Camera>();
 			DoFade(false);
 		}
 	}
@@ -289,14 +289,14 @@ public class scrOrbitCameraController : MonoBehaviour {
 		if(progressNext) {
 			if(Time.time > currFadeStart) {
 				// The finished clip's camera becomes the one turned off by DoFade.
-				camera1 = camClips[currClip].GetComponent<Camera>();
+				fadeFromCamera = camClips[currClip].GetComponent<Camera>();
 				currClip++;
 			
 				if(currClip < camClips.Length) {
 					camClips[currClip].gameObject.active = true;
 					camClips[currClip].Play();
 					currFadeStart = Time.time + camClips[currClip].clip.length;
-					camera2 = camClips[currClip].GetComponent<Camera>();
+					fadeToCamera = camClips[currClip].GetComponent<Camera>();
 				}
 				else {
 					// Wraps to the first clip so the intro shots loop indefinitely.
@@ -305,7 +305,7 @@ public class scrOrbitCameraController : MonoBehaviour {
 						camClips[currClip].gameObject.active = true;
 						camClips[currClip].Play();
 						currFadeStart = Time.time + camClips[currClip].clip.length;
-						camera2 = camClips[currClip].GetComponent<Camera>();
+						fadeToCamera = camClips[currClip].GetComponent<Camera>();
 					}
 				}
 				DoFade(false);
@@ -327,8 +327,8 @@ public class scrOrbitCameraController : MonoBehaviour {
 			inProgress = false;
 		}
 		else {
-			camera1.gameObject.active = false;
-			camera2.gameObject.active = true;
+			fadeFromCamera.gameObject.active = false;
+			fadeToCamera.gameObject.active = true;
 			inProgress = false;
 		}
 	}
@@ -470,8 +470,8 @@ public class scrOrbitCameraController : MonoBehaviour {
 			if(lerpPauseFactor < 10.0f) {
 				Quaternion camAngle = gameCamera.transform.rotation;
 				gameCamera.transform.LookAt(target.position, camUp);
-				Quaternion camAngle2 = gameCamera.transform.rotation;
-				gameCamera.transform.rotation = Quaternion.Slerp(camAngle, camAngle2, sTK.f_realDeltaTime * lerpPauseFactor);
+				Quaternion lookAtAngle = gameCamera.transform.rotation;
+				gameCamera.transform.rotation = Quaternion.Slerp(camAngle, lookAtAngle, sTK.f_realDeltaTime * lerpPauseFactor);
 			}
 			else {
 				gameCamera.transform.LookAt(target.position, camUp);
@@ -559,13 +559,13 @@ public class scrOrbitCameraController : MonoBehaviour {
 						zoomCamBegin = false;
 					}
 					else if(oneFingerSwiping && orbitCamBegin && iphase == TouchPhase.Moved) {
-						Vector3 swipe2 = ipos - oneFingerSwipe;
+						Vector3 swipeDelta = ipos - oneFingerSwipe;
 						// Ignores moves of 2 pixels or less to filter jitter.
-						if(swipe2.sqrMagnitude > 4.0f) {
+						if(swipeDelta.sqrMagnitude > 4.0f) {
 							// Horizontal drag spins around camUp and vertical drag pitches; pixel
 							// deltas are used directly as speeds.
-							YaxisAmount = swipe2.x;
-	                        XZaxisAmount = swipe2.y;
+							YaxisAmount = swipeDelta.x;
+	                        XZaxisAmount = swipeDelta.y;
 							oneFingerSwipe = ipos;
 							dragging = true;
 							YaxisAmountLast = YaxisAmount;
