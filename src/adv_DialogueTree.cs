@@ -267,7 +267,7 @@ public class adv_DialogueTree : MonoBehaviour
 		reader.ReadToNextSibling("parameters");
 		string o_params = reader.ReadElementString();
 		reader.ReadToNextSibling("operator");
-		string o = reader.ReadElementString();
+		string operatorString = reader.ReadElementString();
 		reader.ReadToNextSibling("valuetype");
 		string valType = reader.ReadElementString();
 		reader.ReadToNextSibling("value");
@@ -278,7 +278,7 @@ public class adv_DialogueTree : MonoBehaviour
 		reader.ReadToNextSibling("falsechild");
 		int falseChild = reader.ReadElementContentAsInt();
 		
-		node.Initialise(iface, isVariableCheck, func, o_params, o, valType, val, trueChild, falseChild, this);
+		node.Initialise(iface, isVariableCheck, func, o_params, operatorString, valType, val, trueChild, falseChild, this);
 		return node;
 	}
 	
