@@ -19,8 +19,7 @@ public class TriggerSphere : MonoBehaviour
     {
         get
         {
-            SphereCollider ret = GetComponent<SphereCollider>();
-            return ret;
+            return GetComponent<SphereCollider>();
         }
     }
     public void Reset()
