@@ -326,8 +326,7 @@ public class UnitAgent : MonoBehaviour
 
 	protected Vector3 ChooseRandomDestination()
 	{
-		Vector3 target = Vector3.zero;
-		return target;
+		return Vector3.zero;
 	}
 
 	public bool MoveToGameObject(GameObject go, bool cancelVelocity = true)
