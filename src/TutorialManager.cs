@@ -1200,9 +1200,8 @@ public class TutorialManager : MonoBehaviour
 	/// </summary>
 	private void CreateCharServer()
 	{
-		// The flag is true only when the total slot count is exactly 1, even though the name
-		// suggests the opposite.
-		bool a_MultipleCharSlots = CharacterSelection.m_TotalSlots == 1 ? true : false;
+		// The new character is the primary one only when the total slot count is exactly 1.
+		bool a_IsPrimary = CharacterSelection.m_TotalSlots == 1 ? true : false;
 
 		float a_BondAmount = PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount;
 		string a_Name = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_PlayerName;
@@ -1221,7 +1220,7 @@ public class TutorialManager : MonoBehaviour
 		
 		if (!CorePersistent.Instance.IsGuestAccount)
 		{
-			JALVIBEXServerManager.CreateCharacter(a_Name, a_MultipleCharSlots, m_PetNameSelector.m_PetName, ((EPetSpecies)animal).ToString(), 
+			JALVIBEXServerManager.CreateCharacter(a_Name, a_IsPrimary, m_PetNameSelector.m_PetName, ((EPetSpecies)animal).ToString(), 
 				Mathf.RoundToInt(a_BondAmount), a_PlayerLevel, a_PlayerCombatJSON, a_AppearanceJSON, a_EquipmentJSON, a_AdventureUpgradesJSON, 
 				a_EquippedSkillsJSON, a_UnlockedSkillsJSON, a_InventoryJSON, a_UniqueEventsJSON, 
 				OnCreateCharacterResponse);
@@ -1231,7 +1230,7 @@ public class TutorialManager : MonoBehaviour
 		}
 		else
 		{
-			JALVIBEXLocalSaveManager.CreateCharacter(a_Name, a_MultipleCharSlots, m_PetNameSelector.m_PetName, ((EPetSpecies)animal).ToString(),
+			JALVIBEXLocalSaveManager.CreateCharacter(a_Name, a_IsPrimary, m_PetNameSelector.m_PetName, ((EPetSpecies)animal).ToString(),
 				Mathf.RoundToInt(a_BondAmount), a_PlayerLevel, a_PlayerCombatJSON, a_AppearanceJSON, a_EquipmentJSON, a_AdventureUpgradesJSON,
 				a_EquippedSkillsJSON, a_UnlockedSkillsJSON, a_InventoryJSON, a_UniqueEventsJSON, 
 				OnCreateLocallySavedCharacter);
