@@ -257,9 +257,9 @@ public class adv_QuestDatabase : MonoBehaviour
 			_Reader.ReadToNextSibling("context");
 			string l_LogContext = _Reader.ReadElementString();
 			_Reader.ReadToNextSibling("comptext");
-			string l_CompText2 = _Reader.ReadElementString();
+			string l_ObjectiveCompText = _Reader.ReadElementString();
         	
-			l_Objectives[i] = new adv_QuestObjective(_QuestID, l_Type, l_Count, l_SubjectTag, l_LogContext, l_CompText2);
+			l_Objectives[i] = new adv_QuestObjective(_QuestID, l_Type, l_Count, l_SubjectTag, l_LogContext, l_ObjectiveCompText);
 			StepOut(_Reader, bookmark);
 			_Reader.ReadToNextSibling("objective");
         }
