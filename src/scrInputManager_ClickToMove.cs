@@ -296,23 +296,23 @@ public class scrInputManager_ClickToMove : MonoBehaviour
 					tapCount = 1;
 					tapTimeWindow = tapTimeDelta;
 					
-					scrInputReceiver_Clickable pickReceiver2 = null;
+					scrInputReceiver_Clickable clickedReceiver = null;
 					
 					if (hit.transform != null)
 					{
-						pickReceiver2 = hit.transform.gameObject.GetComponent<scrInputReceiver_Clickable>();
+						clickedReceiver = hit.transform.gameObject.GetComponent<scrInputReceiver_Clickable>();
 					}
 					
-					if (pickReceiver2 != null)
+					if (clickedReceiver != null)
 					{
-						UnitAgent charAgent = pickReceiver2.gameObject.GetComponent<UnitAgent>();
+						UnitAgent charAgent = clickedReceiver.gameObject.GetComponent<UnitAgent>();
 						// Picking the selected unit itself changes neither the targets nor the
 						// marker.
 						if (charAgent != null && charAgent != currSelectedCharacterAgent)
 						{
 							currCharacterAgentTargets.Clear();
 							currCharacterAgentTargets.Add (charAgent);
-							pickReceiver2.Select();
+							clickedReceiver.Select();
 							
 							currMoveMarker.SetActiveRecursively(false);
 							
