@@ -97,12 +97,12 @@ public class TrackGenerator : MonoBehaviour {
         bridgeSegments = trackSegmentPrefabs.Where(s => s.Type == TrackSegmentType.Bridge).ToList();
         player = (PlayerController)FindObjectOfType(typeof(PlayerController));
 
-        GameObject temp = (GameObject)Instantiate(roadSegments[Random.Range(0, roadSegments.Count)].gameObject, new Vector3(0, 0, (track.Count > 0) ? (track[track.Count - 1].transform.position.z + trackSegmentLength) : 0), Quaternion.identity);
-        track.Add(temp);
-        foregroundQueue.Enqueue(temp);
-        backgroundQueue.Enqueue(temp);
+        GameObject firstSegment = (GameObject)Instantiate(roadSegments[Random.Range(0, roadSegments.Count)].gameObject, new Vector3(0, 0, (track.Count > 0) ? (track[track.Count - 1].transform.position.z + trackSegmentLength) : 0), Quaternion.identity);
+        track.Add(firstSegment);
+        foregroundQueue.Enqueue(firstSegment);
+        backgroundQueue.Enqueue(firstSegment);
 
-        temp.transform.parent = m_Transform;
+        firstSegment.transform.parent = m_Transform;
 
         if (PlayerController.instance.GameStarted)
         {
