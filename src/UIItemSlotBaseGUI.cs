@@ -255,7 +255,6 @@ public abstract class UIItemSlotBaseGUI : MonoBehaviour
         // press.
         if (m_bPressed == true)
         {
-            float temp = m_fPressDuration;
             m_fPressDuration += scrTimeKeeper.Instance.f_deltaTime;
         }
     }
