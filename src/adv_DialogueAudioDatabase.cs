@@ -47,14 +47,14 @@ public class adv_DialogueAudioDatabase : MonoBehaviour
 			int index;
 			if(m_SoundDB.TryGetValue(_Name, out index))
 			{
-				AudioClip temp = (bfsResources.Load(m_AudioDirectory + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof(AudioClip)) as AudioClip);
+				AudioClip clip = (bfsResources.Load(m_AudioDirectory + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof(AudioClip)) as AudioClip);
 				
-				if(temp == null)
+				if(clip == null)
 				{
-					temp = (bfsResources.Load(m_AudioDirectory + JALVIBEXApplication.loadedLevelName + "/" + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof (AudioClip)) as AudioClip);
+					clip = (bfsResources.Load(m_AudioDirectory + JALVIBEXApplication.loadedLevelName + "/" + m_SoundLibrary[index].m_CharTag + "/" + m_SoundLibrary[index].m_Filename, typeof (AudioClip)) as AudioClip);
 				}
 				
-				return temp;
+				return clip;
 			}
 			return null;
 		}
