@@ -31,23 +31,23 @@ public class scrScoreKeeper : MonoBehaviour
 		// "1" is prepended, giving "1,005". Negative scores give an empty string.
 		for(; score > 0; score /= 1000)
 		{
-			int temp = score % 1000;
+			int digitGroup = score % 1000;
 			
 			if(score < 1000)
 			{
-				retscore = temp + retscore;
+				retscore = digitGroup + retscore;
 			}
-			else if(temp < 10)
+			else if(digitGroup < 10)
 			{
-				retscore = ",00" + temp + retscore;
+				retscore = ",00" + digitGroup + retscore;
 			}
-			else if(temp < 100)
+			else if(digitGroup < 100)
 			{
-				retscore = ",0" + temp + retscore;
+				retscore = ",0" + digitGroup + retscore;
 			}
 			else
 			{
-				retscore = "," + temp + retscore;
+				retscore = "," + digitGroup + retscore;
 			}
 		}
 		return retscore;
