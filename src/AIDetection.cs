@@ -360,7 +360,7 @@ public class AIDetection : MonoBehaviour
 			
 			// In this multiplayer mode enemy mobs skip the trigger sphere and pick a random living
 			// player from the manager's list, then report it to AIManager.
-			if (m_InMPScene1 && m_TriggerSphere.m_AIAllegiance == (int)Allegiance.ENEMIES && !(m_Combatant is PetCombatant) && !(m_Combatant is GreencloakCombatant) && !(m_Combatant is RedcloakCombatant) )
+			if (m_InMPScene1 && m_TriggerSphere.m_AIAllegiance == Allegiance.ENEMIES && !(m_Combatant is PetCombatant) && !(m_Combatant is GreencloakCombatant) && !(m_Combatant is RedcloakCombatant) )
 			{
 				// The list is copied so that removing dead or dead-zone players does not change
 				// the manager's own list.
