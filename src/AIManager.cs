@@ -503,7 +503,7 @@ public class AIManager : MonoBehaviour
             combatant.m_SpeciesName != "Bosses"
             && combatant.m_SpeciesName != "Conqueror"
             && combatant.m_SpeciesName != "Human"
-            && combatant.m_Allegiance == 1
+            && combatant.m_Allegiance == Allegiance.ENEMY
             && combatant.m_SubSpeciesName != "Spider"
             && combatant.m_SubSpeciesName != "Wild Spider")
         {
