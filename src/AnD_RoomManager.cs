@@ -654,7 +654,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
                         // whether the local allegiance (0 Greencloak, 1 Conqueror) matches it.
                         if (m_LastAttacker == AttackerTurn.CONQUEROR)
                         {
-                            if ((int)PlayerCombatant.m_Instance.m_Allegiance == 0)
+                            if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
                             {
                                 l_NextBattlePhase = "ATTACK";
                             }
@@ -672,7 +672,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
                         }
                         else if (m_LastAttacker == AttackerTurn.GREENCLOAK)
                         {
-                            if ((int)PlayerCombatant.m_Instance.m_Allegiance == 1)
+                            if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Conqueror)
                             {
                                 l_NextBattlePhase = "ATTACK";
                             }
@@ -769,12 +769,12 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
             // Shown total = live units plus units still to spawn. For example, 3 alive with 1 wave
             // of 2 left gives 5.
             int _UnitsLeft = m_GcGoPool.GetCurrentObjects().Count + (m_WavesRemaining * m_UnitsToSpawnPerWave);
-            m_NumUnitsLeft.text = ((int)PlayerCombatant.m_Instance.m_Allegiance == 0 ? "Allied" : "Enemy") + " units left: " + _UnitsLeft;
+            m_NumUnitsLeft.text = (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak ? "Allied" : "Enemy") + " units left: " + _UnitsLeft;
         }
         else if (m_CqGoPool != null && m_CurrentAttacker == AttackerTurn.CONQUEROR)
         {
             int _UnitsLeft = m_CqGoPool.GetCurrentObjects().Count + (m_WavesRemaining * m_UnitsToSpawnPerWave);
-            m_NumUnitsLeft.text = ((int)PlayerCombatant.m_Instance.m_Allegiance == 1 ? "Allied" : "Enemy") + " units left: " + _UnitsLeft;
+            m_NumUnitsLeft.text = (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Conqueror ? "Allied" : "Enemy") + " units left: " + _UnitsLeft;
         }
 
         CheckNumFreeSlots();
@@ -1130,7 +1130,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
         switch (m_CurrentAttacker)
         {
             case AttackerTurn.GREENCLOAK:
-                if ((int)PlayerCombatant.m_Instance.m_Allegiance == 0)
+                if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
                 {
                     if (PvpMessageSystem.Instance != null)
                     {
@@ -1145,7 +1145,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
                 }
                 break;
             case AttackerTurn.CONQUEROR:
-                if ((int)PlayerCombatant.m_Instance.m_Allegiance == 0)
+                if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
                 {
                     if (PvpMessageSystem.Instance != null)
                     {
@@ -1498,7 +1498,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
     /// </summary>
     public void SpawnUnit(DatabaseEnemySubSpecies a_Species, int a_PathNum, int a_Allegiance)
     {
-        this.SpawnManager.SpawnEnemy(a_Species, SpawnArchetype.NORMAL, m_UnitSpawnPoints[a_PathNum], a_Allegiance == 1, a_PathNum, true);
+        this.SpawnManager.SpawnEnemy(a_Species, SpawnArchetype.NORMAL, m_UnitSpawnPoints[a_PathNum], a_Allegiance == Allegiance.Conqueror, a_PathNum, true);
     }
 
     IEnumerator SpawnEnemyWaveSequence(int a_NumSpiders, int a_NumBlacks, int a_NumReds, int a_NumGolds, float a_DelayBetweenEach)
@@ -1726,7 +1726,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
         switch (a_Attacker)
         {
             case AttackerTurn.GREENCLOAK:
-                if ((int)PlayerCombatant.m_Instance.m_Allegiance == 0)
+                if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
                 {
                     if (PvpMessageSystem.Instance != null)
                     {
@@ -1742,7 +1742,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
                 m_CreepsStarted = true;
                 break;
             case AttackerTurn.CONQUEROR:
-                if ((int)PlayerCombatant.m_Instance.m_Allegiance == 0)
+                if (PlayerCombatant.m_Instance.m_Allegiance == Allegiance.Greencloak)
                 {
                     if (PvpMessageSystem.Instance != null)
                     {
