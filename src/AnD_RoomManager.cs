@@ -1766,7 +1766,7 @@ public class AnD_RoomManager : MultiplayerRoomManager_Base
     {
         if (PhotonNetwork.room.customProperties.ContainsKey("gcFollow"))
         {
-            string l_FollowerInfo = ((object)PhotonNetwork.room.customProperties["gcFollow"]).ToString();
+            string l_FollowerInfo = PhotonNetwork.room.customProperties["gcFollow"].ToString();
             m_FollowerOwnerInfo = new Dictionary<int, int>();
 
             string[] l_FollowerData = l_FollowerInfo.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
