@@ -282,7 +282,7 @@ public class ChargeBehaviour : BaseBehaviour
 
 	                // The charge aims at where the target stood when it began, not where it is
 	                // when the charge fires.
-	                m_TargetPos = (m_Target as Combatant).m_Transform.position;
+	                m_TargetPos = m_Target.m_Transform.position;
 	            }
 	            else
 	            {
@@ -309,7 +309,7 @@ public class ChargeBehaviour : BaseBehaviour
 		{
 			if (_ChargeSkill.m_EnemyTellTransformToScale != null)
 			{
-				float _ChargeSpeedModifier = _ChargeSkill.CalculateChargeSpeedModifier((m_Target as Combatant).m_Transform.position);
+				float _ChargeSpeedModifier = _ChargeSkill.CalculateChargeSpeedModifier(m_Target.m_Transform.position);
 
                 // Calculate the new x dimension of our billboard that tells the player our charge skill
                 float _EnemyExplicitTellModifier = _ChargeSpeedModifier * m_SpeedToDistanceMultiplier;
