@@ -19,7 +19,7 @@ public class CombatantSoundManager : MonoBehaviour
 	void Start()
 	{
 		// Looked up once in Start; if no instance exists then, every Play call below stays silent.
-		m_SoundManager = SoundManager.Instance as SoundManager;
+		m_SoundManager = SoundManager.Instance;
 	}
 
 
