@@ -795,7 +795,7 @@ public class Combatant : AttackableObject2
             float l_Size = l_SelectionRing.lossyScale.x * l_SelectionRing.GetComponent<CapsuleCollider>().radius;
             l_Atk.m_MeleeRange = l_Size + 1f;
             m_MeleeAttackRange = l_Atk.m_MeleeRange;
-            MeleeWeaponSkill_2 l_Skill = this.GetComponentInChildren<MeleeWeaponSkill_2>() as MeleeWeaponSkill_2;
+            MeleeWeaponSkill_2 l_Skill = this.GetComponentInChildren<MeleeWeaponSkill_2>();
             if (l_Skill != null)
             {
                 l_Skill.m_AttackRange = l_Size + 1f;
@@ -3621,7 +3621,7 @@ public class Combatant : AttackableObject2
 
     public void MouseOverHighlighting()
     {
-        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != (Color)m_TargettedColor)
+        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != m_TargettedColor)
         {
             m_OutlineMaterial.SetColor("_OutlineColor", m_MouseOverColor);
         }
@@ -3629,7 +3629,7 @@ public class Combatant : AttackableObject2
 
     public void TurnOffMouseOverHighlight()
     {
-        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != (Color)m_TargettedColor)
+        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != m_TargettedColor)
         {
             m_OutlineMaterial.SetColor("_OutlineColor", m_DefaultColor);
         }
@@ -3638,7 +3638,7 @@ public class Combatant : AttackableObject2
     public void TurnOffHighlighting()
     {
         // The targeted colour is cleared. The mouse-over colour is left alone.
-        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != (Color)m_MouseOverColor)
+        if (m_OutlineMaterial != null && m_OutlineMaterial.GetColor("_OutlineColor") != m_MouseOverColor)
         {
             m_OutlineMaterial.SetColor("_OutlineColor", m_DefaultColor);
         }
