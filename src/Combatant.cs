@@ -773,7 +773,7 @@ public class Combatant : AttackableObject2
 		// Outside the lobby every reinitialised unit joins allegiance 1.
 		if(!Helper.InMultiplayerScene(MultiplayerRoomType.Lobby))
 		{
-			m_Allegiance = 1;
+			m_Allegiance = Allegiance.ENEMY;
 		}
 		
 
@@ -1277,10 +1277,10 @@ public class Combatant : AttackableObject2
                     m_HealthBar.transform.localRotation = Quaternion.identity;
                     m_HealthBar.transform.localPosition = Vector3.zero;
                     m_HealthBarParent.transform.parent.localPosition = new Vector3(0f, m_HealthBarParent.transform.parent.localPosition.y, 0f);
-                    if (m_Allegiance == 0 && !Helper.InMultiplayerScene(MultiplayerRoomType.Lobby))
+                    if (m_Allegiance == Allegiance.Player && !Helper.InMultiplayerScene(MultiplayerRoomType.Lobby))
                     {
                         (m_HealthBar.guiBar.foreground.gameObject.GetComponent <UISprite>().color) = new Color32(85, 188,81, 255);   // Creep allegiance = Green (player = Green)
-                    } else if (m_Allegiance == 1 && !Helper.InMultiplayerScene(MultiplayerRoomType.Lobby))
+                    } else if (m_Allegiance == Allegiance.ENEMY && !Helper.InMultiplayerScene(MultiplayerRoomType.Lobby))
                     {
                         (m_HealthBar.guiBar.foreground.gameObject.GetComponent<UISprite>().color) = new Color32(231, 112, 112, 255);
                     }
