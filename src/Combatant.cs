@@ -1532,23 +1532,23 @@ public class Combatant : AttackableObject2
 
                 if (atk.m_PureDamage > 0f && m_CanTakeDamage)
                 {
-                    float m_DamageRedReductiontored = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Gradient");
-                    float m_DamageReductionIntercept = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Intercept");
-                    float m_TargetArmour = this.m_Armour;
+                    float l_DamageReductionGradient = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Gradient");
+                    float l_DamageReductionIntercept = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Intercept");
+                    float l_TargetArmour = this.m_Armour;
                     if (this is PlayerCombatant)
                     {
-                        m_TargetArmour = PlayerBaseCombatData.CalculateBonusForLevel(GetLevel(), m_Armour, 0.2f);
+                        l_TargetArmour = PlayerBaseCombatData.CalculateBonusForLevel(GetLevel(), m_Armour, 0.2f);
                     }
                     // Damage reduction is gradient * ln(armour) - intercept. Zero armour uses 5 so
                     // the log stays defined. For example, with gradient 0.1, intercept 0.1 and
                     // armour 20: 0.1 * ln 20 ≈ 0.30, so the reduction is 0.20 and 100 pure damage
                     // becomes 80.
-                    float m_DmgReductionPercentage = m_DamageRedReductiontored * (float)Math.Log(m_TargetArmour != 0 ? m_TargetArmour : 5) - m_DamageReductionIntercept;
+                    float l_DmgReductionPercentage = l_DamageReductionGradient * (float)Math.Log(l_TargetArmour != 0 ? l_TargetArmour : 5) - l_DamageReductionIntercept;
 
                     // By operator precedence only the flat player reduction of 2 is scaled by
                     // m_IncomingDamageMult, and a further 3 comes off for players. With the 80
                     // above and a multiplier of 1, a player takes 80 - 2 - 3 = 75.
-                    float l_finalHealth = atk.m_PureDamage * (1f - m_DmgReductionPercentage) - (this is PlayerCombatant ? BASIC_PLAYER_DAMAGE_REDUCTION : 0) * m_IncomingDamageMult - (this is PlayerCombatant ? 3 : 0);
+                    float l_finalHealth = atk.m_PureDamage * (1f - l_DmgReductionPercentage) - (this is PlayerCombatant ? BASIC_PLAYER_DAMAGE_REDUCTION : 0) * m_IncomingDamageMult - (this is PlayerCombatant ? 3 : 0);
 
                     // m_ArmourFromSkills is a fraction taken off what is left: 0.25 turns 75 into
                     // 56.25.
@@ -1915,20 +1915,20 @@ public class Combatant : AttackableObject2
 
                 if (atk.m_PureDamage > 0.0f && m_CanTakeDamage)
                 {
-                    float m_DamageRedReductiontored = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Gradient");
-                    float m_DamageReductionIntercept = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Intercept");
-                    float m_TargetArmour = this.m_Armour;
+                    float l_DamageReductionGradient = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Gradient");
+                    float l_DamageReductionIntercept = (float)StaticVarAccessor.GetVariable("Damage_Reduction_Intercept");
+                    float l_TargetArmour = this.m_Armour;
                     if (this is PlayerCombatant)
                     {
-                        m_TargetArmour = PlayerBaseCombatData.CalculateBonusForLevel(GetLevel(), m_Armour, 0.2f);
+                        l_TargetArmour = PlayerBaseCombatData.CalculateBonusForLevel(GetLevel(), m_Armour, 0.2f);
                     }
                     // Same reduction as the networked path: gradient * ln(armour) - intercept,
                     // with zero armour treated as 5.
-                    float m_DmgReductionPercentage = m_DamageRedReductiontored * (float)Math.Log(m_TargetArmour != 0 ? m_TargetArmour : 5) - m_DamageReductionIntercept;
+                    float l_DmgReductionPercentage = l_DamageReductionGradient * (float)Math.Log(l_TargetArmour != 0 ? l_TargetArmour : 5) - l_DamageReductionIntercept;
 
                     // Only the flat 2 is multiplied by m_IncomingDamageMult. Players lose a
                     // further flat 3 after that.
-                    float l_finalHealth = atk.m_PureDamage * (1f - m_DmgReductionPercentage) - (this is PlayerCombatant ? BASIC_PLAYER_DAMAGE_REDUCTION : 0) *  m_IncomingDamageMult - (this is PlayerCombatant ? 3 : 0);
+                    float l_finalHealth = atk.m_PureDamage * (1f - l_DmgReductionPercentage) - (this is PlayerCombatant ? BASIC_PLAYER_DAMAGE_REDUCTION : 0) *  m_IncomingDamageMult - (this is PlayerCombatant ? 3 : 0);
 					
 					l_finalHealth *= (1f - this.m_ArmourFromSkills);
 					
