@@ -176,7 +176,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 			PlayerCombatant.RemoveMouseMovementBlocker(this);
 		}
 		m_Input.ClearInput();
-		((MonoBehaviour)StaticMono.GetInstance()).StartCoroutine(DelayedRestoreNPCState());
+		StaticMono.GetInstance().StartCoroutine(DelayedRestoreNPCState());
 	}
 	
 	/// <summary>
@@ -279,9 +279,9 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		if (a_Success)
 		{
 			Debug.Log("Successfully got friends list!");
-			Dictionary<string, object>[] a = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
-			List<FriendProfileData> b = JALVIBEXServerManager.DecipherFriendsList(a);
-			GotFriendsList(b);
+			Dictionary<string, object>[] friendsData = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+			List<FriendProfileData> friends = JALVIBEXServerManager.DecipherFriendsList(friendsData);
+			GotFriendsList(friends);
 		}
 		else
 		{
@@ -295,9 +295,9 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		if (a_Success)
 		{
 			Debug.Log("Successfully got entire friends list!");
-			Dictionary<string, object>[] a = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
-			List<FriendProfileData> b = JALVIBEXServerManager.DecipherFriendsList(a);
-			GotEntireFriendsList(b);
+			Dictionary<string, object>[] friendsData = JALVIBEXServerManager.ParseGetFriendsListResponseDict(a_Response.m_ResponseDict);
+			List<FriendProfileData> friends = JALVIBEXServerManager.DecipherFriendsList(friendsData);
+			GotEntireFriendsList(friends);
 		}
 		else
 		{
@@ -390,14 +390,13 @@ public class CourtyardFriendsGUI : MonoBehaviour
 			// This catch logs that error, and the requests list then stays unloaded.
 			try
 			{
-				Dictionary<string, object>[] a = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
-				DecipherRequestsList(a);
+				Dictionary<string, object>[] requests = JALVIBEXServerManager.GetArrayOfDictFromResponseDict(a_Response.m_ResponseDict);
+				DecipherRequestsList(requests);
 				return;
 			}
 			catch (Exception ex)
 			{
-				Exception a2 = ex;
-				Debug.LogError("An error occured while parsing friends requests response dictionary. Exception: " + a2.Message);
+				Debug.LogError("An error occured while parsing friends requests response dictionary. Exception: " + ex.Message);
 				return;
 			}
 		}
@@ -739,16 +738,16 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	/// </summary>
 	public void ReportMember(SingleMemberBox a_Box)
 	{
-		string text = a_Box.m_FriendAccountName.text;
+		string accountName = a_Box.m_FriendAccountName.text;
 		a_Box.m_ReportButton.SetActive(false);
-		if (!m_ReportedPlayers.Contains(text))
+		if (!m_ReportedPlayers.Contains(accountName))
 		{
-			m_ReportedPlayers.Add(text);
+			m_ReportedPlayers.Add(accountName);
 		}
 		AppMeasurementBinding.SpiritAnimals_Friends_Report();
 		if (ChatMP.Instance != null)
 		{
-			ChatMP.Instance.ReportMessage(text, "Reported from Friends Menu", null);
+			ChatMP.Instance.ReportMessage(accountName, "Reported from Friends Menu", null);
 		}
 	}
 
@@ -843,8 +842,8 @@ public class CourtyardFriendsGUI : MonoBehaviour
 				FriendRequestInfo friendRequestInfo = new FriendRequestInfo();
 				friendRequestInfo.m_RequestId = DatabaseBaseObject.GetValueFromDict(dictionary, "id", -1);
 				friendRequestInfo.m_InvitedByUserId = DatabaseBaseObject.GetValueFromDict(dictionary, "invited_by_user_id", -1);
-				string a = DatabaseBaseObject.GetValueFromDict(dictionary, "created_at", string.Empty);
-				friendRequestInfo.m_CreatedAt = DateTime.Parse(a);
+				string createdAt = DatabaseBaseObject.GetValueFromDict(dictionary, "created_at", string.Empty);
+				friendRequestInfo.m_CreatedAt = DateTime.Parse(createdAt);
 				friendRequestInfo.m_InvitedByUserName = DatabaseBaseObject.GetValueFromDict<string>(dictionary, "username", null);
 				requestsList.Add(friendRequestInfo);
 			}
