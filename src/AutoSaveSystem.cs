@@ -99,9 +99,7 @@ public class AutoSaveSystem : MonoBehaviour
 			{"DialogueCounts", adv_DialogueManager.m_DialogueManager.CharSpeakDataToJSON()}
 		};
 
-		string text = JsonHelper.Serialize(saveVariables);
-
-		return text;
+		return JsonHelper.Serialize(saveVariables);
 	}
 	
 	public void Save(bool a_OverrideBlock = false)
@@ -203,14 +201,14 @@ public class AutoSaveSystem : MonoBehaviour
 			}
 		}
 		
-		string text = string.Empty;
-		if (!HasSavedGame(out text))
+		string saveText = string.Empty;
+		if (!HasSavedGame(out saveText))
 		{
 			return false;
 		}
 		else
 		{
-			Dictionary<string,object> deserializedSaveData = JsonHelper.Deserialize<Dictionary<string,object>>(text);
+			Dictionary<string,object> deserializedSaveData = JsonHelper.Deserialize<Dictionary<string,object>>(saveText);
 			
 			// Each key must be present, or the indexer throws and the managers are left partly
 			// loaded.
