@@ -50,14 +50,14 @@ public class ButtonInputManager : MonoBehaviour
 
     private void Update()
     {
-        bool flag = true;
+        bool keysEnabled = true;
         // && binds tighter than ||, so the courtyard scene always blocks keys, while the
         // multiplayer level blocks them only while chat is visible.
         if (Helper.InCourtyardScene() || Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && ChatMP.Instance.m_IsVisible)
         {
-            flag = false;
+            keysEnabled = false;
         }
-        if (flag)
+        if (keysEnabled)
         {
             // Both the keypad key and the top-row digit fire the same event, once per key-down
             // frame.
