@@ -49,10 +49,8 @@ public class BallTossBehaviour : MonoBehaviour
         m_RealToy.SetActive(true);
         m_RealToyForAnimation.SetActive(false);
         
-		Vector3 a = a_Direction;
-
 		// for debugging
-		Debug.LogWarning("Launching with Direction: " + a);
+		Debug.LogWarning("Launching with Direction: " + a_Direction);
 
 		m_IsFlying = true;
 		m_CanBounce = true;
@@ -72,7 +70,7 @@ public class BallTossBehaviour : MonoBehaviour
 		{	
 			// Upward launch: time to rise and fall back to the start height, 2vy/g; e.g. vy 4.9
 			// with g -9.8 gives 1 second.
-			time = Mathf.Abs(2f*(a.y*m_LaunchVelocity)/m_Gravity.y);
+			time = Mathf.Abs(2f*(a_Direction.y*m_LaunchVelocity)/m_Gravity.y);
 		}
 		else
 		{
@@ -81,14 +79,14 @@ public class BallTossBehaviour : MonoBehaviour
 			
 			// Downward launch: an estimate of time to the ground, plus twice the rise after one
 			// bounce scaled by restitution.
-			upTime = Mathf.Sqrt(Mathf.Abs( 2f*(Mathf.Abs(a_StartPos.y - m_GroundY) - m_LaunchVelocity * a.y)/m_Gravity.y ));
-			downTime = Mathf.Abs(m_Restitution * -( m_LaunchVelocity*a.y + m_Gravity.y*upTime)) /m_Gravity.y;
+			upTime = Mathf.Sqrt(Mathf.Abs( 2f*(Mathf.Abs(a_StartPos.y - m_GroundY) - m_LaunchVelocity * a_Direction.y)/m_Gravity.y ));
+			downTime = Mathf.Abs(m_Restitution * -( m_LaunchVelocity*a_Direction.y + m_Gravity.y*upTime)) /m_Gravity.y;
 			
 			time = Mathf.Abs(upTime + 2f*downTime);
 		}
 		
 		// Forward speed is capped at 1.5 so a short flight time cannot send the ball too fast.
-		m_Velocity = new Vector3(a.x * m_LaunchVelocity, a.y * m_LaunchVelocity, Mathf.Min(Mathf.Abs(a_StartPos.z - a_ZLimit) / time, 1.5f));
+		m_Velocity = new Vector3(a_Direction.x * m_LaunchVelocity, a_Direction.y * m_LaunchVelocity, Mathf.Min(Mathf.Abs(a_StartPos.z - a_ZLimit) / time, 1.5f));
     }
 
 	void Update() 
