@@ -827,9 +827,9 @@ public class CharacterCustomiser : MonoBehaviour
             m_CurrentHairInstance.transform.parent = m_Parent;
 
             //animation stuff
-            Animation a = m_CurrentHairInstance.GetComponentInChildren<Animation>();
+            Animation hairAnimation = m_CurrentHairInstance.GetComponentInChildren<Animation>();
 
-            if(a == null)
+            if(hairAnimation == null)
             {
                 Debug.LogError("Could not find animation in the child of " + m_CurrentHairInstance.name + " of avatar hair", m_CurrentHairInstance);
             }
@@ -838,13 +838,13 @@ public class CharacterCustomiser : MonoBehaviour
                 //if this is the first instance of spawning the hair and your only switching hair then set the animation to playing
                 if (m_BaseAnimation != null)
                 {
-                    if(a.GetClip(CurrentAnimationName) != null)
+                    if(hairAnimation.GetClip(CurrentAnimationName) != null)
                     {
-                        StartCoroutine(SyncAnimationTime(a, m_BaseAnimation, CurrentAnimationName));
+                        StartCoroutine(SyncAnimationTime(hairAnimation, m_BaseAnimation, CurrentAnimationName));
                     }
                     else
                     {
-                        Debug.LogError("Animation [" + a.gameObject.name + "] does NOT have clip [" + CurrentAnimationName + "].", a);
+                        Debug.LogError("Animation [" + hairAnimation.gameObject.name + "] does NOT have clip [" + CurrentAnimationName + "].", hairAnimation);
                     }
                 }
             }
@@ -887,8 +887,8 @@ public class CharacterCustomiser : MonoBehaviour
 
     public void UpdateHairAnimation()
     {
-        Animation a = m_CurrentHairInstance.GetComponentInChildren<Animation>();
-        if (a == null)
+        Animation hairAnimation = m_CurrentHairInstance.GetComponentInChildren<Animation>();
+        if (hairAnimation == null)
         {
             Debug.LogError("Could not find animation in the child of " + m_CurrentHairInstance.name + " of avatar hair", m_CurrentHairInstance);
         }
@@ -898,8 +898,8 @@ public class CharacterCustomiser : MonoBehaviour
             {
                 // Throws if the hair prefab lacks the current clip; UpdateHairMesh only logs that
                 // case.
-                a[CurrentAnimationName].time = 0f;
-                a.CrossFade(CurrentAnimationName, 0.50f);
+                hairAnimation[CurrentAnimationName].time = 0f;
+                hairAnimation.CrossFade(CurrentAnimationName, 0.50f);
             }
         }
     }
