@@ -1468,13 +1468,13 @@ public static class AppMeasurementBinding
     public static void SpiritAnimals_PVP_VersusLobby_Joined(bool a_IsFriendsLobby)
     {
         // Any lobby that is not a friends lobby is reported as "Random Lobby".
-        string s = "Random Lobby";
+        string lobbyType = "Random Lobby";
         if (a_IsFriendsLobby)
         {
-            s = "Friend Lobby";
+            lobbyType = "Friend Lobby";
         }
 
-        SpiritAnimals_PVP_VersusLobby_CallFunction(s);
+        SpiritAnimals_PVP_VersusLobby_CallFunction(lobbyType);
     }
 
     public static void SpiritAnimals_PVP_VersusLobby_InvitedFriend()
