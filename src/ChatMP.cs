@@ -586,13 +586,13 @@ public class ChatMP : MonoBehaviour
 			}
 			return result;
 		}
-		string text = NGUITools.StripSymbols(this.mInput.text);
+		string message = NGUITools.StripSymbols(this.mInput.text);
 		// Text that is empty or all spaces after stripping symbols is dropped, but the input is
 		// still cleared and the fade still starts.
-		if (!string.IsNullOrEmpty(text) && !this.ConsistsOfWhiteSpace(text))
+		if (!string.IsNullOrEmpty(message) && !this.ConsistsOfWhiteSpace(message))
 		{
 			string sender = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_UserId.ToString();
-			this.CheckContentAndSendSA(text, sender, "All");
+			this.CheckContentAndSendSA(message, sender, "All");
 			result = true;
 		}
 		this.mInput.ClearInput();
@@ -630,8 +630,8 @@ public class ChatMP : MonoBehaviour
 
 	public void ReportMessage(string a_OffenderName, string a_Message, SingleChatMessage a_ChatMessage = null)
 	{
-		string a_Sender = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_UserId.ToString();
-		JALVIBEXServerManager.CrispReportPlayer("YOUR-CRISP-APP-ID", a_Sender, a_OffenderName, a_Message, new Action<bool, ServerResponse>(this.OnReportPlayerResponse));
+		string sender = PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_UserId.ToString();
+		JALVIBEXServerManager.CrispReportPlayer("YOUR-CRISP-APP-ID", sender, a_OffenderName, a_Message, new Action<bool, ServerResponse>(this.OnReportPlayerResponse));
 		// The message is marked as reported at once; the server reply is only logged.
 		if (a_ChatMessage != null)
 		{
