@@ -120,7 +120,7 @@ public class AIDetection : MonoBehaviour
 		PlayerCombatant playerComb = gameObject.GetComponent<PlayerCombatant> ();
 		
 		// 102914 - Added in the condition of adding in a check for level 27
-		if ( playerComb == null && Helper.InMultiplayerScene (0) )
+		if ( playerComb == null && Helper.InMultiplayerScene (Helper.MultiplayerSceneType.Any) )
 		{
 			m_IsMob = true;
 		}
@@ -164,9 +164,9 @@ public class AIDetection : MonoBehaviour
 		// passed.
 		m_TimeSinceLastCheck = m_DelayBetweenBackChecks;
 		
-		m_InMPScene = Helper.InMultiplayerScene (0);
+		m_InMPScene = Helper.InMultiplayerScene (Helper.MultiplayerSceneType.Any);
 		
-		m_InMPScene1 = Helper.InMultiplayerScene (1); 
+		m_InMPScene1 = Helper.InMultiplayerScene (Helper.MultiplayerSceneType.Raid); 
 
 		// The pet blocking check starts here on the first enable, because OnEnable runs before
 		// m_IsMob is set; in multiplayer OnEnable starts it again on later enables.
@@ -178,14 +178,14 @@ public class AIDetection : MonoBehaviour
 
 	void OnEnable()
 	{
-		m_InMPScene = Helper.InMultiplayerScene (0);
-		m_InMPScene1 = Helper.InMultiplayerScene (1);
+		m_InMPScene = Helper.InMultiplayerScene (Helper.MultiplayerSceneType.Any);
+		m_InMPScene1 = Helper.InMultiplayerScene (Helper.MultiplayerSceneType.Raid);
 		
 		if ( m_InMPScene) 
 		{
 			StartPetBlockingCheck();
 			// 103014 - Added in a condition of whether it is level 28, so that the lower levels don't have the condition of dropping targets if they are out of sight
-			if ( !(m_Combatant is TowerCombatant) && Helper.InMultiplayerScene (2) )
+			if ( !(m_Combatant is TowerCombatant) && Helper.InMultiplayerScene (Helper.MultiplayerSceneType.PvP) )
 			{
 				StartCoroutine( DropTargetCheck() );
 			}

@@ -448,7 +448,7 @@ public class AIManager : MonoBehaviour
                         bool switchTargets = true;
 
                         // ----------------------------- MULTIPLAYER ONLY -------------------------------
-                        if (Helper.InMultiplayerScene(0) &&
+                        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) &&
                             m_LastTimeTargetSwitched + MULTIPLAYER_TIME_BETWEEN_TARGET_SWITCHING > scrTimeKeeper.Instance.f_time)
                         {
                             switchTargets = false;
@@ -462,7 +462,7 @@ public class AIManager : MonoBehaviour
 
                             meleeBhv.m_Target = lastAttackedBy;
                             // ----------------------------- MULTIPLAYER ONLY -------------------------------
-                            if (Helper.InMultiplayerScene(0))
+                            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
                             {
                                 m_Detection.CurrentEnemy = lastAttackedBy;
                             }
@@ -499,7 +499,7 @@ public class AIManager : MonoBehaviour
         #region Notifications
         // Notifications are only for units with allegiance 1, outside the species and sub-species
         // names listed here.
-        if (!Helper.InMultiplayerScene(2) && SettingsHelper.DisplayNotifications &&
+        if (!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) && SettingsHelper.DisplayNotifications &&
             combatant.m_SpeciesName != "Bosses"
             && combatant.m_SpeciesName != "Conqueror"
             && combatant.m_SpeciesName != "Human"
@@ -560,7 +560,7 @@ public class AIManager : MonoBehaviour
         {
             // Multiplayer bosses that have a thank-you animation stay active and play it before
             // being hidden. Bosses without one are neither hidden nor started on their death here.
-            if (Helper.InMultiplayerScene(1) && combatant.m_Archetype == SpawnArchetype.BOSS)
+            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid) && combatant.m_Archetype == SpawnArchetype.BOSS)
             {
                 if (m_AnimationManager != null && string.IsNullOrEmpty(m_AnimationManager.m_ThankYouAnimation) == false)
                 {
@@ -582,7 +582,7 @@ public class AIManager : MonoBehaviour
         }
 
         //EnemyManager should not be possible to use here anyway... but better to be safe than sorry.
-        if(!Helper.InMultiplayerScene(0) && !(this is PetManager))
+        if(!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && !(this is PetManager))
             m_Combatant.DoEnemyManagerDeath();
     }
 
@@ -640,7 +640,7 @@ public class AIManager : MonoBehaviour
         //
         // ------------------ Multiplayer Only -------------------- 
         //
-        if (Helper.InMultiplayerScene(0) && MultiplayerPhotonManager.IsHost == false)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && MultiplayerPhotonManager.IsHost == false)
         {
             if (m_Combatant.IsNetworkedCombatant)
             {
@@ -660,7 +660,7 @@ public class AIManager : MonoBehaviour
                 // UpdateAI must come after it to restart the chosen one.
                 DisableAllBehaviours();
                 m_ActiveBehaviour.UpdateAI();
-                if (Helper.InMultiplayerScene(0) && m_Combatant.IsNetworkedCombatant)
+                if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && m_Combatant.IsNetworkedCombatant)
                 {
                     int behaviourIndex = -1;
                     for (int i = 0; i < m_Behaviours.Count; i++)
@@ -825,7 +825,7 @@ public class AIManager : MonoBehaviour
             // The index sent is the position in m_Behaviours, so host and clients must list the
             // same behaviours in the same order for NetworkStartBehaviour to start the matching
             // one.
-            if(Helper.InMultiplayerScene(0) && m_Combatant.IsNetworkedCombatant)
+            if(Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) && m_Combatant.IsNetworkedCombatant)
             {
                 int behaviourIndex = -1;
                 for (int i = 0; i < m_Behaviours.Count; i++)

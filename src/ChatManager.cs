@@ -11,7 +11,7 @@ public class ChatManager : MonoBehaviour
 	{
 		// Only multiplayer and courtyard scenes show the chat; there the real-time button replaces
 		// the chat button and chat key.
-		if(Helper.InMultiplayerScene(0) || Helper.InCourtyardScene())
+		if(Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) || Helper.InCourtyardScene())
 		{
 			m_ChatObject.SetActive(true);
 			if(m_RealTimeChatButton != null)

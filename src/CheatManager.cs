@@ -222,7 +222,7 @@ public class CheatManager : MonoBehaviour
     {
         if (JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" ||
             JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" ||
-            Helper.InMultiplayerScene(0)
+            Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any)
             )
         {
             ButtonInputManager.OnGodModeTriggered();
