@@ -1003,11 +1003,11 @@ public class CharacterSelection : MonoBehaviour
                 // run after the profile is filled in.
                 TimeSpan timediff = m_ServerTime - PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_LastLoggedIn;
                 float losthours = (float)timediff.TotalHours;
-                float dayspassed = (float)StaticVarAccessor.GetVariable("TOTAL_BOND_LOSS_OVER_HOURS");
+                float bondLossHours = (float)StaticVarAccessor.GetVariable("TOTAL_BOND_LOSS_OVER_HOURS");
                 // Bond decays linearly with the hours since the last login. For example, 12 hours
                 // with a configured total of 48 hours multiplies the bond by 1 - 12/48 = 0.75. At
                 // 48 hours or more the factor is zero or negative.
-                PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount *= 1.0f - (losthours / dayspassed);
+                PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount *= 1.0f - (losthours / bondLossHours);
                 // A factor below zero would leave a negative bond, so the result is floored at
                 // zero.
                 PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount = Mathf.Max(0f, PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount);
