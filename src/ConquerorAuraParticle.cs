@@ -46,12 +46,12 @@ public class ConquerorAuraParticle : MonoBehaviour {
 			m_Lazy += Time.deltaTime;
 			// Past 1 the ratio is clamped by Lerp, so the quad sits at max scale and fully
 			// transparent until reused.
-			float rat = m_Lazy/m_ScaleTime;
+			float ratio = m_Lazy/m_ScaleTime;
 
-			m_Transform.localScale = Vector3.Lerp(m_InitialScale, m_MaxScale, rat);
+			m_Transform.localScale = Vector3.Lerp(m_InitialScale, m_MaxScale, ratio);
 
 			Color newColour = m_Colour;
-			newColour.a = Mathf.Lerp(m_Colour.a, 0f, rat);
+			newColour.a = Mathf.Lerp(m_Colour.a, 0f, ratio);
 
 			m_Material.SetColor("_TintColor", newColour);
 
