@@ -413,7 +413,7 @@ public class PlayerCombatant : Combatant {
 	}
 	
     private bool m_DidDisableMovementFromDialogue;
-	private void DialogueStarted(adv_DialogueTree obj)
+	private void DialogueStarted(adv_DialogueTree a_DialogueTree)
 	{
         // Only undo in DialogueEnded what this handler changed. If movement was already off, the
         // flag stays false and nothing is restored.
@@ -426,7 +426,7 @@ public class PlayerCombatant : Combatant {
         }
 	}
 	
-	private void DialogueEnded(adv_DialogueTree obj)
+	private void DialogueEnded(adv_DialogueTree a_DialogueTree)
 	{
         if (m_DidDisableMovementFromDialogue == true)
         {
@@ -681,14 +681,14 @@ public class PlayerCombatant : Combatant {
 		{
 			m_Skills = new List<Skill_2>();
 			
-			bool a = false;
+			bool openedDatabase = false;
 			
 			//
 			// Open the database
 			//
 			if (DatabaseManagerSpiritAnimals.IsDatabaseOpen() == false)
 			{
-				a = true;
+				openedDatabase = true;
 				DatabaseManagerSpiritAnimals.OpenDatabase();
 			}
 			
@@ -820,7 +820,7 @@ public class PlayerCombatant : Combatant {
 			}
 			
 			// Close the database only if this method opened it.
-			if (a == true)
+			if (openedDatabase == true)
 			{
 				DatabaseManagerSpiritAnimals.CloseDatabase();
 			}
@@ -1506,18 +1506,18 @@ public class PlayerCombatant : Combatant {
                                                             }
                                                         }
 
-                                                        Vector3 b = GetPointToMoveToForAttackOrSkill(m_MeleeAttackRange);
+                                                        Vector3 attackPoint = GetPointToMoveToForAttackOrSkill(m_MeleeAttackRange);
 
-                                                        if ((m_Transform.position - b).sqrMagnitude > m_MeleeAttackRange * m_MeleeAttackRange)
+                                                        if ((m_Transform.position - attackPoint).sqrMagnitude > m_MeleeAttackRange * m_MeleeAttackRange)
                                                         {
 
                                                             // Only walk to the attack point if it is closer to
                                                             // the target than where we already stand. Otherwise
                                                             // attack from here, so the player is never pulled
                                                             // away from an enemy.
-                                                            if ((m_Transform.position - m_CurrTargetPos).sqrMagnitude > (b - m_CurrTargetPos).sqrMagnitude)
+                                                            if ((m_Transform.position - m_CurrTargetPos).sqrMagnitude > (attackPoint - m_CurrTargetPos).sqrMagnitude)
                                                             {
-                                                                QueueNewAction(new P_MoveAction(b, this));
+                                                                QueueNewAction(new P_MoveAction(attackPoint, this));
                                                             }
                                                             else
                                                             {
@@ -2929,17 +2929,17 @@ public class PlayerCombatant : Combatant {
     {
         try
         {
-            float baseHealth = (float) ConstantsHolder.instance.GetByTag("BASE_PLAYER_HEALTH").m_Float;
-            float modifier = (float) ConstantsHolder.instance.GetByTag("MODIFIER_PLAYER_HEALTH_LEVEL").m_Float;
-            float scaleModifier = (float) ConstantsHolder.instance.GetByTag("MODIFIER_PLAYER_HEALTH_SCALING").m_Float;
-            int levelCap = (int) ConstantsHolder.instance.GetByTag("LEVEL_CAP").m_Integer;
+            float baseHealth = ConstantsHolder.instance.GetByTag("BASE_PLAYER_HEALTH").m_Float;
+            float modifier = ConstantsHolder.instance.GetByTag("MODIFIER_PLAYER_HEALTH_LEVEL").m_Float;
+            float scaleModifier = ConstantsHolder.instance.GetByTag("MODIFIER_PLAYER_HEALTH_SCALING").m_Float;
+            int levelCap = ConstantsHolder.instance.GetByTag("LEVEL_CAP").m_Integer;
 
             int playerLevel = Mathf.Min(a_Level, 40);
             // Health grows by modifier per level and by scaleModifier per level below the cap. The
             // level is clamped to 40 here, while CalculateBonusForLevel receives the unclamped
             // level.
             baseHealth = baseHealth * Mathf.Pow(modifier, playerLevel - 1) * Mathf.Pow(scaleModifier, (levelCap - playerLevel));
-            baseHealth = PlayerBaseCombatData.CalculateBonusForLevel(a_Level, baseHealth, (float)0.2f); //20% bonus for every tier after 40.
+            baseHealth = PlayerBaseCombatData.CalculateBonusForLevel(a_Level, baseHealth, 0.2f); //20% bonus for every tier after 40.
 
             return baseHealth;
         }
