@@ -991,7 +991,7 @@ public class PlayerController : MonoBehaviour {
         // Experience scales with distance and gold with coins. A run of 1800 units halves the
         // experience, and 900 coins doubles the gold. Zero distance or zero coins gives zero of
         // that reward.
-        float distanceBonus = (float)m_PlayerTransform.position.z / 3600f;
+        float distanceBonus = m_PlayerTransform.position.z / 3600f;
         float coinsBonus = (float)coinsCollected / 450f;
 
         // Ceilings are applied after each multiplier, so any nonzero partial reward rounds up to
@@ -999,15 +999,15 @@ public class PlayerController : MonoBehaviour {
         totalExperience = Mathf.CeilToInt(totalExperience * distanceBonus);
         victoryCashPrize = Mathf.CeilToInt(victoryCashPrize * coinsBonus);
 
-        totalExperience = Mathf.CeilToInt(totalExperience * (float)m_FinalMultiplier);
-        victoryCashPrize = Mathf.CeilToInt(victoryCashPrize * (float)m_FinalMultiplier);
+        totalExperience = Mathf.CeilToInt(totalExperience * m_FinalMultiplier);
+        victoryCashPrize = Mathf.CeilToInt(victoryCashPrize * m_FinalMultiplier);
 
         totalExperience = Mathf.RoundToInt(totalExperience * GlobalExperienceMultiplier.GetGlobalExperienceMultiplier());
 
         Debug.Log("Exp supposedly gained in this run = " + totalExperience.ToString());
         Debug.Log("Gold supposedly gained = " + victoryCashPrize.ToString());
 
-        GenericDlgBox.m_GenericDialogueBox.m_Bond.text = ((float)timer).ToString("N0");
+        GenericDlgBox.m_GenericDialogueBox.m_Bond.text = timer.ToString("N0");
         GenericDlgBox.m_GenericDialogueBox.m_ExpEarned.text = totalExperience.ToString("N0");
         GenericDlgBox.m_GenericDialogueBox.m_GoldEarned.text = victoryCashPrize.ToString("N0");
         GenericDlgBox.m_GenericDialogueBox.m_MultiplierText.text = m_FinalMultiplier.ToString() + "x";
