@@ -229,7 +229,7 @@ public class QuestManager : MonoBehaviour
 		// and the cast truncates any fraction.
 		PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGold(-a_CostMonies, true);
 		PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddGreenheartTokens(-a_CostTokens, true);
-		PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount -= (int)((float)PersistentPlayerData.m_PlayerData.m_LairData.m_MaxBondAmount * (float)StaticVarAccessor.GetVariable("BOND_LOSS_PER_QUEST_%") * 0.01f);
+		PersistentPlayerData.m_PlayerData.m_LairData.m_BondAmount -= (int)(PersistentPlayerData.m_PlayerData.m_LairData.m_MaxBondAmount * (float)StaticVarAccessor.GetVariable("BOND_LOSS_PER_QUEST_%") * 0.01f);
 		
 		// The save happens after the costs are charged and before the dungeon starts generating.
 		PersistentPlayerData.m_PlayerData.SaveToFile(true);
