@@ -192,7 +192,7 @@ public class RangedAttackBehaviour : BaseBehaviour
 									//Reset the timer so the next attack gets charged
 									m_TimeSinceLastAttack = m_TimeBetweenEachAttack;
 
-                                    m_AIManager.GetCombatant().DoSkill(m_SkillTag, new SkillInput((Combatant)m_Target));
+                                    m_AIManager.GetCombatant().DoSkill(m_SkillTag, new SkillInput(m_Target));
 
 
                                     m_AttackedOnce = true;
