@@ -306,7 +306,7 @@ public class RhinoChargeSkill : Skill_2
 	private void ColliderHelperSetup() {
 		// The trigger box lives only for the charge. It is added at start and removed in
 		// ColliderHelperDestroy.
-		m_CollisionHelper = (CollisionEventHelper) gameObject.AddComponent<CollisionEventHelper>();
+		m_CollisionHelper = gameObject.AddComponent<CollisionEventHelper>();
 		m_CollisionHelper.SetupBoxCollider(m_ColliderBoxSize, m_ColliderBoxCentre, true);
 		m_CollisionHelper.TriggerEnter += OnHelperCollisionEnter;
 	}
