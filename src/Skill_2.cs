@@ -928,7 +928,7 @@ public class Skill_2 : MonoBehaviour
 	
 	private void StartBlinking(Color a_Colour)
 	{
-		BaseBehaviour baseBehaviour = ((Component)m_Owner).gameObject.GetComponent<BaseBehaviour>();
+		BaseBehaviour baseBehaviour = m_Owner.gameObject.GetComponent<BaseBehaviour>();
 		if ( baseBehaviour != null)
 		{
 			baseBehaviour.TurnOnBlinking(a_Colour);  
