@@ -315,7 +315,7 @@ public class RoomHelper : MonoBehaviour
 
             // The allegiance and unit tag are set before Reinitialise so the species reload sees
             // the combatant as an enemy.
-            a_Combatant.m_Allegiance = (int)Allegiance.ENEMY;
+            a_Combatant.m_Allegiance = Allegiance.ENEMY;
 
             AIController cont = a_Combatant.GetComponent<AIController>();
             if (cont != null)
