@@ -299,7 +299,7 @@ public class RoomHelperSadre : MonoBehaviour
             }
 
             // Make boss an enemy
-            a_Combatant.m_Allegiance = 1;
+            a_Combatant.m_Allegiance = Allegiance.ENEMY;
 
             // We need to set a unitTag on this AIController otherwise this boss will be seen by itself as an
             // extraUnit when it is spawned properly again further down this method. (e.g. killing it does not
@@ -586,7 +586,7 @@ public class RoomHelperSadre : MonoBehaviour
         bossCombatant.CurrentHealthChanged += HandleMaddoxBossHealthChanged;
     }
 
-    private void HandleMaddoxBossHealthChanged(float arg1, float arg2)
+    private void HandleMaddoxBossHealthChanged(float a_PreviousHealth, float a_NewHealth)
     {
         Combatant bossCombatant = m_BossCombatants[0];
         if (bossCombatant != null)
