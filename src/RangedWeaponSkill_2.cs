@@ -263,24 +263,24 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 					// The seeker perk searches with radii 3 to 7 around the owner and stops at the
 					// first radius that yields an enemy, so the nearest band wins.
 					for( int i =3;i<8;i++){
-						Collider[] cols2 = Physics.OverlapSphere((m_Owner.m_Transform.position), (float)i , m_LayerMask);
+						Collider[] seekerCols = Physics.OverlapSphere((m_Owner.m_Transform.position), (float)i , m_LayerMask);
 						
 						//Check and remove triggers for Overlap Sphere
-						for (int ct = 0; ct < cols2.Length; ct++)
+						for (int ct = 0; ct < seekerCols.Length; ct++)
 						{
-							if (cols2[ct] == null) continue;
-							if (cols2[ct].isTrigger) cols2[ct] = null;
+							if (seekerCols[ct] == null) continue;
+							if (seekerCols[ct].isTrigger) seekerCols[ct] = null;
 						}
 						
-						if (cols2.Length > 0)
+						if (seekerCols.Length > 0)
 						{
-						for (int j = 0; j < cols2.Length; j++)
+						for (int j = 0; j < seekerCols.Length; j++)
 						{
-							if (cols2[j] != null)
+							if (seekerCols[j] != null)
 							{
-								if (cols2[j].transform != null)
+								if (seekerCols[j].transform != null)
 								{
-									Combatant combatant = cols2[j].transform.GetComponent<Combatant>();
+									Combatant combatant = seekerCols[j].transform.GetComponent<Combatant>();
 									if (combatant != null)
 									{
 										if (!(combatant is PetCombatant))
@@ -375,8 +375,8 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 					instance.GetComponent<BoxCollider>().enabled = false;
 					instance.GetComponent<Renderer>().enabled = false;
 
-					Transform seggEffect = ( Instantiate( m_PlayerArrowEffectPrefab, m_Owner.m_Transform.position, Quaternion.identity ) as GameObject ).transform;
-					seggEffect.parent = instance.transform;
+					Transform sideEffect = ( Instantiate( m_PlayerArrowEffectPrefab, m_Owner.m_Transform.position, Quaternion.identity ) as GameObject ).transform;
+					sideEffect.parent = instance.transform;
 					instance.transform.LookAt( m_Owner.m_Transform.position + travelDir );
 					if ( ( (adv_Weapon)PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[RANGED_WEAPON_SLOT] ).m_WeaponType == WeaponClass.BOW )
 					{
@@ -399,9 +399,9 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 				float frostDamage = 1 + CalcDamage(false) * 0.35f;
 				for ( int i = 0; i < 3; ++i )
 				{
-					Transform sussyEffect = ( Instantiate( m_PlayerArrowEffectPrefab, m_Owner.m_Transform.position, Quaternion.identity ) as GameObject ).transform;
-					(sussyEffect.GetChild(0).Find("arrow01_mesh")).GetComponent<Renderer>().enabled = false;
-					TrailRenderer arrowTrail = (sussyEffect.GetChild(0).Find("trail")).GetComponent<TrailRenderer>();
+					Transform spiritEffect = ( Instantiate( m_PlayerArrowEffectPrefab, m_Owner.m_Transform.position, Quaternion.identity ) as GameObject ).transform;
+					(spiritEffect.GetChild(0).Find("arrow01_mesh")).GetComponent<Renderer>().enabled = false;
+					TrailRenderer arrowTrail = (spiritEffect.GetChild(0).Find("trail")).GetComponent<TrailRenderer>();
 					arrowTrail.time = 0.5f;
 					arrowTrail.material.color = Color.cyan;
 					arrowTrail.transform.localPosition = Vector3.zero;
@@ -416,30 +416,30 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 
 					if ( ( (adv_Weapon)PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[RANGED_WEAPON_SLOT] ).m_WeaponType == WeaponClass.BOW )
 					{
-						sussyEffect.localPosition += OffsetRotate( m_BowArrowOriginOffset );
+						spiritEffect.localPosition += OffsetRotate( m_BowArrowOriginOffset );
 					} else {
-						sussyEffect.localPosition += OffsetRotate( m_CrossBowArrowOriginOffset );
+						spiritEffect.localPosition += OffsetRotate( m_CrossBowArrowOriginOffset );
 					}
-					PlayerArrowEffectInstance cc = sussyEffect.gameObject.AddComponent<PlayerArrowEffectInstance>();
+					PlayerArrowEffectInstance spiritArrowEffect = spiritEffect.gameObject.AddComponent<PlayerArrowEffectInstance>();
 					Transform target = null;
-					Collider[] cols3 = Physics.OverlapSphere( m_Owner.m_Transform.position, 8, m_LayerMask );
-					if ( cols3.Length > 0 )
+					Collider[] spiritCols = Physics.OverlapSphere( m_Owner.m_Transform.position, 8, m_LayerMask );
+					if ( spiritCols.Length > 0 )
 					{
 						// Fisher–Yates shuffle, so each spirit arrow picks a random enemy within 8
 						// units rather than always the first one found.
 						System.Random rNG = new System.Random();
-						int n = cols3.Length;
+						int n = spiritCols.Length;
 						while (n > 1) {
 							n--;
 							int k = rNG.Next(n + 1);
-							Collider value = cols3[k];
-							cols3[k] = cols3[n];
-							cols3[n] = value;
+							Collider value = spiritCols[k];
+							spiritCols[k] = spiritCols[n];
+							spiritCols[n] = value;
 						}
 
-						for ( int j = 0; j < cols3.Length; j++ )
+						for ( int j = 0; j < spiritCols.Length; j++ )
 						{
-							Combatant combatant = cols3[j].transform.GetComponent<Combatant>();
+							Combatant combatant = spiritCols[j].transform.GetComponent<Combatant>();
 							if ( combatant != null )
 							{
 								if ( !( combatant is PetCombatant ) )
@@ -455,14 +455,14 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 					}
 
 					if(target != null){
-						cc.m_instantlyDestroyOnHit = false;
-						cc.m_AttackInstance = m_AttackInstances[0].Clone();
-						cc.m_AttackInstance.m_Allegiance = m_Owner.m_Allegiance;
-						cc.m_AttackInstance.m_PureDamage = frostDamage;
-						cc.m_AttackInstance.m_SkillType = this;
-						cc.m_AttackInstance.m_IsCritical = false;
-						cc.m_SeekTarget = target;
-						cc.m_HitObject = target;
+						spiritArrowEffect.m_instantlyDestroyOnHit = false;
+						spiritArrowEffect.m_AttackInstance = m_AttackInstances[0].Clone();
+						spiritArrowEffect.m_AttackInstance.m_Allegiance = m_Owner.m_Allegiance;
+						spiritArrowEffect.m_AttackInstance.m_PureDamage = frostDamage;
+						spiritArrowEffect.m_AttackInstance.m_SkillType = this;
+						spiritArrowEffect.m_AttackInstance.m_IsCritical = false;
+						spiritArrowEffect.m_SeekTarget = target;
+						spiritArrowEffect.m_HitObject = target;
 	
 						float dist = m_HitscanDistance;
 	
@@ -476,17 +476,17 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 						{
 							// Spirit arrows leave from behind, right and left of the owner in
 							// turn, and then curve toward the target.
-							cc.m_CurvePoint = m_Owner.m_Transform.position - m_Owner.m_Transform.forward * dist;
+							spiritArrowEffect.m_CurvePoint = m_Owner.m_Transform.position - m_Owner.m_Transform.forward * dist;
 						}
 						else if ( i == 1 )
 						{
-							cc.m_CurvePoint = m_Owner.m_Transform.position + m_Owner.m_Transform.right * dist;
+							spiritArrowEffect.m_CurvePoint = m_Owner.m_Transform.position + m_Owner.m_Transform.right * dist;
 						}
 
 						else if ( i == 2 )
 						{
 
-							cc.m_CurvePoint = m_Owner.m_Transform.position - m_Owner.m_Transform.right * dist;
+							spiritArrowEffect.m_CurvePoint = m_Owner.m_Transform.position - m_Owner.m_Transform.right * dist;
 						}
 
 
@@ -495,12 +495,12 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 
 					// These limits apply even without a target, so an untargeted spirit arrow
 					// flies 12 units in its start direction.
-					cc.m_MaximumTravelDistance = 12;
-					cc.m_MaxSpeed = 5;
-					cc.m_TravelDir = i == 0 ? -m_Owner.m_Transform.forward :
+					spiritArrowEffect.m_MaximumTravelDistance = 12;
+					spiritArrowEffect.m_MaxSpeed = 5;
+					spiritArrowEffect.m_TravelDir = i == 0 ? -m_Owner.m_Transform.forward :
 						(i == 1 ? m_Owner.m_Transform.right : -m_Owner.m_Transform.right);
 
-					sussyEffect.LookAt( sussyEffect.position + cc.m_TravelDir );
+					spiritEffect.LookAt( spiritEffect.position + spiritArrowEffect.m_TravelDir );
 				}
 
 
@@ -551,9 +551,9 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 				}
 				FollowTargetRangedSkillInstance followInstance = instance.GetComponent<FollowTargetRangedSkillInstance>();
 				followInstance.m_TravelDir = m_Dir;
-				// Allegiance 0 uses a fixed range of 9.5. All other owners use
+				// Allegiance.Player uses a fixed range of 9.5. All other owners use
 				// m_CustomMaxTravelDist.
-				followInstance.m_MaximumTravelDistance = m_Owner.m_Allegiance == 0 ? 9.5f : m_CustomMaxTravelDist;
+				followInstance.m_MaximumTravelDistance = m_Owner.m_Allegiance == Allegiance.Player ? 9.5f : m_CustomMaxTravelDist;
 				followInstance.m_MaxSpeed = 7;
 				followInstance.m_MaximumLifeSpan = 0;
 				followInstance.m_MiniumDeadlyDistance = 1;
