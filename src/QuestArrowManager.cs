@@ -445,20 +445,20 @@ public class QuestArrowManager : MonoBehaviour
                 //use BFS to get shortest distance to tile
                 List<TileNode> queue = new List<TileNode>();
 
-                TileNode W = new TileNode(tileToGo, null);
-                queue.Add(W);
+                TileNode startNode = new TileNode(tileToGo, null);
+                queue.Add(startNode);
 
                 int ii = 0;
                 while (queue.Count > 0)
                 {
-                    TileNode B = queue[ii];
+                    TileNode currentNode = queue[ii];
 
-                    if (B.m_CurrentTile.TileSerial() == tileUp.TileSerial())
+                    if (currentNode.m_CurrentTile.TileSerial() == tileUp.TileSerial())
                     {
                         break;
                     }
 
-                    Tile_2[] neiTile = m_TileManager.GetNeighboursToTile(B.m_CurrentTile);
+                    Tile_2[] neiTile = m_TileManager.GetNeighboursToTile(currentNode.m_CurrentTile);
 
                     //get neighbour tiles + use this tile as the previous tile
                     //insert only if neighbour exists                    
@@ -466,20 +466,20 @@ public class QuestArrowManager : MonoBehaviour
                     {
                         if (neiTile[i] != null)
                         {
-                            TileNode L = new TileNode(neiTile[i], B);
+                            TileNode neighbourNode = new TileNode(neiTile[i], currentNode);
                             // There is no visited set, so tiles can be queued more than once; the
                             // first match is still a shortest path.
-                            queue.Add(L);
+                            queue.Add(neighbourNode);
                         }
                     }
 
                     ii++;
                 }
 
-                TileNode F = queue[ii];
+                TileNode playerNode = queue[ii];
 
                 //if the second to the last tile is the destination tile, then set last tile as dest or else do nothing
-                Tile_2 TileDest = F.m_PrevTile.m_CurrentTile;
+                Tile_2 TileDest = playerNode.m_PrevTile.m_CurrentTile;
                 if(TileDest.TileSerial() == tileUp.TileSerial())
                 {
                     //just go to desired position
