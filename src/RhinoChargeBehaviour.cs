@@ -170,9 +170,9 @@ public class RhinoChargeBehaviour : BaseBehaviour
 
                    if (Vector3.Angle(m_Transform.forward, dir) < 5f)
                     {
-                        bool b = CheckSweep();
+                        bool pathClear = CheckSweep();
 
-                        if (b)
+                        if (pathClear)
                         {
                             // Set before the coroutine starts so later frames stop rotating and do
                             // not start a second charge.
