@@ -139,12 +139,12 @@ public class RhinoHornAttackSkill : WeaponSkill_2
 						}
 						
 					} else {
-						AttackableObject2 a = col.GetComponent<AttackableObject2>();
-						if(a != null && !(a is Combatant)  && col.gameObject != m_Owner.m_GameObject) {
+						AttackableObject2 attackable = col.GetComponent<AttackableObject2>();
+						if(attackable != null && !(attackable is Combatant)  && col.gameObject != m_Owner.m_GameObject) {
 							m_NextIsCombatant = false;
 							m_NextAtk = m_AttackInstances[0].Clone();
 							m_NextAtk.m_PureDamage = CalcDamage();
-							a.GetAttacked(m_NextAtk, false);
+							attackable.GetAttacked(m_NextAtk, false);
 							m_SomethingWasHit = true;
 						}
 					}
