@@ -28,9 +28,9 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
         
     
 	void LogFullName(GameObject go, bool andTransform){
-		string T = "|" + go.name;
+		string fullName = "|" + go.name;
 		if (andTransform){
-			T = go.transform.eulerAngles.ToString() + " : " + T;
+			fullName = go.transform.eulerAngles.ToString() + " : " + fullName;
 		}
 	}
 
