@@ -29,8 +29,7 @@ public class CurrentPetData
     {
         Dictionary<string, object> l_JSONDict = JsonHelper.Deserialize<Dictionary<string, object>>(a_JSON);
 
-        CurrentPetData l_CurPetData = Deserialize(l_JSONDict);
-        return l_CurPetData;
+        return Deserialize(l_JSONDict);
     }
 
     /// <summary>

@@ -36,9 +36,7 @@ public class ScreenshotTaker : MonoBehaviour
 #if !BFSCLASSLIB
             Debug.Log( "Texture size is [" + _outputTexture.width + ", " + _outputTexture.height + "]." );
 #endif
-            byte[] _bytes = _outputTexture.EncodeToPNG();
-
-            return _bytes;
+            return _outputTexture.EncodeToPNG();
         }
 
         return null;

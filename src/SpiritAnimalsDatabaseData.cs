@@ -241,7 +241,7 @@ public class SpiritAnimalsDatabaseData {
 				DatabaseEquipment tmpEq = item as DatabaseEquipment;
 				// Items in the TALISMAN slot are excluded, even when their rarity and
 				// level match.
-				if ((int)item.GetItemRarity() == (int)a_ItemRarity && tmpEq.GetEQLevel() == a_Level && tmpEq.GetEQSlot() != (int)EquipmentSlot.TALISMAN)
+				if (item.GetItemRarity() == (int)a_ItemRarity && tmpEq.GetEQLevel() == a_Level && tmpEq.GetEQSlot() != (int)EquipmentSlot.TALISMAN)
 					result.Add(item);
 			}
 		}
@@ -2966,7 +2966,6 @@ public class SpiritAnimalsDatabaseData {
 	}
 
 	public static bool FireCallbackWhenAssetsAreAvailable( List<string> a_AssetBundleTags, Action<bool> a_Callback ) {
-		bool _TmpResult = jalvibexAssetBundleManager.m_Instance.LoadAssetBundlesForTags ( a_AssetBundleTags.ToArray(), a_Callback );
-		return _TmpResult;
+		return jalvibexAssetBundleManager.m_Instance.LoadAssetBundlesForTags ( a_AssetBundleTags.ToArray(), a_Callback );
 	}
 }
