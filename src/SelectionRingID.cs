@@ -78,17 +78,17 @@ public class SelectionRingID : MonoBehaviour
             {
                 m_Combatant.healthBar.headingLabel.color = new Color32()
                 {
-                    r = (byte)85,
-                    g = (byte)188,
-                    b = (byte)81,
-                    a = (byte)(255)
+                    r = 85,
+                    g = 188,
+                    b = 81,
+                    a = 255
                 };
                 m_Combatant.healthBar.guiBar.foreground.gameObject.GetComponent<UIFilledSprite>().color = new Color32()
                 {
-                    r = (byte)85,
-                    g = (byte)188,
-                    b = (byte)81,
-                    a = (byte)(255)
+                    r = 85,
+                    g = 188,
+                    b = 81,
+                    a = 255
                 };
             }
 			
@@ -117,17 +117,17 @@ public class SelectionRingID : MonoBehaviour
             {
                 m_Combatant.healthBar.headingLabel.color = new Color32()
                 {
-                    r = (byte)231,
-                    g = (byte)112,
-                    b = (byte)112,
-                    a = (byte)(255)
+                    r = 231,
+                    g = 112,
+                    b = 112,
+                    a = 255
                 };
                 m_Combatant.healthBar.guiBar.foreground.gameObject.GetComponent<UIFilledSprite>().color = new Color32()
                 {
-                    r = (byte)231,
-                    g = (byte)112,
-                    b = (byte)112,
-                    a = (byte)(255)
+                    r = 231,
+                    g = 112,
+                    b = 112,
+                    a = 255
                 };
             }
         }
