@@ -2907,15 +2907,15 @@ public class PlayerCombatant : Combatant {
 			if(equip != null && equip.m_StatMods != null && equip.m_StatMods.Length > 0)
 			{
 				// Only each item's first stat mod counts. Bonus mods are read only when there are
-				// no regular mods, and stat type 0 also counts as health.
-				if(equip.m_StatMods[0].m_StatType == Stats.MAX_HEALTH || equip.m_StatMods[0].m_StatType == 0)
+				// no regular mods, and Stats.HEALTH also counts as max health.
+				if(equip.m_StatMods[0].m_StatType == Stats.MAX_HEALTH || equip.m_StatMods[0].m_StatType == Stats.HEALTH)
 				{
 					baseHealth *= (1f + equip.m_StatMods[0].m_Intensity);
 				}
             }
 			else if(equip != null && equip.m_BonusStatMods != null && equip.m_BonusStatMods.Length > 0)
 			{
-				if(equip.m_BonusStatMods[0].m_StatType == Stats.MAX_HEALTH || equip.m_BonusStatMods[0].m_StatType == 0)
+				if(equip.m_BonusStatMods[0].m_StatType == Stats.MAX_HEALTH || equip.m_BonusStatMods[0].m_StatType == Stats.HEALTH)
 				{
 					baseHealth *= (1f + equip.m_BonusStatMods[0].m_Intensity);
 				}
