@@ -261,10 +261,10 @@ public class CurrentQuestsDisplay : MonoBehaviour
 				
 				// The left label may wrap onto several lines. The right column is padded with
 				// newlines so each fraction lines up with the start of its description.
-				if(numSteps < Mathf.CeilToInt((float)m_QuestLabelLeft.relativeSize.y))
+				if(numSteps < Mathf.CeilToInt(m_QuestLabelLeft.relativeSize.y))
 				{
 					for(int fillInSteps = numSteps; 
-					    fillInSteps < Mathf.CeilToInt((float)m_QuestLabelLeft.relativeSize.y) - 1; 
+					    fillInSteps < Mathf.CeilToInt(m_QuestLabelLeft.relativeSize.y) - 1; 
 					    fillInSteps++)
 					{
 						m_QuestLabelRight.text += "\n";
@@ -273,7 +273,7 @@ public class CurrentQuestsDisplay : MonoBehaviour
 				
 				// The counter is resynced to the wrapped line count of the left label, not to the
 				// number of objectives.
-				numSteps = Mathf.CeilToInt((float)m_QuestLabelLeft.relativeSize.y) - 1;
+				numSteps = Mathf.CeilToInt(m_QuestLabelLeft.relativeSize.y) - 1;
 			}
 		}
 		
@@ -289,7 +289,7 @@ public class CurrentQuestsDisplay : MonoBehaviour
 		
 		// The background grows by one increment per rendered line. For 3 lines: 15 + 21*3 = 78.
 		tempScale.y = m_InitialBoxYScale + 
-			(m_YScaleIncrement * Mathf.CeilToInt((float)m_QuestLabelLeft.relativeSize.y));
+			(m_YScaleIncrement * Mathf.CeilToInt(m_QuestLabelLeft.relativeSize.y));
 		
 		m_BoxSprite.transform.localScale = tempScale;
 		
