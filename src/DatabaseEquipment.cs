@@ -173,15 +173,14 @@ public class DatabaseEquipment : DatabaseItem
 		{
 	        base.LoadFromDictionary(jsonDict, mainThread);
 
-	        // If a key is missing, 0 is used. The cast to int assumes the stored value is boxed as
-	        // an int.
-	        m_EqLevel = (int)GetValueFromDict(jsonDict, "eqLevel", 0);
+	        // If a key is missing, 0 is used.
+	        m_EqLevel = GetValueFromDict(jsonDict, "eqLevel", 0);
 
-	        m_EqSlot = (int)GetValueFromDict(jsonDict, "eqSlot", 0);
+	        m_EqSlot = GetValueFromDict(jsonDict, "eqSlot", 0);
 
-	        m_EqEnchantment = (int)GetValueFromDict(jsonDict, "eqEnchantment", 0, false);
+	        m_EqEnchantment = GetValueFromDict(jsonDict, "eqEnchantment", 0, false);
 
-            m_EqPerk = (int)GetValueFromDict(jsonDict, "eqPerk", 0);
+            m_EqPerk = GetValueFromDict(jsonDict, "eqPerk", 0);
 
             Dictionary<string, System.Object>[] baseMods = GetValueFromDict<Dictionary<string, System.Object>[]>(jsonDict, "baseStatMods", null, false);
             // When a mod array is missing, the existing list is kept as it is, not cleared.
