@@ -86,20 +86,20 @@ public class DatabaseFurniture : DatabaseItem
 
 	        // When a key is missing, width and length load as 0, not the default of 1 that the
 	        // fields start with.
-	        m_Width = (int)GetValueFromDict(jsonDict, "width", 0);
+	        m_Width = GetValueFromDict(jsonDict, "width", 0);
 
-	        m_Length = (int)GetValueFromDict(jsonDict, "length", 0);
+	        m_Length = GetValueFromDict(jsonDict, "length", 0);
 
-	        m_FurnitureType = (int)GetValueFromDict(jsonDict, "type", 0);
+	        m_FurnitureType = GetValueFromDict(jsonDict, "type", 0);
 
-	        m_Bond = (int)GetValueFromDict(jsonDict, "bond", 0);
+	        m_Bond = GetValueFromDict(jsonDict, "bond", 0);
 
-	        m_LevelReq = (int)GetValueFromDict(jsonDict, "lvlreq", 0);
+	        m_LevelReq = GetValueFromDict(jsonDict, "lvlreq", 0);
 
-	        m_CostTokens = (bool)GetValueFromDict(jsonDict, "costTokens", false);
+	        m_CostTokens = GetValueFromDict(jsonDict, "costTokens", false);
 
             // A missing placeable flag defaults to true, which matches the field initialiser.
-            m_PlaceableFurniture = (bool)GetValueFromDict(jsonDict, "placeableFurniture", true);
+            m_PlaceableFurniture = GetValueFromDict(jsonDict, "placeableFurniture", true);
 
             // Convert.ToSingle is used so a value stored as a double or an int still loads; a
             // direct cast to float would throw on those.
