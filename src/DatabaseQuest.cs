@@ -434,10 +434,10 @@ public class DatabaseQuest : DatabaseBaseObject
 			m_Series						= (QuestSeries)GetValueFromDict<int>(jsonDict, "series", 1, false);
 
 			// Load in the minimum quest level
-			m_LevelMinimum					= GetValueFromDict<int>(jsonDict, "minLevel", (int)-9999, true);
+			m_LevelMinimum					= GetValueFromDict<int>(jsonDict, "minLevel", -9999, true);
 
 			// Load in the maximum quest level
-			m_LevelMaximum					= GetValueFromDict<int>(jsonDict, "maxLevel", (int)-9999, true);
+			m_LevelMaximum					= GetValueFromDict<int>(jsonDict, "maxLevel", -9999, true);
 
 			// Load gold and exp pools (used to have final step include gold and exp from quest... no more)
 			m_GoldPool				= GetValueFromDict<int>(jsonDict, "goldPool", 0, true);
