@@ -25,8 +25,8 @@ public class FurnitureData {
 		string furnitureId = (string)furnitureData["furnitureId"];
 		// Converting to text and back accepts any number type the JSON reader returns for the
 		// position.
-		string posXString = (string)furnitureData["posX"].ToString();
-		string posYString = (string)furnitureData["posY"].ToString();
+		string posXString = furnitureData["posX"].ToString();
+		string posYString = furnitureData["posY"].ToString();
 		Vector2 gridPosition = new Vector2(float.Parse(posXString), float.Parse(posYString));
 		// The orientation is stored as an int. The cast only works if the deserializer returns a
 		// boxed value of the enum's underlying type.
