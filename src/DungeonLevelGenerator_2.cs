@@ -70,7 +70,7 @@ public class DungeonLevelGenerator_2 : MonoBehaviour
         WorkingTile tile = new WorkingTile(this, DungeonDirection.UP, DungeonAction.FORWARD, new TilePoint(0, 0), 0);
         AddTileToArray(tile);
 
-        Debug.LogWarning("Started Generation - Desired Dungeon Length: " + ((int)(desiredLength + 1)).ToString());
+        Debug.LogWarning("Started Generation - Desired Dungeon Length: " + (desiredLength + 1).ToString());
 
         // Below roughly 2.5 path tiles per dead end the pool of tiles able to host one is often
         // too small and the whole maze is regenerated.
