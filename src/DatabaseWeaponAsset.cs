@@ -236,7 +236,7 @@ public class DatabaseWeaponAsset : DatabaseBaseObject
                 // The render queue is set in every scene. The shader and colours change only in
                 // the scenes listed below.
                 matToUse.renderQueue = 2505;
-                if (JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" || Helper.InMultiplayerScene(0) || Helper.InCourtyardScene())
+                if (JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" || Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) || Helper.InCourtyardScene())
                 {
                     matToUse.shader = Shader.Find("Legacy Shaders/Self-Illumin/VertexLit");
                     matToUse.SetColor("_Color", Color.white);

@@ -60,7 +60,7 @@ public class FollowBehaviour : BaseBehaviour
         {
             // With the owner gone in this scene, the pet's health is set to zero rather than left
             // without anyone to follow.
-            if (Helper.InMultiplayerScene(2) && m_PetManager.m_PetOwner == null)
+            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) && m_PetManager.m_PetOwner == null)
             {
                 m_PetManager.m_Combatant.m_CurrentHealth = 0;
                 return;

@@ -87,8 +87,8 @@ public class FollowTransformWithProjectionOffset : MonoBehaviour
             }
 
             // Read once at init and not refreshed after a scene change.
-            m_InMPScene1 = Helper.InMultiplayerScene(1);
-            m_InMPScene2 = Helper.InMultiplayerScene(2);
+            m_InMPScene1 = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid);
+            m_InMPScene2 = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP);
         }
     }
 
