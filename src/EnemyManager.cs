@@ -229,8 +229,8 @@ public class EnemyManager : MonoBehaviour
                             if ( ! Helper.InMultiplayerScene( Helper.MultiPlayer.GAMEPLAY_AI))
                             {
                                 // Outside multiplayer AI scenes, every pooled enemy is given
-                                // allegiance 1.
-                                _TempAIController.GetCombatant().m_Allegiance = 1;
+                                // the enemy allegiance.
+                                _TempAIController.GetCombatant().m_Allegiance = Allegiance.ENEMY;
                             }
 
                             // This in ok, as MultiplayerPhotonManager is destroyed whenever new dungeon is generated so no need to remove combatant from it
