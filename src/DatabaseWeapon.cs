@@ -297,10 +297,10 @@ public class DatabaseWeapon : DatabaseEquipment
     /// </summary>
     private string Get2DAssetName()
     {
-        // Modular head icons are used for any rarity other than 2. Rarity 2 uses them only below
+        // Modular head icons are used for any rarity other than UNIQUE, which uses them only below
         // equipment level 40 and outside slot 7. Every other case falls through to the plain 2D
         // asset tag.
-        if (GetItemRarity() != 2 || (GetItemRarity() == 2 && GetEQLevel() < 40 && GetEQSlot() != 7))
+        if (GetItemRarity() != (int)adv_ItemStructs.Rarity.UNIQUE || (GetItemRarity() == (int)adv_ItemStructs.Rarity.UNIQUE && GetEQLevel() < 40 && GetEQSlot() != 7))
         {
             // Only override with modular head icon in this case
             if (m_ModularAsset != null)
