@@ -378,11 +378,11 @@ public class CurrentUser : MonoBehaviour
             }
         }
 
-        int charStat1 = GetValueFromDict<int>( newCharData, "fortitude", -1 );
-        int charStat2 = GetValueFromDict<int>( newCharData, "weapon_damage", -1 );
-        int charStat3 = GetValueFromDict<int>( newCharData, "critical_hit", -1 );
-        int charStat4 = GetValueFromDict<int>( newCharData, "movement", -1 );
-        int charStat5 = GetValueFromDict<int>( newCharData, "armor", -1 );
+        int charFortitude = GetValueFromDict<int>( newCharData, "fortitude", -1 );
+        int charWeaponDamage = GetValueFromDict<int>( newCharData, "weapon_damage", -1 );
+        int charCriticalHit = GetValueFromDict<int>( newCharData, "critical_hit", -1 );
+        int charMovement = GetValueFromDict<int>( newCharData, "movement", -1 );
+        int charArmor = GetValueFromDict<int>( newCharData, "armor", -1 );
 
         // dictionaries that need deserialising
         object inventorySlot;
@@ -421,11 +421,11 @@ public class CurrentUser : MonoBehaviour
             Dictionary<string, object> characterAvatarDict = characterDict[ "avatar" ] as Dictionary<string, object>;
             string characterAvatarURL = GetValueFromDict<string>( characterAvatarDict, "url", string.Empty );
 
-            int charStat1 = GetValueFromDict<int>( characterDict, "fortitude", -1 );
-            int charStat2 = GetValueFromDict<int>( characterDict, "weapon_damage", -1 );
-            int charStat3 = GetValueFromDict<int>( characterDict, "critical_hit", -1 );
-            int charStat4 = GetValueFromDict<int>( characterDict, "movement", -1 );
-            int charStat5 = GetValueFromDict<int>( characterDict, "armor", -1 );
+            int charFortitude = GetValueFromDict<int>( characterDict, "fortitude", -1 );
+            int charWeaponDamage = GetValueFromDict<int>( characterDict, "weapon_damage", -1 );
+            int charCriticalHit = GetValueFromDict<int>( characterDict, "critical_hit", -1 );
+            int charMovement = GetValueFromDict<int>( characterDict, "movement", -1 );
+            int charArmor = GetValueFromDict<int>( characterDict, "armor", -1 );
 
             // dictionaries that need deserialising
             object saveGame = characterDict[ "savegame" ];
@@ -455,11 +455,11 @@ public class CurrentUser : MonoBehaviour
         Dictionary<string, object> characterAvatarDict = charData[ "avatar" ] as Dictionary<string, object>;
         string characterAvatarURL = GetValueFromDict<string>( characterAvatarDict, "url", string.Empty );
 
-        int charStat1 = GetValueFromDict<int>( charData, "fortitude", -1 );
-        int charStat2 = GetValueFromDict<int>( charData, "weapon_damage", -1 );
-        int charStat3 = GetValueFromDict<int>( charData, "critical_hit", -1 );
-        int charStat4 = GetValueFromDict<int>( charData, "movement", -1 );
-        int charStat5 = GetValueFromDict<int>( charData, "armor", -1 );
+        int charFortitude = GetValueFromDict<int>( charData, "fortitude", -1 );
+        int charWeaponDamage = GetValueFromDict<int>( charData, "weapon_damage", -1 );
+        int charCriticalHit = GetValueFromDict<int>( charData, "critical_hit", -1 );
+        int charMovement = GetValueFromDict<int>( charData, "movement", -1 );
+        int charArmor = GetValueFromDict<int>( charData, "armor", -1 );
 
         // dictionaries that need deserialising
         object saveGame = charData[ "savegame" ];
