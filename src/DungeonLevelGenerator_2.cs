@@ -537,8 +537,8 @@ public class DungeonLevelGenerator_2 : MonoBehaviour
 
     public static TilePoint GetActionAdditionToPos(TilePoint a_CurrentPos, DungeonDirection a_Dir, DungeonAction a_Action)
     {
-        DungeonDirection temp = GetActionAddedToDir(a_Dir, a_Action);
-        return AddDirToPos(a_CurrentPos, temp);
+        DungeonDirection newDir = GetActionAddedToDir(a_Dir, a_Action);
+        return AddDirToPos(a_CurrentPos, newDir);
     }
 
     public static DirBits DungeonDirToDirBits(DungeonDirection a_Input)
