@@ -378,8 +378,8 @@ public class DatabaseArmour : DatabaseEquipment
 		if(result != string.Empty)
 		{
 			// Any weight class other than LIGHT uses the heavy folder.
-			string shinto = m_ArmourWeightClass == (int)ArmourWeight.LIGHT ? "Light/" : "Heavy/";
-			string resultPath = shinto + "Icon_" + result + "_" + ((FormattedSlotString)GetEQSlot()).ToString();
+			string weightFolder = m_ArmourWeightClass == (int)ArmourWeight.LIGHT ? "Light/" : "Heavy/";
+			string resultPath = weightFolder + "Icon_" + result + "_" + ((FormattedSlotString)GetEQSlot()).ToString();
 			return resultPath;
 		}
 		else
