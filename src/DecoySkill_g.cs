@@ -102,10 +102,10 @@ public class DecoySkill_g : Skill_2
 
     IEnumerator ShowArmourParticleEffect()
     {
-         var a_ArmourSkillPrefab = Instantiate(m_ArmourPePrefab, m_Owner.m_Transform.position, m_Owner.m_Transform.rotation) as GameObject;
-         a_ArmourSkillPrefab.transform.parent = m_Owner.m_Transform;
+         var armourSkillInstance = Instantiate(m_ArmourPePrefab, m_Owner.m_Transform.position, m_Owner.m_Transform.rotation) as GameObject;
+         armourSkillInstance.transform.parent = m_Owner.m_Transform;
 
-        var armourEffect = a_ArmourSkillPrefab.GetComponent<DecoyArmourEffectReference>();
+        var armourEffect = armourSkillInstance.GetComponent<DecoyArmourEffectReference>();
         ParticleSystem a_ShieldPs = armourEffect.m_ShieldPs;
         ParticleSystem a_SparklesPs = armourEffect.m_SparklesPs;
                 
@@ -126,7 +126,7 @@ public class DecoySkill_g : Skill_2
         a_DelayBeforeDestroy = 10.0f;
 
         // The destroy is delayed 10 seconds so that particles already emitted can finish.
-        Destroy(a_ArmourSkillPrefab, a_DelayBeforeDestroy);
+        Destroy(armourSkillInstance, a_DelayBeforeDestroy);
     }
 
     private void ShowDecoyParticleEffect()
