@@ -164,21 +164,21 @@ public class FollowTransformWithProjectionOffset : MonoBehaviour
                 {
                     // Snaps the axis across the edge that was hit (y for UP/DOWN, x for
                     // LEFT/RIGHT, both at corners); the Lerp below then moves along the edge.
-                    Vector3 l_test = m_ThisTransform.position;
+                    Vector3 l_SnappedPos = m_ThisTransform.position;
 
                     //preserve x value for top-bottom edge
                     if (m_EdgeOfScreen.ToString().Contains("UP") || m_EdgeOfScreen.ToString().Contains("DOWN"))
                     {
-                        l_test.y = l_NewPos.y;
+                        l_SnappedPos.y = l_NewPos.y;
                     }
 
                     //preserve y value for left-right edge
                     if (m_EdgeOfScreen.ToString().Contains("RIGHT") || m_EdgeOfScreen.ToString().Contains("LEFT"))
                     {
-                        l_test.x = l_NewPos.x;
+                        l_SnappedPos.x = l_NewPos.x;
                     }
 
-                    m_ThisTransform.position = l_test;
+                    m_ThisTransform.position = l_SnappedPos;
                 }
 
                 // Lerp clamps t at 1. With smooth 100 at 60 fps, t is about 1.67, so the object
