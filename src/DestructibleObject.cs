@@ -86,7 +86,7 @@ public class DestructibleObject : AttackableObject2
     /// <summary>
     /// The damage amount is ignored; the hit animation plays on every hit.
     /// </summary>
-    private void PlayHitAnim(float a_Derp)
+    private void PlayHitAnim(float a_Damage)
     {
 		ReallyPlayHitAnim();
     }
