@@ -727,13 +727,13 @@ public class DrinaPhaseController : MonoBehaviour
     /// This keeps sampling until the point is on an unblocked path node inside the terrain bounds.
     /// There is no iteration cap, so the area around the player must contain a clear point.
     /// </summary>
-    protected Vector3 FindLegalBeamInPoint(float m_RadiusMax, float m_RadiusMin)
+    protected Vector3 FindLegalBeamInPoint(float a_RadiusMax, float a_RadiusMin)
     {   Vector3 finalBeamPoint = PlayerCombatant.m_Instance.m_Transform.position;
 	
         do
         {   Vector3 offset = Random.onUnitSphere;
             offset.y = PlayerCombatant.m_Instance.m_Transform.position.y;
-            finalBeamPoint = PlayerCombatant.m_Instance.m_Transform.position + (offset * Random.Range(m_RadiusMin, m_RadiusMax));
+            finalBeamPoint = PlayerCombatant.m_Instance.m_Transform.position + (offset * Random.Range(a_RadiusMin, a_RadiusMax));
         }
         while( PlayerCombatant.m_Instance.m_NavAgent.PathTerrain.IsNodeBlocked(PlayerCombatant.m_Instance.m_NavAgent.PathTerrain.GetPathNodeIndex(finalBeamPoint))
             || !PlayerCombatant.m_Instance.m_NavAgent.PathTerrain.IsInBounds(finalBeamPoint) );
