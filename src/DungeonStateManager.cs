@@ -94,12 +94,12 @@ public class DungeonStateManager : MonoBehaviour
 
 	public static event Action<string, string, Combatant> EnemyDiedMP;
 
-	public static void EnemyDiedMPEvent(string a_EnemyTag, string a_KillerName, Combatant m_KilledCombatant = null)
+	public static void EnemyDiedMPEvent(string a_EnemyTag, string a_KillerName, Combatant a_KilledCombatant = null)
 	{
 		// Checking for null avoids a NullReferenceException when nothing is subscribed.
 		if (EnemyDiedMP != null)
 		{
-			EnemyDiedMP(a_EnemyTag, a_KillerName, m_KilledCombatant);
+			EnemyDiedMP(a_EnemyTag, a_KillerName, a_KilledCombatant);
 		}
 	}
 
@@ -369,7 +369,7 @@ public class DungeonStateManager : MonoBehaviour
 	/// 10 here gives 5000, which reaches the 5000, 2500, 1000 and 100 thresholds. Once the dungeon
 	/// is finished (a win hands its count to the carried one), a defeat adds to the carried count.
 	/// </summary>
-	private void OnEnemyDefeated(string a_Something, AIController a_AnotherSomething)
+	private void OnEnemyDefeated(string a_SubSpeciesTag, AIController a_DeadAI)
 	{
 		if (m_DungeonFinished)
 			m_TotalEnemiesDefeated += 1;
