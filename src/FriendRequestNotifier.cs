@@ -25,11 +25,11 @@ public class FriendRequestNotifier : MonoBehaviour
         CourtyardFriendsGUI.FriendRequestsReceived += HandleFriendRequestsReceived;
     }
 
-    private void HandleFriendRequestsReceived(List<FriendRequestInfo> obj)
+    private void HandleFriendRequestsReceived(List<FriendRequestInfo> friendRequests)
     {
         if(friendsRequestBadge != null)
         {
-            if(obj.Count > 0)
+            if(friendRequests.Count > 0)
             {
                 if(!friendsRequestBadge.activeInHierarchy)
                 {
@@ -37,13 +37,13 @@ public class FriendRequestNotifier : MonoBehaviour
                 }
 
                 // Counts above 99 show "99", keeping the label within two digits.
-                if (obj.Count > 99)
+                if (friendRequests.Count > 99)
                 {
                     friendsRequestBadge.GetComponentInChildren<UILabel>().text = "99";
                 }
                 else
                 {
-                    friendsRequestBadge.GetComponentInChildren<UILabel>().text = obj.Count.ToString();
+                    friendsRequestBadge.GetComponentInChildren<UILabel>().text = friendRequests.Count.ToString();
                 }
             }
             else
