@@ -1,4 +1,4 @@
-// The courtyard's places (issue 13, points 1 to 5): the way back from a place, the map, the hero
+// The scene table's courtyard places: the way back from a place, the map, the hero
 // and his pet in the town, the armoury and the skills screens.
 using System.Linq;
 
