@@ -1,4 +1,4 @@
-// Issue 5 (Photon PUN and Photon Chat): rooms, properties, an RPC to All and a chat message, each
+// Photon PUN and Photon Chat: rooms, properties, an RPC to All and a chat message, each
 // through the game's own multiplayer code (the quest master's multiplayer lobby, the persistent
 // MultiplayerPhotonManager and PhotonChatManager the start builds), coming back through the
 // callbacks the real client sends.

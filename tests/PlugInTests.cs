@@ -1,4 +1,4 @@
-// Issue 6 (the other plug-ins): the JSON libraries as the game's database records read them back,
+// The plug-ins other than NGUI and Photon: the JSON libraries as the game's database records read them back,
 // and the pathfinding as the game's own unit code drives it.
 using System.Collections.Generic;
 using System.Linq;

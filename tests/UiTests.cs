@@ -1,4 +1,4 @@
-// Issue 4 (the NGUI 2.x widgets): a checkbox, a slider, an input's submit, labels and a grid, each
+// The NGUI 2.x widgets: a checkbox, a slider, an input's submit, labels and a grid, each
 // driven as the player drives them (UICamera.SimulateClick / SimulateSubmit, as the start's click
 // and type commands do) into the game's own screens.
 using System;
