@@ -133,7 +133,7 @@ public class UIButtonPlayAnimation : MonoBehaviour
 		if (playing)
 			return;
 		mPlaying = false;
-		if ((int)disableWhenFinished != 0 && (int)disableWhenFinished == (int)mPlayingDirection)
+		if (disableWhenFinished != DisableCondition.DoNotDisable && (int)disableWhenFinished == (int)mPlayingDirection)
 			target.gameObject.SetActive(false);
 		if (onFinished != null)
 			onFinished(this);
