@@ -546,10 +546,10 @@ public static partial class SceneTable
 	// waves come from, ahead of them.
 	static SceneObject[] RaidSection(int i)
 	{
-		string x = "Section" + i, z = (i * 20).ToString();
-		var objects = new List<SceneObject> { O(x).S("Transform.position=0,0," + z), O(x + "/ForceField"),
-			O(x + "/EnemySpawn", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,10") };
-		objects.AddRange(Enumerable.Range(0, 4).Select(h => O(x + "/Hero" + h).S("Transform.localPosition=" + (2 * h - 3) + ",0,2")));
+		string section = "Section" + i, z = (i * 20).ToString();
+		var objects = new List<SceneObject> { O(section).S("Transform.position=0,0," + z), O(section + "/ForceField"),
+			O(section + "/EnemySpawn", "SpawnPoint").S("SpawnPoint.m_SpawnLayer=Enemy", "Transform.localPosition=0,0,10") };
+		objects.AddRange(Enumerable.Range(0, 4).Select(h => O(section + "/Hero" + h).S("Transform.localPosition=" + (2 * h - 3) + ",0,2")));
 		return objects.ToArray();
 	}
 
@@ -558,13 +558,13 @@ public static partial class SceneTable
 	// the side, ending at the other side's base.
 	static SceneObject[] BattlePath(int i)
 	{
-		string x = "Paths/Path" + i;
+		string path = "Paths/Path" + i;
 		int side = i < 4 ? 1 : -1, wide = i % 2 == 0 ? 0 : 8;
 		return new[]
 		{
-			O(x, "SpawnPoint", "PathKeeper").S("Transform.position=" + wide + ",0," + (-14 * side), "PathKeeper.m_Waypoints=@" + x + "/Way0,@" + x + "/Way1,@" + x + "/Way2"),
-			O(x + "/Way0").S("Transform.position=" + wide + ",0," + (-6 * side)), O(x + "/Way1").S("Transform.position=" + wide + ",0," + (6 * side)),
-			O(x + "/Way2").S("Transform.position=0,0," + (14 * side)),
+			O(path, "SpawnPoint", "PathKeeper").S("Transform.position=" + wide + ",0," + (-14 * side), "PathKeeper.m_Waypoints=@" + path + "/Way0,@" + path + "/Way1,@" + path + "/Way2"),
+			O(path + "/Way0").S("Transform.position=" + wide + ",0," + (-6 * side)), O(path + "/Way1").S("Transform.position=" + wide + ",0," + (6 * side)),
+			O(path + "/Way2").S("Transform.position=0,0," + (14 * side)),
 		};
 	}
 
