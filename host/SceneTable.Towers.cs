@@ -23,36 +23,36 @@ public static partial class SceneTable
 			O("prefab.TowerArrow", "FollowTargetRangedSkillInstance", "MeshRenderer"),
 			O("prefab.TowerArrowEffect", "MeshRenderer"),
 		};
-		foreach (string t in PathTowers)
+		foreach (string tower in PathTowers)
 		{
-			bool greencloak = t.Contains("Greencloak");
-			string x = t.EndsWith("Short") ? "-2" : "6", z = greencloak ? "-7" : "7";
+			bool greencloak = tower.Contains("Greencloak");
+			string x = tower.EndsWith("Short") ? "-2" : "6", z = greencloak ? "-7" : "7";
 			// It stands (kinematic), sees the units coming through its trigger sphere, and shoots the
 			// nearest foe in reach with its skill (RangedAttackBehaviour); its health bar's place under
 			// a holder, as the bases'; its icons (normal, attacked, fallen) under a holder that stays
 			// shown where it stood when it falls.
-			objects.Add(O(t, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "TowerCombatant", "AIDetection", "AIManager", "RangedAttackBehaviour").S(
+			objects.Add(O(tower, "CapsuleCollider", "Rigidbody", "NavigationAgentComponent", "TowerCombatant", "AIDetection", "AIManager", "RangedAttackBehaviour").S(
 				"Transform.position=" + x + ",0," + z, "Rigidbody.isKinematic=true", "Combatant.m_Allegiance=" + (greencloak ? 0 : 1),
 				"Combatant.m_MaxHealth=21250", "Combatant.m_CurrentHealth=21250", "Combatant.m_LocalMaxHealth=21250", "Combatant.m_LocalCurrentHealth=21250",
-				"Combatant.m_HealthBarParent=@" + t + "/HealthBar/Parent", "Combatant.m_RangedWeaponSkills=@" + t + "/Bow",
-				"AIDetection.m_TriggerSphere=@" + t + "/Detection",
-				"AIManager.m_Combatant=@" + t + ":TowerCombatant", "AIManager.m_Detection=@" + t, "AIManager.m_Behaviours=@" + t + ":RangedAttackBehaviour",
-				"AIManager.m_PathAgent=@" + t + ":PathAgentComponent", "AIManager.m_NavigationAgent=@" + t, "AIManager.m_SteeringAgent=@" + t + ":SteeringAgentComponent",
-				"AIManager.m_AnimationManager=@" + t + "/Model", "Combatant.m_AnimManager=@" + t + "/Model",
-				"Combatant.m_NavAgent=@" + t, "Combatant.m_SteeringAgent=@" + t + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + t,
-				"AIManager.m_SelectionRing=@" + t + "/util_selectionRing_prefab", "AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy=",
+				"Combatant.m_HealthBarParent=@" + tower + "/HealthBar/Parent", "Combatant.m_RangedWeaponSkills=@" + tower + "/Bow",
+				"AIDetection.m_TriggerSphere=@" + tower + "/Detection",
+				"AIManager.m_Combatant=@" + tower + ":TowerCombatant", "AIManager.m_Detection=@" + tower, "AIManager.m_Behaviours=@" + tower + ":RangedAttackBehaviour",
+				"AIManager.m_PathAgent=@" + tower + ":PathAgentComponent", "AIManager.m_NavigationAgent=@" + tower, "AIManager.m_SteeringAgent=@" + tower + ":SteeringAgentComponent",
+				"AIManager.m_AnimationManager=@" + tower + "/Model", "Combatant.m_AnimManager=@" + tower + "/Model",
+				"Combatant.m_NavAgent=@" + tower, "Combatant.m_SteeringAgent=@" + tower + ":SteeringAgentComponent", "Combatant.m_RigidBody=@" + tower,
+				"AIManager.m_SelectionRing=@" + tower + "/util_selectionRing_prefab", "AIManager.m_BileUnitScale=1", "AIManager.m_NormalUnitScale=1", "AIManager.m_LastAttackedBy=",
 				"RangedAttackBehaviour.m_SkillTag=TowerShot",
-				"TowerCombatant.m_IconNormal=@" + t + "/Icons/Normal", "TowerCombatant.m_IconAttacked=@" + t + "/Icons/Attacked", "TowerCombatant.m_IconDead=@" + t + "/Icons/Dead"));
-			objects.Add(O(t + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
-			objects.Add(TowerModel(t));
-			objects.AddRange(TowerRing(t));
-			objects.Add(O(t + "/HealthBar/Parent"));
-			objects.Add(O(t + "/Icons"));
-			objects.Add(O(t + "/Icons/Normal", "UISprite"));
-			objects.Add(O(t + "/Icons/Attacked", "UISprite").Off());
-			objects.Add(O(t + "/Icons/Dead", "UISprite").Off());
+				"TowerCombatant.m_IconNormal=@" + tower + "/Icons/Normal", "TowerCombatant.m_IconAttacked=@" + tower + "/Icons/Attacked", "TowerCombatant.m_IconDead=@" + tower + "/Icons/Dead"));
+			objects.Add(O(tower + "/Detection", "SphereCollider", "TriggerSphere").S("SphereCollider.isTrigger=true"));
+			objects.Add(TowerModel(tower));
+			objects.AddRange(TowerRing(tower));
+			objects.Add(O(tower + "/HealthBar/Parent"));
+			objects.Add(O(tower + "/Icons"));
+			objects.Add(O(tower + "/Icons/Normal", "UISprite"));
+			objects.Add(O(tower + "/Icons/Attacked", "UISprite").Off());
+			objects.Add(O(tower + "/Icons/Dead", "UISprite").Off());
 			// Its bow: it turns to the foe and the arrow flies.
-			objects.Add(WeaponSkill(t + "/Bow", "RangedWeaponSkill_2", "RotateToTargetPosition", "CreateProjectile", "", "RangedWeaponSkill_2.m_SkillTag=TowerShot",
+			objects.Add(WeaponSkill(tower + "/Bow", "RangedWeaponSkill_2", "RotateToTargetPosition", "CreateProjectile", "", "RangedWeaponSkill_2.m_SkillTag=TowerShot",
 				"RangedWeaponSkill_2.m_PrefabToInstantiate=@prefab.TowerArrow", "RangedWeaponSkill_2.m_PlayerArrowEffectPrefab=@prefab.TowerArrowEffect",
 				"RangedWeaponSkill_2.m_SkillPhases[0].m_InterruptAnimation=false"));
 		}
