@@ -27,8 +27,7 @@ namespace UnityEngine
 				AssetBundle bundle = new AssetBundle(Path.GetFileName(path.TrimEnd('/', '\\')));
 				foreach (string file in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
 				{
-					string f = file;
-					bundle.m_Assets[Path.GetRelativePath(path, file).Replace('\\', '/')] = () => File.ReadAllBytes(f);
+					bundle.m_Assets[Path.GetRelativePath(path, file).Replace('\\', '/')] = () => File.ReadAllBytes(file);
 				}
 				return bundle;
 			}
