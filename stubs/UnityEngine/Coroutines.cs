@@ -83,18 +83,18 @@ namespace UnityEngine
 
 		static bool Ready(Coroutine co, Phase phase)
 		{
-			object w = co.m_Waiting;
-			if (w is WaitForEndOfFrame)
+			object waiting = co.m_Waiting;
+			if (waiting is WaitForEndOfFrame)
 				return phase == Phase.EndOfFrame && (Time.frameCount > co.m_WaitFrame || co.m_WaitPhase != Phase.EndOfFrame);
-			if (w is WaitForFixedUpdate)
+			if (waiting is WaitForFixedUpdate)
 				return phase == Phase.Fixed && EngineLoop.s_FixedStepCount > co.m_WaitFixed;
 			if (phase != Phase.Update) return false;
-			Coroutine other = w as Coroutine;
+			Coroutine other = waiting as Coroutine;
 			if (other != null) return other.m_Done;
-			AsyncOperation op = w as AsyncOperation;
+			AsyncOperation op = waiting as AsyncOperation;
 			if (op != null) return op.isDone;
 			if (Time.frameCount <= co.m_WaitFrame) return false;
-			WaitForSeconds wfs = w as WaitForSeconds;
+			WaitForSeconds wfs = waiting as WaitForSeconds;
 			if (wfs != null) return Time.s_Time + 1e-5f >= co.m_WaitUntil;
 			return true;
 		}
