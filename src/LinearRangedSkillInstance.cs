@@ -119,27 +119,27 @@ public class LinearRangedSkillInstance : SkillInstance
 
                 for (int i = 0; i < hitColliders.Length; i++)
                 {
-                    Combatant component = hitColliders[i].GetComponentInChildren<Combatant>();
-                    if (component != null && !(component is PetCombatant) && component != m_IgnoreTarget)
+                    Combatant combatant = hitColliders[i].GetComponentInChildren<Combatant>();
+                    if (combatant != null && !(combatant is PetCombatant) && combatant != m_IgnoreTarget)
                     {
                         // A player's reflect chance above 0.5 always reflects. Projectiles that
                         // are already reflected or poisonous are never reflected.
-                        if(!m_isReflect && !m_isPoisonous && component is PlayerCombatant && ((PlayerCombatant)component).chanceOfProjectileReflection > 0.5f)
+                        if(!m_isReflect && !m_isPoisonous && combatant is PlayerCombatant && ((PlayerCombatant)combatant).chanceOfProjectileReflection > 0.5f)
                         {
-                            SpawnReflectedProjectile(component);
+                            SpawnReflectedProjectile(combatant);
                             // The original projectile is destroyed without DestroyMe(), so it
                             // shows no final explosion.
                             Destroy(gameObject);
                             return;
                         }
                         // Enemy!
-                        if (component.m_Allegiance != m_AttackInstance.m_Allegiance)
+                        if (combatant.m_Allegiance != m_AttackInstance.m_Allegiance)
                         {
                             if (m_HitSounds != null && m_HitSounds.Length > 0)
                             {
                                 SoundManager.Instance.PlaySound(m_HitSounds[UnityEngine.Random.Range(0, m_HitSounds.Length)], transform.position, 0f);
                             }
-                            component.GetAttacked(AddPoisonCondition(m_AttackInstance, component));
+                            combatant.GetAttacked(AddPoisonCondition(m_AttackInstance, combatant));
                             DestroyMe();
                             // Only the first enemy hit is damaged each frame.
                             break;
@@ -152,13 +152,13 @@ public class LinearRangedSkillInstance : SkillInstance
 
     protected AttackInstance AddPoisonCondition(AttackInstance a_AttackInstance, Combatant a_Enemy)
     {
-        Combatant at = a_AttackInstance.m_Owner;
+        Combatant owner = a_AttackInstance.m_Owner;
 
         Transform t2 = a_Enemy.m_Transform.Find("t2-light-GreenWeave");
 
         // Poison is skipped for targets on the same side and for targets already showing a poison
         // effect under the GreenWeave child.
-        if (!m_isPoisonous || a_Enemy.m_Allegiance == at.m_Allegiance
+        if (!m_isPoisonous || a_Enemy.m_Allegiance == owner.m_Allegiance
             || (t2 != null && t2.Find("poisonEffect") != null))
         {
             return a_AttackInstance;
@@ -173,7 +173,7 @@ public class LinearRangedSkillInstance : SkillInstance
         atTemp.m_Conditions[0].m_RefreshDuration = true;
         atTemp.m_Conditions[0].m_DoesStack = false;
         atTemp.m_Conditions[0].m_Actions = new ConditionAction[1];
-        atTemp.m_Conditions[0].m_Actions[0] = new StatChangeAction("HEALTH", false, -Mathf.Ceil(at.CalculateSkillStat(at.m_Level, 1.0f, false)));
+        atTemp.m_Conditions[0].m_Actions[0] = new StatChangeAction("HEALTH", false, -Mathf.Ceil(owner.CalculateSkillStat(owner.m_Level, 1.0f, false)));
         // Targets at level 4 or below take 2 ticks, 2 seconds apart. Higher-level targets take 10
         // ticks, 1 second apart.
         if (a_Enemy.m_Level <= 4)
@@ -253,34 +253,34 @@ public class LinearRangedSkillInstance : SkillInstance
 
             for (int i = 0; i < enemies.Length; i++)
             {
-                Combatant component = enemies[i].transform.GetComponent<Combatant>();
-                if (component != null && component.m_Allegiance != a_ReflectOwner.m_Allegiance)
+                Combatant combatant = enemies[i].transform.GetComponent<Combatant>();
+                if (combatant != null && combatant.m_Allegiance != a_ReflectOwner.m_Allegiance)
                 {
-                    target = component.m_Transform;
+                    target = combatant.m_Transform;
                     break;
                 }
             }
         }
         GameObject newProjectile = (GameObject)Instantiate(this.gameObject, this.transform.position, Quaternion.identity);
-        LinearRangedSkillInstance component2 = newProjectile.GetComponent<LinearRangedSkillInstance>();
-        component2.m_HitSounds = m_HitSounds;
+        LinearRangedSkillInstance reflectedProjectile = newProjectile.GetComponent<LinearRangedSkillInstance>();
+        reflectedProjectile.m_HitSounds = m_HitSounds;
 
-        for (int i = 0; i < component2.m_BileParticles.Length; i++)
+        for (int i = 0; i < reflectedProjectile.m_BileParticles.Length; i++)
         {
-            component2.m_BileParticles[i].startColor = m_AttackInstance.m_Owner.m_BileColour;
+            reflectedProjectile.m_BileParticles[i].startColor = m_AttackInstance.m_Owner.m_BileColour;
         }
 
         // With no enemy in range, the projectile flies straight back the way it came.
         Vector3 travelDir = target == null ? -m_TravelDir : (target.position - a_ReflectOwner.m_Transform.position).normalized;
-        component2.m_TravelDir = travelDir;
-        component2.m_MaxSpeed = 7.0f;
+        reflectedProjectile.m_TravelDir = travelDir;
+        reflectedProjectile.m_MaxSpeed = 7.0f;
         AttackInstance ai = m_AttackInstance.Clone();
         ai.m_Owner = a_ReflectOwner;
         ai.m_Allegiance = a_ReflectOwner.m_Allegiance;
         // Marking the copy as reflected stops it from being reflected again.
-        component2.m_isReflect = true;
-        component2.m_AttackInstance = ai;
-        component2.EnableSkillInstance(ai);
+        reflectedProjectile.m_isReflect = true;
+        reflectedProjectile.m_AttackInstance = ai;
+        reflectedProjectile.EnableSkillInstance(ai);
         PopupTextManager.ShowMessage("Reflect!", Color.green, PopupTextType.FLOATUP, transform.position + Vector3.up, 1);
     }
 }
