@@ -625,19 +625,19 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
 
         // get a random item
         int lootRoll = UnityEngine.Random.Range( 0, droppableItems.Count );
-        DroppableLoot item2 = droppableItems[lootRoll];
-        if ( item2 == null )
+        DroppableLoot rolledItem = droppableItems[lootRoll];
+        if ( rolledItem == null )
                 return string.Empty;
             
-        if(item2.m_Slot == EquipmentSlot.MELEE_WEAPON)
+        if(rolledItem.m_Slot == EquipmentSlot.MELEE_WEAPON)
         {
             MedalFramework.instance.GetMedal("SA_GAME_30");
         }
-        else if(item2.m_Slot == EquipmentSlot.RANGED_WEAPON)
+        else if(rolledItem.m_Slot == EquipmentSlot.RANGED_WEAPON)
         {
             MedalFramework.instance.GetMedal("SA_GAME_31");
         }
-        return item2.m_ItemTag;
+        return rolledItem.m_ItemTag;
     }
 
     public List<int> GetLevelUpTokenAwardsList() => new List<int>(m_LevelUpTokenAwardsList);
