@@ -61,16 +61,16 @@ public class Joystick : MonoBehaviour
             if (this.m_ViewCamera != null)
             {
                 // Screen y becomes world z so that pushing up means moving away from the camera.
-                UnityEngine.Vector3 a = new UnityEngine.Vector3(this.m_JoystickMotion.x, 0f, this.m_JoystickMotion.y);
-                UnityEngine.Vector3 vector = this.m_ViewCamera.transform.TransformDirection(a);
+                UnityEngine.Vector3 groundMotion = new UnityEngine.Vector3(this.m_JoystickMotion.x, 0f, this.m_JoystickMotion.y);
+                UnityEngine.Vector3 worldDirection = this.m_ViewCamera.transform.TransformDirection(groundMotion);
                 // Dropping the vertical part keeps a tilted camera from pushing units into the
                 // ground.
-                vector.y = 0f;
-                vector.Normalize();
+                worldDirection.y = 0f;
+                worldDirection.Normalize();
                 // The motion is already normalised, so this is 1 except for a zero vector, which
                 // the deadzone check has filtered out.
-                float d = Mathf.Clamp01(a.magnitude);
-                return vector * d;
+                float strength = Mathf.Clamp01(groundMotion.magnitude);
+                return worldDirection * strength;
             }
             return this.m_JoystickMotion;
         }
@@ -78,14 +78,14 @@ public class Joystick : MonoBehaviour
 
     private void Start()
     {
-        float num = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / (float)Screen.height;
         if (UIRoot.list != null && UIRoot.list.Count > 0)
         {
             this.m_Height = (float)UIRoot.list[0].manualHeight;
         }
         // Width is derived from the UI height and the aspect ratio; for example 640 high at 16:9
         // gives about 1138 wide.
-        this.m_Width = this.m_Height * num;
+        this.m_Width = this.m_Height * aspectRatio;
         this.m_ClickableArea.size = new UnityEngine.Vector3(this.m_Width * this.m_ScreenWidthMultiplier, this.m_Height * this.m_ScreenHeightMultiplier, 0f);
         // With the default 0.25, the drag area is 1.25 times the clickable area on each axis, so a
         // drag can leave the press zone without being lost.
@@ -149,9 +149,9 @@ public class Joystick : MonoBehaviour
             // Only the sprite is held to the drag radius; the motion vector is unaffected.
             if (UnityEngine.Vector3.Distance(point, this.m_OriginalPressedPosition) > this.m_JoystickDragLimit)
             {
-                UnityEngine.Vector3 vector = this.m_JoystickMotion;
-                vector.Normalize();
-                point = this.m_OriginalPressedPosition + vector * this.m_JoystickDragLimit;
+                UnityEngine.Vector3 direction = this.m_JoystickMotion;
+                direction.Normalize();
+                point = this.m_OriginalPressedPosition + direction * this.m_JoystickDragLimit;
             }
             this.m_JoystickSprite.transform.position = point;
         }
