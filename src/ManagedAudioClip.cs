@@ -10,10 +10,10 @@ public class ManagedAudioClip : Component
 	public ManagedAudioClip(){
 		
 	}
-	public ManagedAudioClip(AudioClip c, string t, int p){
-		audioClip = c;
-		audioTag = t;
-		// Zero or negative priority becomes 1; p = -3 gives 1.
-		priority = p > 0 ? p : 1;
+	public ManagedAudioClip(AudioClip a_Clip, string a_Tag, int a_Priority){
+		audioClip = a_Clip;
+		audioTag = a_Tag;
+		// Zero or negative priority becomes 1; a_Priority = -3 gives 1.
+		priority = a_Priority > 0 ? a_Priority : 1;
 	}
 }
