@@ -274,13 +274,13 @@ public class MeleeAtkBehaviour : BaseBehaviour
             // This default widens the slowing distance beyond the melee range by 15 percent of it.
             // With a range of 1.5 that is 0.225. When the target has a capsule, 0.9 times its
             // radius is used instead.
-            float u = (m_MeleeRange) * 0.15f;
+            float slowingMargin = (m_MeleeRange) * 0.15f;
 
             var capsule = m_Target.GetComponent<CapsuleCollider>();
 
             if (capsule != null)
             {
-                u = 0.9f * capsule.radius;
+                slowingMargin = 0.9f * capsule.radius;
             }
 
             m_AIManager.m_SteeringAgent.m_arrivalDistance = m_MeleeRange;
@@ -290,7 +290,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
                 // closing in until it is inside striking distance.
                 m_AIManager.m_SteeringAgent.m_arrivalDistance -= 0.7f;
             }
-            m_AIManager.m_SteeringAgent.m_slowingDistance = m_MeleeRange + u;
+            m_AIManager.m_SteeringAgent.m_slowingDistance = m_MeleeRange + slowingMargin;
 
             GameObject posToMoveGO = PosToMoveTo();
 
