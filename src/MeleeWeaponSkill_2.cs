@@ -353,9 +353,9 @@ public class MeleeWeaponSkill_2 : WeaponSkill_2
 
     protected bool CheckIfInFOV(Transform target)
     {
-        Quaternion q = Quaternion.LookRotation(m_Owner.m_Transform.forward);
+        Quaternion ownerFacing = Quaternion.LookRotation(m_Owner.m_Transform.forward);
         // Half the angle is passed, so m_AngleOfEffect is the full width of the cone.
-        return Helper.CheckIfInFOV(transform, target, q, m_AngleOfEffect / 2);
+        return Helper.CheckIfInFOV(transform, target, ownerFacing, m_AngleOfEffect / 2);
     }
 
     public override void InterruptSkill(bool a_ForceOverride)
