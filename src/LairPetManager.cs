@@ -177,13 +177,13 @@ public class LairPetManager : MonoBehaviour
 						break;												// Random chance
 					}
 					
-					float r = Random.value;
+					float roll = Random.value;
 					
-					if (r < 0.3f)	// Animate
+					if (roll < 0.3f)	// Animate
 					{
 						SetState(State.ANIMATING_STAND);
 					}
-					else if (r < 0.6f)	// Wander
+					else if (roll < 0.6f)	// Wander
 					{
 						Wander();
 					}
