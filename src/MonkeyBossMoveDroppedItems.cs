@@ -38,7 +38,7 @@ public class MonkeyBossMoveDroppedItems : MonoBehaviour
 	    }
 	}
 
-	private void CombatantHasDied(Combatant obj)
+	private void CombatantHasDied(Combatant deadCombatant)
 	{
 		CheckForItemsAndMove ();
 	}
