@@ -385,7 +385,7 @@ public class I18nManager
 		//load normal #language#_keys.txt
 		string languageKeysJSON = null;
 		// A missing asset leaves the JSON null. Parsing then yields an empty list with a warning.
-		TextAsset languageKeysAsset = (TextAsset)Resources.Load<TextAsset>(KeysResourcesFilePath(a_Language));
+		TextAsset languageKeysAsset = Resources.Load<TextAsset>(KeysResourcesFilePath(a_Language));
 		if(languageKeysAsset != null)
 		{
 			languageKeysJSON = languageKeysAsset.text;
@@ -567,7 +567,7 @@ public class I18nManager
 		
 		//load normal #language#_tags.txt
 		string languageTagsTxt = null;
-		TextAsset languageTagsAsset = (TextAsset)Resources.Load<TextAsset>(TagsResourcesFilePath(a_Language));
+		TextAsset languageTagsAsset = Resources.Load<TextAsset>(TagsResourcesFilePath(a_Language));
 		if(languageTagsAsset != null)
 		{
 			languageTagsTxt = languageTagsAsset.text;
