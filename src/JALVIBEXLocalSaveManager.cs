@@ -419,9 +419,7 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
             m_Dictionary.Add("primary", true);
             m_Dictionary.Add("pet_name", this.Character.PetName);
             m_Dictionary.Add("pet_type", this.Character.PetType);
-            // The cast boxes the value as a float. bond_level is already a float, so the boxed
-            // type does not change.
-            m_Dictionary.Add("bond_level", (float)this.Character.BondLevel);
+            m_Dictionary.Add("bond_level", this.Character.BondLevel);
             m_Dictionary.Add("max_bond_level", this.Character.MaxBondLevel);
             m_Dictionary.Add("level", this.Character.Level);
             m_Dictionary.Add("savegame", this.Character.SaveGame);
