@@ -383,14 +383,14 @@ public class HoverTooltip : MonoBehaviour
 
         if (a_Item is adv_Furniture)
         {
-            string tempstring = string.Empty;
+            string levelColourTag = string.Empty;
             // NGUI colour tag for red when the player is below the required level. No closing tag
             // is added, so the colour runs to the end of the label.
             if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < (a_Item as adv_Furniture).m_LevelReq)
             {
-                tempstring = "[FF2222]";
+                levelColourTag = "[FF2222]";
             }
-            m_GeneralItemHover.m_LevelText.text = tempstring + "Level: " + (a_Item as adv_Furniture).m_LevelReq.ToString();
+            m_GeneralItemHover.m_LevelText.text = levelColourTag + "Level: " + (a_Item as adv_Furniture).m_LevelReq.ToString();
         }
         else
         {
@@ -445,21 +445,21 @@ public class HoverTooltip : MonoBehaviour
 
             if (a_Equip is adv_Weapon)
             {
-                adv_Weapon tempWeap = a_Equip as adv_Weapon;
-                adv_Weapon tempWeap2 = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)a_Equip.m_Slot] as adv_Weapon;
+                adv_Weapon hoveredWeapon = a_Equip as adv_Weapon;
+                adv_Weapon equippedWeapon = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)a_Equip.m_Slot] as adv_Weapon;
 
-                if (tempWeap2 == null
-                    || tempWeap.m_ItemTag == tempWeap2.m_ItemTag)
+                if (equippedWeapon == null
+                    || hoveredWeapon.m_ItemTag == equippedWeapon.m_ItemTag)
                 {
-                    m_SingleWeaponHover.PopulateGUI(tempWeap, a_Icon, tempWeap2 != null);
+                    m_SingleWeaponHover.PopulateGUI(hoveredWeapon, a_Icon, equippedWeapon != null);
                     m_LastType = TooltipTypes.WeaponSingle;
                 }
                 else
                 {
-                    m_WeaponHovers[0].PopulateGUI(tempWeap, a_Icon, false);
+                    m_WeaponHovers[0].PopulateGUI(hoveredWeapon, a_Icon, false);
 
-                    m_WeaponHovers[1].PopulateGUI(tempWeap2,
-                        bfsResources.Load(tempWeap2.GetFormatted2DString()) as Texture,
+                    m_WeaponHovers[1].PopulateGUI(equippedWeapon,
+                        bfsResources.Load(equippedWeapon.GetFormatted2DString()) as Texture,
                         true);
 
                     m_LastType = TooltipTypes.Weapon;
@@ -468,27 +468,27 @@ public class HoverTooltip : MonoBehaviour
             else
             {
                 // Any equipment that is not a weapon is handled as armour.
-                adv_Armour tempArmour = a_Equip as adv_Armour;
-                adv_Armour tempArmour2 = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)a_Equip.m_Slot] as adv_Armour;
+                adv_Armour hoveredArmour = a_Equip as adv_Armour;
+                adv_Armour equippedArmour = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[(int)a_Equip.m_Slot] as adv_Armour;
 
                 // An empty slot takes the comparison path, with null armour and no texture for the
                 // second panel.
-                if (tempArmour2 != null
-                    && tempArmour.m_ItemTag == tempArmour2.m_ItemTag)
+                if (equippedArmour != null
+                    && hoveredArmour.m_ItemTag == equippedArmour.m_ItemTag)
                 {
-                    m_SingleArmourHover.PopulateGUI(tempArmour, a_Icon, true);
+                    m_SingleArmourHover.PopulateGUI(hoveredArmour, a_Icon, true);
                     m_LastType = TooltipTypes.ArmourSingle;
                 }
                 else
                 {
-                    m_ArmourHovers[0].PopulateGUI(tempArmour, a_Icon, false);
-                    Texture t = null;
-                    if (tempArmour2 != null)
+                    m_ArmourHovers[0].PopulateGUI(hoveredArmour, a_Icon, false);
+                    Texture equippedIcon = null;
+                    if (equippedArmour != null)
                     {
-                        t = bfsResources.Load(tempArmour2.GetFormatted2DString()) as Texture;
+                        equippedIcon = bfsResources.Load(equippedArmour.GetFormatted2DString()) as Texture;
                     }
-                    m_ArmourHovers[1].PopulateGUI(tempArmour2,
-                        t,
+                    m_ArmourHovers[1].PopulateGUI(equippedArmour,
+                        equippedIcon,
                         true);
                     m_LastType = TooltipTypes.Armour;
                 }
