@@ -121,11 +121,11 @@ public class MMAgeChecker : MonoBehaviour
     // Years run from this year back to 1901 in descending order; 1900 itself is left out.
     for (int i = year; i > 1900; --i)
     {
-      UILabel temp = Instantiate(m_NamePrefab) as UILabel;
-      temp.transform.parent = m_YearGrid.transform;
-      temp.transform.localScale = Vector3.one * 40;
-      temp.transform.localPosition = Vector3.zero;
-      temp.text = i.ToString();
+      UILabel yearLabel = Instantiate(m_NamePrefab) as UILabel;
+      yearLabel.transform.parent = m_YearGrid.transform;
+      yearLabel.transform.localScale = Vector3.one * 40;
+      yearLabel.transform.localPosition = Vector3.zero;
+      yearLabel.text = i.ToString();
     }
   }
   #region DayStuff
@@ -271,15 +271,15 @@ public class MMAgeChecker : MonoBehaviour
     Transform toCentreOn = null;
     for (int i = 0; i < numDays; ++i)
     {
-      UILabel temp  = Instantiate(m_NamePrefab) as UILabel;
-      temp.transform.parent = m_DayGrid.transform;
-      temp.transform.localScale = Vector3.one * 40;
-      temp.transform.localPosition = Vector3.zero;
-      temp.text = (i + 1).ToString();
-      temp.name = (i + 1).ToString();
+      UILabel dayLabel  = Instantiate(m_NamePrefab) as UILabel;
+      dayLabel.transform.parent = m_DayGrid.transform;
+      dayLabel.transform.localScale = Vector3.one * 40;
+      dayLabel.transform.localPosition = Vector3.zero;
+      dayLabel.text = (i + 1).ToString();
+      dayLabel.name = (i + 1).ToString();
       if (lastDay == (i+1))
       {
-        toCentreOn = temp.transform;
+        toCentreOn = dayLabel.transform;
       }
     }
     this.m_DayGrid.Reposition();
