@@ -32,12 +32,12 @@ public class LibraryScript : MonoBehaviour {
 	
 	private void	AddBookButton(Book a_Book)
 	{
-		BookButton temp = Instantiate(m_ButtonPrefab) as BookButton;
-		temp.transform.parent = m_BookList.transform;
-		temp.transform.localPosition = Vector3.zero;
-		temp.transform.localScale = Vector3.one;
+		BookButton bookButton = Instantiate(m_ButtonPrefab) as BookButton;
+		bookButton.transform.parent = m_BookList.transform;
+		bookButton.transform.localPosition = Vector3.zero;
+		bookButton.transform.localScale = Vector3.one;
 		
-		temp.InitBookButton(a_Book);
+		bookButton.InitBookButton(a_Book);
 		m_DictionaryOfBooks.Add(a_Book.m_BookTitle, a_Book.m_Book);
 	}
 	
