@@ -138,7 +138,7 @@ public class MerchantScript : MonoBehaviour
 		int[] equippedCounter = new int[PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems.Length];
 		foreach (var container in adv_InventoryManager.m_InventManager.GetContainers())
 		{
-			foreach (var v in container.m_ItemSlots)
+			foreach (var slotItem in container.m_ItemSlots)
 			{
 				// check to see if this is equipped. If it is, we need to store one copy in the inventory
 				bool _isEquipped = false;
@@ -148,7 +148,7 @@ public class MerchantScript : MonoBehaviour
 					adv_Equipment _Equipment = PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems[i];
 					if (_Equipment != null)
 					{
-						if (_Equipment.m_ItemTag == v.m_ItemTag)
+						if (_Equipment.m_ItemTag == slotItem.m_ItemTag)
 						{
 							// ok, so this thing is equipped, we need to store one in the inventory
 							if (equippedCounter[i] == 0)
@@ -159,23 +159,23 @@ public class MerchantScript : MonoBehaviour
 						}
 					}
 				}
-				if(_isEquipped && v.m_CurrentStack == 1)
+				if(_isEquipped && slotItem.m_CurrentStack == 1)
 					continue;
 
-				if (!(v is adv_Furniture))
+				if (!(slotItem is adv_Furniture))
 				{
-					if(v is adv_Armour && (v as adv_Armour).m_Slot == EquipmentSlot.TALISMAN)
+					if(slotItem is adv_Armour && (slotItem as adv_Armour).m_Slot == EquipmentSlot.TALISMAN)
 					{
 						continue;
 					}
 					
-					for(int j = 0; j < v.m_CurrentStack; ++j)
+					for(int j = 0; j < slotItem.m_CurrentStack; ++j)
 					{
 						// equipped items should be kept in the inventory
 						if( j == 0 && _isEquipped )
 							continue;
 						
-						DatabaseItem _Item = _db.GetDatabaseItem(v.m_ItemTag);
+						DatabaseItem _Item = _db.GetDatabaseItem(slotItem.m_ItemTag);
 						if(_Item != null)
 						{
 							m_ObjectsToSell.Add(_Item.ToItem());
