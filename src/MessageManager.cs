@@ -169,19 +169,19 @@ public class MessageManager : MonoBehaviour
 			// the current y position of the message
 			float currentY = 0.0f;
 			
-			foreach(Messages m1 in messageList) 
+			foreach(Messages message in messageList) 
 			{
 				// how many lines that message is taking up
-				float textRelativeSize = m1.textLabel.relativeSize.y;
+				float textRelativeSize = message.textLabel.relativeSize.y;
 				
 				// Stacking goes upward from m_StartY, or downward when m_BottomToTop is off.
 				if(m_BottomToTop)
 				{
-					m1.transform.localPosition = new Vector3(0, m_StartY + currentY, 0.0f);
+					message.transform.localPosition = new Vector3(0, m_StartY + currentY, 0.0f);
 				}
 				else
 				{
-					m1.transform.localPosition = new Vector3(0, m_StartY - currentY, 0.0f);
+					message.transform.localPosition = new Vector3(0, m_StartY - currentY, 0.0f);
 				}
 				
 				// increment the currentY so that the next message is further along
