@@ -132,12 +132,12 @@ public class GetOverHereSkill_g : Skill_2
 
                     // Making distance in percentage and push amount in percentage and calculating the push force amount
                     // Higher radius -> Lower push force | Lower radius -> Higher push force
-                    float PercentRadiu = Vector3.Distance(this.m_Owner.transform.position, _com.transform.position);
+                    float percentRadius = Vector3.Distance(this.m_Owner.transform.position, _com.transform.position);
                     // The fraction is 0 at the owner and 1 at the edge of the radius. For example,
                     // a target 2.5 away with radius 5 gives 0.5, so finalPushVal is half of
                     // m_PushAmount.
-                    PercentRadiu = PercentRadiu / this.m_RadiusOfEffect;
-                    float finalPushVal = (this.m_PushAmount * PercentRadiu);
+                    percentRadius = percentRadius / this.m_RadiusOfEffect;
+                    float finalPushVal = (this.m_PushAmount * percentRadius);
                     // Non-player targets take a full-strength physics impulse. Player targets are
                     // instead moved by a knockback condition scaled by their distance.
                     if (!(_com is PlayerCombatant))
