@@ -623,21 +623,21 @@ public class HoverTooltip : MonoBehaviour
         {
             if (a_Equipment is adv_Weapon)
             {
-                adv_Weapon a_Weapon = a_Equipment as adv_Weapon;
+                adv_Weapon itemAsWeapon = a_Equipment as adv_Weapon;
                 adv_Weapon slotAsWeapon = slot as adv_Weapon;
 
                 // Rounded to one decimal, as displayed, so 12.34 and 12.31 both become 12.3. They
                 // then compare equal and fall to the item value tie-break.
-                float weapondpside = (float)System.Math.Round(a_Weapon.GetDPS(), 1);
-                float slotdpside = (float)System.Math.Round(slotAsWeapon.GetDPS(), 1);
+                float weaponDPS = (float)System.Math.Round(itemAsWeapon.GetDPS(), 1);
+                float slotDPS = (float)System.Math.Round(slotAsWeapon.GetDPS(), 1);
 
-                if (slotdpside < weapondpside  //If new weapon has better dps or
-                    || (slotdpside == weapondpside && slotAsWeapon.m_ItemValue < a_Weapon.m_ItemValue))//Same DPS but belter value
+                if (slotDPS < weaponDPS  //If new weapon has better dps or
+                    || (slotDPS == weaponDPS && slotAsWeapon.m_ItemValue < itemAsWeapon.m_ItemValue))//Same DPS but belter value
                 {
                     ToReturn = "Item_BetterIcon";
                 }
-                else if (slotdpside > weapondpside 
-                    || (slotdpside == weapondpside && slotAsWeapon.m_ItemValue > a_Weapon.m_ItemValue))
+                else if (slotDPS > weaponDPS 
+                    || (slotDPS == weaponDPS && slotAsWeapon.m_ItemValue > itemAsWeapon.m_ItemValue))
                 {
                     ToReturn = "Item_WorseIcon";
                 }
@@ -648,14 +648,14 @@ public class HoverTooltip : MonoBehaviour
             }
             else
             {
-                adv_Armour a_Armour = a_Equipment as adv_Armour;
+                adv_Armour itemAsArmour = a_Equipment as adv_Armour;
                 adv_Armour slotAsArmour = slot as adv_Armour;
 
                 // Heavy armour is divided by 1.4 before comparing and both are rounded up. A heavy
                 // 70 becomes 50 and ties with a light 50, so item value decides.
-                float armourOnItem = Mathf.Ceil(a_Armour.OverallArmour());
+                float armourOnItem = Mathf.Ceil(itemAsArmour.OverallArmour());
                 float armourOnSlot = Mathf.Ceil(slotAsArmour.OverallArmour());
-                if(a_Armour.m_WeightClass == ArmourWeight.HEAVY)
+                if(itemAsArmour.m_WeightClass == ArmourWeight.HEAVY)
                 {
                     armourOnItem /= 1.4f;
                 }
@@ -667,12 +667,12 @@ public class HoverTooltip : MonoBehaviour
                 armourOnSlot = Mathf.CeilToInt(armourOnSlot);
 
                 if (armourOnSlot < armourOnItem  //If new Armour has better armour or
-                    || (armourOnSlot == armourOnItem && slotAsArmour.m_ItemValue < a_Armour.m_ItemValue))//Same armour but belter value
+                    || (armourOnSlot == armourOnItem && slotAsArmour.m_ItemValue < itemAsArmour.m_ItemValue))//Same armour but belter value
                 {
                     ToReturn = "Item_BetterIcon";
                 }
                 else if (armourOnSlot > armourOnItem
-                    || (armourOnSlot == armourOnItem && slotAsArmour.m_ItemValue > a_Armour.m_ItemValue))
+                    || (armourOnSlot == armourOnItem && slotAsArmour.m_ItemValue > itemAsArmour.m_ItemValue))
                 {
                     ToReturn = "Item_WorseIcon";
                 }
