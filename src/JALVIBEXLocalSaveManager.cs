@@ -87,15 +87,15 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
                 {
                     // Any int is cast straight to the enum without a range check. A value with no
                     // matching member stays as an unnamed enum value.
-                    int m_I = a_US.DeserializeInt();
-                    this.GameStatus = (JALVIBEXServerManager.GameStates)m_I;
+                    int m_GameStatusValue = a_US.DeserializeInt();
+                    this.GameStatus = (JALVIBEXServerManager.GameStates)m_GameStatusValue;
                     this.GameSettings = a_US.DeserializeString();
                     this.ObstacleCourseHighScore = a_US.DeserializeInt();
                     this.QuestCompletedTotal = a_US.DeserializeInt();
                     this.PlayTime = a_US.DeserializeInt();
                     this.EnemiesDefeated = a_US.DeserializeInt();
-                    long m_L = a_US.DeserializeLong();
-                    this.LastBonusAt = DateTime.FromBinary(m_L); 
+                    long m_LastBonusAtBinary = a_US.DeserializeLong();
+                    this.LastBonusAt = DateTime.FromBinary(m_LastBonusAtBinary); 
                     this.CurrencyAmount_Gold = a_US.DeserializeInt();
                     this.CurrencyAmount_GreenheartTokens = a_US.DeserializeInt();
                     this.CurrencyAmount_GoldTotal = a_US.DeserializeInt();
@@ -166,10 +166,10 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
                     {
                         for (int i = 0; i < m_Count; i++)
                         {
-                            string m_S = a_US.DeserializeString();
-                            int m_I = a_US.DeserializeInt();
+                            string m_Key = a_US.DeserializeString();
+                            int m_Value = a_US.DeserializeInt();
 
-                            this.Add(m_S, m_I);
+                            this.Add(m_Key, m_Value);
                         }
                     }
                     return true;
@@ -311,8 +311,8 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
                     this.CriticalHit = a_US.DeserializeInt();
                     this.Movement = a_US.DeserializeFloat();
                     this.Armor = a_US.DeserializeFloat();
-                    long m_L = a_US.DeserializeLong();
-                    this.LastUpdatedDateTime = DateTime.FromBinary(m_L);
+                    long m_LastUpdatedBinary = a_US.DeserializeLong();
+                    this.LastUpdatedDateTime = DateTime.FromBinary(m_LastUpdatedBinary);
 
                     // Files older than version 2 stop before this field, so it is only read for
                     // version 2 and later. In older files it is left null.
@@ -441,10 +441,10 @@ public class JALVIBEXLocalSaveManager : MonoBehaviourSingletonPersistent<JALVIBE
             // ToString uses the current culture's date format. Anything parsing this value later
             // depends on that culture.
             m_Dictionary.Add("updated_at", this.Character.LastUpdatedDateTime.ToString());
-            Dictionary<string, object> m_Dictionary2 = new Dictionary<string, object>();
+            Dictionary<string, object> m_AvatarDictionary = new Dictionary<string, object>();
             // The avatar url is the bare local file name, not a path or a web address.
-            m_Dictionary2.Add("url", AVATAR_FILE_NAME);
-            m_Dictionary.Add("avatar", m_Dictionary2);
+            m_AvatarDictionary.Add("url", AVATAR_FILE_NAME);
+            m_Dictionary.Add("avatar", m_AvatarDictionary);
             return m_Dictionary;
         }
     }
