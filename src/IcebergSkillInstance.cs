@@ -106,12 +106,12 @@ public class IcebergSkillInstance : SkillInstance
     {
         if (m_IsEnabled && m_SkillLevel > 0)
         {
-            Combatant c = other.GetComponentInChildren<Combatant>();
-            if (c != null)
+            Combatant combatant = other.GetComponentInChildren<Combatant>();
+            if (combatant != null)
             {
                 // At level 2 or above, the owner touching the ice turns on shoving, and any other
                 // combatant takes impact damage.
-                if (c == m_Owner && m_SkillLevel >= 2)
+                if (combatant == m_Owner && m_SkillLevel >= 2)
                 {
                     m_Shoving = true;
                 }
@@ -125,7 +125,7 @@ public class IcebergSkillInstance : SkillInstance
                     // half of m_CollideMaxDamage before skill scaling.
                     float fDamage = m_CollideMaxDamage * (m_Rigidbody.velocity.magnitude / m_MaxVelocity);
                     atk.m_PureDamage = atk.m_FinalDamage = Mathf.CeilToInt(m_Owner.CalculateSkillStat(m_Owner.m_Level, fDamage, false));
-                    c.GetAttacked(atk, false);
+                    combatant.GetAttacked(atk, false);
                 }
             }
         }
@@ -135,10 +135,10 @@ public class IcebergSkillInstance : SkillInstance
     {
         if (m_IsEnabled)
         {
-            Combatant c = other.GetComponentInChildren<Combatant>();
-            if (c != null)
+            Combatant combatant = other.GetComponentInChildren<Combatant>();
+            if (combatant != null)
             {
-                if (c == m_Owner)
+                if (combatant == m_Owner)
                 {
                     m_Shoving = false;
                 }
