@@ -440,15 +440,15 @@ public partial class Helper
 	
 	public static T GetComponentInHierarchyUp<T>( GameObject node ) where T : Component
 	{
-		T coolThing = node.GetComponent<T>();
+		T foundComponent = node.GetComponent<T>();
 		
 		// Checks the node and then each ancestor up to the root; returns null if none match.
-		while (node != null && coolThing == null)
+		while (node != null && foundComponent == null)
 		{
 			if (node.transform.parent != null)
 			{
 				node = node.transform.parent.gameObject;
-				coolThing = node.GetComponent<T>();
+				foundComponent = node.GetComponent<T>();
 			}
 			else
 			{
@@ -456,15 +456,15 @@ public partial class Helper
 			}
 		}
 		
-		return coolThing;
+		return foundComponent;
 	}
 	
 	
 	public static T GetComponentInHierarchyDown<T>( GameObject node ) where T : Component
 	{
-		T coolThing = node.GetComponent<T>();
+		T foundComponent = node.GetComponent<T>();
 		
-		if (coolThing == null)
+		if (foundComponent == null)
 		{
 			Transform transform = node.transform;
 			
@@ -473,9 +473,9 @@ public partial class Helper
 			{
 				if( _Child != null )
 				{
-					coolThing = _Child.GetComponent<T>();
+					foundComponent = _Child.GetComponent<T>();
 					
-					if (coolThing != null)
+					if (foundComponent != null)
 					{
 						break;
 					}
@@ -483,7 +483,7 @@ public partial class Helper
 			}
 		}
 		
-		return coolThing;
+		return foundComponent;
 	}
 	
 	
