@@ -194,15 +194,15 @@ public partial class Helper
 	public static bool IsMultiplayerSceneReady()
 	{
 		// MULTIPLAYER CASE
-		if ( InMultiplayerScene( 0 ) == true )
+		if ( InMultiplayerScene( Helper.MultiplayerSceneType.Any ) == true )
 		{
 			// Scene 1 and 2 checks are exclusive, so only the loaded scene's room manager is read.
-			if ( InMultiplayerScene( 1 ) == true &&
+			if ( InMultiplayerScene( Helper.MultiplayerSceneType.Raid ) == true &&
 				MultiplayerRoomManager.Instance.m_Started == false )
 			{
 				return false;
 			}
-			else if ( InMultiplayerScene( 2 ) == true &&
+			else if ( InMultiplayerScene( Helper.MultiplayerSceneType.PvP ) == true &&
 					MultiplayerRoomManager_Base.Instance.m_Started == false )
 			{
 				return false;

@@ -193,7 +193,7 @@ public class IngameCursor : MonoBehaviour
 		if(JALVIBEXApplication.loadedLevelName == "scGameLevel_Dungeon" ||
 			JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" ||
 			JALVIBEXApplication.loadedLevelName == "scTutorial" ||
-			Helper.InMultiplayerScene(0))
+			Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			m_InDungeon = true;
 			m_PlayerObject = FindObjectOfType(typeof(PlayerCombatant)) as PlayerCombatant;

@@ -277,7 +277,7 @@ public class LeechSkillInstance : SkillInstance
             else
             {
                 // In this multiplayer scene check, pets on the other side are never damaged.
-                if (component is PetCombatant && Helper.InMultiplayerScene(2))
+                if (component is PetCombatant && Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
                 {
                     return; 
                 }

@@ -112,7 +112,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
         {
             // A non-host client in a multiplayer scene does no target search of its own. It only
             // mirrors the enemy that detection currently holds.
-            if (Helper.InMultiplayerScene(0) == true && MultiplayerPhotonManager.IsHost == false)
+            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == true && MultiplayerPhotonManager.IsHost == false)
             {
                 m_Target = m_AIManager.m_Detection.CurrentEnemy;
             }
@@ -123,7 +123,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
             {
                 // FindEnemy runs only outside multiplayer scenes. Inside them the current enemy is
                 // read but not searched for again.
-                if (Helper.InMultiplayerScene(0) == false)
+                if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false)
                 {
                     m_AIManager.m_Detection.FindEnemy();
                 }
@@ -152,7 +152,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
                 // its centre. The melee range is then rewritten as the radius plus 0.5. For
                 // example, a radius of 1 gives a range of 1.5. This overwrites any range set in
                 // the inspector or by overrides.
-                if (Helper.InMultiplayerScene(2) == true)
+                if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) == true)
                 {
                     CapsuleCollider capsule = m_Target.GetComponent<CapsuleCollider>();
 
@@ -284,7 +284,7 @@ public class MeleeAtkBehaviour : BaseBehaviour
             }
 
             m_AIManager.m_SteeringAgent.m_arrivalDistance = m_MeleeRange;
-            if (Helper.InMultiplayerScene(2))
+            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
             {
                 // In this scene, arrival is 0.7 short of the melee range, so the character keeps
                 // closing in until it is inside striking distance.

@@ -939,7 +939,7 @@ public class MultiplayerLobbyManager : MonoBehaviour
 			PhotonNetwork.player.SetCustomProperties(_hashTable);
 
 			while(PhotonNetwork.room != null
-			   && !Helper.InMultiplayerScene(0))
+			   && !Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 			{
 				yield return new WaitForSeconds(2.0f);
 				

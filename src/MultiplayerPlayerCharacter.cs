@@ -145,8 +145,8 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
 
         m_LastHealth = m_PlayerCombatant.CurrentHealth;
 
-        m_InMultiplayerScene = Helper.InMultiplayerScene(0);
-        m_InMultiplayerScene1 = Helper.InMultiplayerScene(1);
+        m_InMultiplayerScene = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any);
+        m_InMultiplayerScene1 = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid);
         m_InCourtyardScene = Helper.InCourtyardScene();
 
         m_MinTimeBetweenSends = ConstantsHolder.instance.GetByTag("Courtyard_MinTimeBetweenSends").m_Float;
@@ -525,7 +525,7 @@ public class MultiplayerPlayerCharacter : MonoBehaviour
         if(!m_InMultiplayerScene && !m_InCourtyardScene)
             return;
         
-        if(Helper.InMultiplayerScene(2))
+        if(Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
         {
             m_ForceSyncTimer += Time.deltaTime;
 

@@ -600,8 +600,8 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
             Debug.Log("Setting player [" + a_Player.name + "] to the dead zone!");
             a_Player.m_InDeadZone = true;
             // Pets are moved to the dead zone only outside the scene checked by
-            // InMultiplayerScene(2).
-            if (!Helper.InMultiplayerScene(2))
+            // InMultiplayerScene(Helper.MultiplayerSceneType.PvP).
+            if (!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
             {
                 if (a_Player.m_PetManager.m_PetCombatant == null)
                 {
@@ -1008,7 +1008,7 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
                     {
                         _JoiningMidGame = true;
                         Debug.LogWarning("SETUP_HP_BARS - Player " + _PlayerCombatants[ctr].name + " is apparently joining mid-game");
-                        if (!Helper.InMultiplayerScene(2))
+                        if (!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
                         {
                             SetToDeadZone(_PlayerCombatants[ctr]);
                         }
@@ -1017,7 +1017,7 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
                     {
                         _InRespawnZone = true;
                         Debug.LogWarning("SETUP_HP_BARS - Player " + _PlayerCombatants[ctr].name + " is apparently defeated");
-                        if ( !Helper.InMultiplayerScene(2))
+                        if ( !Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
                         {
                             SetToDeadZone(_PlayerCombatants[ctr]);
                         }

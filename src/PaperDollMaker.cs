@@ -1763,7 +1763,7 @@ public class PaperDollMaker : MonoBehaviour
             m_ExtraMeshes.Add(_Cloak);
 			
 			// If this is in the versus mode, delete this armour so that teams can tweak their own if they want
-			if(Helper.InMultiplayerScene(2))
+			if(Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 			{
 				// In multiplayer scene 2, the cloak is removed again, before merging, for
 				// combatants whose allegiance is 1.

@@ -28,7 +28,7 @@ public class PauseMenu : MonoBehaviour
 	private void Settings ()
 	{
         // If the game manager exists then change it's state, otherwise do it manually
-		if (Helper.InMultiplayerScene(0) == false)
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false)
 		{
 			if (m_DungeonManager != null)
 			{
@@ -41,7 +41,7 @@ public class PauseMenu : MonoBehaviour
 		}
 		
 		// Hide all the UI
-		if (Helper.InMultiplayerScene(0) == false)
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false)
 		{
 			foreach (GameObject thingToHide in m_ThingsToHide)
 			{
@@ -50,7 +50,7 @@ public class PauseMenu : MonoBehaviour
 		}
 
         // Always hide chat window when settings is open
-        if (Helper.InMultiplayerScene(0))
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
             ChatMP.Instance.HideAllChat(true);
 		}
@@ -64,7 +64,7 @@ public class PauseMenu : MonoBehaviour
 	private void UnSettings()
 	{
 		// If the game manager exists then change it's state, otherwise do it manually
-		if (Helper.InMultiplayerScene(0) == false)
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false)
 		{
 			if (m_DungeonManager != null)
 			{
@@ -77,13 +77,13 @@ public class PauseMenu : MonoBehaviour
 		}
 
         // Show chat window again when settings is closed
-        if (Helper.InMultiplayerScene(0))
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
         {
             ChatMP.Instance.HideAllChat(false);
         }
 
         // Show all the UI
-        if (Helper.InMultiplayerScene(0) == false)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false)
 		{
 			foreach (GameObject thingToHide in m_ThingsToHide)
 			{

@@ -129,7 +129,7 @@ public class PhotonChatManager : MonoBehaviour, IChatClientListener
                 }
                 // Messages still arrive in other scenes but are only displayed in the multiplayer
                 // or courtyard scenes.
-                if(Helper.InMultiplayerScene(0) || Helper.InCourtyardScene())
+                if(Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) || Helper.InCourtyardScene())
                 {
                     bool skipMessageAsSent = false;
                     if (sender == PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_AccountName)

@@ -598,14 +598,14 @@ public class PlayerBaseCombatData
 				Debug.LogError("[PlayerBaseCombatData] Applying equipment award for leveling up during solo quest");
 				MonoBehaviourSingleton<LootManager>.Instance.AddLevelUpItemDropTagToList(thisLevel);
 			}
-			else if (Helper.InMultiplayerScene(1))
+			else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid))
 			{
 				// LEVEL 41 EXCEPTION ONLY
 				// coop quest
 				Debug.LogError("[PlayerBaseCombatData] Applying equipment award for leveling up during co-op multiplayer game");
 				MultiplayerRoomManager.Instance.AwardUniqueOrLegendaryLootOnNextWaveEnd();
 			}
-			else if (Helper.InMultiplayerScene(2))
+			else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 			{
 				// LEVEL 41 EXCEPTION ONLY
 				// PVP quest
@@ -626,14 +626,14 @@ public class PlayerBaseCombatData
 				// managers choose the amount.
 				MonoBehaviourSingleton<LootManager>.Instance.AddLevelUpTokenAwardToList(3);
 			}
-			else if (Helper.InMultiplayerScene(1))
+			else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid))
 			{
 				// LEVEL 41 EXCEPTION ONLY
 				// coop quest
 				Debug.LogError("[PlayerBaseCombatData] Applying greenheart tokens award for leveling up during co-op multiplayer game");
 				MultiplayerRoomManager.Instance.ApplyGreenheartTokensRewardOnNextWaveEnd();
 			}
-			else if (Helper.InMultiplayerScene(2))
+			else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 			{
 				// LEVEL 41 EXCEPTION ONLY
 				// PVP quest

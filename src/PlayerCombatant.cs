@@ -197,12 +197,12 @@ public class PlayerCombatant : Combatant {
 	protected override void Awake() {
         // Only the local single-player hero becomes the singleton. Multiplayer and courtyard
         // players never overwrite it.
-        if (Helper.InMultiplayerScene(0) == false && Helper.InCourtyardScene() == false)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) == false && Helper.InCourtyardScene() == false)
         {
             m_Instance = this;
         }
 
-        if (Helper.InMultiplayerScene(2) == true)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) == true)
         {
             SetupPvP();
         }
@@ -352,7 +352,7 @@ public class PlayerCombatant : Combatant {
     {
         get
         {
-            if (Helper.InMultiplayerScene(2) == true)
+            if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) == true)
             {
                 if (m_IsNetworkedPlayer == true)
                 {
@@ -1135,7 +1135,7 @@ public class PlayerCombatant : Combatant {
 
         InitHealthBarForegroundSprite();
 
-        if (Helper.InMultiplayerScene(2) == false)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) == false)
         {
             InitArmorPerks();
         }
@@ -1149,9 +1149,9 @@ public class PlayerCombatant : Combatant {
             m_MultiplayerCombatantID = m_MultiplayerController.m_PhotonView.viewID;
         }
 
-        m_InMultiplayer = Helper.InMultiplayerScene(0);
-        m_InMultiplayer1 = Helper.InMultiplayerScene(1);
-        m_InMultiplayer2 = Helper.InMultiplayerScene(2);
+        m_InMultiplayer = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any);
+        m_InMultiplayer1 = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid);
+        m_InMultiplayer2 = Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP);
         m_InCourtyard = Helper.InCourtyardScene();
 
         // The tutorial slow is applied by re-setting the speed through the CurrentSpeed setter.
@@ -2362,7 +2362,7 @@ public class PlayerCombatant : Combatant {
     private IEnumerator DelayedStopDeathAnimation()
     {
 
-        if (Helper.InMultiplayerScene(2) == false)
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP) == false)
         {
             // The death pose is held for 4 seconds, or 7 in the versus scene.
             yield return new WaitForSeconds(4);

@@ -154,7 +154,7 @@ public class RangedWeaponSkill_2 : WeaponSkill_2
 
 		if ( m_Owner is PlayerCombatant )
 		{
-			if ( Helper.InMultiplayerScene(0) ) 
+			if ( Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any) ) 
 			{
 				PlayerCombatant playerCombatant = ( m_Owner as PlayerCombatant );
 				unquePerk = playerCombatant.PlayerEquipmentData.m_EquippedItems[ RANGED_WEAPON_SLOT ].m_Perk;

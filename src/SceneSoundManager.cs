@@ -102,7 +102,7 @@ public class SceneSoundManager : MonoBehaviour
 		dbSoundAssets = new Dictionary<string, DatabaseSoundAsset>();
 		m_SoundsList = new Dictionary<string, SoundClip>();
 		//Find all enemies possible moves
-		if (JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(0))
+		if (JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			EnemyManager enemyManager = EnemySpawnManager.instance.GetEnemyManager();
 			Dictionary<string, List<AIController>> allEnemyAIControllers = enemyManager.GetEnemyAIControllers();
@@ -123,7 +123,7 @@ public class SceneSoundManager : MonoBehaviour
 				}
 			}
 		}
-		else if (Helper.InMultiplayerScene(1))
+		else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid))
 		{
 			foreach (DatabaseSoundAsset item in DatabaseManagerSpiritAnimals.m_DatabaseData.m_SoundAssetDatabase)
 			{
@@ -135,7 +135,7 @@ public class SceneSoundManager : MonoBehaviour
 				}
 			}
 		}
-		else if (Helper.InMultiplayerScene(2))
+		else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 		{
 			foreach (DatabaseSoundAsset item in DatabaseManagerSpiritAnimals.m_DatabaseData.m_SoundAssetDatabase)
 			{
@@ -151,7 +151,7 @@ public class SceneSoundManager : MonoBehaviour
 			}
 		}
 		//Find Players possible moves
-		if (!Helper.InMultiplayerScene(0))
+		if (!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			PlayerCombatant playerCombatant = (PlayerCombatant)FindObjectOfType(typeof(PlayerCombatant));
 			if (playerCombatant != null)
@@ -191,7 +191,7 @@ public class SceneSoundManager : MonoBehaviour
 		}
 		//Load BG music of the tile-Set, make sure the sounds are played when the level is loaded
 		List<string> musicTags = new List<string>();
-		if (JALVIBEXApplication.loadedLevelName != "scGameLevel_Room" && JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(0))
+		if (JALVIBEXApplication.loadedLevelName != "scGameLevel_Room" && JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			DatabaseTileSet currentSet = DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseTileSet(QuestManager.m_Instance.GetMainQuest().GetActiveTileSetTag());
 			if (currentSet != null)
@@ -204,7 +204,7 @@ public class SceneSoundManager : MonoBehaviour
 				musicTags = new List<string>();
 			}
 		}
-		else if(JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || Helper.InMultiplayerScene(0))
+		else if(JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			musicTags.Add("musicBossBattle1");
 			musicTags.Add("musicBossBattle2");
@@ -322,7 +322,7 @@ public class SceneSoundManager : MonoBehaviour
 		yield return null;
 
 		//we should only really need to wait for the player, but having this allows us to really easily change back to waiting for enemies too
-		if (!Helper.InMultiplayerScene(0))
+		if (!Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			// Waits until player skills, enemies and, in the dungeon scene, the maze are all
 			// ready. The loop has no timeout.
@@ -353,7 +353,7 @@ public class SceneSoundManager : MonoBehaviour
 		LoadSoundClips();
 		// These conditions must match the music choice in CheckSoundsAssets, or the chosen track's
 		// bundle may not be loaded.
-		if (m_IsDungeon && JALVIBEXApplication.loadedLevelName != "scTutorial" && JALVIBEXApplication.loadedLevelName != "scGameLevel_Room" && JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(0))
+		if (m_IsDungeon && JALVIBEXApplication.loadedLevelName != "scTutorial" && JALVIBEXApplication.loadedLevelName != "scGameLevel_Room" && JALVIBEXApplication.loadedLevelName != "TreasureRoom" && !Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
 		{
 			DatabaseTileSet currentSet = DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseTileSet(QuestManager.m_Instance.GetMainQuest().GetActiveTileSetTag());
 			List<string> musicTags;
@@ -374,7 +374,7 @@ public class SceneSoundManager : MonoBehaviour
 				m_SoundManager.PlaySound(level_music);
 			}
 		}
-		else if(JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || Helper.InMultiplayerScene(0))
+		else if(JALVIBEXApplication.loadedLevelName == "scGameLevel_Room" || Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
         {
 			int randNum = Random.Range(1, 4);
 			string level_music = "musicBossBattle" + randNum.ToString();

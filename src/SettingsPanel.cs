@@ -254,7 +254,7 @@ public class SettingsPanel : MonoBehaviour
 		// paths must unsubscribe to avoid double calls.
 		m_SimplePopup.OnAcceptButtonClicked += ReallyExitMultiplayer;
 		m_SimplePopup.OnCancelButtonClicked += CancelExitMultiplayer;
-		if (Helper.InMultiplayerScene(2))
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 		{
 			m_SimplePopup.InitPopup("Exit Multiplayer", "Are you sure you want to exit?\nYou will lose any [FFE26E]XP[-] you've gained from this Versus match.", "Yes", "Cancel");
 		}
@@ -282,7 +282,7 @@ public class SettingsPanel : MonoBehaviour
 	{
 		// In the second multiplayer mode the player's own saved equipment is given back to the
 		// combatant before leaving.
-		if (Helper.InMultiplayerScene(2))
+		if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP))
 		{
 			PlayerCombatant.m_Instance.ReceiveEquipment(PersistentPlayerData.m_PlayerData.m_PlayerEquipment.m_EquippedItems);
 			PlayerCombatant.m_Instance.Start();
@@ -290,11 +290,11 @@ public class SettingsPanel : MonoBehaviour
 
 		if (!a_Failed)
 		{
-			if (Helper.InMultiplayerScene(1))
+			if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Raid))
 			{
 				AppMeasurementBinding.SpiritAnimals_MultiplayerPlayerQuit(MultiplayerPhotonManager.Instance.m_PlayerCombatants.Count, MultiplayerRoomManager.Instance.CurrentWaveNum + 1, MultiplayerRoomManager.Instance.GetCurrentWaveName, PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level, DatabaseUpdater.GetDatabaseABTestName(), DatabaseUpdater.GetDatabaseABIndex(), DatabaseUpdater.GetDatabaseABBucketName(), PersistentPlayerData.m_PlayerData.m_PlayerProfile.m_CharacterId);
 			}
-			else if (Helper.InMultiplayerScene(2)) {
+			else if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.PvP)) {
 				//send some analytics data this way, because there's no dungeon state (theres' a score on the back end, the win and lose counts are logged in profile
 				int _TeamRedPlayers = -1;
 				int _TeamBluePlayers = -1;

@@ -168,7 +168,7 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
         SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
         
         // Keeps the combined mesh animating when off camera in that scene.
-        if (Helper.InMultiplayerScene(0))
+        if (Helper.InMultiplayerScene(Helper.MultiplayerSceneType.Any))
         {
         	r.updateWhenOffscreen = true;
         }
