@@ -49,17 +49,17 @@ public class AnDVictoryOrDefeatmanager : MonoBehaviour
 		
 		// At level 300 or above the experience is pinned to the level 300 total; the cap popup
 		// shows only when the dungeon was entered at 299.
-		if(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300 && DungeonStateManager.instance.LvlStartDungeon == 299){
-			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+		if(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL && DungeonStateManager.instance.LvlStartDungeon == 299){
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
 			m_LevelCapPopup.SetActive(true);
-		}else if(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300){
-			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+		}else if(PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL){
+			PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
 			m_ExpBar.valueLabel.text = "Maximum Level";
 		}
 		
 		// Players below 300 earn wave experience from whichever room manager exists; at 300
 		// expGained stays 0.
-		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300)
+		if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL)
 		{
 			if (MultiplayerRoomManager2.Instance != null)
             {
@@ -119,7 +119,7 @@ public class AnDVictoryOrDefeatmanager : MonoBehaviour
 		float minXPAfter = PlayerBaseCombatData.GetAdditionalExpToLevel(levelBefore);
 		float minXPBefore = 0;
 
-		m_IsMaxLevel = (levelAfter == 300);
+		m_IsMaxLevel = (levelAfter == Constants.MAX_LEVEL);
 
 		Vector3 localPos = new Vector3();
 		localPos.x = m_ProgressBarTransform.localScale.x;

@@ -161,7 +161,7 @@ public class CheatManager : MonoBehaviour
     {
         int oldLevel = PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level;
         // Level 300 is treated as the cap here; at or above it no experience is added.
-        if (oldLevel >= 300)
+        if (oldLevel >= Constants.MAX_LEVEL)
         {
             SetLogText("Sorry, I can't level you up any more, you're at (or greater than) the level cap of Level " +
                            oldLevel + "!");

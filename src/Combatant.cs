@@ -966,7 +966,7 @@ public class Combatant : AttackableObject2
 			if (m_GameObject.activeSelf)
 			{
 				// The 300 guard and the branch limit scaled popup numbers to multiplayer.
-				if (l_LocalLevel < 300 && Helper.InMultiplayerScene())
+				if (l_LocalLevel < Constants.MAX_LEVEL && Helper.InMultiplayerScene())
 				{
                     //PvE floaty text
 					float l_DeltaHealthPercentage = ((newHP - prevHP) / m_MaxHealth);

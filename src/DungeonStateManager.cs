@@ -220,7 +220,7 @@ public class DungeonStateManager : MonoBehaviour
 
 		// Level 300 is the cap. At or above it, the bars are shown full and no XP fraction is
 		// worked out.
-		if (this.lvlAtStartDungeon < 300)
+		if (this.lvlAtStartDungeon < Constants.MAX_LEVEL)
 		{
 			//do some light processing to see what XP bar should be at.
 			currXpThisLevel = this.expAtStartDungeon - PlayerBaseCombatData.GetTotalExpToLevel (this.lvlAtStartDungeon);
@@ -241,7 +241,7 @@ public class DungeonStateManager : MonoBehaviour
 			if (m_ExpBars != null)
 			{
 				m_ExpBars.m_ExpBar.sliderValue = 1.0f;
-				m_ExpBars.m_ExpLabel.text = "You have reached the maximum level of " + (300).ToString();
+				m_ExpBars.m_ExpLabel.text = "You have reached the maximum level of " + Constants.MAX_LEVEL.ToString();
 			}
 		}
 
@@ -292,7 +292,7 @@ public class DungeonStateManager : MonoBehaviour
 		if (m_ExpBars != null)
 		{
 			//0.0 - 1.0
-			if(this.lvlAtStartDungeon < 300)
+			if(this.lvlAtStartDungeon < Constants.MAX_LEVEL)
 			{
 				// The swap happens only once per run, the first time the gained XP pushes past
 				// this level's requirement. After that, m_WillLevel keeps this branch from running
@@ -327,7 +327,7 @@ public class DungeonStateManager : MonoBehaviour
 			{
 				//bars stay full. Also - level to max level!
 				m_ExpBars.m_ExpBar.sliderValue = 1.0f;
-				m_ExpBars.m_ExpLabel.text = "You have reached the maximum level of " + (300).ToString();
+				m_ExpBars.m_ExpLabel.text = "You have reached the maximum level of " + Constants.MAX_LEVEL.ToString();
 			}
 		}
 	}

@@ -139,7 +139,7 @@ public class GenericDlgBox : MonoBehaviour
         float minXPBefore = 0.0f;
 
         // Level 300 is treated as the cap: no gain sound and no live bar updates.
-        m_IsMaxLevel = levelAfter == 300;
+        m_IsMaxLevel = levelAfter == Constants.MAX_LEVEL;
 
         m_CurrentLevelLabel.text = levelBefore.ToString();
 

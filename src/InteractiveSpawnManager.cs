@@ -317,7 +317,7 @@ public class InteractiveSpawnManager : MonoBehaviour
                 {
                     chestPrefab = m_GoldOnlyChest;
                 }
-                else if( randomValue < ( goldWeight + xpWeight ) && PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300 )
+                else if( randomValue < ( goldWeight + xpWeight ) && PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL )
                 {
                     chestPrefab = m_XPOnlyChest;
                 }
@@ -419,7 +419,7 @@ public class InteractiveSpawnManager : MonoBehaviour
                             {
                                 lootChestToSpawn = m_GoldOnlyChest;
                             }
-                            else if( randomValue < ( goldWeight + xpWeight ) && PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300 )
+                            else if( randomValue < ( goldWeight + xpWeight ) && PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL )
                             {
                                 lootChestToSpawn = m_XPOnlyChest;
                             }

@@ -221,7 +221,7 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
 
         // BASICALLY: if the player is level 299 and needs 4 experience to get to level 300 while in the dungeon and
         // experienceAchieved + tokenExperience would turn their level to 300 or less, stop dropping more XP TOKENS
-        if (currentDungeonLevel < 300 && PlayerBaseCombatData.GetTotalExpToLevel(currentDungeonLevel + 2) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP > DungeonStateManager.instance.expGainedInDungeon + mainQuestExpReward + expToGive)
+        if (currentDungeonLevel < Constants.MAX_LEVEL && PlayerBaseCombatData.GetTotalExpToLevel(currentDungeonLevel + 2) - PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP > DungeonStateManager.instance.expGainedInDungeon + mainQuestExpReward + expToGive)
         {
             //choose the type of XP token here :p
             int index = UnityEngine.Random.Range(0, 4);
@@ -855,7 +855,7 @@ public class LootManager : MonoBehaviourSingleton<LootManager>
         if(addXP)
         {
             // cappedLevel is at most 40, so this check always passes.
-            if(cappedLevel < 300)
+            if(cappedLevel < Constants.MAX_LEVEL)
             {
                 int expToGive = (int)(BaseExpDrop * (cappedLevel > 1 ? Mathf.Pow(ExpDropIncreaseFactor, cappedLevel - 1) : 1));
                 expToGive = expToGive * 3;

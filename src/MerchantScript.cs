@@ -1233,7 +1233,7 @@ public class MerchantScript : MonoBehaviour
 			var mysteryBox = GetMysteryBox();
 			m_ItemStorage.Instantiate(mysteryBox, true);
 			if (!PersistentPlayerData.m_PlayerData.m_ExperienceMultiplierItemTrackingData.HasExperienceDoublerActive() && 
-				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < 300)
+				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level < Constants.MAX_LEVEL)
 			{
 				var expItem = GetExperienceMultiplierItem();
 				m_ItemStorage.Instantiate(expItem, true);

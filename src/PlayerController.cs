@@ -1016,7 +1016,7 @@ public class PlayerController : MonoBehaviour {
         PersistentPlayerData.m_PlayerData.m_PlayerCombat.AddExp(totalExperience, true);
 
         // Calculate the difference.
-        if(iStartingAnimalLevel == 300)
+        if(iStartingAnimalLevel == Constants.MAX_LEVEL)
         {
             GenericDlgBox.m_GenericDialogueBox.m_ExpToNextLvlLabel.text = "Max Level reached!";
         }
@@ -1026,9 +1026,9 @@ public class PlayerController : MonoBehaviour {
             GenericDlgBox.m_GenericDialogueBox.m_ExpToNextLvlLabel.text = difference.ToString("N0") + " exp. until the next level";
             // If AddExp pushed the level to 300 or higher, experience is pinned to the level-300
             // total. The label then shows the maximum instead of a negative difference.
-            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300)
+            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL)
             {
-                PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+                PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
                 GenericDlgBox.m_GenericDialogueBox.m_ExpToNextLvlLabel.text = "Max Level reached!";
                 GenericDlgBox.m_GenericDialogueBox.m_ExperienceBar.valueLabel.text = "Maximum Level";
             }

@@ -349,12 +349,12 @@ public class QuestItemList : MonoBehaviour {
             // Exp is pinned to the level-300 total at the cap. The popup shows only when this
             // dungeon crossed from 299, so it appears once. An earlier capped player instead sees
             // zero exp.
-            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300 && DungeonStateManager.instance.LvlStartDungeon == 299) {
-                PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+            if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL && DungeonStateManager.instance.LvlStartDungeon == 299) {
+                PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
                 m_ExpTillNextLabel.text = "Max Level reached!";
                 m_LevelCapPopup.SetActive(true);
-            } else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= 300) {
-				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(300);
+            } else if (PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_Level >= Constants.MAX_LEVEL) {
+				PersistentPlayerData.m_PlayerData.m_PlayerCombat.m_CurrentEXP = PlayerBaseCombatData.GetTotalExpToLevel(Constants.MAX_LEVEL);
                 m_ExpTillNextLabel.text = "Max Level reached!";
                 m_ExpText.text = "0";
                 
@@ -445,7 +445,7 @@ public class QuestItemList : MonoBehaviour {
 
 		Vector3 localPos = m_ExperienceGainParticleSystem.transform.localPosition;
 
-		m_IsMaxLevel = (levelAfter == 300);
+		m_IsMaxLevel = (levelAfter == Constants.MAX_LEVEL);
 
 		// start position
 		localPos.x = m_ProgressBarTransform.localScale.x;

@@ -28,7 +28,7 @@ public class QuickNavExpBar : MonoBehaviour
 
         // Below level 300 the bar shows experience gained within this level; 300 and above show a
         // full bar.
-        if ( currentLevel < 300 )
+        if ( currentLevel < Constants.MAX_LEVEL )
         {
             // Total experience minus the total needed to reach this level, e.g. 1250 total with
             // 1000 to reach it gives 250.
@@ -46,7 +46,7 @@ public class QuickNavExpBar : MonoBehaviour
         else //Player is the level cap
         {
             m_ExpBar.sliderValue = 1.0f;
-            m_ExpText.text = "You have reached the maximum level of " + 300.ToString ();
+            m_ExpText.text = "You have reached the maximum level of " + Constants.MAX_LEVEL.ToString ();
         }
 
         UpdateDoubleXpGUI ();
