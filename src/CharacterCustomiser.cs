@@ -341,6 +341,10 @@ public class CharacterCustomiser : MonoBehaviour
     void SetGender(bool a_bMale)
     {
         m_ShowingMale = a_bMale;
+        if (CurrentHair == null)
+        {
+            m_CurrentHairIndex = 0;
+        }
         UpdateHairMesh();
         ChangeGender();
         UpdateHairColour();

@@ -61,6 +61,30 @@ public class JobsCharacterTests
 	}
 
 	[Fact]
+	public void ChangingGenderWithAHairStyleTheOtherGenderHasNotGivesItAHairStyleOfItsOwn()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.PlayAsGuest();
+			World.Frames(30);
+			bool wasMale = Label("GenderText") == "MALE";
+			// The other gender has fewer hair styles than the shown one's second, which is chosen.
+			CharacterCustomiser customiser = Object.FindObjectOfType<CharacterCustomiser>();
+			if (wasMale)
+				customiser.m_FemaleHairOptions = new[] { "AvatarCreator/HairStyle/F_hair1_prefab" };
+			else
+				customiser.m_MaleHairOptions = new[] { "AvatarCreator/HairStyle/M_hair1_prefab" };
+			while (!customiser.CurrentHair.EndsWith("hair2_prefab"))
+				Journey.Do("click NextHairButton");
+
+			Journey.Do("click GenderButton");
+			World.Frames(2);
+			Assert.Equal(wasMale ? "FEMALE" : "MALE", Label("GenderText"));
+			Assert.Equal(wasMale ? "AvatarCreator/HairStyle/F_hair1_prefab" : "AvatarCreator/HairStyle/M_hair1_prefab", customiser.CurrentHair);
+		});
+	}
+
+	[Fact]
 	public void TutorialWalksToTheSpiritAnimalWhichIsNamedStoredAndSummoned()
 	{
 		Fresh.Start(() =>
