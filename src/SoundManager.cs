@@ -84,8 +84,8 @@ public class SoundManager : MonoBehaviour
 	{
 		Debug.Log("Sending Scene Sound Params for scene: " + Application.loadedLevelName);
 		m_SceneSM = a_CurrentSceneSoundManager;
-		// This flag is read both when the dictionary is rebuilt and on every flat PlaySound, where
-		// it picks which music fades out.
+		// This flag is read both when the dictionary is rebuilt and on every flat PlaySound of music,
+		// where it picks which music fades out.
 		m_ClearSoundsUponInit = a_CancelAtStart;
 
 		// Setup the sounds needed
@@ -223,8 +223,9 @@ public class SoundManager : MonoBehaviour
 			return;
 		}
 
-		// If clear sounds flag is set, save a list of music sounds that need to be cleared (for fading)
-		if(m_ClearSoundsUponInit)
+		// If clear sounds flag is set and music is played, save a list of music sounds that need to be cleared (for fading)
+		bool fadeMusic = m_ClearSoundsUponInit && m_SoundClipDict[a_SoundID].m_Category == DatabaseSoundAsset.SoundCategory.Music;
+		if(fadeMusic)
 		{
 			// The sources are collected before the new one is taken from the pool, so the incoming
 			// sound is never in its own fade-out list.
@@ -233,7 +234,11 @@ public class SoundManager : MonoBehaviour
 
 			foreach(GameObject go in audioSources)
 			{
-				m_MusicToFadeOut.Add(go.GetComponent<ManagedAudioSource>());
+				ManagedAudioSource source = go.GetComponent<ManagedAudioSource>();
+				if(source.m_Category == DatabaseSoundAsset.SoundCategory.Music)
+				{
+					m_MusicToFadeOut.Add(source);
+				}
 			}
 		}
 
@@ -243,16 +248,19 @@ public class SoundManager : MonoBehaviour
 		if(soundGO != null)
 		{
 			ManagedAudioSource source = soundGO.GetComponent<ManagedAudioSource>();
-			// The most recent flat sound becomes the fade-in target, and Update raises it from 0
+			// The most recent flat music becomes the fade-in target, and Update raises it from 0
 			// to its starting volume.
-			m_MusicToFadeIn = source;
+			if(fadeMusic)
+			{
+				m_MusicToFadeIn = source;
+			}
 			source.CompletedPlayEvent += FreeAudioSource;
 			source.Play(m_SoundClipDict[a_SoundID], a_Delay);
 			// Remember this source
 			m_SoundClipDict[a_SoundID].m_CurrentSource = source;
 
 			// Fade out necessary sound sources (music)
-			if(m_MusicToFadeOut != null && m_MusicToFadeOut.Count > 0)
+			if(fadeMusic && m_MusicToFadeOut != null && m_MusicToFadeOut.Count > 0)
 			{
 				// Resetting to -1 restarts the fade even if one is already running, so Update
 				// re-reads the current volumes.
