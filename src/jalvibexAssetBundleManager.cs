@@ -32,7 +32,7 @@ public class jalvibexAssetBundleManager : MonoBehaviour
 					// Cache the skippin bool.
 					if (jalvibexBuildHelper.HasDefine("FULL_BUILD"))
 					{
-						m_SkipLoadingInEditor = true;
+						m_SkipLoadingInEditor = false;
 					}
 
         }
