@@ -29,7 +29,7 @@ public class QuestAcceptButton : MonoBehaviour
 
 	private void DoOnClick()
 	{
-		QuestMasterGUI.LoadNewQuests( null, 0, 0 );
+		QuestMasterGUI.LoadNewQuests( m_Quest, 0, 0 );
 		EtceteraAndroid.hideProgressDialog();
 	}
 }
