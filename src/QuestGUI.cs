@@ -213,13 +213,15 @@ public class QuestGUI : MonoBehaviour
 				// Caps the shown level at 40. For example, level 45 shows as 40.
 				int l_MyDisplayedLevel = Mathf.Min(l_MyLevel, 40);
 
-				if (m_Quest.GetActiveTier() == QuestTier.Tier3 || m_Quest.GetActiveTier() == QuestTier.Tier4)
+				if (m_Quest.GetActiveTier() == QuestTier.Tier1 || m_Quest.GetActiveTier() == QuestTier.Tier2 || m_Quest.GetActiveTier() == QuestTier.Tier3 || m_Quest.GetActiveTier() == QuestTier.Tier4)
 				{
 					m_PopupDisplay.InitNotEnoughCoins(true);
 				}
 				else if (m_Quest.GetActiveTier() == QuestTier.Tier5)
 				{
 					l_PopupText = "Sorry, you need to be level " + (l_MyDisplayedLevel + 1).ToString() + " to unlock this quest";
+					// No begin button: the popup only tells why the quest can't be taken.
+					m_PopupDisplay.InitPopup(m_QuestTitle.text, l_PopupText, m_QuestTexture.mainTexture, string.Empty, l_Difficulty);
 				}
 			}
 		}
