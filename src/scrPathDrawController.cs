@@ -71,7 +71,7 @@ public class scrPathDrawController : MonoBehaviour {
 	private bool 			newPath;
 	
 	void Start () {
-	
+		ResetTarget(0, transform.position);
 	}
 	
 	// Use this for initialization
@@ -359,9 +359,14 @@ public class scrPathDrawController : MonoBehaviour {
 	}
 
 	void FixedUpdate () {
-		// Input is skipped while the time keeper is paused, so no path points are recorded then.
+		// Input is skipped while the time keeper is paused, so no path points are recorded then,
+		// and the rigidbody stands still.
 		if (!sTK.b_paused)
+		{
 			ProcessTouches();
+			// The mouse's path is finger 0's.
+			MoveAlongPath(0);
+		}
 	}
 		
 	void Update() {
