@@ -326,7 +326,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		m_LoadingPopup.gameObject.SetActive(false);
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(false);
 		m_LoadedFriendsList = true;
-		m_FriendsData = a_Friends;
+		m_FriendsData = (a_Friends != null) ? a_Friends : new List<FriendProfileData>();
 		m_CurrentPageNumber.text = m_CurrentPage.ToString();
 		// A null or empty result shows page "0" instead of the current page number.
 		if (a_Friends == null || a_Friends.Count == 0)

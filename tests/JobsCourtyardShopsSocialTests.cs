@@ -184,6 +184,27 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void FriendsPanelWhoseListFailedOpensAgainAndAsksOnceMore()
+	{
+		// A server of its own, stopped in the town: the panel's friends list fails as it opens.
+		using (var server = new GameServerFixture())
+		{
+			string url = server.Url;
+			Fresh.Start(() =>
+			{
+				Journey.RegisteredInCourtyard(url);
+				Journey.CreatePublicCouncil();
+				server.Stop();
+				Journey.Do("click FriendsButton");
+				Assert.True(Journey.WaitFor(() => Journey.OnScreen("Friends/NoFriendsLabel")), "the failed list was never answered");
+				Journey.Do("click CloseFriendsButton");
+				Journey.Do("click FriendsButton");
+				Assert.True(Journey.WaitFor(() => Journey.OnScreen("Friends/NoFriendsLabel")), "the panel opened again never asked for its list");
+			});
+		}
+	}
+
+	[Fact]
 	public void CouncilLeftIsListedAndJoinedAgainFromTheList()
 	{
 		Fresh.Start(() =>
