@@ -974,8 +974,17 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	{
 		m_SimplePopup.OnAcceptButtonClicked -= DoBlockUser;
 		m_SimplePopup.OnCancelButtonClicked -= BlockUserCancelled;
-		// This reuses the member block response handler, which reads m_NextMemberBox.
-		JALVIBEXServerManager.BlockUser(m_NextRequestUserId, OnBlockUserResponse);
+		JALVIBEXServerManager.BlockUser(m_NextRequestUserId, delegate(bool a_Success, ServerResponse a_Response)
+		{
+			if (a_Success)
+			{
+				OnBlockRequestSuccess(a_Response.m_ResponseDict);
+			}
+			else
+			{
+				OnBlockRequestFailed(true);
+			}
+		});
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(true);
 		m_LoadingPopup.Initialise("Loading", "Sending block user request...");
 		AppMeasurementBinding.SpiritAnimals_Friends_Block();
@@ -991,6 +1000,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 	{
 		CourtyardLobbyManager.Instance.SetDontHideLoadingPopup(false);
 		m_LoadingPopup.gameObject.SetActive(false);
+		ChatBoxManager.Instance.BlockedProfiles.Add(new BlockInfo(m_NextRequestUserId, DateTime.Now));
 		RemoveLastRequest();
 		OnEnable();
 	}

@@ -184,6 +184,42 @@ public class JobsCourtyardShopsSocialTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void FriendRequestBlockedFromTheRequestsTabBlocksItsSender()
+	{
+		var shared = new Dictionary<string, string>();
+		Fresh.Start(() =>
+		{
+			// The friend's account, then the player's, who asks for him from the friends panel.
+			Journey.ToMainMenu(m_Server.Url);
+			Journey.OpenLogIn();
+			shared["friend"] = Journey.Register("secret12");
+			Journey.RegisteredInCourtyard(m_Server.Url);
+			Journey.CreatePublicCouncil();
+			Journey.Do("click FriendsButton");
+			Journey.Do("click AddFriendTab");
+			Journey.Do("type FriendNameInput " + shared["friend"]);
+			Journey.Do("click SendFriendRequestButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("AddFriend/Information") && Label("AddFriend/Information") == "Friend Request successfully sent!"), "the request was never sent");
+		});
+		Fresh.Start(() =>
+		{
+			// The friend blocks the request's sender from the requests tab, with no council member chosen.
+			Journey.LoggedInToTown(m_Server.Url, shared["friend"]);
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CreatePublicCouncilButton")), "the council list never came");
+			Journey.CreatePublicCouncil();
+			Journey.Do("click FriendsButton");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CourtyardFriendsGUI/Friends") && Label("RequestsTab/Label") == "Requests (1)"), "the panel never loaded");
+			Journey.Do("click RequestsTab");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("RequestBox(Clone)/Name")), "the request was never shown");
+			int sender = Object.FindObjectOfType<SingleRequestBox>().m_RequestInfo.m_InvitedByUserId;
+			Journey.Do("click BlockRequestButton");
+			Journey.Do("click BlockYesButton");
+			Assert.True(Journey.WaitFor(() => ChatBoxManager.Instance.BlockedProfiles.Exists(b => b.m_BlockedUserId == sender)), "the sender was never blocked");
+			Assert.True(Journey.WaitFor(() => Journey.OnScreen("CourtyardFriendsGUI/Friends")), "the panel never went back to the friends");
+		});
+	}
+
+	[Fact]
 	public void FriendsPanelWhoseListFailedOpensAgainAndAsksOnceMore()
 	{
 		// A server of its own, stopped in the town: the panel's friends list fails as it opens.
