@@ -426,7 +426,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		{
 			ClearFriendsList();
 			m_CurrentPage++;
-			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, null, 20);
+			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, OnGetFriendsListResponse, 20);
 			m_LoadingFrame.SetActive(true);
 			m_NoFriendsLabel.gameObject.SetActive(false);
 			m_FriendsParent.SetActive(false);
@@ -439,7 +439,7 @@ public class CourtyardFriendsGUI : MonoBehaviour
 		{
 			ClearFriendsList();
 			m_CurrentPage--;
-			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, null, 20);
+			JALVIBEXServerManager.GetFriendsList(m_CurrentPage, OnGetFriendsListResponse, 20);
 			m_LoadingFrame.SetActive(true);
 			m_NoFriendsLabel.gameObject.SetActive(false);
 			m_FriendsParent.SetActive(false);
