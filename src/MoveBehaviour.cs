@@ -17,8 +17,8 @@ public class MoveBehaviour : BaseBehaviour
     protected SimpleAI.Navigation.PathGrid m_PathGrid;
     protected SteeringAgentComponent m_SteeringAgent;
     /// <summary>
-    /// This starts false and nothing in this class ever sets it to true, so the move request in
-    /// UpdateAI is only issued once something else sets it.
+    /// Set true in Start, so the first UpdateAI issues the move request; a request issued sets it
+    /// false.
     /// </summary>
     protected bool m_NavRequestCompleted = false;
 
@@ -30,7 +30,7 @@ public class MoveBehaviour : BaseBehaviour
     // Use this for initialization
     void Start()
     {
-        m_NavRequestCompleted = false;
+        m_NavRequestCompleted = true;
 
         // The component we want should be right on this GameObject.
         // Always set the script references you need in Awake or Start, rather than OnEnable.

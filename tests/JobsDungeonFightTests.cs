@@ -141,4 +141,25 @@ public class JobsDungeonFightTests
 			yield return tile;
 		}
 	}
+
+	[Fact]
+	public void AMoveBehaviourWalksItsCharacterFromItsStartToItsEnd()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			// A character on the maze's walk grid, sent from one side of the start tile to the other.
+			Vector3 centre = Object.FindObjectOfType<TileManager_2>().m_PlayerTile.Position;
+			GameObject walker = new GameObject("Walker");
+			walker.AddComponent<NavigationAgentComponent>();
+			MoveBehaviour move = walker.AddComponent<MoveBehaviour>();
+			move.m_StartPos = centre + new Vector3(5, 0, 5);
+			move.m_EndPos = centre + new Vector3(-5, 0, 5);
+			World.Frames(1);
+
+			move.UpdateAI();
+
+			Assert.True(World.StepUntil(() => (walker.transform.position - move.m_EndPos).magnitude < 1f, 300));
+		});
+	}
 }
