@@ -24,9 +24,8 @@ public class PreDungeonGenerator : MonoBehaviour
         m_LastUsedTileTagForStructure = new Dictionary<DungeonStructure,string>();
         m_TilePosDictionary = new Dictionary<TilePoint, Tile_2>();
 
-        // Arguments go in min then max while Generate takes max then min, so the names here do not
-        // match its order.
-        WorkingTile[] workingTiles = m_Generator.Generate(a_MinLength, a_MaxLength, a_NumDeadEnds, out m_XSize, out m_YSize, out m_DungeonLength);
+        // Generate takes the maximum length first, then the minimum.
+        WorkingTile[] workingTiles = m_Generator.Generate(a_MaxLength, a_MinLength, a_NumDeadEnds, out m_XSize, out m_YSize, out m_DungeonLength);
         if (workingTiles == null)
         {
             Debug.LogError("Wuh oh. Generation failed!");

@@ -86,6 +86,28 @@ public class JobsAdventureTests
 	}
 
 	[Fact]
+	public void TheQuestsMazesRunFromItsLeastLengthToItsMost()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.EnterDungeon();
+			// The lengths the quest's start asks of the generator (5 to 10 tiles, 2 dead ends), over a run of seeds.
+			GameObject holder = new GameObject("PreDungeonGenerator");
+			PreDungeonGenerator generator = holder.AddComponent<PreDungeonGenerator>();
+			generator.m_Generator = holder.AddComponent<DungeonLevelGenerator_2>();
+			string tileSet = QuestManager.m_Instance.GetMainQuest().GetActiveTileSetTag();
+			int[] lengths = Enumerable.Range(0, 40).Select(seed =>
+			{
+				PRNG.SetSeed(seed);
+				generator.GenerateDungeon(5, 10, 2, tileSet);
+				return PreDungeonGenerator.m_DungeonLength;
+			}).ToArray();
+			Assert.Equal(5, lengths.Min());
+			Assert.Equal(10, lengths.Max());
+		});
+	}
+
+	[Fact]
 	public void TheTilesNextToTheHeroAreGuardedByTheQuestsEnemiesAtFullHealth()
 	{
 		Fresh.Start(() =>

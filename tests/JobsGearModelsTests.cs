@@ -78,8 +78,12 @@ public class JobsGearModelsTests : IClassFixture<GameServerFixture>
 				return World.StepUntil(() => enemy.GetCombatant().m_IsStunned, 30);
 			}, 900));
 			World.Frames(60);
+			// The first-damage hint pauses the game, the body in the air; it lands once the hint is closed.
 			if (Journey.OnScreen("FirstDamageOkButton"))
+			{
 				Journey.Do("click FirstDamageOkButton");
+				World.Frames(60);
+			}
 			Assert.InRange(enemy.transform.position.y, -0.01f, 0.01f);
 			Assert.InRange(hero.transform.position.y, -0.01f, 0.01f);
 			// Sent away from the enemies round him (they spread over their spawn circle), so no body
