@@ -216,7 +216,7 @@ public class InteractiveSpawnManager : MonoBehaviour
                 }
             }
 
-            if( spawnIndex > 0 && spawnPoint != null )
+            if( spawnIndex >= 0 && spawnPoint != null )
             {
                 // get a unique id for this interactive object (all spawned objects have a unique id within the dungeon)
                 int uniqueObjectID = GetNextUniqueID();
@@ -1148,9 +1148,7 @@ public class InteractiveSpawnManager : MonoBehaviour
                 // increment the rotator
                 spawnSpawnPointer++;
 
-                // A tile index of zero is rejected here, so a passive trigger whose rotation lands
-                // on tile 0 logs an error and is skipped rather than spawned.
-                if( tileIndex > 0 && spawnPoint != null )
+                if( tileIndex >= 0 && spawnPoint != null )
                 {
                     // mark the tile as occupied so other types of spawn objects keep clear of it
                     if( !a_OccupiedTileIndices.Contains( tileIndex ) )

@@ -32,6 +32,31 @@ public class JobsMazeWalkTests
 		});
 	}
 
+	[Fact]
+	public void AWayOutWhosePlaceLiesOnTheFirstTileIsPlacedThere()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ReadyToFight();
+			// The maze's way-out place on tile 0 (a valid tile, as a large room's first one), its only one.
+			SpawnManager spawns = Object.FindObjectOfType<SpawnManager>();
+			GameObject place = new GameObject("Transition");
+			SpawnPoint point = place.AddComponent<SpawnPoint>();
+			point.m_SpawnLayer = SpawnLayer.Transition;
+			place.transform.position = Object.FindObjectOfType<TileManager_2>().GetTileArray()[0].Position + new Vector3(0, 0, -4);
+			World.Frames(1);
+			spawns.CleanUpSpawnManager();
+			spawns.AddSpawnPoints(0, new System.Collections.Generic.List<SpawnPoint> { point });
+			DatabaseQuestObjectiveInteract wayOut = QuestManager.m_Instance.GetAllObjectivesForMaze().OfType<DatabaseQuestObjectiveInteract>()
+				.First(o => o.GetInteractionType() == InteractionTypes.SCENE_TRANSITION);
+			int placed = wayOut.GetInteractions().Count;
+
+			Object.FindObjectOfType<InteractiveSpawnManager>().SpawnTransitionPoint(wayOut);
+
+			Assert.Equal(placed + 1, wayOut.GetInteractions().Count);
+		});
+	}
+
 	// The way through the tiles' exits from a tile to the maze's end tile (empty where it isn't).
 	static Tile_2[] Way(Tile_2 tile, Tile_2 from)
 	{
