@@ -236,7 +236,7 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
         if (PlayerCombatant.m_Instance.m_InDeadZone)
         {
             // The index selects a slot in the room's player array. The slot may be null for a
-            // player who has left, and the label below reads that player's properties either way.
+            // player who has left; with no player or no combatant to watch, the button is hidden.
             PhotonPlayer _PhotonPlayerToBeWatched = MultiplayerPhotonManager.GetPhotonPlayerArrayFromString(MultiplayerPhotonManager.RoomIndexString)[a_PlayerToWatchIndex];
             PlayerCombatant _PlayerToBeWatched = null;
             if (_PhotonPlayerToBeWatched != null)
@@ -249,6 +249,11 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
                         break;
                     }
                 }
+            }
+            if (_PlayerToBeWatched == null)
+            {
+                HideCameraButton();
+                return;
             }
             m_CameraModeButton.gameObject.SetActive(true);
             m_CameraModeButton.functionName = "GoIntoCameraMode";

@@ -82,6 +82,29 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void RaidHeroInTheDeadZoneIsOfferedNoWatchOfASeatLeftEmpty()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+			Assert.True(Journey.WaitFor(() => raid.m_Started, 60), "the first wave never began");
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			hero.CurrentHealth = 0;
+			Assert.True(World.StepUntil(() => hero.m_InDeadZone, 300), "the hero never reached the dead zone");
+
+			// A second player's seat, left empty as his leaving leaves it in the room's seat list;
+			// the hero in the dead zone comes to that seat's camera marker.
+			MultiplayerPhotonManager.RoomIndexString = MultiplayerPhotonManager.RoomIndexString + ",";
+			World.Frames(5);
+			raid.ShowCameraButton(1);
+
+			Assert.False(raid.m_CameraModeButton.gameObject.activeSelf);
+		});
+	}
+
+	[Fact]
 	public void RaidHeroWhoFallsWaitsInTheDeadZone()
 	{
 		Fresh.Start(() =>
