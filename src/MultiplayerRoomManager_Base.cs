@@ -811,9 +811,9 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
 
         if (_NumOfInvitesToSwitch > 0)
         {
-            // This loop has no stop condition on the counter, so every matching bar is switched to
-            // INVITED even after the count reaches zero.
-            for (int ctr = 0; ctr < m_PlayerHealthBars.Length; ++ctr)
+            // The loop stops as soon as the counter reaches zero, so at most as many bars are
+            // switched to INVITED as slots were taken.
+            for (int ctr = 0; ctr < m_PlayerHealthBars.Length && _NumOfInvitesToSwitch > 0; ++ctr)
             {
                 if (m_PlayerHealthBars[ctr].m_DefeatedLabel.text == "DISCONNECTED" || m_PlayerHealthBars[ctr].m_DefeatedLabel.text == "DECLINED" ||
                     m_PlayerHealthBars[ctr].m_DefeatedLabel.text == "TIMED OUT" || m_PlayerHealthBars[ctr].m_DefeatedLabel.text == "EMPTY")

@@ -346,6 +346,29 @@ public class JobsMultiplayerTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void RaidInviteMarksOneFreeBarInvited()
+	{
+		Fresh.Start(() =>
+		{
+			IntoGame(m_Server.Url, "CoopWithFriendsButton", "Multiplayer01");
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+			Assert.True(Journey.WaitFor(() => raid.m_Started), "the first wave never began");
+			World.Frames(30);
+			Assert.True(raid.m_PlayerHealthBars.Count(b => b.m_DefeatedLabel.text == "DISCONNECTED") > 1);
+			Assert.DoesNotContain(raid.m_PlayerHealthBars, b => b.m_DefeatedLabel.text == "INVITED");
+
+			// One invite sent (as InvitePlayer publishes it): the room has one free slot less, and
+			// one free bar, only one, waits for the answer.
+			var slots = new ExitGames.Client.Photon.Hashtable();
+			slots["freeSlots"] = raid.m_NumOfFreeSlots - 1;
+			PhotonNetwork.room.SetCustomProperties(slots);
+			World.Frames(30);
+
+			Assert.Equal(1, raid.m_PlayerHealthBars.Count(b => b.m_DefeatedLabel.text == "INVITED"));
+		});
+	}
+
+	[Fact]
 	public void LeavingTheBattleFromTheSettingsReturnsToTheCourtyard()
 	{
 		Fresh.Start(() =>
