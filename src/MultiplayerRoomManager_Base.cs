@@ -119,16 +119,16 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
 
             float _Random = Random.Range(0f, _TotalChance);
 
-            // With these weights, Random.Range over 0 to 5 gives LEGENDARY when the roll is 4 or
-            // less, which happens about 80% of the time, and UNIQUE otherwise. The final else
+            // With these weights, Random.Range over 0 to 5 gives UNIQUE when the roll is 4 or
+            // less, which happens about 80% of the time, and LEGENDARY otherwise. The final else
             // branch is reached only if the roll exceeds 5.
             if (_Random <= _UniqueChance)
             {
-                _Rarities[_I] = adv_ItemStructs.Rarity.LEGENDARY;
+                _Rarities[_I] = adv_ItemStructs.Rarity.UNIQUE;
             }
             else if (_Random <= _UniqueChance + _LegendaryChance)
             {
-                _Rarities[_I] = adv_ItemStructs.Rarity.UNIQUE;
+                _Rarities[_I] = adv_ItemStructs.Rarity.LEGENDARY;
             }
             else
             {

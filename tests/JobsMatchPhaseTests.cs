@@ -82,6 +82,27 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void RaidLevelUpRewardsAreMostlyUnique()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.StartMatchWithFriends("CoopWithFriendsButton", "Multiplayer01");
+			MultiplayerRoomManager raid = MultiplayerRoomManager.Instance;
+
+			// Forty level-ups past 41 in the raid queue forty gear awards; their rarities are
+			// weighed four uniques to one legendary.
+			for (int i = 0; i < 40; i++)
+				raid.AwardUniqueOrLegendaryLootOnNextWaveEnd();
+			adv_ItemStructs.Rarity[] rewards = raid.LogOutLevelUpRewardTypes();
+
+			Assert.Equal(40, rewards.Length);
+			Assert.True(rewards.Count(r => r == adv_ItemStructs.Rarity.UNIQUE) > rewards.Count(r => r == adv_ItemStructs.Rarity.LEGENDARY),
+				string.Join(",", rewards));
+		});
+	}
+
+	[Fact]
 	public void RaidHeroInTheDeadZoneIsOfferedNoWatchOfASeatLeftEmpty()
 	{
 		Fresh.Start(() =>
