@@ -75,10 +75,10 @@ public class IcebergSkill_g : Skill_2
         
         IcebergSkillInstance _ibsi = _ib.GetComponent<IcebergSkillInstance>();
 
-        // The shard damage after the level bonus is passed in twice, and m_IcebergDamage is not
-        // used here.
+        // The centre ice damage and the shard damage each take the level bonus.
+        float _fIcebergDmg = PlayerBaseCombatData.CalculateBonusForLevel(this.m_Owner.GetLevel(), m_IcebergDamage, 0.2f);
         float _fShardDmg = PlayerBaseCombatData.CalculateBonusForLevel(this.m_Owner.GetLevel(), m_IceShardDamage, 0.2f);
-        _ibsi.Initialise(m_IcebergLifetime, _fShardDmg, m_SkillDamageModifier, m_DamageRandomFactor, _fShardDmg, m_Owner, _taTarg, m_SkillLevel);
+        _ibsi.Initialise(m_IcebergLifetime, _fIcebergDmg, m_SkillDamageModifier, m_DamageRandomFactor, _fShardDmg, m_Owner, _taTarg, m_SkillLevel);
         _ibsi.m_ExplodeSoundTag = m_ExplodeSoundTag;
         AttackInstance _atk = new AttackInstance();
         _atk.m_Owner = m_Owner;
