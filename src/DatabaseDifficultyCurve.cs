@@ -24,8 +24,8 @@ public class DatabaseDifficultyCurve : DatabaseBaseObject
 	/// <param name="other">other instance</param>
 	public DatabaseDifficultyCurve(DatabaseDifficultyCurve other) : base(other)
 	{
-        // The keyframe list is shared, so adding a frame to the copy also adds it to the source.
-        m_KeyFrames = other.m_KeyFrames;
+        // The keyframe list is copied, so adding a frame to the copy leaves the source as it is.
+        m_KeyFrames = new List<Keyframe>(other.m_KeyFrames);
         m_IDTag = other.m_IDTag;
 	}
 
