@@ -434,10 +434,9 @@ public class DatabaseQuestStep : DatabaseBaseObject
 	private bool DetermineIfStepCompleted()
 	{
 		float progress = GetProgress();
-		// Progress is a fraction from 0 to 1, so a positive integer rate is met only when progress
-		// reaches 1; for example, with rate 1 and 2 of 4 objectives done, progress is 0.5 and the
-		// step is not complete.
-		if( ((m_ObjectiveClearanceRate > 0) && (progress >= m_ObjectiveClearanceRate)) || progress >= 1.0f )
+		// Progress is a fraction from 0 to 1 and the rate a percentage; for example, with rate 50
+		// and 2 of 4 objectives done, progress is 0.5 and the step is complete.
+		if( ((m_ObjectiveClearanceRate > 0) && (progress * 100.0f >= m_ObjectiveClearanceRate)) || progress >= 1.0f )
 			return true;
 		return false;
 	}

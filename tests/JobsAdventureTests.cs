@@ -108,6 +108,28 @@ public class JobsAdventureTests
 	}
 
 	[Fact]
+	public void AStepWhoseClearanceRateIsHalfItsObjectivesIsCompletedWhenHalfAreDone()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.EnterDungeon();
+
+			// The quest's first step, given a second objective like its own and a clearance rate of
+			// 50 (a percentage, as the database's steps hold 100): one of the two done completes it.
+			DatabaseQuest quest = QuestManager.m_Instance.GetMainQuest();
+			DatabaseQuestStep step = quest.GetQuestSteps()[quest.GetCurrentStep()];
+			DatabaseQuestObjective first = step.GetObjectives()[0];
+			DatabaseQuestObjectiveDefeat second = new DatabaseQuestObjectiveDefeat((DatabaseQuestObjectiveDefeat)first);
+			second.SetStep(step);
+			step.AddObjective(second, false);
+			step.SetObjectiveClearanceRate(50);
+
+			first.TutorialCompleteObjective();
+			Assert.True(step.GetIsStepCompleted());
+		});
+	}
+
+	[Fact]
 	public void TheTilesNextToTheHeroAreGuardedByTheQuestsEnemiesAtFullHealth()
 	{
 		Fresh.Start(() =>
