@@ -266,9 +266,8 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 			foreach( string tag in m_SubSpeciesTags )
 			{
 				DatabaseEnemySubSpecies subSpecies = a_Database.GetDatabaseEnemySubSpecies(tag);
-				// Null lookups are added as they are, and DefeatObjectiveEnemyType will then read
-				// a null entry.
-				validSubSpecies.Add( subSpecies);
+				// A tag the database does not hold gives no entry.
+				if (subSpecies != null) { validSubSpecies.Add( subSpecies); }
 			}
 		}
 		return validSubSpecies;
@@ -348,7 +347,12 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 			for (int i=0; i<m_SubSpeciesTags.Count; ++i)
 			{
 				DatabaseEnemySubSpecies subSpecies = a_DatabaseData.GetDatabaseEnemySubSpecies( m_SubSpeciesTags[i] );
-				if (m_QuotaRequired == 1)
+				// A tag the database does not hold is named by the tag itself.
+				if (subSpecies == null)
+				{
+					prettyName += m_SubSpeciesTags[i];
+				}
+				else if (m_QuotaRequired == 1)
 				{
 					prettyName += subSpecies.GetSingularName();
 				}

@@ -156,6 +156,28 @@ public class JobsAdventureTests
 	}
 
 	[Fact]
+	public void AQuestWhoseDefeatObjectiveNamesASubSpeciesTheDatabaseLacksSpawnsTheOnesItHolds()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			// The objective asks for a sub-species the database does not hold (as an older entry may
+			// after a database update), besides its own, and is described by its prefix and suffix.
+			var defeat = (DatabaseQuestObjectiveDefeat)DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseQuestObjective("Objective_Defeat");
+			defeat.SetSubSpeciesTags(new System.Collections.Generic.List<string> { "Tainted Badger", "Tainted Wolf" });
+			defeat.OnFullTagSelected(string.Empty, null);
+			Journey.Do("click QuestSign0");
+			Journey.Do("click BeginQuestButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900), "the dungeon never came");
+
+			Assert.Equal(new[] { "Tainted Badger" }, QuestManager.m_Instance.GetQuestSubSpecies().Select(s => s.m_SubSpeciesName).ToArray());
+			// Its description names the one the database lacks by its tag.
+			DatabaseQuest quest = QuestManager.m_Instance.GetMainQuest();
+			Assert.Contains("Tainted Wolf", quest.GetQuestSteps()[quest.GetCurrentStep()].GetObjectives()[0].GetObjectiveDescription());
+		});
+	}
+
+	[Fact]
 	public void TheHeroStrikesAnEnemyDownAndItDropsItsExperience()
 	{
 		Fresh.Start(() =>
