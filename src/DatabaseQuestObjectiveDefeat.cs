@@ -245,7 +245,7 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 	{
 		List<DatabaseEnemySubSpecies> validSubSpecies = new List<DatabaseEnemySubSpecies>();
 		// With no sub-species tags, every sub-species derived from each listed species is valid;
-		// the species lookup result is used without a null check.
+		// a species tag the database does not hold gives none.
 		if ( m_SubSpeciesTags == null || m_SubSpeciesTags.Count == 0 )
 		{
 			if (m_SpeciesTags != null)
@@ -253,6 +253,7 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 				foreach( string species in m_SpeciesTags )
 				{
 					DatabaseEnemySubSpecies enemySubSpecies = a_Database.GetDatabaseEnemySpecies(species);
+					if (enemySubSpecies == null) { continue; }
 					foreach(DatabaseEnemySubSpecies subSpecies in enemySubSpecies.m_DerivedSubSpecies)
 					{
 						validSubSpecies.Add( subSpecies );
@@ -380,7 +381,12 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 			for (int i=0; i<m_SpeciesTags.Count; ++i)
 			{
 				DatabaseEnemySubSpecies enemySpec = a_DatabaseData.GetDatabaseEnemySpecies( m_SpeciesTags[i] );
-				if (m_QuotaRequired == 1)
+				// A tag the database does not hold is named by the tag itself.
+				if (enemySpec == null)
+				{
+					prettyName += m_SpeciesTags[i];
+				}
+				else if (m_QuotaRequired == 1)
 				{
 					prettyName += enemySpec.GetSingularName();
 				}

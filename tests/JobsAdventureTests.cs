@@ -178,6 +178,28 @@ public class JobsAdventureTests
 	}
 
 	[Fact]
+	public void AQuestWhoseDefeatObjectiveNamesOnlySpeciesOneOfThemUnknownSpawnsTheKnownOnes()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.ToQuestBoard();
+			// The objective names species alone, one of which the database does not hold, and is
+			// described by its prefix and suffix.
+			var defeat = (DatabaseQuestObjectiveDefeat)DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseQuestObjective("Objective_Defeat");
+			defeat.SetSpeciesTags(new System.Collections.Generic.List<string> { "Badger", "Wolf" });
+			defeat.SetSubSpeciesTags(new System.Collections.Generic.List<string>());
+			defeat.OnFullTagSelected(string.Empty, null);
+			Journey.Do("click QuestSign0");
+			Journey.Do("click BeginQuestButton");
+			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900), "the dungeon never came");
+
+			Assert.Equal(new[] { "Tainted Badger" }, QuestManager.m_Instance.GetQuestSubSpecies().Select(s => s.m_SubSpeciesName).ToArray());
+			DatabaseQuest quest = QuestManager.m_Instance.GetMainQuest();
+			Assert.Contains("Wolf", quest.GetQuestSteps()[quest.GetCurrentStep()].GetObjectives()[0].GetObjectiveDescription());
+		});
+	}
+
+	[Fact]
 	public void TheHeroStrikesAnEnemyDownAndItDropsItsExperience()
 	{
 		Fresh.Start(() =>
