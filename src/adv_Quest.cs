@@ -92,12 +92,16 @@ public class adv_Quest {
 		m_BronzeCurrencyGain = qd.m_BronzeCurrencyGain;
 		m_SilverCurrencyGain = qd.m_SilverCurrencyGain;
 		m_GoldCurrencyGain = qd.m_GoldCurrencyGain;
-		// Steps are shared with the database quest, so restoring progress below also writes into
-		// that shared entry.
+		// Steps and their objectives are new copies of the database quest's, so restoring progress
+		// below starts each count from zero and leaves that entry as it is.
 		m_QuestSteps = new adv_QuestStep[qd.m_QuestSteps.Length];
 		m_Rewards = new adv_RewardStruct[qd.m_Rewards.Length];
 		for(int i = 0; i < m_QuestSteps.Length; i++) {
-			this.m_QuestSteps[i] = qd.m_QuestSteps[i];
+			this.m_QuestSteps[i] = new adv_QuestStep(qd.m_QuestSteps[i]);
+			for(int j = 0; j < m_QuestSteps[i].m_Objectives.Length; j++) {
+				adv_QuestObjective o = qd.m_QuestSteps[i].m_Objectives[j];
+				m_QuestSteps[i].m_Objectives[j] = new adv_QuestObjective(o.m_QuestID, o.m_Type.ToString("f"), o.m_TargetNumber, o.m_SubjectTag, o.m_LogContext, o.m_CompletedText);
+			}
 		}
 		
 		if(m_Rewards.Length > 0) {
@@ -121,9 +125,9 @@ public class adv_Quest {
 				// in the order ToJSON wrote them.
 				var current = (int[])ht_JSON[key];
 				for(int j = 0; j < m_QuestSteps[i].m_Objectives.Length; j++) {
-					// SetCurrentNumber adds to the current count, so the saved value lands as the
-					// total only when the objective starts from zero; the loading flag stops
-					// completion checks while restoring.
+					// SetCurrentNumber adds to the current count, which starts from zero here, so
+					// the saved value lands as the total; the loading flag stops completion checks
+					// while restoring.
 					m_QuestSteps[i].m_Objectives[j].SetCurrentNumber(current[j], true);
 				}
 			}
