@@ -166,9 +166,7 @@ public class JobsAdventureTests
 			var defeat = (DatabaseQuestObjectiveDefeat)DatabaseManagerSpiritAnimals.m_DatabaseData.GetDatabaseQuestObjective("Objective_Defeat");
 			defeat.SetSubSpeciesTags(new System.Collections.Generic.List<string> { "Tainted Badger", "Tainted Wolf" });
 			defeat.OnFullTagSelected(string.Empty, null);
-			Journey.Do("click QuestSign0");
-			Journey.Do("click BeginQuestButton");
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900), "the dungeon never came");
+			Journey.BeginBoardsFirstQuest();
 
 			Assert.Equal(new[] { "Tainted Badger" }, QuestManager.m_Instance.GetQuestSubSpecies().Select(s => s.m_SubSpeciesName).ToArray());
 			// Its description names the one the database lacks by its tag.
@@ -189,9 +187,7 @@ public class JobsAdventureTests
 			defeat.SetSpeciesTags(new System.Collections.Generic.List<string> { "Badger", "Wolf" });
 			defeat.SetSubSpeciesTags(new System.Collections.Generic.List<string>());
 			defeat.OnFullTagSelected(string.Empty, null);
-			Journey.Do("click QuestSign0");
-			Journey.Do("click BeginQuestButton");
-			Assert.True(World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900), "the dungeon never came");
+			Journey.BeginBoardsFirstQuest();
 
 			Assert.Equal(new[] { "Tainted Badger" }, QuestManager.m_Instance.GetQuestSubSpecies().Select(s => s.m_SubSpeciesName).ToArray());
 			DatabaseQuest quest = QuestManager.m_Instance.GetMainQuest();

@@ -179,6 +179,13 @@ public static class Journey
 	public static void EnterDungeon()
 	{
 		ToQuestBoard();
+		BeginBoardsFirstQuest();
+	}
+
+	/// <summary>From the quest board: the first quest's sign, "Begin Quest", then the maze loads and the
+	/// hero stands on its start tile.</summary>
+	public static void BeginBoardsFirstQuest()
+	{
 		Do("click QuestSign0");
 		Do("click BeginQuestButton");
 		if (!World.StepUntil(() => Application.loadedLevelName == "scGameLevel_Dungeon" && Object.FindObjectOfType<TileManager_2>()?.m_PlayerTile != null, 900))
