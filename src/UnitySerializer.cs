@@ -144,23 +144,26 @@ public class UnitySerializer
 		if( s == null )
 			s = string.Empty;
 		
-		// Writes an int length and then one byte per char, so characters above 255 lose their high
-		// byte.
-		Serialize(s.Length); // First serialise the length
+		// Writes an int length and then one byte per char; a string holding a character above 255
+		// writes its length negated and then two bytes per char, so it reads back whole.
+		bool wide = Array.Exists( s.ToCharArray(), c => c > 255 );
+		Serialize(wide ? -s.Length : s.Length); // First serialise the length
 		foreach (char c in s)
-		m_ByteStream.Add((byte)c);		
+		m_ByteStream.AddRange( wide ? JALVIBEXBitConverter.GetBytes( c ) : new byte[] { (byte)c } );		
 	}
 	public string DeserializeString()
 	{
 		int length = DeserializeInt();
-		// Rejects lengths past the end of the data before allocating; negative lengths yield an
-		// empty string.
-		if (length > ByteArray.Length - m_Index)
+		// A negative length marks a string written two bytes per char. Rejects lengths past the end
+		// of the data before allocating.
+		int charSize = length < 0 ? 2 : 1;
+		length = length < 0 ? -length : length;
+		if (length > (ByteArray.Length - m_Index) / charSize)
 			throw new IndexOutOfRangeException( "String length [" + length + "] exceeds the remaining data." );
 		StringBuilder retStr = new StringBuilder( Math.Max( length, 0 ) );
 		for (int i = 0; i < length; i++) {
-			retStr.Append( (char)ByteArray[m_Index] );
-			m_Index++;
+			retStr.Append( charSize == 2 ? JALVIBEXBitConverter.ToChar( ByteArray, m_Index ) : (char)ByteArray[m_Index] );
+			m_Index += charSize;
 		}
 		return retStr.ToString();
 	}

@@ -168,6 +168,22 @@ public class JobsCharacterTests
 		});
 	}
 
+	[Fact]
+	public void GuestsHeroAndPetNamedInNonLatinLettersComeBackWholeFromTheDevicesSave()
+	{
+		Fresh.Start(() =>
+		{
+			// A guest's hero saved on the device as the tutorial's end saves him, then the save read
+			// back as the next start reads it: the names' letters above code 255 are kept whole.
+			Journey.PlayAsGuest();
+			Assert.True(JALVIBEXLocalSaveManager.CreateCharacter("Ярослав Світлий", true, "Лис", "FOX", 0, 1, "", "", "", "", "", "", "", ""));
+			Assert.True(JALVIBEXLocalSaveManager.LoadLocalSaveData());
+			var saved = JALVIBEXLocalSaveManager.LocallySavedCharacterToJsonDict();
+			Assert.Equal("Ярослав Світлий", saved["name"]);
+			Assert.Equal("Лис", saved["pet_name"]);
+		});
+	}
+
 	// The quests completed and the first-visit screens the hero has seen (the lair's, after a visit).
 	static string Progress(PlayerData data)
 	{
