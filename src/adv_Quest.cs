@@ -50,12 +50,16 @@ public class adv_Quest {
 		m_SilverCurrencyGain = a_Copy.m_SilverCurrencyGain;
 		m_GoldCurrencyGain = a_Copy.m_GoldCurrencyGain;
 				
-		// Only the arrays are new; the step and reward objects themselves are shared with a_Copy,
-		// so objective progress in one is seen by the other.
+		// Steps and their objectives are new copies of a_Copy's, so objective progress in one is
+		// not seen by the other; the reward objects are shared with a_Copy.
 		m_QuestSteps = new adv_QuestStep[a_Copy.m_QuestSteps.Length];
 		m_Rewards = new adv_RewardStruct[a_Copy.m_Rewards.Length];
 		for(int i = 0; i < m_QuestSteps.Length; i++) {
-			this.m_QuestSteps[i] = a_Copy.m_QuestSteps[i];
+			this.m_QuestSteps[i] = new adv_QuestStep(a_Copy.m_QuestSteps[i]);
+			for(int j = 0; j < m_QuestSteps[i].m_Objectives.Length; j++) {
+				adv_QuestObjective o = a_Copy.m_QuestSteps[i].m_Objectives[j];
+				m_QuestSteps[i].m_Objectives[j] = new adv_QuestObjective(o.m_QuestID, o.m_Type.ToString("f"), o.m_TargetNumber, o.m_SubjectTag, o.m_LogContext, o.m_CompletedText);
+			}
 		}
 		
 		if(m_Rewards.Length > 0) {
