@@ -25,10 +25,10 @@ public class DatabaseQuestObjectiveDefeat : DatabaseQuestObjective
 	public DatabaseQuestObjectiveDefeat (DatabaseQuestObjectiveDefeat other) : base(other)
 	{
 		m_QuotaRequired = other.m_QuotaRequired;
-		// The tag lists are shared by reference with the source, so editing one copy's lists
-		// changes the other's too.
-		m_SpeciesTags = other.m_SpeciesTags;
-		m_SubSpeciesTags = other.m_SubSpeciesTags;
+		// The tag lists are new copies of the source's, so editing one copy's lists leaves the
+		// other's as they are.
+		m_SpeciesTags = new List<string>(other.m_SpeciesTags);
+		m_SubSpeciesTags = new List<string>(other.m_SubSpeciesTags);
 	}
 
 	//--ASSERT-IS-SAME-AS--------------------------------
