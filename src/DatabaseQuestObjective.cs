@@ -48,18 +48,18 @@ public class DatabaseQuestObjective : DatabaseBaseObject
     }
 
     /// <summary>
-    /// The tag and event-tag lists are shared with the source, not duplicated, so adding to one
-    /// object's list also changes the other. Rewards, resolved events, step, transforms and
+    /// The tag and event-tag lists are new copies of the source's, so adding to one object's list
+    /// leaves the other's as it is. Rewards, resolved events, step, transforms and
     /// completion state start fresh in the copy.
     /// </summary>
     public DatabaseQuestObjective(DatabaseQuestObjective other)
         : base(other)
     {
         m_QuestObjectiveTag = other.m_QuestObjectiveTag;
-        m_ObjectiveRegionTags = other.m_ObjectiveRegionTags;
-        m_ObjectiveTilesetTags = other.m_ObjectiveTilesetTags;
-        m_PreEventTags = other.m_PreEventTags;
-        m_PostEventTags = other.m_PostEventTags;
+        m_ObjectiveRegionTags = new List<string>(other.m_ObjectiveRegionTags);
+        m_ObjectiveTilesetTags = new List<string>(other.m_ObjectiveTilesetTags);
+        m_PreEventTags = new List<string>(other.m_PreEventTags);
+        m_PostEventTags = new List<string>(other.m_PostEventTags);
         m_IsPermahidden = other.m_IsPermahidden;
         m_IsHiddenAtStart = other.m_IsHiddenAtStart;
         m_LevelMin = other.m_LevelMin;
