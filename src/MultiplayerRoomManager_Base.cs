@@ -1269,10 +1269,9 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
         EndWatchTarget();
         SetPlayerPositionToStart();
 
-        // The flag is cleared before ReviveAndHealPlayer, so that method leaves the dead-zone UI
-        // alone; it is switched back just below.
-        PlayerCombatant.m_Instance.m_InDeadZone = false;
+        // The flag is cleared after ReviveAndHealPlayer, so that method switches the dead-zone UI back.
         ReviveAndHealPlayer();
+        PlayerCombatant.m_Instance.m_InDeadZone = false;
         PlayerCombatant.m_Instance.m_MultiplayerController.NotifyOthersIRevived();
 
 		UnfreezePlayer();

@@ -60,6 +60,27 @@ public class JobsMatchPhaseTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
+	public void VersusHeroRevivedFromTheDeadZoneHasItsDeadZoneUiHidden()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.RegisteredHeroInCourtyard(m_Server.Url);
+			Journey.StartMatchWithFriends("VersusWithFriendsButton", "Multiplayer03");
+			AnD_RoomManager battle = Object.FindObjectOfType<AnD_RoomManager>();
+			Assert.True(Journey.WaitFor(() => battle.m_Started, 60), "the battle never began");
+			GameObject deadZoneUi = new GameObject("DeadZoneUi");
+			battle.m_EnableInDeadZone = new[] { deadZoneUi };
+
+			// The hero falls, waits in the dead zone with its UI shown, and is revived at the timer's end.
+			PlayerCombatant hero = PlayerCombatant.m_Instance;
+			hero.CurrentHealth = 0;
+			Assert.True(World.StepUntil(() => hero.m_InDeadZone && deadZoneUi.activeSelf, 300), "the hero never reached the dead zone");
+			Assert.True(World.StepUntil(() => !hero.m_InDeadZone, 1500), "the hero was never revived");
+			Assert.False(deadZoneUi.activeSelf);
+		});
+	}
+
+	[Fact]
 	public void RaidWaveStartsWithThePetPlacedInItsSection()
 	{
 		Fresh.Start(() =>
