@@ -1348,9 +1348,8 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
                 Combatant _OtherCombatant = _HealHits[_I].GetComponent<Combatant>();
                 if (_OtherCombatant != null && !(_OtherCombatant is PetCombatant) && !(_OtherCombatant is TowerCombatant)) 
                 {
-                    // Allies are judged against the local player's allegiance, not the allegiance
-                    // of the player who owns the aura.
-                    if (_OtherCombatant.m_Allegiance == PlayerCombatant.m_Instance.m_Allegiance)
+                    // Allies are judged against the allegiance of the player who owns the aura.
+                    if (_OtherCombatant.m_Allegiance == a_Player.m_Allegiance)
                     {
                         // The combatant's own per-target timer stops a second aura from healing it
                         // faster than once per tick.
@@ -1447,7 +1446,7 @@ public abstract class MultiplayerRoomManager_Base : MonoBehaviour {
                 Combatant _OtherCombatant = _StrengthHits[_I].GetComponent<Combatant>();
                 if (_OtherCombatant != null && !(_OtherCombatant is PetCombatant) && !(_OtherCombatant is TowerCombatant))
                 {
-                    if (_OtherCombatant.m_Allegiance == PlayerCombatant.m_Instance.m_Allegiance)
+                    if (_OtherCombatant.m_Allegiance == a_Player.m_Allegiance)
                     {
                         if (_OtherCombatant.CanReceiveStrengthAuraPulse(a_TickDuration))
                         {
