@@ -479,9 +479,9 @@ public class adv_InventoryManager : adv_DialogueInterfaceType
                 }
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+            Debug.LogError("Exception loading the containers for adv_Inventory [" + this.ToString() + "]! Exception was [" + e + "].");
         }
 
         if (m_Containers == null)

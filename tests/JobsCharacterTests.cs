@@ -237,6 +237,22 @@ public class JobsCharacterTests
 			Assert.Equal(first[7], data.m_PlayerCombat.ServerUnlockedSkillsToJSON());
 		});
 	}
+
+	[Fact]
+	public void ASavedInventoryWithoutItsBagsIsReportedWithItsFaultWhenLoaded()
+	{
+		Fresh.Start(() =>
+		{
+			Journey.CreateCharacter();
+			// The hero's saved inventory read back (as character selection reads it) from a save
+			// whose inventory holds no "Containers": the error logged names why it was not read.
+			var errors = new System.Collections.Generic.List<string>();
+			Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error) errors.Add(text); });
+			PersistentPlayerData.m_PlayerData.ServerInventoryFromJSON("{}");
+			Application.RegisterLogCallback(null);
+			Assert.Contains(errors, e => e.Contains("KeyNotFoundException"));
+		});
+	}
 }
 
 // Jobs: a registered account's hero (kept by the game-server stand-in) deleted on character
