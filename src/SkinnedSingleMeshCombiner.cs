@@ -176,7 +176,6 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
         r.sharedMesh = new Mesh();
         r.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
 		
-		if(!a_mergeAsClone)
 		{
 	        Texture2D texture = new Texture2D(128, 128);
 			Rect[] packingResult = texture.PackTextures(textures.ToArray(), 0, 2048, true);
@@ -203,7 +202,7 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
 	        courtyardMaterial.mainTexture = texture;
 
 	        // Slot 0 holds the atlas; slot 1 holds the silhouette pass, which is read back as the
-	        // player's outline material.
+	        // player's outline material unless merging as a clone.
 	        Material[] mats = new Material[2];
 
 	        r.sharedMesh.uv = uv1;
@@ -217,7 +216,7 @@ public class SkinnedSingleMeshCombiner : MonoBehaviour
 	        
 	        r.sharedMaterials = mats;
 
-			if (a_Player != null)
+			if (a_Player != null && !a_mergeAsClone)
 			{
 				a_Player.m_OutlineMaterial = r.sharedMaterials[1];
 			}

@@ -1,5 +1,6 @@
 // Job tests: the models of worn gear (a legendary sword and rare gloves built on the hero in the town,
-// a maze and a match), the bodies after the charge, and an opened chest's clickable part.
+// a maze and a match), the hero's body merged as a silhouette clone, the bodies after the charge, and
+// an opened chest's clickable part.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -54,6 +55,30 @@ public class JobsGearModelsTests : IClassFixture<GameServerFixture>
 			World.Frames(60);
 			Assert.Empty(faults);
 			Application.RegisterLogCallback(null);
+		});
+	}
+
+	[Fact]
+	public void AHerosBodyMergedAsACloneTakesTheMergesMaterialsInTheSilhouetteShader()
+	{
+		Fresh.Start(() =>
+		{
+			// The tutorial's hero, his paper doll merged onto its combiner.
+			Journey.CreateCharacter();
+			SkinnedSingleMeshCombiner merged = GameObject.Find("Player/PaperDoll/Combiner").GetComponent<SkinnedSingleMeshCombiner>();
+			Assert.True(World.StepUntil(() => merged.GetComponent<SkinnedMeshRenderer>() != null && !merged.m_MeshCombining, 600));
+
+			// A second combiner beside it merges the same pieces as a clone: the merge's materials,
+			// each in the player's silhouette.
+			SkinnedSingleMeshCombiner clone = new GameObject("CombinerSil").AddComponent<SkinnedSingleMeshCombiner>();
+			clone.transform.parent = merged.transform.parent;
+			clone.combineMain = merged.combineMain;
+			clone.combineExtras = merged.combineExtras;
+			clone.StartCoroutine(clone.CombineMeshes(null, true));
+			Material[] silhouette = clone.GetComponent<SkinnedMeshRenderer>().sharedMaterials;
+			Assert.Equal(merged.GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length, silhouette.Length);
+			Assert.All(silhouette, m => Assert.Equal(Shader.Find("Custom/CharacterSilhouette"), m.shader));
+			Assert.All(silhouette, m => Assert.Equal(Combatant.PLAYER_SILHOUETTE_COLOUR, m.GetColor("_SilhouetteColor")));
 		});
 	}
 
