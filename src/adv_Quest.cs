@@ -56,10 +56,6 @@ public class adv_Quest {
 		m_Rewards = new adv_RewardStruct[a_Copy.m_Rewards.Length];
 		for(int i = 0; i < m_QuestSteps.Length; i++) {
 			this.m_QuestSteps[i] = new adv_QuestStep(a_Copy.m_QuestSteps[i]);
-			for(int j = 0; j < m_QuestSteps[i].m_Objectives.Length; j++) {
-				adv_QuestObjective o = a_Copy.m_QuestSteps[i].m_Objectives[j];
-				m_QuestSteps[i].m_Objectives[j] = new adv_QuestObjective(o.m_QuestID, o.m_Type.ToString("f"), o.m_TargetNumber, o.m_SubjectTag, o.m_LogContext, o.m_CompletedText);
-			}
 		}
 		
 		if(m_Rewards.Length > 0) {
@@ -102,10 +98,6 @@ public class adv_Quest {
 		m_Rewards = new adv_RewardStruct[qd.m_Rewards.Length];
 		for(int i = 0; i < m_QuestSteps.Length; i++) {
 			this.m_QuestSteps[i] = new adv_QuestStep(qd.m_QuestSteps[i]);
-			for(int j = 0; j < m_QuestSteps[i].m_Objectives.Length; j++) {
-				adv_QuestObjective o = qd.m_QuestSteps[i].m_Objectives[j];
-				m_QuestSteps[i].m_Objectives[j] = new adv_QuestObjective(o.m_QuestID, o.m_Type.ToString("f"), o.m_TargetNumber, o.m_SubjectTag, o.m_LogContext, o.m_CompletedText);
-			}
 		}
 		
 		if(m_Rewards.Length > 0) {

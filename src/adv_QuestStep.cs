@@ -77,12 +77,13 @@ public class adv_QuestStep
 		m_DisplayText = a_Copy.m_DisplayText;
 		m_CompletedText = a_Copy.m_CompletedText;
 
-		// Only the array is new; objects are shared with a_Copy, so progress on one step shows on
-		// the other.
+		// The array and its objectives are new copies of a_Copy's, so progress on one step does not
+		// show on the other.
 		m_Objectives = new adv_QuestObjective[a_Copy.m_Objectives.Length];
 		for(int a = 0; a < m_Objectives.Length; a++)
 		{
-			m_Objectives[a] = a_Copy.m_Objectives[a];
+			adv_QuestObjective o = a_Copy.m_Objectives[a];
+			m_Objectives[a] = new adv_QuestObjective(o.m_QuestID, o.m_Type.ToString("f"), o.m_TargetNumber, o.m_SubjectTag, o.m_LogContext, o.m_CompletedText);
 		}
 
 		m_IsHidden = a_Copy.m_IsHidden;
