@@ -30,6 +30,11 @@ public static class Fresh
 		{
 			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 		}
+		finally
+		{
+			// The copy is let go, so the tests that follow don't carry every earlier start's world.
+			context.Unload();
+		}
 	}
 
 	// The value as the copy sees it: objects of the project's own types are copied field by field
@@ -50,14 +55,15 @@ public static class Fresh
 		return copy;
 	}
 
-	// The project's assemblies loaded anew; the framework, xunit and packages are shared.
+	// The project's assemblies loaded anew, and Newtonsoft.Json, whose caches keep the types they
+	// have seen (and so the copy); the framework, xunit and the other packages are shared.
 	class Copy : AssemblyLoadContext
 	{
-		public Copy() : base(isCollectible: false) { }
+		public Copy() : base(isCollectible: true) { }
 
 		protected override Assembly Load(AssemblyName name)
 		{
-			return Own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(Folder, name.Name + ".dll")) : null;
+			return Own.Contains(name.Name) || name.Name == "Newtonsoft.Json" ? LoadFromAssemblyPath(Path.Combine(Folder, name.Name + ".dll")) : null;
 		}
 	}
 }
